@@ -1,0 +1,21 @@
+using GalaSoft.MvvmLight.Command;
+using Microsoft.Practices.ServiceLocation;
+using System.Windows;
+using System.Windows.Controls;
+using Fenviza.Model;
+using CyriLix.Utilities;
+using CyriLix.ViewModel;
+
+namespace Fenviza.View.Pages
+{
+    /// <summary>
+    /// Interaktionslogik für RksvActivation.xaml
+    /// </summary>
+    public partial class RksvActivation : Page
+    {
+        public RksvActivation()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Net.Sockets;
+
+namespace Fenviza.TcpServices.TcpCommunication
+{
+    public class TestResource
+    {
+
+        public TestResource()
+        {
+        }
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Fenviza.View.Controls;
+
+public partial class ReversalConfirm
+{
+    public ReversalConfirm()
+    {
+        InitializeComponent();
+    }
+}

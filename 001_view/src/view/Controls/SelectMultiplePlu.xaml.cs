@@ -1,0 +1,9 @@
+namespace Fenviza.View.Controls;
+
+public partial class SelectMultiplePlu
+{
+    public SelectMultiplePlu()
+    {
+        InitializeComponent();
+    }
+}

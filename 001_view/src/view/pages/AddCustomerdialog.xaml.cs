@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using FenvizaModels;
+using CardTerminalLibrary;
+using ZvtEcrInterface;
+using QUALARA.Error;
+
+namespace Fenviza.View { 
+    /// <summary>
+    /// Interaction logic for AddCustomerdialog.xaml
+    /// </summary>
+    public partial class AddCustomerdialog : Page {
+        public AddCustomerdialog() {
+            InitializeComponent();
+          
+        }
+
+       
+    }
+}

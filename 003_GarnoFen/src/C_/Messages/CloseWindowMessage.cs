@@ -1,0 +1,12 @@
+namespace GarnoFen.Messages
+{
+    public class CloseWindowMessage : BaseMessage
+    {
+        public CloseWindowMessage(string windowName)
+        {
+            MessageName = "CloseWindowMessage";
+            Payload = windowName;
+            MessageId = 120;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GarnoFen.Messages
+{
+    public class MultiplePluDialogMessage : DialogMessage
+    {
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Threading.Tasks;
+using GarnoFen.Print;
+using IxnoNo;
+
+namespace GarnoFen.Module
+{
+    public static class XPartModule
+    {
+        public static async Task<byte[]> PrintXPullReceipt(User activeUser)
+        {
+            try
+            {
+                return await TemplateParser.PrintUserPull(activeUser.Id);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+    }
+}

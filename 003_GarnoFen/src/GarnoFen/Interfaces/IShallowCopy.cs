@@ -1,0 +1,7 @@
+namespace GarnoFen.Interfaces
+{
+  public interface IShallowCopy
+  {
+    object ShallowClone(object toCopy);
+  }
+}

@@ -1,0 +1,9 @@
+namespace GarnoFen.Interfaces
+{
+  public interface IToCsv
+  {
+    string ToCsv();
+
+    string GetCsvFieldsName();
+  }
+}

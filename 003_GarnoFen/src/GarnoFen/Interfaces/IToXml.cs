@@ -1,0 +1,7 @@
+namespace GarnoFen.Interfaces
+{
+  public interface IToXml
+  {
+    string ToXml();
+  }
+}

@@ -1,0 +1,6 @@
+namespace GarnoFen.Module
+{
+    public class BarcodeModule
+    {
+    }
+}

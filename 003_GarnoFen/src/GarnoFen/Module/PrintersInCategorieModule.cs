@@ -1,0 +1,109 @@
+using GarnoFen.Data.DbAdapter;
+using GarnoFen.Utility;
+using IxnoNo;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace GarnoFen.Module
+{
+    public class PrintersInCategorieModule
+    {
+        //##########################################################################################################################################
+        public static async Task<bool> SavePrintersInCategory(PrintersInCategory printersInCategory)
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetPrinterInCategoriesById(printersInCategory.Id) == null ? 
+                         await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).InsertPrintersInCategory(printersInCategory) : 
+                         await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).UpdatePrintersInCategory(printersInCategory);
+            return result > 0;
+        }
+
+        //##########################################################################################################################################
+        public static async Task<bool> DeletePrintersInCategory(PrintersInCategory printersInCategory)
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).DeletePrintersInCategory(printersInCategory);
+            return result > 0;
+        }
+
+        //##########################################################################################################################################
+        public static async Task<bool> DeleteAllPrintersInCategories()
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).DeleteAllPrintersInCategory();
+            return result > 0;
+        }
+
+        //##########################################################################################################################################
+        public static async Task<bool> DeleteAllPrintersInCategoriesByCategoryId(int categoryId)
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).DeleteAllPrintersInCategoryByCategoryId(categoryId);
+            return result > 0;
+        }
+
+        //##########################################################################################################################################
+        public static async Task<List<PrintersInCategory>> GetAllPrintersInCategories()
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetAllPrinterInCategories();
+            return await SetCategoryAndPrinterDriver(result);
+        }
+
+        //##########################################################################################################################################
+        public static async Task<List<PrintersInCategory>> GetAllPrintersInCategoriesByCategoryId(int categoryId)
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetAllPrinterInCategoriesByCategoryId(categoryId);
+            return await SetCategoryAndPrinterDriver(result);
+        }
+
+        //##########################################################################################################################################
+        public static async Task<List<PrintersInCategory>> GetAllPrintersInCategoriesByPrintersId(int printersId)
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetAllPrinterInCategoriesByPrinterId(printersId);
+            return await SetCategoryAndPrinterDriver(result);
+        }
+
+        //##########################################################################################################################################
+        public static async Task<PrintersInCategory> GetPrintersInCategoryById(int printersInCategoryId)
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetPrinterInCategoriesById(printersInCategoryId);
+            return await SetCategoryAndPrinterDriver(result);
+        }
+        
+        //##########################################################################################################################################
+        public static async Task<List<PrintersInCategory>> SetCategoryAndPrinterDriver(List<PrintersInCategory> printersInCategoryList)
+        {
+            return printersInCategoryList == null ? null : (await Task.WhenAll(printersInCategoryList.Where(x => x != null).
+                         Select(async y => await SetCategoryAndPrinterDriver(y)))).ToList();
+        }
+
+        //##########################################################################################################################################
+        public static async Task<PrintersInCategory> SetCategoryAndPrinterDriver(PrintersInCategory printersInCategory)
+        {
+            if (printersInCategory == null){ return null; }
+            var modelCategory = await CategoriesModule.GetCategoryById(printersInCategory.CategoryId);
+            if (modelCategory != null)
+            {
+                printersInCategory.AssignedCategory = modelCategory;
+            }
+
+            var modelPrinterDriver = await PrinterDriversModule.GetPrinterDriverById(printersInCategory.PrinterId);
+            if (modelPrinterDriver != null)
+            {
+                printersInCategory.AssignedPrinterDriver = modelPrinterDriver;
+            }
+
+            return printersInCategory;
+        }
+
+        //##########################################################################################################################################
+        public static async Task<PrintersInCategory> GetPrintersInCategoryById(string printersInCategoryId)
+        {
+            return await GetPrintersInCategoryById(ParserUtility.GetIntFromString(printersInCategoryId));
+        }
+
+        //##########################################################################################################################################
+        public static async Task<int> GetPrintersInCategoryCount()
+        {
+            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetRowCount();
+            return result;
+        }
+    }
+}

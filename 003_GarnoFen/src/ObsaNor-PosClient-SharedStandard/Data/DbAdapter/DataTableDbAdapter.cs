@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Threading.Tasks;
+using IxnoNo;
+using MySql.Data.MySqlClient;
+
+namespace GarnoFen.Data.DbAdapter
+{
+    public class DataTableDbAdapter : BaseDbAdapter
+    {
+        private string ConnectionString { get; set; }
+        public DataTableDbAdapter(string connectionString) : base(connectionString, String.Empty)
+        {
+            ConnectionString = connectionString;
+        }
+
+        public async Task<System.Data.DataTable> GetDataTableFromQuery(string query)
+        {
+            var gdt = new System.Data.DataTable();
+
+            try
+            {
+                var mda = new MySqlDataAdapter(query, new MySqlConnection(ConnectionString));
+                await mda.FillAsync(gdt);
+            }
+            catch (Exception e)
+            {
+
+            }
+
+            return gdt;
+        }
+
+        public System.Data.DataTable GetDataTableFromQueryStandard(string query)
+        {
+            var gdt = new System.Data.DataTable();
+
+            try
+            {
+                var mda = new MySqlDataAdapter(query, new MySqlConnection(ConnectionString));
+                mda.Fill(gdt);
+            }
+            catch (Exception e)
+            {
+
+            }
+
+            return gdt;
+        }
+
+        public static async Task<int> WriteCom(string writeCom, List<string> entries)
+        {
+            var con01 = new MySqlConnection(Constants.MySqlConnection);
+            var cmd = new MySqlCommand()
+            {
+                Connection = con01,
+                CommandType = CommandType.Text
+            };
+            con01.Open();
+            cmd.CommandText = writeCom;
+            foreach (var s in entries)
+            {
+                cmd.Parameters.AddWithValue("", s);
+            }
+
+            var toReturn = 0;
+            try
+            {
+                toReturn = await cmd.ExecuteNonQueryAsync();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
+
+            con01.Close();
+
+            return toReturn;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace QUALARA.Configuration.App.Sections
+{
+    public interface IConfigurationSection
+    {
+        void SetDefault();
+    }
+}

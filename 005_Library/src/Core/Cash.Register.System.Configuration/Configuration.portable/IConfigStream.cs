@@ -1,0 +1,11 @@
+using System.IO;
+
+namespace QUALARA.Configuration
+{
+    public interface IConfigStream
+    {
+        Stream GetLogConfigStream();
+        Stream GetAppConfigStream();
+        Stream GetAppConfigExportStream();
+    }
+}

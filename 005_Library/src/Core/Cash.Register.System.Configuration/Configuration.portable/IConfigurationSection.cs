@@ -1,0 +1,7 @@
+namespace QUALARA.Configuration
+{
+    public interface IConfigurationSection
+    {
+        void SetDefault();
+    }
+}

@@ -1,0 +1,21 @@
+namespace QUALARA.Configuration.App.Sections.MDB
+{
+    /// <summary>
+    /// Vend mode
+    /// </summary>
+    public enum VendModeType : int
+    {
+        /// <summary>
+        /// standard mode, credit selection selection
+        /// </summary>
+        CreditFirst = 0x00,
+        /// <summary>
+        /// mode for sales stations, selection credit
+        /// </summary>
+        SelectionFirst,
+        /// <summary>
+        /// PreSelect
+        /// </summary>
+        PreSelection
+    }
+}

@@ -1,0 +1,12 @@
+using QUALARA.Error;
+using System;
+
+namespace QUALARA.IO.Connections
+{
+    public interface ISocketServerConnection
+    {
+        AppError DoListen();
+        AppError Close();
+        Action<ISocketClientConnection> AcceptEvent { get; set; }
+    }
+}

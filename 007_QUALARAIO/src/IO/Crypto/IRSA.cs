@@ -1,0 +1,7 @@
+namespace QUALARA.IO.Crypto
+{
+    public interface IRSA
+    {
+        bool VerifySignature(byte[] message, byte[] signature, byte[] x509cer);
+    }
+}

@@ -1,0 +1,9 @@
+namespace QUALARA.IO.Protocols.MDB.Commands
+{
+    public enum ReaderState
+    {
+        ReaderDisable,
+        ReaderEnable,
+        ReaderCancel
+    }
+}

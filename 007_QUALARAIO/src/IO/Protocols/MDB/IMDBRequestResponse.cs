@@ -1,0 +1,8 @@
+namespace QUALARA.IO.Protocols.MDB
+{
+    public interface IMDBRequestResponse
+    {
+        string GetTrace();
+        byte GetTag();
+    }
+}

@@ -1,0 +1,10 @@
+namespace QUALARA.IO.Protocols.ZVT.Commands
+{
+    public enum ReconciliationType
+    {
+        NORMAL = 0,
+        FORCED = 1,
+        AUTO = 2,
+        CLEARING_ONLY = 3
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorsaLio.Interfaces
+{
+    public interface IShallowCopy
+    {
+        object ShallowClone(object toCopy);
+    }
+}

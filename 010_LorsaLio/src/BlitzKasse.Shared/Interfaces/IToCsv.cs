@@ -1,0 +1,8 @@
+namespace LorsaLio.Interfaces
+{
+    public interface IToCsv
+    {
+        string ToCsv();
+        string GetCsvFieldsName();
+    }
+}

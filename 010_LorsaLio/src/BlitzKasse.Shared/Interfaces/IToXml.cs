@@ -1,0 +1,7 @@
+namespace LorsaLio.Interfaces
+{
+    public interface IToXml
+    {
+        string ToXml();
+    }
+}

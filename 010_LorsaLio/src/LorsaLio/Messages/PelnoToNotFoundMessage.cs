@@ -1,0 +1,12 @@
+namespace LorsaLio.Messages
+{
+    public class PelnoToNotFoundMessage : BaseMessage
+    {
+        public PelnoToNotFoundMessage(string messageText)
+        {
+            MessageName = "RksvSecureChipNotFound";
+            Payload = messageText;
+            MessageId = 1120;
+        }
+    }
+}

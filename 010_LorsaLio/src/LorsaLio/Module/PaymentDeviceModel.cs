@@ -1,0 +1,9 @@
+namespace LorsaLio.Module
+{
+    public class PaymentDeviceModel
+    {
+        public PaymentDeviceModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyriLix.Interfaces
+{
+    public interface IToCsv
+    {
+        string ToCsv();
+
+        string GetCsvFieldsName();
+    }
+}

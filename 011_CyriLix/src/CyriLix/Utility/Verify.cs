@@ -1,0 +1,11 @@
+namespace CyriLix.Utility
+{
+	public static class Verify
+	{
+		#region Properties
+
+		public static long Stamp { get; set; }
+
+		#endregion
+	}
+}

@@ -1,0 +1,246 @@
+using CyriLix.Interfaces;
+using CyriLix.Utility;
+using IxnoNo;
+using System;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+
+
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+
+namespace CyriLix.ViewModel
+{
+    public class DiscountViewModel : ViewModelBase
+    {
+        private ObservableCollection<Discount> _avaliableDisocunt;
+        private double _verticalScrollOffest;
+        private User _activeUser = new User();
+
+        private readonly BillingViewModel _parent;
+        private readonly IFrameNavigationService _navigationService;
+        private readonly IHttpDataService _httpDataDataService;
+
+        public User ActiveUser
+        {
+            get
+            {
+                return _activeUser;
+            }
+
+            set
+            {
+                _activeUser = value;
+                RaisePropertyChanged("ActiveUser");
+            }
+        }
+
+        public ObservableCollection<Discount> AvailableDiscounts
+        {
+            get
+            {
+                return _avaliableDisocunt;
+            }
+
+            set
+            {
+                _avaliableDisocunt = value;
+                RaisePropertyChanged("AvailableDiscounts");
+            }
+        }
+
+        public double VerticalScrollOffset
+        {
+            get
+            {
+                return _verticalScrollOffest;
+            }
+            set
+            {
+                _verticalScrollOffest = value;
+                RaisePropertyChanged("VerticalScrollOffset");
+            }
+        }
+
+
+        public RelayCommand Cancel
+        {
+            get { return new RelayCommand(() =>
+            {
+                _navigationService.GoBack();
+            });
+            }
+        }
+
+        public RelayCommand ScrollUp
+        {
+            get { return new RelayCommand(() =>
+            {
+                VerticalScrollOffset -= 100;
+            });
+            }
+        }
+
+        public RelayCommand ScrollDown
+        {
+            get { return new RelayCommand(() =>
+            {
+                VerticalScrollOffset += 100;
+            });
+            }
+                
+
+        }
+
+        public RelayCommand<object> ChoseDiscount
+        {
+            get
+            {
+                return new RelayCommand<object>(o =>
+                {
+                    ExecuteChosenDiscount(o);
+                });
+            }
+        }
+
+        public async Task ExecuteChosenDiscount(object param)
+        {
+            var chosenDiscount = (Discount)param;
+
+            if (chosenDiscount.IsPercentualDiscount)
+            {
+                if (ActiveUser.Discount < chosenDiscount.DiscountValue)
+                {
+                    return;
+                }
+                //check if discount is 100%
+                //*****************************************************************************************
+                if (chosenDiscount.DiscountValue == 100.00F && chosenDiscount.OverrideMinimalPrice)
+                {
+                    /*** A 100% discount has to be handled differently from normal discounts, since no price is allowed to be negative
+                    ***/
+                    float discountMultiplier = (chosenDiscount.DiscountValue / 100);
+
+                    foreach (var item in _parent.BillingItems)
+                    {
+                        item.AdditionsPrice = 0;
+                        item.Price = 0;                        
+                        item.Name = item.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+                    }
+                }
+
+                //something else than 100% discount
+                //*****************************************************************************************
+                else
+                {
+
+                    float discountMultiplier = 1.0F - (chosenDiscount.DiscountValue / 100);
+
+                    foreach (var o in _parent.BillingItems)
+                    {
+                        if (!chosenDiscount.OverrideMinimalPrice)
+                        {
+                            var productPrice = await _httpDataDataService.GetProductById(o.ProductId);
+                            var minPrice = productPrice.HappyHourPrice;
+
+                            if (o.Price * discountMultiplier < minPrice)
+                            {
+                                o.Price = minPrice;
+                                o.Name = (o.Name + " -Maximal rabattiert");
+                            }
+
+                            o.Price = o.Price * discountMultiplier;
+                            o.Name = o.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+
+                        }
+                        else
+                        {
+                            o.Price = o.Price * discountMultiplier;
+                            o.Name = o.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+
+                        }
+
+                    }
+
+                    
+                }
+
+                
+
+                //update Billing
+                _parent.SetSoldProducts(_parent.BillingItems);
+
+                //Get back to billing page
+                _navigationService.GoBack();
+            }
+
+            if (!chosenDiscount.IsPercentualDiscount)
+            {
+                float totalOrderPrice = 0.0F;
+                foreach (var o in _parent.BillingItems)
+                {
+                    totalOrderPrice += o.Price + o.AdditionsPrice;
+                }
+
+                if ((totalOrderPrice - chosenDiscount.DiscountValue < totalOrderPrice * (1 - ActiveUser.Discount))
+                    || (totalOrderPrice - chosenDiscount.DiscountValue) < 0)
+                {
+                    // order can not get a flat discount that high
+                    return;
+                }
+
+                float percentFor1 = totalOrderPrice / 100;
+                float discountPercentToApply = chosenDiscount.DiscountValue / percentFor1;
+
+                float discountMultiplier = 1.0F - (discountPercentToApply / 100);
+
+                foreach (var o in _parent.BillingItems)
+                {
+                    o.Price = o.Price * discountMultiplier;
+
+                    if (o.AdditionsPrice != 0)
+                    {
+                        o.AdditionsPrice = o.AdditionsPrice * discountMultiplier;
+                    }
+
+                    o.Name = o.Name + " !rabattiert!";
+
+                }
+
+                _parent.BillingItems.Add(new SoldProduct
+                    {
+                        CategoryId = 0,
+                        Count = 1,
+                        Date = DateUtility.ToMillisecondEpoch(DateTime.Now),
+                        Id = -125,
+                        Mode = Mode.Billing,
+                        Name = chosenDiscount + " " +chosenDiscount.DiscountValue,
+                        CategoryName = "Rabatte",
+                        PaymentOrderNumber = _parent.BillingItems[0].PaymentOrderNumber,
+                        Price = 0,
+                        ProductId = -125,
+                        ReceiptNumber = _parent.BillingItems[0].PaymentOrderNumber,
+                        StaticTax = true,
+                        Tax = 0,
+                        UserId = ActiveUser.Id,
+                        UserName = ActiveUser.Name,
+                        IsProcessed = 1
+                    });
+
+                _parent.SetSoldProducts(_parent.BillingItems);
+
+                _navigationService.GoBack();
+            }
+            
+        }
+
+        public DiscountViewModel(BillingViewModel billing, IFrameNavigationService navigationService, IHttpDataService httpDataDataService)
+        {
+            _httpDataDataService = httpDataDataService;
+            ActiveUser = _httpDataDataService.ActiveUser;
+            _navigationService = navigationService;
+            AvailableDiscounts = _httpDataDataService.Discounts;
+            _parent = billing;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using PrisaLor.Model;
+using Nancy;
+using Nancy.Extensions;
+using Nancy.Json;
+
+namespace PrisaLor.Module
+{
+    internal class SystemLogModule
+    {
+        public SystemLogModule()
+        {
+        }
+    }
+}

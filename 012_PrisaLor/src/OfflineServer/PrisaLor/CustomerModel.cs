@@ -1,0 +1,11 @@
+namespace PrisaLor.Model
+{
+    public class CustomerModel
+    {
+        #region Constructor
+        public CustomerModel()
+        {
+        }
+        #endregion
+    }
+}

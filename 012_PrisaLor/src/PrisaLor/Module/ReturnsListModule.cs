@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using System.Management;
+using PrisaLor.Model;
+using IxnoNo;
+using Nancy;
+using Nancy.ModelBinding;
+using Newtonsoft.Json;
+using LorsaLio.Utility;
+
+namespace PrisaLor.Module
+{
+    public sealed class ReturnsListModule : NancyModule
+    {
+        public ReturnsListModule()
+        {
+            Get("/ReturnsList", _ =>
+            {
+                var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+                var posSession = SessionDispatcher.Sessions.Any()
+                    ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
+                    : null;
+                if (posSession == null)
+                    return new Response {StatusCode = HttpStatusCode.BadRequest};
+
+                return View["ReturnsList"];
+            });
+
+            Get<ReturnsListModel[]>("/returnsListVm", async _ => await ReturnsListHelpers.ReturnsDataCreator(0, 0, 0));
+
+            Post<Response>("/returnsDateLookup", async _ =>
+            {
+                var toLowerDatepickerReturnsFilterLookupModel = this.Bind<ReturnsListModel>();
+
+                var startDate = DateTime.Parse(toLowerDatepickerReturnsFilterLookupModel.ReturnStartDate);
+                var endDate = DateTime.Parse(toLowerDatepickerReturnsFilterLookupModel.ReturnEndDate);
+                var returnsModel =
+                    await ReturnsListHelpers.ReturnsDataCreator(startDate.ToMillisecondEpoch(), endDate.ToMillisecondEpoch(), 0);
+
+                return Response.AsJson(returnsModel);
+            });
+
+            Get<Response>("ReturnsByUser/{userId}/{dates}", async param =>
+            {
+                string[] dates = ((string)param.dates).Split('-');
+                long start = long.Parse(dates[0]);
+                long end = long.Parse(dates[1]);
+                int employeeId = (int)param.userId;
+
+
+                var returnList = await ReturnsListHelpers.GetReturnsListAsync(start, end, employeeId);
+
+
+                return Response.AsJson(returnList);
+
+            });
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace PrisaLor.Containers;
+
+public class BackupPathContainer
+{
+    public string BackupPath { get; set; }
+}

@@ -1,0 +1,8 @@
+using IxnoNo;
+
+namespace PrisaLor.Containers
+{
+    public class ImportContainer
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using System.Dynamic;
+using PrisaLor.Module;
+using LorsaLio.Module;
+using IxnoNo;
+using IxnoNo.Containers;
+using Microsoft.AspNet.SignalR;
+using MoreLinq;
+using Newtonsoft.Json;
+
+namespace PrisaLor.Hubs
+{
+    class SalesHub
+    {
+    }
+}

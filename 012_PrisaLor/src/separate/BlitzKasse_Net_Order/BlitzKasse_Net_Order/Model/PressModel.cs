@@ -1,0 +1,6 @@
+namespace PrisaLor.Model
+{
+    class PressModel
+    {
+    }
+}

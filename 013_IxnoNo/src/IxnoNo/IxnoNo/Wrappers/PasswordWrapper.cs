@@ -1,0 +1,7 @@
+namespace IxnoNo.Wrappers
+{
+	public class PassWrapper
+	{
+		public string PotzWord { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+using IxnoNo.Wrappers;
+
+namespace IxnoNo.Messages
+{
+    /// <summary>
+    /// A container class acting as payload carrier for communication between different parts of the app
+    /// </summary>
+    public class OrderPropertiesDialogMessage : BaseMessage
+    {
+    }
+}

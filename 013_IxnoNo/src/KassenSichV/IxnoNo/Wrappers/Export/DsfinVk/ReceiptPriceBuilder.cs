@@ -1,0 +1,17 @@
+using IxnoNo.Wrappers.Export.DsfinVk.Extensions;
+
+namespace IxnoNo.Wrappers.Export.DsfinVk;
+
+public class ReceiptPriceBuilder : IExportable
+{
+    public string ClientId { get; set; }
+    public string CreationDateString { get; set; }
+    public int DrawerPullNumber { get; set; }
+    public string ReceiptId { get; set; }
+    public string PositionId { get; set; }
+    public string ProcessType { get; set; }
+    public int TaxId { get; set; }
+    public float GrossSum { get; set; }
+    public float NettSum { get; set; }
+    public float TaxSum { get; set; }
+}

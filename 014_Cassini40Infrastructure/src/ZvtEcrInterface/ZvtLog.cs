@@ -1,0 +1,9 @@
+namespace PosDeviceListener.Zvt
+{
+    public class ZvtLog
+    {
+        public ZvtLog()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace IButtonClassLib
+{
+	public enum IButtonManufacturers
+	{
+		BlitzKasse,
+		JarlTech1300B,
+		TMR900
+	}
+}
