@@ -167,7 +167,7 @@ namespace DalraFen
 
             WrXmlDoc64.WriteStartElement("transactionEncoded");
 
-            WrXmlDoc64.WriteElementString("itemListEncoded", HashBase64String);
+            WrXmlDoc64.WriteElementString("itemListEncoded", GetItemListEncoded());
             WrXmlDoc64.WriteElementString("transactionRequest", TransactionBase64Request);
             WrXmlDoc64.WriteElementString("transactionResponse", TransactionBase64Reciver);
 
@@ -178,18 +178,19 @@ namespace DalraFen
 
         public void ExportXmlReportClearText()
         {
+            ReportContainer[] ReportContainers = GetReportContainers();
             WrXmlDoc.WriteStartElement("report");
 
-            WrXmlDoc.WriteElementString("date", ReportDate);
-            WrXmlDoc.WriteElementString("time", ReportTime);
+            WrXmlDoc.WriteElementString("date", GetReportDate());
+            WrXmlDoc.WriteElementString("time", GetReportTime());
 
             WrXmlDoc.WriteElementString("lifeCycle", string.Format("{0,0:D2}", LifeCycle));
 
             WrXmlDoc.WriteElementString("tpId", TaxPayerId);
             WrXmlDoc.WriteElementString("tpIdNo", TaxPayerIdCurrentNumber.ToString());
             WrXmlDoc.WriteElementString("seqNoReport", EndOfDaySeqeneceNumber.ToString());
-            WrXmlDoc.WriteElementString("seqNoTransactionFirst", FirstBookingSequenceNummer.ToString());
-            WrXmlDoc.WriteElementString("seqNoTransactionLast", LastBookingSequenceNummer.ToString());
+            WrXmlDoc.WriteElementString("seqNoTransactionFirst", GetFirstBookingSequenceNummer().ToString());
+            WrXmlDoc.WriteElementString("seqNoTransactionLast", GetLastBookingSequenceNummer().ToString());
 
 
             for (int i = 0; i < 6; i++)
@@ -256,8 +257,8 @@ namespace DalraFen
         {
 
             WrXmlDoc64.WriteStartElement("reportEncoded");
-            WrXmlDoc64.WriteElementString("reportRequest", ReportBase64Request);
-            WrXmlDoc64.WriteElementString("reportResponse", ReportBase64Response);
+            WrXmlDoc64.WriteElementString("reportRequest", GetReportRequest());
+            WrXmlDoc64.WriteElementString("reportResponse", GetReportResponse());
 
 
             WrXmlDoc64.WriteEndElement();
@@ -280,6 +281,24 @@ namespace DalraFen
             ExportXmlReport64();
         }
 
+        public void CloseXmlFiles()
+        {
+            if (FileStream != null)
+            {
+                WrXmlDoc.WriteEndElement();
+                WrXmlDoc.WriteEndDocument();
+                WrXmlDoc.Flush();
+                WrXmlDoc.Close();
+                FileStream.Close();
+                WrXmlDoc64.WriteEndElement();
+                WrXmlDoc64.WriteEndDocument();
+                WrXmlDoc64.Flush();
+                WrXmlDoc64.Close();
+                FileStream64.Close();
+                FileStream = null;
+                FileStream64 = null;
+            }
+        }
 
     }
 }

@@ -4,13 +4,14 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 
-namespace InsikaLinuxServer
+namespace DalraFen
 {
     public class InsikaHashUnit : InsikaCertificate
     {
         private List<byte> hashBuff = new List<byte>();
         String hashBase64String = null;
         protected InsikaHashItem[] hashItems;
+        public InsikaHashItem[] HashItems { get => hashItems; set => hashItems = value; }
         private void SetHashBuffQuantityOrNumber(float quantityOrNumber)
         {
             if (quantityOrNumber <= 0)
@@ -82,16 +83,16 @@ namespace InsikaLinuxServer
         {
             try
             {
-                for (int i = 0; i < hI.prices.Length; i++)
+                for (int i = 0; i < hI.Prices.Length; i++)
                 {
-                    if (hI.prices[i] == 0)
+                    if (hI.Prices[i] == 0)
                     {
                         continue;
                     }
 
                     byte prices = (byte)((i + 1) & 0x0F | 0xB0);
                     hashBuff.Add(prices);
-                    byte[] bcdSequence = GetBCDSequence(hI.prices[i], true);
+                    byte[] bcdSequence = GetBCDSequence(hI.Prices[i], true);
                     hashBuff.Add((byte)bcdSequence.Length);
                     foreach (byte b in bcdSequence)
                         hashBuff.Add(b);
@@ -114,17 +115,17 @@ namespace InsikaLinuxServer
                     {
                         continue;
                     }
-                    SetHashBuffQuantityOrNumber(hI.quantityOrNumber);
-                    SetHashBuffQuantityUnit(hI.quantityUnit);
-                    SetHashBuffCommercialDesignation(hI.commercialDesignation);
-                    SetHashBuffDiscountSurchargeVoucher(hI.discountOrSurcharge, hI.voucher);
+                    SetHashBuffQuantityOrNumber(hI.QuantityOrNumber);
+                    SetHashBuffQuantityUnit(hI.QuantityUnit);
+                    SetHashBuffCommercialDesignation(hI.CommercialDesignation);
+                    SetHashBuffDiscountSurchargeVoucher(hI.DiscountOrSurcharge, hI.Voucher);
                     SetHashBuffPrice(hI);
                 }
                 hashBase64String = System.Convert.ToBase64String(hashBuff.ToArray());
             }
             catch (Exception e)
             {
-                SetErrorMessage(e.Message);
+                ExceptionMessage = e.Message;
                 return false;
             }
             return true;

@@ -1,4 +1,6 @@
+#if CPLUSPLUS_CLI // C++/CLI-Text (std::basic_string), in C# nicht übersetzbar: nicht gebaut
 using std;
+#endif
 using System;
 using System.Runtime.InteropServices;
 
@@ -48,6 +50,13 @@ internal class CLICommonTools
     }
 
 
+    // kaufmännisch gerundet: ab ,5 vom Betrag her aufrunden (auch bei negativen Werten)
+    public static long CommercialRounding(double value)
+    {
+        return (long)System.Math.Round(value, System.MidpointRounding.AwayFromZero);
+    }
+
+#if CPLUSPLUS_CLI // C++/CLI-Text (std::basic_string), in C# nicht übersetzbar: nicht gebaut
     unsafe public static void MarshalString(string s, basic_string* os)
     {
         IntPtr status = Marshal.StringToHGlobalAnsi(s);
@@ -65,4 +74,5 @@ internal class CLICommonTools
         IntPtr ptrToFree = new IntPtr(Is);
         Marshal.FreeHGlobal(ptrToFree);
     }
+#endif
 }

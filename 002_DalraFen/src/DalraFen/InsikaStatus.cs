@@ -137,7 +137,7 @@ namespace DalraFen
         /// <returns>true bei Erfolg, sonst false</returns>
         protected bool GetStatus()
         {
-            CommandApdu Tim_Get_Status = new CommandApdu(IsoCase.Case1, ActiveProtocol)
+            CommandApdu Tim_Get_Status = new CommandApdu(IsoCase.Case2Short, ActiveProtocol)
             {
                 CLA = 0x00,
                 Instruction = InstructionCode.GetData,
@@ -146,7 +146,7 @@ namespace DalraFen
                 Le = 0,
 
             };
-            byte[] receiveBuffer = this.SmartCardExchange(Tim_Get_Status.ToArray(), IsoCase.Case1);
+            byte[] receiveBuffer = this.SmartCardExchange(Tim_Get_Status.ToArray(), IsoCase.Case2Short);
             if (receiveBuffer == null)
             {
                 ExceptionMessage = "Command <GET DATA TIM Status> could not be executed";
@@ -172,7 +172,7 @@ namespace DalraFen
         /// <returns>true bei Erfolg, sonst false</returns>
         protected bool GetStatusExtended()
         {
-            CommandApdu Tim_Get_Status_Extented = new CommandApdu(IsoCase.Case1, ActiveProtocol)
+            CommandApdu Tim_Get_Status_Extented = new CommandApdu(IsoCase.Case2Short, ActiveProtocol)
             {
                 CLA = 0x00,
                 Instruction = InstructionCode.GetData,
@@ -181,7 +181,7 @@ namespace DalraFen
                 Le = 0,
 
             };
-            byte[] receiveBuffer = this.SmartCardExchange(Tim_Get_Status_Extented.ToArray(), IsoCase.Case1);
+            byte[] receiveBuffer = this.SmartCardExchange(Tim_Get_Status_Extented.ToArray(), IsoCase.Case2Short);
             if (receiveBuffer == null)
             {
                 ExceptionMessage = "Command <GET DATA TIM Status Extended> could not be executed";
@@ -203,7 +203,7 @@ namespace DalraFen
 
         protected bool GetStatusHashLength()
         {
-            CommandApdu Get_Hash_Length = new CommandApdu(IsoCase.Case1, ActiveProtocol)
+            CommandApdu Get_Hash_Length = new CommandApdu(IsoCase.Case2Short, ActiveProtocol)
             {
                 CLA = 0x00,
                 Instruction = InstructionCode.GetData,
@@ -212,7 +212,7 @@ namespace DalraFen
                 Le = 0,
 
             };
-            byte[] receiveBuffer = this.SmartCardExchange(Get_Hash_Length.ToArray(), IsoCase.Case1);
+            byte[] receiveBuffer = this.SmartCardExchange(Get_Hash_Length.ToArray(), IsoCase.Case2Short);
             if (receiveBuffer == null)
             {
                 ExceptionMessage = "Command <GET DATA Hash Length> could not be executed";
@@ -234,7 +234,7 @@ namespace DalraFen
 
         protected bool GetDataCryptographicAlgorithm()
         {
-            CommandApdu Tim_Get_Status_Extented = new CommandApdu(IsoCase.Case1, ActiveProtocol)
+            CommandApdu Tim_Get_Status_Extented = new CommandApdu(IsoCase.Case2Short, ActiveProtocol)
             {
                 CLA = 0x00,
                 Instruction = InstructionCode.GetData,
@@ -243,7 +243,7 @@ namespace DalraFen
                 Le = 0,
 
             };
-            byte[] receiveBuffer = this.SmartCardExchange(Tim_Get_Status_Extented.ToArray(), IsoCase.Case1);
+            byte[] receiveBuffer = this.SmartCardExchange(Tim_Get_Status_Extented.ToArray(), IsoCase.Case2Short);
             if (receiveBuffer == null)
             {
                 ExceptionMessage = "Command <GET DATA TIM Status Extended> could not be executed";

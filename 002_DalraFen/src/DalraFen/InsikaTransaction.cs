@@ -92,7 +92,7 @@ namespace DalraFen
         {
             if (TimVersion.Equals("T.1.1.0") || (!TimVersion.Equals("T.1.1.0") && CryptographicAlgorythm[2].Equals("SHA-1")))
             {
-                return GetHashCodeSha1();
+                return GetHashCodeSHA1();
             }
             return null;
         }
@@ -150,15 +150,15 @@ namespace DalraFen
                     if (ValueAddedTaxNotIncluded == true)
                     {
                         double TurnoverReceipt = ((double)TransactionContainers[i].Turnover * 10000) / TransactionContainers[i].ValueAddedTaxRate;
-                        TransactionContainers[i].Turnover = Helpers.CommercialRounding(TurnoverReceipt);
+                        TransactionContainers[i].Turnover = CLICommonTools.CommercialRounding(TurnoverReceipt);
 
                         TurnoverReceipt = ((double)TransactionContainers[i].NegativeTurnover * 10000) / TransactionContainers[i].ValueAddedTaxRate;
-                        TransactionContainers[i].NegativeTurnover = Helpers.CommercialRounding(TurnoverReceipt);
+                        TransactionContainers[i].NegativeTurnover = CLICommonTools.CommercialRounding(TurnoverReceipt);
                     }
                     else
                     {
                         double MoneyReceiptOutputTax = (TransactionContainers[i].Turnover * TransactionContainers[i].ValueAddedTaxRate) / (10000 + (double)TransactionContainers[i].ValueAddedTaxRate);
-                        TransactionContainers[i].ValueAddedTax = Helpers.CommercialRounding(MoneyReceiptOutputTax);
+                        TransactionContainers[i].ValueAddedTax = CLICommonTools.CommercialRounding(MoneyReceiptOutputTax);
                     }
                     
                 }
@@ -189,17 +189,17 @@ namespace DalraFen
             TransactionDate = DateTime.Now.ToString("yyyyMMdd");
             int datetime = Convert.ToInt32(TransactionDate);
     
-            TransactionBuffer.AddRange(GetBcdSequence(datetime, false));
+            TransactionBuffer.AddRange(GetBCDSequence(datetime, false));
 
 
             TransactionBuffer.Add(0xce); // Uhrzeit im Format HHmm in BCD
             TransactionBuffer.Add(0x02);
             TransactionTime = DateTime.Now.ToString("HHmm");
             var time = Convert.ToInt32(TransactionTime);
-            TransactionBuffer.AddRange(GetBcdSequence(time, false));
+            TransactionBuffer.AddRange(GetBCDSequence(time, false));
 
             TransactionBuffer.Add(0xc6); // Bediener
-            TransactionBuffer.Add((byte)InsikaOperator.Length);
+            TransactionBuffer.Add((byte)CharacterSubstitution(InsikaOperator).Length); // Länge der ersetzten Zeichenfolge, wie sie gesendet wird
             TransactionBuffer.AddRange(CharacterSubstitution(InsikaOperator).ToArray().Select(character => (byte)character));
 
             TransactionBuffer.Add(0xc7); // Hash ueber alle TransaktionMienItem Daten
@@ -250,27 +250,27 @@ namespace DalraFen
                         TransactionBuffer.Add(tag);
                         if (TransactionContainers[i].Turnover != 0)
                         {
-                            transactionBcdItem1 = GetBcdSequence(TransactionContainers[i].Turnover, true);
+                            transactionBcdItem1 = GetBCDSequence(TransactionContainers[i].Turnover, true);
                             length += (byte)(2 + transactionBcdItem1.Length);
                         }
                         if (TransactionContainers[i].NegativeTurnover != 0)
                         {
-                            transactionBcdItem2 = GetBcdSequence(TransactionContainers[i].NegativeTurnover, true);
+                            transactionBcdItem2 = GetBCDSequence(TransactionContainers[i].NegativeTurnover, true);
                             length += (byte)(2 + transactionBcdItem2.Length);
                         }
                         if (TransactionContainers[i].ValueAddedTax != 0)
                         {
-                            transactionBcdItem3 = GetBcdSequence(TransactionContainers[i].ValueAddedTax, true);
+                            transactionBcdItem3 = GetBCDSequence(TransactionContainers[i].ValueAddedTax, true);
                             length += (byte)(2 + transactionBcdItem3.Length);
                         }
                         if (TransactionContainers[i].ValueAddedTaxRate != 0)
                         {
-                            transactionBcdItem4 = GetBcdSequence(TransactionContainers[i].ValueAddedTaxRate, false);
+                            transactionBcdItem4 = GetBCDSequence(TransactionContainers[i].ValueAddedTaxRate, false);
                             length += (byte)(2 + transactionBcdItem4.Length);
                         }
                         if (TransactionContainers[i].ThirdPartyTurnover != 0)
                         {
-                            transactionBcdItem5 = GetBcdSequence(TransactionContainers[i].ThirdPartyTurnover, true);
+                            transactionBcdItem5 = GetBCDSequence(TransactionContainers[i].ThirdPartyTurnover, true);
                             length += (byte)(2 + transactionBcdItem5.Length);
                         }
                         
@@ -459,6 +459,7 @@ namespace DalraFen
 
                 for (int i = 0; i < 6; i++)
                 {
+                    ReceiptContainers[i] = new ReceiptContainer(); // sonst bleiben Sätze des vorigen Belegs stehen
                     if (TransactionContainers[i].Turnover != 0)
                     {
                         if (ValueAddedTaxNotIncluded == true)

@@ -133,6 +133,7 @@ namespace DalraFen
             }
 
             var readerName = readers[0];
+            CardMonitor.Start(readerName); // Kartenüberwachung, sonst kommen CardInserted/CardRemoved nie
             SCardId = new SCardReader(SCardContext);
             SCardError errorConnected = SCardId.Connect(readerName, SCardShareMode.Shared, SCardProtocol.Any);
             if (errorConnected != SCardError.Success)

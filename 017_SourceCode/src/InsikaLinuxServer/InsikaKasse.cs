@@ -6,9 +6,9 @@ using System.Net.Sockets;
 using System.Net.Security;
 using System.Runtime.InteropServices;
 
-namespace InsikaLinuxServer
+namespace DalraFen
 {
-    public class InsikaKasse : InsikaXMLExport
+    public class InsikaKasse : InsikaXmlExport
     {
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SmartCardInitialization()
@@ -19,19 +19,19 @@ namespace InsikaLinuxServer
             }
 
             // check if TIM-Version is T.1.1.0
-            if (GetTIMVersion() == "T.1.1.0")
+            if (TimVersion == "T.1.1.0")
             {
                 // check if TIM is expired
-                if (String.Compare(System.DateTime.Now.ToString("yyyyMM"), GetLastMonth()) > 0)
+                if (String.Compare(System.DateTime.Now.ToString("yyyyMM"), LastMonth) > 0)
                 {
-                    SetErrorMessage("Das TIM ist abgelaufen und nicht mehr gültig");
+                    ExceptionMessage = "Das TIM ist abgelaufen und nicht mehr gültig";
                     return false;
                 }
             }
             else
             {
                 // Determine Data Hash Length
-                if (!GetDataHashLength())
+                if (!GetStatusHashLength())
                 {
                     return false;
                 }
@@ -44,7 +44,7 @@ namespace InsikaLinuxServer
             }
 
             // Select the TIM-Certificate
-            if (!SelectTIMCertificate())
+            if (!SelectTimCertificate())
             {
                 return false;
             }
@@ -61,7 +61,7 @@ namespace InsikaLinuxServer
                 return false;
             }
 
-            return GetLifeCycle() == 3;
+            return LifeCycle == 3;
         }
     }
 }

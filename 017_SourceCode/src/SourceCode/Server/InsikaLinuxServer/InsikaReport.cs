@@ -2,19 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using PCSC.Iso7816;
 
-namespace InsikaLinuxServer
+namespace DalraFen
 {
-    public class ReportContainer
-    {
-        public Int64 turnover = 0;
-        public Int64 negativeTurnover = 0;
-        public Int64 valueAddedTax = 0;
-        public UInt32 valueAddedTaxRate = 0;
-        public UInt32 bookingsCounter = 0;
-        public Boolean flagTurnoverOverflow = false;
-        public Boolean flagChangeAddedTaxRate = false;
-    }
-
     public class InsikaReport : InsikaTransaction
     {
         int startMonth = 0;
@@ -40,38 +29,38 @@ namespace InsikaLinuxServer
         {
             for (int i=0; i < (int)reportContainers.Length; i++)
             {
-                reportContainers[i].turnover = 0;
-                reportContainers[i].negativeTurnover = 0;
-                reportContainers[i].valueAddedTax = 0;
-                reportContainers[i].valueAddedTaxRate = 0;
-                reportContainers[i].bookingsCounter = 0;
-                reportContainers[i].flagTurnoverOverflow = false;
-                reportContainers[i].flagChangeAddedTaxRate = false;
+                reportContainers[i].Turnover = 0;
+                reportContainers[i].NegativeTurnover = 0;
+                reportContainers[i].ValueAddedTax = 0;
+                reportContainers[i].ValueAddedTaxRate = 0;
+                reportContainers[i].BookingsCounter = 0;
+                reportContainers[i].FlagTurnoverOverflow = false;
+                reportContainers[i].FlagChangeAddedTaxRate = false;
 
                 switch(i)
                 {
                     case 0:
-                        reportContainers[i].valueAddedTaxRate = 1900;
+                        reportContainers[i].ValueAddedTaxRate = 1900;
                         break;
                     
                     case 1:
-                        reportContainers[i].valueAddedTaxRate = 700;
+                        reportContainers[i].ValueAddedTaxRate = 700;
                         break;
                     
                     case 2:
-                        reportContainers[i].valueAddedTaxRate = 0xFFFFFFFF;
+                        reportContainers[i].ValueAddedTaxRate = 0xFFFFFFFF;
                         break;
                     
                     case 3:
-                        reportContainers[i].valueAddedTaxRate = 0;
+                        reportContainers[i].ValueAddedTaxRate = 0;
                         break;
                     
                     case 4:
-                        reportContainers[i].valueAddedTaxRate = 1070;
+                        reportContainers[i].ValueAddedTaxRate = 1070;
                         break;
                     
                     case 5:
-                        reportContainers[i].valueAddedTaxRate = 550;
+                        reportContainers[i].ValueAddedTaxRate = 550;
                         break;
                 }
             }
@@ -164,13 +153,13 @@ namespace InsikaLinuxServer
                 switch(tag)
                 {
                     case 0xC0:
-                        SetLifeCycle(receiveBuffer[i+2]);
+                        LifeCycle = receiveBuffer[i+2];
                         break;
 
                     case 0xC4:
                         for (buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
                             buffer += (char) receiveBuffer[buffer_i];
-                        SetTaxPayerID(buffer);
+                        TaxPayerId = buffer;
                         break;
 
                     case 0xC5:
@@ -182,7 +171,7 @@ namespace InsikaLinuxServer
                             test = receiveBuffer[buffer_i] | ((UInt32)test << 8);
                             endOfDaySequenceNumber = test;
                         }
-                        SetEndOfDaySequenceNummer(endOfDaySequenceNumber);
+                        EndOfDaySeqeneceNumber = endOfDaySequenceNumber;
                         break;
 
                     case 0xD2:
@@ -224,7 +213,7 @@ namespace InsikaLinuxServer
                             signatur[idx_out] = receiveBuffer[buffer_i];
                             idx_out++;
                         }
-                        SetSignatur(signatur);
+                        Signature = signatur;
                         break;
 
                     default:
@@ -266,34 +255,34 @@ namespace InsikaLinuxServer
                         for (j = offset + 2; j < (offset + tl + 2); j++)
                             buffer_turnover += string.Format("{0, 2:X2}", receiveBuffer[j]);
                         Int64 buffLong = Convert.ToInt64(buffer_turnover.Substring(0, buffer_turnover.Length - 1));
-                        this.reportContainers[i].turnover = buffLong;
+                        this.reportContainers[i].Turnover = buffLong;
                         break;
 
                     case 0xD9:
                         for (j = offset + 2; j < (offset + tl + 2); j++)
                             buffer_negTurnover += string.Format("{0, 2:X2}", receiveBuffer[j]);
                         buffLong = Convert.ToInt64(buffer_negTurnover.Substring(0, buffer_negTurnover.Length - 1));
-                        this.reportContainers[i].negativeTurnover = buffLong;
+                        this.reportContainers[i].NegativeTurnover = buffLong;
                         break;
 
                     case 0xDB:
                         for (j = offset + 2; j < (offset + tl + 2); j++)
                             buffer_vat += string.Format("{0, 2:X2}", receiveBuffer[j]);
-                        this.reportContainers[i].valueAddedTaxRate = (UInt32)Convert.ToInt32(buffer_vat);
+                        this.reportContainers[i].ValueAddedTaxRate = (UInt32)Convert.ToInt32(buffer_vat);
                         break;
 
                     case 0xDC:
-                        this.reportContainers[i].bookingsCounter = 0;
+                        this.reportContainers[i].BookingsCounter = 0;
                         for (j = offset + 2; j < (offset + tl + 2); j++)
-                            this.reportContainers[i].bookingsCounter = receiveBuffer[j] | ((UInt32)this.reportContainers[i].bookingsCounter << 8);
+                            this.reportContainers[i].BookingsCounter = receiveBuffer[j] | ((UInt32)this.reportContainers[i].BookingsCounter << 8);
                         break;
 
                     case 0xDD:
-                        this.reportContainers[i].flagTurnoverOverflow = true;
+                        this.reportContainers[i].FlagTurnoverOverflow = true;
                         break;
 
                     case 0xDE:
-                        this.reportContainers[i].flagChangeAddedTaxRate = true;
+                        this.reportContainers[i].FlagChangeAddedTaxRate = true;
                         break;
 
                     default:
@@ -380,7 +369,7 @@ namespace InsikaLinuxServer
             receiveBuffer = SmartCardExchange(apdu1, IsoCase.Case3Short);
             if (receiveBuffer == null)
             {
-                SetErrorMessage("Befehl <REPORT TIM Activate> wurde nicht korrekt ausgeführt");
+                ExceptionMessage = "Befehl <REPORT TIM Activate> wurde nicht korrekt ausgeführt";
                 return false;
             }
 
@@ -393,7 +382,7 @@ namespace InsikaLinuxServer
             }
             catch (Exception e)
             {
-                SetErrorMessage(e.Message);
+                ExceptionMessage = e.Message;
                 return false;
             }
         }
@@ -401,7 +390,7 @@ namespace InsikaLinuxServer
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetDataTIMBookedMonths()
         {
-            CommandApdu apdu = new CommandApdu(IsoCase.Case2Short, GetActiveProtocol())
+            CommandApdu apdu = new CommandApdu(IsoCase.Case2Short, ActiveProtocol)
             {
                 CLA = 0x00,
                 Instruction = InstructionCode.GetData,
@@ -413,7 +402,7 @@ namespace InsikaLinuxServer
             Byte[] response = SmartCardExchange(apdu.ToArray(), IsoCase.Case2Short);
             if (response == null)
             {
-                SetErrorMessage("Befehl <GET DATA TIM Booked Months> wurde nicht korrekt ausgeführt");
+                ExceptionMessage = "Befehl <GET DATA TIM Booked Months> wurde nicht korrekt ausgeführt";
                 return false;
             }
 
@@ -425,7 +414,7 @@ namespace InsikaLinuxServer
             }
             catch (Exception e)
             {
-                SetErrorMessage(e.Message);
+                ExceptionMessage = e.Message;
                 return false;
             }
         }
@@ -462,7 +451,7 @@ namespace InsikaLinuxServer
                 apdu1[i + 17] = _dateBegin[i];
 
             Byte[] _dateEnd = GetBCDSequence(Convert.ToInt32(dateEnd), false);
-            SetSignatur(null);
+            Signature = null;
             for (int i = 0; i < 3; i++)
                 apdu1[i + 22] = _dateEnd[i];
 
@@ -476,7 +465,7 @@ namespace InsikaLinuxServer
             Byte[] receiveBuffer = SmartCardExchange(apdu1, IsoCase.Case3Short);
             if (receiveBuffer == null)
             {
-                SetErrorMessage("Befehl <REPORT Span> wurde nicht korrekt ausgeführt");
+                ExceptionMessage = "Befehl <REPORT Span> wurde nicht korrekt ausgeführt";
                 return false;
             }
 
@@ -500,7 +489,7 @@ namespace InsikaLinuxServer
             }
             catch (Exception ep)
             {
-                SetErrorMessage(ep.Message);
+                ExceptionMessage = ep.Message;
                 return false;
             }
         }
@@ -525,7 +514,7 @@ namespace InsikaLinuxServer
             for (int i = 0; i < 2; i++)
                 apdu1[i + 13] = time[i];
 
-            SetSignatur(null);
+            Signature = null;
 
 
             // Strip APDU for requests
@@ -539,7 +528,7 @@ namespace InsikaLinuxServer
             Byte[] receiveBuffer = SmartCardExchange(apdu1, IsoCase.Case3Short);
             if (receiveBuffer == null)
             {
-                SetErrorMessage("Befehl <TAGESABSCHLUSS> wurde nicht korrekt ausgeführt");
+                ExceptionMessage = "Befehl <TAGESABSCHLUSS> wurde nicht korrekt ausgeführt";
                 return false;
             }
 
@@ -552,7 +541,7 @@ namespace InsikaLinuxServer
             }
             catch (Exception e)
             {
-                SetErrorMessage(e.Message);
+                ExceptionMessage = e.Message;
                 return false;
             }
         }

@@ -1,0 +1,14 @@
+using System;
+
+namespace DalraFen
+{
+    public class CustomCardMonitorEventArgs : EventArgs
+    {
+        public string ReaderName { get; }
+
+        public CustomCardMonitorEventArgs(string readerName)
+        {
+            ReaderName = readerName;
+        }
+    }
+}
