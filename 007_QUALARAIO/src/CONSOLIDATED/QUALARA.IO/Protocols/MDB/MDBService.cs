@@ -586,7 +586,7 @@ namespace QUALARA.IO.Protocols.MDB
       if (appError == AppError.APP_OK && (int) this.NegotiatedReaderLevel >= 2)
       {
         uint cancelVal = 0U;
-        MDBExpansionRequestIdCommand requestIdCommand = new MDBExpansionRequestIdCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ManufacturerCode, this._mdbConfig.SerialNumber, this._mdbConfig.ModelNumber, 9729U);
+        MDBExpansionRequestIdCommand requestIdCommand = new MDBExpansionRequestIdCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ManufacturerCode, this._mdbConfig.SerialNumber, this._mdbConfig.ModelNumber, 9729);
         appError = this._ExecuteCommand((IMDBCommand) requestIdCommand);
         if (appError == AppError.APP_OK)
         {

@@ -85,7 +85,11 @@ namespace QUALARA.IO.Protocols.OPI.Commands
         //
         // Summary:
         //     String of exactly 2 hex digits representing the number of replacable DUKPT-keys.
-        UpdateKeys = 14
+        UpdateKeys = 14,
+        //
+        // Summary:
+        //     String of 1 to n digits followed by the terminator.
+        GetNumber = 15
     }
 
     public enum OutDeviceTarget
@@ -101,7 +105,9 @@ namespace QUALARA.IO.Protocols.OPI.Commands
         //
         // Summary:
         //     Printer.
-        Printer = 2
+        Printer = 2,
+        [System.Xml.Serialization.XmlIgnore]
+        Cashier = CashierDisplay
     }
 
     /// <summary>

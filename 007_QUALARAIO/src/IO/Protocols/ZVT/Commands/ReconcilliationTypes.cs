@@ -5,6 +5,8 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
         NORMAL = 0,
         FORCED = 1,
         AUTO = 2,
-        CLEARING_ONLY = 3
+        CLEARING_ONLY = 3,
+        // Kassenschnitt der Kreditkarten (Aufrufer: Tagesabschluss der Kasse) = normaler Kassenschnitt
+        Creditcard = NORMAL
     }
 }

@@ -5,7 +5,6 @@ using System.Text;
 using QUALARA.Configuration;
 using QUALARA.Configuration.App;
 using QUALARA.Error;
-using QUALARA.IO.Protocols.ZVT.Commands.Application;
 
 namespace QUALARA.IO.Protocols.ZVT.Commands.CVEND
 {

@@ -20,6 +20,24 @@ namespace QUALARA.Configuration.App.Sections.MDB
         /// <summary>
         /// MSAM activation must be performed by the application ( PC1A device type )
         /// </summary>
-        ACTIVATION_EXTERNAL = 0x03
+        ACTIVATION_EXTERNAL = 0x03,
+
+        // Namen anderer Quellstände (nicht in XML geschrieben)
+        [System.Xml.Serialization.XmlIgnore]
+        NoMsamActivation = NO_MSAM_ACTIVATION,
+        [System.Xml.Serialization.XmlIgnore]
+        ActivationAtStart = ACTIVATION_AT_START,
+        [System.Xml.Serialization.XmlIgnore]
+        ActivationOnDemand = ACTIVATION_ON_DEMAND,
+        [System.Xml.Serialization.XmlIgnore]
+        ActivationExternal = ACTIVATION_EXTERNAL,
+        [System.Xml.Serialization.XmlIgnore]
+        MSAM_NO_ACTIVATION = NO_MSAM_ACTIVATION,
+        [System.Xml.Serialization.XmlIgnore]
+        MSAM_ACTIVATION_AT_START = ACTIVATION_AT_START,
+        [System.Xml.Serialization.XmlIgnore]
+        MSAM_ACTIVATION_ON_DEMAND = ACTIVATION_ON_DEMAND,
+        [System.Xml.Serialization.XmlIgnore]
+        MSAM_ACTIVATION_EXTERN = ACTIVATION_EXTERNAL
     }
 }

@@ -16,6 +16,16 @@ namespace QUALARA.Configuration.App.Sections.MDB
         /// <summary>
         /// no device-menu selection with the manual
         /// </summary>
-        OFF
+        OFF,
+
+        // Namen anderer Quellstände (nicht in XML geschrieben)
+        [System.Xml.Serialization.XmlIgnore]
+        Auto = AUTOMATIC,
+        [System.Xml.Serialization.XmlIgnore]
+        AUTO = AUTOMATIC,
+        [System.Xml.Serialization.XmlIgnore]
+        On = ON,
+        [System.Xml.Serialization.XmlIgnore]
+        Off = OFF
     }
 }

@@ -16,6 +16,14 @@ namespace QUALARA.Configuration.App.Sections.MDB
         /// <summary>
         /// PreSelect
         /// </summary>
-        PreSelection
+        PreSelection,
+        /// <summary>
+        /// extended mode: product and amount are selected while the reader is enabled
+        /// </summary>
+        Extended,
+        /// <summary>
+        /// reader always idle (MDB option "always idle")
+        /// </summary>
+        AlwaysIdle
     }
 }

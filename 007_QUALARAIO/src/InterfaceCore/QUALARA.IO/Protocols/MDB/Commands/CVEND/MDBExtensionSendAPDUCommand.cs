@@ -7,7 +7,6 @@ using QUALARA.Configuration.App;
 using QUALARA.IO.Protocols.MDB;
 using QUALARA.IO.Protocols.MDB.Commands.RequestResponse;
 using QUALARA.IO.Protocols.MDB.Commands.RequestResponse.CVEND;
-using QUALARA.IO.Protocols.PCD;
 
 namespace QUALARA.IO.Protocols.MDB.Commands.CVEND
 {

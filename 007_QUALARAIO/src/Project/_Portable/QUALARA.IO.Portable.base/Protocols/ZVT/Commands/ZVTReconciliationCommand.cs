@@ -1,3 +1,4 @@
+using QUALARA.Configuration;
 using QUALARA.Configuration.App;
 using System;
 using System.Collections.Generic;

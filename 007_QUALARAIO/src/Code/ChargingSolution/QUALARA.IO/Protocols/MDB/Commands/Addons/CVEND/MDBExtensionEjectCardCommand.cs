@@ -3,7 +3,6 @@ using QUALARA.Configuration.App;
 using QUALARA.Configuration.App.Sections.MDB;
 using QUALARA.IO.Protocols.MDB.Commands.RequestResponse;
 using QUALARA.IO.Protocols.MDB.Commands.RequestResponse.CVEND;
-using QUALARA.IO.Protocols.MDB.Commands.RequestResponse.MDB;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using QUALARA.Configuration;
 using QUALARA.Configuration.App;
 using QUALARA.Configuration.App.Sections.MDB;
 using QUALARA.IO.Protocols.MDB.Commands.RequestResponse;
-using QUALARA.IO.Protocols.MDB.Commands.RequestResponse.MDB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
