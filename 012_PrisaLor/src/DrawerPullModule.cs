@@ -12,6 +12,7 @@ using IxnoNo;
 using IxnoNo.Utility;
 using IxnoNo.Wrappers;
 using Nancy;
+using HttpStatusCode = Nancy.HttpStatusCode;
 using Nancy.ModelBinding;
 using Nancy.Responses.Negotiation;
 using Newtonsoft.Json;

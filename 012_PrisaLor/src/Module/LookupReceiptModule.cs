@@ -16,6 +16,7 @@ using LorsaLio.Utility;
 using IxnoNo;
 using IxnoNo.Wrappers;
 using Nancy;
+using HttpStatusCode = Nancy.HttpStatusCode;
 using Nancy.ModelBinding;
 using Newtonsoft.Json;
 using QRCoder;

@@ -39,7 +39,7 @@ namespace PrisaLor.Module
                     return;
                 }
 
-                List<Category> catList = (await CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
+                List<Category> catList = (await LorsaLio.Module.CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
 
 
                 // do the printing job
@@ -199,7 +199,7 @@ namespace PrisaLor.Module
 
                 Product productToSend = (await ProductsModule.GetProductsByBarcode(barcode))[0];
 
-                session.ActiveCategory = await CategoriesModule.GetCategoryById(productToSend.CategoryId);
+                session.ActiveCategory = await LorsaLio.Module.CategoriesModule.GetCategoryById(productToSend.CategoryId);
 
                 CompositeOrderItem tmp2 = await CompositeOrderItemModule.GetCompositeOrderItemsById(
                     await CompositeOrderItemModule.SaveCompositeOrderItem(ProductOrderItemConverter.ToCompositeOrderItem(productToSend, session)));
@@ -244,7 +244,7 @@ namespace PrisaLor.Module
 
                 Product fromJson = this.Bind<Product>();
 
-                session.ActiveCategory = await CategoriesModule.GetCategoryById(fromJson.CategoryId);
+                session.ActiveCategory = await LorsaLio.Module.CategoriesModule.GetCategoryById(fromJson.CategoryId);
 
                 CompositeOrderItem tmp = ProductOrderItemConverter.ToCompositeOrderItem(fromJson, session);
                 tmp.ProductCount = int.Parse(quantity);
@@ -480,7 +480,7 @@ namespace PrisaLor.Module
                 foreach (CompositeOrderItem item in session.ShoppingCart)
                 {
                     var item1 = item;
-                    Category cat = await CategoriesModule.GetCategoryById(item.CategoryId);
+                    Category cat = await LorsaLio.Module.CategoriesModule.GetCategoryById(item.CategoryId);
 
                     SoldProduct newItem = PaymentModule.ToSoldProduct(item1,
                         cat.Name, session);

@@ -2,7 +2,6 @@ using System.Dynamic;
 using PrisaLor.Module;
 using LorsaLio.Module;
 using IxnoNo;
-using IxnoNo.Containers;
 using Microsoft.AspNet.SignalR;
 using MoreLinq;
 using Newtonsoft.Json;

@@ -7,7 +7,7 @@ using System.Text;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 
-using PosDeviceListener.TcpServices.Containers;
+using PrisaLor.Containers;
 
 namespace PosDeviceListener.Tse
 {

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using GarnoFen.Utility;
-using GarnoFen.Utility.StaticHelpers;
+using LorsaLio.Utility;
+using static LorsaLio.Utility.StaticHelpers;
 using IxnoNo;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public static class TopFlopReportModule
     {

@@ -1,9 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using GarnoFen.Print;
+using LorsaLio.Print;
 using IxnoNo;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public static class XPartModule
     {

@@ -1,4 +1,4 @@
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class BarcodeModule
     {

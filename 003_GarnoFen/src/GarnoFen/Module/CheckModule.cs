@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using IxnoNo;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
 
     /// <summary>

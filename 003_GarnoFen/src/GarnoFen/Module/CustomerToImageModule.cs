@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using GarnoFen.Data.DbAdapter;
+using LorsaLio.Data.DbAdapter;
 using IxnoNo;
 using MySql.Data.MySqlClient;
 using MoreLinq;
 using System.Threading.Tasks;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public static class CustomerToImageModule
     {

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using GarnoFen.Data.DbAdapter;
-using GarnoFen.Utility;
+using LorsaLio.Data.DbAdapter;
+using LorsaLio.Utility;
 using IxnoNo;
 using MySql.Data.MySqlClient;
 using System.Threading.Tasks;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class CustomersModule
     {

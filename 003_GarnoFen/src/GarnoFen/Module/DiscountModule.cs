@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using GarnoFen.Data.DbAdapter;
+using LorsaLio.Data.DbAdapter;
 using IxnoNo;
-using GarnoFen.Utility;
+using LorsaLio.Utility;
 using System.Threading.Tasks;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class DiscountModule
     {

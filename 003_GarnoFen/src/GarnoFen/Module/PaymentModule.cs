@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using GarnoFen.Data.DbAdapter;
-using GarnoFen.Utility;
+using LorsaLio.Data.DbAdapter;
+using LorsaLio.Utility;
 using IxnoNo;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public static class PaymentModule
     {
@@ -59,6 +59,13 @@ namespace GarnoFen.Module
             return
                 await
                     new PaidOrderDbAdapter(Constants.MySqlConnection).GetAllPaidOrders();
+        }
+
+        public static async Task<List<PaidOrders>> Take(long skip, int count)
+        {
+            return
+                await
+                    new PaidOrderDbAdapter(Constants.MySqlConnection).Take(skip, count);
         }
 
         public static async Task<IEnumerable<PaidOrders>> GetPaidOrdersByNumbersAsync(long startNumber, long endNumber)
@@ -193,6 +200,20 @@ namespace GarnoFen.Module
             return
                 await
                     new SoldProductsDbAdapter(Constants.MySqlConnection).GetAllNotProcessedSoldProducts();
+        }
+
+        public static async Task<List<SoldProduct>> TakeProcessedSoldProducts(int limit)
+        {
+            return
+                await
+                    new SoldProductsDbAdapter(Constants.MySqlConnection).TakeNotProcessedSoldProducts(limit);
+        }
+
+        public static async Task<List<SoldProduct>> GetSoldProductsByCategoryId(int categoryId)
+        {
+            return
+                await
+                    new SoldProductsDbAdapter(Constants.MySqlConnection).GetSalesProductsByCategoryId(categoryId);
         }
 
         public static async Task<List<SoldProduct>> GetAllSoldProductsFromDate(long startDate)

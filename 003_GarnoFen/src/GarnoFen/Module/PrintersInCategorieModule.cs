@@ -1,11 +1,11 @@
-using GarnoFen.Data.DbAdapter;
-using GarnoFen.Utility;
+using LorsaLio.Data.DbAdapter;
+using LorsaLio.Utility;
 using IxnoNo;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class PrintersInCategorieModule
     {

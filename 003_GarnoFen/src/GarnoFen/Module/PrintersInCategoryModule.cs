@@ -2,10 +2,10 @@ using IxnoNo;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using GarnoFen.Data.DbAdapter;
-using GarnoFen.Utility;
+using LorsaLio.Data.DbAdapter;
+using LorsaLio.Utility;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class PrintersInCategoryModule
     {

@@ -1,5 +1,5 @@
-using GarnoFen.Data.DbAdapter;
-using GarnoFen.Utility;
+using LorsaLio.Data.DbAdapter;
+using LorsaLio.Utility;
 using IxnoNo;
 using MoreLinq;
 using System;
@@ -8,7 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
 	/// <summary>
 	/// Provides methods for managing products
@@ -375,5 +375,9 @@ namespace GarnoFen.Module
 		public static async Task<int> GetProductsCount() => await new ProductDbAdapter(Constants.MySqlConnection).GetRowCount();
 
 		public static async Task<int> GetLastProductId() => await new ProductDbAdapter(Constants.MySqlConnection).GetLastId();
+
+		public static async Task<int> UpdateTaxRates(int taxId, float taxValue) => await new ProductDbAdapter(Constants.MySqlConnection).UpdateTaxRates(taxId, taxValue);
+
+		public static async Task<Dictionary<int, string>> GetBarCodes() => await new BarcodeDbAdapter(Constants.MySqlConnection).GetAllBarCodes();
 	}
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace GarnoFen.Print
+namespace LorsaLio.Print
 {
     public class CommandParser
     {

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using QRCoder;
 
-namespace GarnoFen.Print
+namespace LorsaLio.Print
 {
     public static class PicturePrint
     {

@@ -1,8 +1,8 @@
 using System.Net.Sockets;
-using GarnoFen.Module;
+using LorsaLio.Module;
 using IxnoNo;
 
-namespace GarnoFen.Utility
+namespace LorsaLio.Utility
 {
     public static class StaticHelpers
     {

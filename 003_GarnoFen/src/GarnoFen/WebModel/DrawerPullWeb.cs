@@ -1,4 +1,4 @@
-namespace GarnoFen.WebModel
+namespace LorsaLio.WebModel
 {
     public class DrawerPullWeb
     {
@@ -31,6 +31,7 @@ namespace GarnoFen.WebModel
         public double TaxSum { get; set; }
         public double CashSum { get; set; }
         public double ElectronicCashSum { get; set; }
+        public float EcTax { get; set; }
         public double CanceledSum { get; set; }
         public double InputSum { get; set; }
         public double OutputSum { get; set; }

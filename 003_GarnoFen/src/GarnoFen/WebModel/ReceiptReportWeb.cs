@@ -1,4 +1,4 @@
-namespace GarnoFen.WebModel
+namespace LorsaLio.WebModel
 {
     public class ReceiptReportWeb
     {

@@ -1,10 +1,10 @@
-using GarnoFen.Data.DbAdapter;
+using LorsaLio.Data.DbAdapter;
 using IxnoNo;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using GarnoFen.Utility;
+using LorsaLio.Utility;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class AreasModule
     {

@@ -174,7 +174,7 @@ namespace LorsaLio.Data.DbAdapter
                     }
 
 
-                    using (MySqlCommand command = this.RawQueryCommand("SELECT TOP 1 * FROM storage.tbl_paymentreceipts order by ID desc", null))
+                    using (MySqlCommand command = this.RawQueryCommand("SELECT * FROM storage.tbl_paymentreceipts order by ID desc LIMIT 1", null))
                     {
                         var reader = await command.ExecuteReaderAsync();
 
@@ -206,7 +206,7 @@ namespace LorsaLio.Data.DbAdapter
                 }
 
 
-                using (MySqlCommand command = this.RawQueryCommand("SELECT * FROM storage.tbl_paymentreceipts where Storno = 0  and InputMoney = 0  and InputMoney = 0  order by ID desc limit 1", null))
+                using (MySqlCommand command = this.RawQueryCommand("SELECT * FROM storage.tbl_paymentreceipts where Storno = 0  and InputMoney = 0  and OutputMoney = 0  order by ID desc limit 1", null))
                 {
                     var reader = await command.ExecuteReaderAsync();
 

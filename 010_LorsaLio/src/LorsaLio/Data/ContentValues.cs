@@ -22,7 +22,8 @@ namespace LorsaLio.Data
         /// <param name="value">The Value</param>
         public void Put(string key, string value)
         {
-            _contentValues.Add(key, value);
+            // die Spalten sind NOT NULL und werden mit GetString gelesen: ein fehlender Text wird leer geschrieben
+            _contentValues.Add(key, value ?? string.Empty);
         }
 
         /// <summary>

@@ -146,7 +146,7 @@ namespace LorsaLio.Print
                     try
                     {
                         readyTemplate.Add(tammm.Replace("[HEADER]", ""));
-                        using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "FenviZaSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl"))
+                        using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl"))
                         {
                             try
                             {
@@ -303,7 +303,7 @@ namespace LorsaLio.Print
                     try
                     {
                         readyTemplate.Add(csv.Replace("[HEADER]", ""));
-                        using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "FenviZaSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl"))
+                        using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl"))
                         {
                             try
                             {
@@ -475,7 +475,7 @@ namespace LorsaLio.Print
                     try
                     {
                         readyTemplate.Add(csv.Replace("[HEADER]", ""));
-                        using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "FenviZaSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl"))
+                        using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl"))
                         {
                             try
                             {
@@ -1036,7 +1036,7 @@ namespace LorsaLio.Print
         public static byte[] GetRawTestTemplate()
         {
             var csv = new List<string>();
-            using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "FenviZaSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Printer_test_site.tpl"))
+            using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Printer_test_site.tpl"))
             {
                 string line;
 
@@ -1047,7 +1047,7 @@ namespace LorsaLio.Print
             return GetRawPrint(csv, new PrinterDriver());
         }
 
-        private static byte[] GetRawPrint(IEnumerable<string> template, PrinterDriver driver)
+        public static byte[] GetRawPrint(IEnumerable<string> template, PrinterDriver driver)
         {
             var byteWise = new List<byte>();
 
@@ -1153,10 +1153,10 @@ namespace LorsaLio.Print
 
 
         public static async Task<byte[]> SendAllowanceReceipt(Receipt receipt, string table, string user, byte[] bitmap = null,
-            bool isTraining = false, Customer customer = null, byte[] picturePrint = null)
+            bool isTraining = false, Customer activeCustomer = null, byte[] image = null)
         {
             var parser = new ReceiptTemplateParser();
-            var template = await parser.AllowanceReceiptTemplate(receipt, table, user, customer);
+            var template = await parser.AllowanceReceiptTemplate(receipt, table, user, activeCustomer);
             try
             {
                 if (Utility.StaticHelpers.StaticConfig.DefaultPrinterId == 0)
@@ -1165,8 +1165,8 @@ namespace LorsaLio.Print
 
                     var byteWise = new List<byte>();
 
-                    if (picturePrint != null)
-                        byteWise.AddRange(picturePrint);
+                    if (image != null)
+                        byteWise.AddRange(image);
 
                     byteWise.AddRange(GetRawPrint(template, printer).ToList());
 
@@ -1284,10 +1284,10 @@ namespace LorsaLio.Print
         }
 
         public static async Task<byte[]> SendShipmentReceipt(Receipt receipt, string table, string user, byte[] bitmap = null,
-            bool isTraining = false, Customer customer = null, byte[] picturePrint = null)
+            bool isTraining = false, Customer activeCustomer = null, byte[] image = null)
         {
             var parser = new ReceiptTemplateParser();
-            var template = await parser.ShipmentReceiptTemplate(receipt, table, user, customer);
+            var template = await parser.ShipmentReceiptTemplate(receipt, table, user, activeCustomer);
             try
             {
                 if (Utility.StaticHelpers.StaticConfig.DefaultPrinterId == 0)
@@ -1296,8 +1296,8 @@ namespace LorsaLio.Print
 
                     var byteWise = new List<byte>();
 
-                    if (picturePrint != null)
-                        byteWise.AddRange(picturePrint);
+                    if (image != null)
+                        byteWise.AddRange(image);
 
                     byteWise.AddRange(GetRawPrint(template, printer).ToList());
 
@@ -1678,19 +1678,19 @@ namespace LorsaLio.Print
         }
 
         public static async Task<byte[]> SendReceipt(Receipt receiptId, string table, string user, bool returnProduct = false, byte[] bitmap = null,
-            bool isTraining = false, Customer customer = null, bool printQr = false, byte[] picturePrint = null)
+            bool isTraining = false, Customer activeCustomer = null, bool printQr = false, byte[] image = null)
         {
             var driver = await PrinterDriversModule.GetPrinterDriverById(Utility.StaticHelpers.StaticConfig.DefaultPrinterId) ?? new PrinterDriver();
             var parser = new ReceiptTemplateParser();
             var byteWise = new List<byte>();
             var template =
-                await parser.ReceiptTemplate(receiptId, table, user, returnProduct, false, customer);
+                await parser.ReceiptTemplate(receiptId, table, user, returnProduct, false, activeCustomer);
 
             byteWise.AddRange(driver.InitPrinterCommand);
             byteWise.AddRange(driver.InitPrinterCommand);
 
-            if (picturePrint != null)
-                byteWise.AddRange(picturePrint);
+            if (image != null)
+                byteWise.AddRange(image);
 
             foreach (var line in template)
             {
@@ -1785,7 +1785,7 @@ namespace LorsaLio.Print
             return byteWise.OfType<byte>().ToArray();
         }
 
-        public static async Task<byte[]> SendWebOrderReceipt(Receipt receiptId, string table, string user, bool returnProduct = false, byte[] bitmap = null,
+        public static async Task<byte[]> SendWebOrderReceipt(Receipt receiptId, string table, string user = null, bool returnProduct = false, byte[] bitmap = null,
             bool isTraining = false)
         {
             var driver = await PrinterDriversModule.GetPrinterDriverById(Utility.StaticHelpers.StaticConfig.DefaultPrinterId);

@@ -580,7 +580,7 @@ namespace CyriLix.ViewModel
 		    {
 			    try
 			    {
-					Order.DiscountSum = sum - Total;
+					Order.DiscountSum = (float)(sum - Total);
 				    Order.Summ = float.Parse((sum - Order.DiscountSum).ToString());
 			        BillingItems.Add(new SoldProduct()
 			        {

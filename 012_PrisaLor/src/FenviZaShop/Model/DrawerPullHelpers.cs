@@ -8,7 +8,7 @@ using LorsaLio.Data.DbAdapter;
 using LorsaLio.Module;
 using LorsaLio.Utility;
 using IxnoNo;
-using IxnoNo.Wrappers.ReportContainer;
+using static IxnoNo.Wrappers.ReportContainer;
 namespace PrisaLor.Model
 {
     public static class DrawerPullHelpers

@@ -8,6 +8,7 @@ using LorsaLio.Print;
 using LorsaLio.Utility;
 using IxnoNo;
 using Nancy;
+using HttpStatusCode = Nancy.HttpStatusCode;
 using Nancy.ModelBinding;
 using Newtonsoft.Json;
 

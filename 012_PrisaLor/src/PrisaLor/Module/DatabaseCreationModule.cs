@@ -16,21 +16,21 @@ namespace PrisaLor.Module
         #region DB Structure
 
         #region TEMP
-        private const string TblTemp = @"CREATE TABLE temp.tbl_temp (
+        private const string TblTemp = @"CREATE TABLE IF NOT EXISTS temp.tbl_temp (
                                         `ID` int (11) NOT NULL auto_increment,
-                                        `tpOrderItemIdName` varchar(50) NOT NULL,
+                                        `tpOrderItemIdName` varchar(50) NOT NULL default '',
                                         `tpTableID` int (11) NOT NULL default '0',
                                         `tpProdID` int (11) NOT NULL default '0',
-                                        `tpPLU` varchar(6) NOT NULL,
+                                        `tpPLU` varchar(6) NOT NULL default '',
                                         `tpKellnerID` int (11) NOT NULL default '0',
-                                        `tpKellnerName` varchar(50) NOT NULL,
-                                        `tpProdName` varchar(70) NOT NULL,
+                                        `tpKellnerName` varchar(50) NOT NULL default '',
+                                        `tpProdName` varchar(70) NOT NULL default '',
                                         `tpProdPrice` double NOT NULL default '0',
                                         `tpProdDiscount` double NOT NULL default '0',
                                         `tpProdTax` double NOT NULL default '0',
                                         `tpProdVol` int (11) NOT NULL default '0',
                                         `tpDate` decimal (15,0) NOT NULL default '0',
-                                        `tpBonID` varchar(50) NOT NULL,
+                                        `tpBonID` varchar(50) NOT NULL default '',
                                         `tpCatID` int (11) NOT NULL default '0',
                                         `tpRabatt` tinyint(1) NOT NULL default '0',
                                         `tpHappyHour` tinyint(1) NOT NULL default '0',
@@ -40,17 +40,17 @@ namespace PrisaLor.Module
                                         `tpSaldo` tinyint(1) NOT NULL default '0',
                                         `tpBestellMode` int (11) NOT NULL default '0',
                                         `tpBestellPrint` int (11) default '0',
-                                        `tpKundenNr` varchar(50) NOT NULL,
+                                        `tpKundenNr` varchar(50) NOT NULL default '',
                                         `tpBestellTalonPrint` int (11) NOT NULL default '0',
                                         `tpKundenRabatt` double NOT NULL default '0',
-                                        `tpZutaten` varchar(255) NOT NULL,
-                                        `tpBeilage` varchar(150) NOT NULL,
+                                        `tpZutaten` varchar(255) NOT NULL default '',
+                                        `tpBeilage` varchar(150) NOT NULL default '',
                                         `tpSitzplatz` int (11) NOT NULL default '0',
                                         `tpStatus` int (11) NOT NULL default '1',
                                         `tpLastUpdate` decimal (15,0) NOT NULL default '0',
                                         `tpServerReadSuccesfull` tinyint(1) NOT NULL default '0',
-                                        `tpTableName` varchar(24) NOT NULL,
-                                        `tpComment` text NOT NULL,
+                                        `tpTableName` varchar(24) NOT NULL default '',
+                                        `tpComment` text NOT NULL default '',
                                         `tpGang` int (11) NOT NULL default '0',
                                         `IsProcessed` int (11) default '0',
                                         `idB` int (11) default '-123',
@@ -60,7 +60,7 @@ namespace PrisaLor.Module
                                         UNIQUE KEY `tpOrderItemIdName_UNIQUE` (`tpOrderItemIdName`)
                                         )";
 
-        private const string TblKdsProcessed = @"CREATE TABLE temp.kds_processed (
+        private const string TblKdsProcessed = @"CREATE TABLE IF NOT EXISTS temp.kds_processed (
                                               `Id` int(11) NOT NULL auto_increment,
                                               `OrderId` int(11) default '0',
                                               `ProductId` int(11) default '0',
@@ -83,7 +83,7 @@ namespace PrisaLor.Module
 
         #region Storage
 
-        private const string TblZPayment = @"CREATE TABLE storage.tbl_zpayment (
+        private const string TblZPayment = @"CREATE TABLE IF NOT EXISTS storage.tbl_zpayment (
                                               `key_ident` bigint(20) NOT NULL auto_increment,
                                               `enddate` bigint(20) default '0',
                                               `startdate` bigint(20) default '0',
@@ -114,10 +114,13 @@ namespace PrisaLor.Module
                                               `totalstornoproductscount` int(11) default '0',
                                               `StartBonNumber` bigint(20) default '0',
                                               `EndBonNumber` bigint(20) default '0',
+                                              `PersonalID` int(11) default '0',
+                                              `PersonalName` varchar(40) default '',
+                                              `Date` bigint(20) default '0',
                                               PRIMARY KEY  (`key_ident`)
                                               )";
 
-        private const string TblReturnedOrderItem = @"CREATE TABLE storage.tbl_returned_order_items (
+        private const string TblReturnedOrderItem = @"CREATE TABLE IF NOT EXISTS storage.tbl_returned_order_items (
                                                   `Id` int(11) NOT NULL auto_increment,
                                                   `tpOrderItemIdName` varchar(255) NOT NULL default '',
                                                   `tpLevelDetailId` int(11) NOT NULL default '0',
@@ -127,7 +130,7 @@ namespace PrisaLor.Module
                                                   `tpUserId` int(11) NOT NULL default '0',
                                                   `tpUserName` varchar(255) NOT NULL default '',
                                                   `tpReversalUserId` int(11) NOT NULL default '0',
-                                                  `tpReversalUserName` varchar(255) NOT NULL,
+                                                  `tpReversalUserName` varchar(255) NOT NULL default '',
                                                   `tpProdName` varchar(255) NOT NULL default '',
                                                   `tpProdCount` int(11) NOT NULL default '0',
                                                   `tpProdPrice` float NOT NULL default '0',
@@ -138,18 +141,18 @@ namespace PrisaLor.Module
                                                   `tpCatId` int(11) NOT NULL default '0',
                                                   `tpIsDiscounted` tinyint(4) NOT NULL default '0',
                                                   `tpIsHappyHour` tinyint(4) NOT NULL default '0',
-                                                  `tpAdditions` varchar(2255) NOT NULL,
+                                                  `tpAdditions` varchar(2255) NOT NULL default '',
                                                   `tpSupplement` varchar(255) NOT NULL default '',
                                                   `tpComment` varchar(2255) NOT NULL default '',
                                                   `tpReversalComment` varchar(2255) NOT NULL default '',
                                                   `tpSeating` int(11) NOT NULL default '0',
                                                   `tpCourse` int(11) NOT NULL default '0',
-                                                  `tpIsInstantReversal` tinyint(4) NOT NULL,
+                                                  `tpIsInstantReversal` tinyint(4) NOT NULL default '0',
                                                   `tpDeviceId` varchar(256) NOT NULL default '0',
                                                   PRIMARY KEY  (`Id`)
                                                 )";
 
-        private const string TblPaymentProducts = @"CREATE TABLE storage.tbl_paymentproducts (
+        private const string TblPaymentProducts = @"CREATE TABLE IF NOT EXISTS storage.tbl_paymentproducts (
                                                   `id` bigint(20) NOT NULL auto_increment,
                                                   `bonNumber` bigint(20) default '0',
                                                   `userName` varchar(255) default NULL,
@@ -181,7 +184,7 @@ namespace PrisaLor.Module
                                                   PRIMARY KEY  (`id`)
                                                 )";
 
-        private const string TblPaymentReceipts = @"CREATE TABLE storage.tbl_paymentreceipts (
+        private const string TblPaymentReceipts = @"CREATE TABLE IF NOT EXISTS storage.tbl_paymentreceipts (
                                                   `id` bigint(20) NOT NULL auto_increment,
                                                   `tableText` varchar(255) default NULL,
                                                   `personalName` varchar(255) default NULL,
@@ -215,9 +218,9 @@ namespace PrisaLor.Module
                                                   PRIMARY KEY  (`id`)
                                                 )";
 
-        private const string TblAdditions = @"CREATE TABLE `tbl_additions` (
+        private const string TblAdditions = @"CREATE TABLE IF NOT EXISTS settings.`tbl_additions` (
                                               `ID` int(11) NOT NULL auto_increment,
-                                              `AdditionsName` varchar(50) NOT NULL,
+                                              `AdditionsName` varchar(50) NOT NULL default '',
                                               `Price1` double NOT NULL default '0',
                                               `Price2` double NOT NULL default '0',
                                               `Price3` double NOT NULL default '0',
@@ -225,30 +228,30 @@ namespace PrisaLor.Module
                                               `SortID` int(11) NOT NULL default '0',
                                               `Consisted` tinyint(1) NOT NULL default '1',
                                               `Mode` int(11) default '0',
-                                              `Kod_Sinchro` varchar(50) NOT NULL,
-                                              `DeviceID` varchar(50) NOT NULL,
-                                              `AdditionsColor` varchar(50) NOT NULL,
-                                              `AdditionsKitchenName` varchar(255) NOT NULL,
+                                              `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                              `DeviceID` varchar(50) NOT NULL default '',
+                                              `AdditionsColor` varchar(50) NOT NULL default '',
+                                              `AdditionsKitchenName` varchar(255) NOT NULL default '',
                                               PRIMARY KEY  (`ID`)
                                             )";
 
-        private const string TblAreas = @"CREATE TABLE `tbl_areas` (
+        private const string TblAreas = @"CREATE TABLE IF NOT EXISTS settings.`tbl_areas` (
                                           `ID` int(11) NOT NULL auto_increment,
-                                          `AreaName` varchar(45) NOT NULL,
+                                          `AreaName` varchar(45) NOT NULL default '',
                                           `AreaMode` int(11) NOT NULL default '0',
-                                          `Kod_Sinchro` varchar(50) NOT NULL,
-                                          `DeviceID` varchar(50) NOT NULL,
+                                          `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                          `DeviceID` varchar(50) NOT NULL default '',
                                           PRIMARY KEY  (`ID`)
                                         )";
 
-        private const string TblBarcodeToProduct = @"CREATE TABLE `tbl_barcode_to_product` (
+        private const string TblBarcodeToProduct = @"CREATE TABLE IF NOT EXISTS settings.`tbl_barcode_to_product` (
                                                   `Id` int(11) NOT NULL auto_increment,
                                                   `Barcode` varchar(256) NOT NULL default '',
                                                   `ProductId` bigint(20) NOT NULL default '0',
                                                   PRIMARY KEY  (`Id`)
                                                 )";
 
-        private const string TblBarcodeFormat = @"CREATE TABLE `tbl_barcodeformat` (
+        private const string TblBarcodeFormat = @"CREATE TABLE IF NOT EXISTS settings.`tbl_barcodeformat` (
                                               `ID` int(11) NOT NULL auto_increment,
                                               `BarcodeFormatName` varchar(100) NOT NULL default '',
                                               `BarcodeFormatPrefix` varchar(100) NOT NULL default '',
@@ -260,7 +263,7 @@ namespace PrisaLor.Module
                                               PRIMARY KEY  (`ID`)
                                             )";
 
-        private const string TblBarcodeFormatPrefix = @"CREATE TABLE `tbl_barcodeformatfields` (
+        private const string TblBarcodeFormatPrefix = @"CREATE TABLE IF NOT EXISTS settings.`tbl_barcodeformatfields` (
                                                       `ID` int(11) NOT NULL auto_increment,
                                                       `BarcodeFormatID` int(11) NOT NULL default '0',
                                                       `BarcodeFormatFieldTyp` int(11) NOT NULL default '0',
@@ -270,7 +273,7 @@ namespace PrisaLor.Module
                                                       PRIMARY KEY  (`ID`)
                                                     )";
 
-        private const string TblCategories = @"CREATE TABLE `tbl_categories` (
+        private const string TblCategories = @"CREATE TABLE IF NOT EXISTS settings.`tbl_categories` (
                                               `ID` int(11) NOT NULL auto_increment,
                                               `Catname` varchar(45) NOT NULL default '',
                                               `Catcolor` varchar(50) NOT NULL default '',
@@ -282,47 +285,44 @@ namespace PrisaLor.Module
                                               PRIMARY KEY  (`ID`)
                                             )";
 
-        private const string TblConfig = @"CREATE TABLE `tbl_categories` (
+        private const string TblConfig = @"CREATE TABLE IF NOT EXISTS settings.`tbl_config` (
                                           `ID` int(11) NOT NULL auto_increment,
-                                          `Catname` varchar(45) NOT NULL default '',
-                                          `Catcolor` varchar(50) NOT NULL default '',
-                                          `Mode` int(11) NOT NULL default '0',
-                                          `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                          `Setting` varchar(255) NOT NULL default '',
+                                          `Value` text NOT NULL default '',
                                           `DeviceID` varchar(50) NOT NULL default '',
-                                          `SortID` smallint(6) NOT NULL default '0',
-                                          `NotPrintSaldo` int(11) NOT NULL default '0',
-                                          PRIMARY KEY  (`ID`)
+                                          PRIMARY KEY  (`ID`),
+                                          UNIQUE KEY `Setting_UNIQUE` (`Setting`)
                                         )";
 
-        private const string TblCustomers = @"CREATE TABLE `tbl_customers` (
+        private const string TblCustomers = @"CREATE TABLE IF NOT EXISTS settings.`tbl_customers` (
                                           `ID` int(11) NOT NULL auto_increment,
-                                          `CustomerNummer` varchar(50) NOT NULL,
-                                          `CustomerFirma` varchar(100) NOT NULL,
-                                          `CustomerName` varchar(100) NOT NULL,
-                                          `CustomerStreet` varchar(100) NOT NULL,
-                                          `CustomerZip` varchar(12) NOT NULL,
-                                          `CustomerCity` varchar(80) NOT NULL,
-                                          `CustomerCard` varchar(50) NOT NULL,
+                                          `CustomerNummer` varchar(50) NOT NULL default '',
+                                          `CustomerFirma` varchar(100) NOT NULL default '',
+                                          `CustomerName` varchar(100) NOT NULL default '',
+                                          `CustomerStreet` varchar(100) NOT NULL default '',
+                                          `CustomerZip` varchar(12) NOT NULL default '',
+                                          `CustomerCity` varchar(80) NOT NULL default '',
+                                          `CustomerCard` varchar(50) NOT NULL default '',
                                           `CustomerDiscount` double NOT NULL default '0',
-                                          `CustomerComment` varchar(255) NOT NULL,
+                                          `CustomerComment` varchar(255) NOT NULL default '',
                                           `CustomerDate` decimal(15,0) NOT NULL default '0',
                                           `CustomerBirthday` decimal(15,0) NOT NULL default '0',
-                                          `Kod_Sinchro` varchar(50) NOT NULL,
-                                          `DeviceID` varchar(50) NOT NULL,
+                                          `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                          `DeviceID` varchar(50) NOT NULL default '',
                                           PRIMARY KEY  (`ID`)
                                         )";
 
-        private const string TblDiscount = @"CREATE TABLE `tbl_discount` (
+        private const string TblDiscount = @"CREATE TABLE IF NOT EXISTS settings.`tbl_discount` (
                                           `Id` int(11) NOT NULL auto_increment,
-                                          `DiscountName` varchar(50) NOT NULL,
+                                          `DiscountName` varchar(50) NOT NULL default '',
                                           `DiscountValue` float NOT NULL default '0',
                                           `IsDiscountPercentual` tinyint(1) NOT NULL default '0',
-                                          `DiscountCode` varchar(50) NOT NULL,
+                                          `DiscountCode` varchar(50) NOT NULL default '',
                                           `OverrideMinimalPrice` tinyint(4) NOT NULL default '0',
                                           PRIMARY KEY  (`Id`)
                                         )";
 
-        private const string TblHappyHour = @"CREATE TABLE `tbl_happyhour` (
+        private const string TblHappyHour = @"CREATE TABLE IF NOT EXISTS settings.`tbl_happyhour` (
                                           `ID` int(11) NOT NULL auto_increment,
                                           `categorieID` int(11) NOT NULL default '0',
                                           `productID` int(11) NOT NULL default '0',
@@ -332,25 +332,25 @@ namespace PrisaLor.Module
                                           `endHour` int(11) NOT NULL default '0',
                                           `endMinute` int(11) NOT NULL default '0',
                                           `discount` double NOT NULL default '0',
-                                          `Kod_Sinchro` varchar(50) NOT NULL,
-                                          `DeviceID` varchar(50) NOT NULL,
+                                          `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                          `DeviceID` varchar(50) NOT NULL default '',
                                           PRIMARY KEY  (`ID`)
                                         )";
 
-        private const string TblLevelDetails = @"CREATE TABLE `tbl_level_details` (
+        private const string TblLevelDetails = @"CREATE TABLE IF NOT EXISTS settings.`tbl_level_details` (
                                               `LevelDetailID` int(11) NOT NULL auto_increment,
                                               `LevelID` int(11) NOT NULL default '0',
-                                              `LevelDetailText` varchar(255) NOT NULL,
-                                              `LevelDetailName` varchar(24) NOT NULL,
-                                              `LevelDetailColor` varchar(12) NOT NULL,
-                                              `Kod_Sinchro` varchar(50) NOT NULL,
-                                              `DeviceID` varchar(50) NOT NULL,
-                                              `LevelDetailPersonal` varchar(100) NOT NULL,
+                                              `LevelDetailText` varchar(255) NOT NULL default '',
+                                              `LevelDetailName` varchar(24) NOT NULL default '',
+                                              `LevelDetailColor` varchar(12) NOT NULL default '',
+                                              `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                              `DeviceID` varchar(50) NOT NULL default '',
+                                              `LevelDetailPersonal` varchar(100) NOT NULL default '',
                                               `SortID` int(11) NOT NULL default '0',
                                               PRIMARY KEY  (`LevelDetailID`)
                                             )";
 
-        private const string TblLevels = @"CREATE TABLE `tbl_levels` (
+        private const string TblLevels = @"CREATE TABLE IF NOT EXISTS settings.`tbl_levels` (
                                           `ID` int(11) NOT NULL auto_increment,
                                           `LevelName` varchar(50) NOT NULL default '',
                                           `LevelColor` varchar(12) NOT NULL default '',
@@ -387,10 +387,10 @@ namespace PrisaLor.Module
                                                 active bool default false not null, 
                                                 deffered bool default false not null, PRIMARY KEY (Id))";
 
-        private const string TblPersonal = @"CREATE TABLE `tbl_personal` (
+        private const string TblPersonal = @"CREATE TABLE IF NOT EXISTS settings.`tbl_personal` (
                                           `PersonalID` int(11) NOT NULL auto_increment,
-                                          `Login` varchar(12) NOT NULL,
-                                          `Password` varchar(255) NOT NULL,
+                                          `Login` varchar(12) NOT NULL default '',
+                                          `Password` varchar(255) NOT NULL default '',
                                           `UserSetting1` int(11) NOT NULL default '0',
                                           `UserSetting2` int(11) NOT NULL default '0',
                                           `UserSetting3` int(11) NOT NULL default '0',
@@ -401,12 +401,12 @@ namespace PrisaLor.Module
                                           `UserSetting8` int(11) NOT NULL default '0',
                                           `UserSetting9` int(11) NOT NULL default '0',
                                           `UserSetting10` int(11) NOT NULL default '0',
-                                          `UserName` varchar(50) NOT NULL,
+                                          `UserName` varchar(50) NOT NULL default '',
                                           `Status` smallint(6) NOT NULL default '0',
                                           `aktiv` smallint(6) NOT NULL default '0',
-                                          `tischColor` varchar(24) NOT NULL,
+                                          `tischColor` varchar(24) NOT NULL default '',
                                           `Discount` double NOT NULL default '0',
-                                          `DeviceID` varchar(50) NOT NULL,
+                                          `DeviceID` varchar(50) NOT NULL default '',
                                           `MagneticKey` varchar(255) NOT NULL default '',
                                           PRIMARY KEY  (`PersonalID`)
                                         ) ";
@@ -416,19 +416,19 @@ namespace PrisaLor.Module
                                                 Url VARCHAR(450) NOT NULL DEFAULT '', 
                                                 PRIMARY KEY (Id))";
 
-        private const string TblPluToEan = @"CREATE TABLE `tbl_plu_to_eans` (
+        private const string TblPluToEan = @"CREATE TABLE IF NOT EXISTS settings.`tbl_plu_to_eans` (
                                           `ID` int(11) NOT NULL auto_increment,
-                                          `tpPLU` varchar(20) NOT NULL,
-                                          `tpEAN` varchar(255) NOT NULL,
-                                          `Kod_Sinchro` varchar(50) NOT NULL,
-                                          `DeviceID` varchar(50) NOT NULL,
+                                          `tpPLU` varchar(20) NOT NULL default '',
+                                          `tpEAN` varchar(255) NOT NULL default '',
+                                          `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                          `DeviceID` varchar(50) NOT NULL default '',
                                           PRIMARY KEY  (`ID`)
                                         )";
 
-        private const string TblPrinters = @"CREATE TABLE `tbl_printers` (
+        private const string TblPrinters = @"CREATE TABLE IF NOT EXISTS settings.`tbl_printers` (
                                           `ID` int(11) NOT NULL auto_increment,
-                                          `tpPrinterName` varchar(50) NOT NULL,
-                                          `tpPrinterServerIP` varchar(50) NOT NULL,
+                                          `tpPrinterName` varchar(50) NOT NULL default '',
+                                          `tpPrinterServerIP` varchar(50) NOT NULL default '',
                                           `tpPrinterPort` int(11) NOT NULL default '0',
                                           `tpPrinterCharCountProLine` int(11) NOT NULL default '0',
                                           `tpPrinterLineSpacing` int(11) NOT NULL default '0',
@@ -444,27 +444,27 @@ namespace PrisaLor.Module
                                           `tpSetCharsetCommand` varchar(50) NOT NULL default '27, 116',
                                           `tpSetDefaultLineSpacingCommand` varchar(50) NOT NULL default '27, 50',
                                           `tpSetLineSpacingCommand` varchar(50) NOT NULL default '27, 51',
-                                          `Kod_Sinchro` varchar(50) NOT NULL,
-                                          `DeviceID` varchar(50) NOT NULL,
+                                          `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                          `DeviceID` varchar(50) NOT NULL default '',
                                           `tpPrintNVImageCommand` varchar(50) NOT NULL default '28,112,1',
                                           `tpPrintNVImageNormalValue` varchar(50) NOT NULL default '48',
                                           `tpPrintNVImageDoubleWidthValue` varchar(50) NOT NULL default '49',
                                           `tpPrintNVImageDoubleHeightValue` varchar(50) NOT NULL default '50',
                                           `tpPrintNVImageDoubleQuadrupleValue` varchar(50) NOT NULL default '51',
                                           `tpPrinterCharSetTable` int(11) NOT NULL default '0',
-                                          `tpPrinterWindowsName` varchar(50) NOT NULL,
+                                          `tpPrinterWindowsName` varchar(50) NOT NULL default '',
                                           `tpUseESCPOS` tinyint(1) NOT NULL default '1',
                                           `tpPrintBarCodeCommand` varchar(256) NOT NULL default '29, 107, 4, 50',
                                           `printBarCodeSizeValues` varchar(256) NOT NULL default '29, 104, 100',
-                                          PRIMARY KEY  (`ID`)";
+                                          PRIMARY KEY  (`ID`))";
 
-        private const string TblPrintersInCategories = @"CREATE TABLE `tbl_printers_in_categories` (
+        private const string TblPrintersInCategories = @"CREATE TABLE IF NOT EXISTS settings.`tbl_printers_in_categories` (
                                                       `ID` int(11) NOT NULL auto_increment,
-                                                      `tpCategoriesId` int(11) NOT NULL,
-                                                      `tpPrintersId` int(11) NOT NULL,
-                                                      `Kod_Sinchro` varchar(50) NOT NULL,
-                                                      `DeviceID` varchar(50) NOT NULL,
-                                                      PRIMARY KEY  (`ID`)";
+                                                      `tpCategoriesId` int(11) NOT NULL default '0',
+                                                      `tpPrintersId` int(11) NOT NULL default '0',
+                                                      `Kod_Sinchro` varchar(50) NOT NULL default '',
+                                                      `DeviceID` varchar(50) NOT NULL default '',
+                                                      PRIMARY KEY  (`ID`))";
 
         private const string TblProductsChain = @"CREATE TABLE IF NOT EXISTS settings.tbl_product_chain (
                                                 Id INT NOT NULL AUTO_INCREMENT, 
@@ -473,6 +473,79 @@ namespace PrisaLor.Module
                                                 PRIMARY KEY(Id))";
         #endregion
         #endregion
+
+        // Tabellen ohne DDL im Code: aus den Spalten, die die Adapter lesen und schreiben
+        private const string TblProducts = @"CREATE TABLE IF NOT EXISTS settings.tbl_products (
+                                          `ID` int(11) NOT NULL auto_increment,
+                                          `PLU` varchar(255) NOT NULL default '',
+                                          `ProdName` varchar(255) NOT NULL default '',
+                                          `CatID` int(11) NOT NULL default '0',
+                                          `Price` float NOT NULL default '0',
+                                          `PriceHH` float NOT NULL default '0',
+                                          `ProdConsisted` int(11) NOT NULL default '0',
+                                          `ProdMaxDiscount` float NOT NULL default '0',
+                                          `ProdTaxID` int(11) NOT NULL default '0',
+                                          `ProdTax` float NOT NULL default '0',
+                                          `StaticTax` tinyint(1) NOT NULL default '0',
+                                          `Supplement` tinyint(1) NOT NULL default '0',
+                                          `ProdColor` varchar(50) NOT NULL default '',
+                                          `SortID` int(11) NOT NULL default '0',
+                                          `ProdKitchenName` varchar(255) NOT NULL default '',
+                                          `IsHoldingSet` tinyint NOT NULL default '0',
+                                          `HasVariablePrice` tinyint NOT NULL default '0',
+                                          `UsedInOrderterminal` tinyint NOT NULL default '0',
+                                          PRIMARY KEY  (`ID`)
+                                        )";
+
+        private const string TblTax = @"CREATE TABLE IF NOT EXISTS settings.tbl_tax (
+                                          `ID` int(11) NOT NULL auto_increment,
+                                          `Name` varchar(100) NOT NULL default '',
+                                          `Description` varchar(255) NOT NULL default '',
+                                          `Tax` float NOT NULL default '0',
+                                          `Country` int(11) NOT NULL default '0',
+                                          `Status` int(11) NOT NULL default '0',
+                                          `DeviceID` varchar(50) NOT NULL default '',
+                                          PRIMARY KEY  (`ID`)
+                                        )";
+
+        private const string TblSupplements = @"CREATE TABLE IF NOT EXISTS settings.tbl_supplements (
+                                          `ID` int(11) NOT NULL auto_increment,
+                                          `SupplementName` varchar(100) NOT NULL default '',
+                                          `SupplementColor` varchar(50) NOT NULL default '',
+                                          `CategorieID` int(11) NOT NULL default '0',
+                                          `ProductID` int(11) NOT NULL default '0',
+                                          `Mode` int(11) NOT NULL default '0',
+                                          `SortID` int(11) NOT NULL default '0',
+                                          `Consisted` tinyint(1) NOT NULL default '1',
+                                          PRIMARY KEY  (`ID`)
+                                        )";
+
+        private const string TblPaymentDevices = @"CREATE TABLE IF NOT EXISTS settings.tbl_payment_devices (
+                                          `Id` int(11) NOT NULL auto_increment,
+                                          `Name` varchar(255) NOT NULL default '',
+                                          `Address` varchar(255) NOT NULL default '',
+                                          `DeviceUserName` varchar(255) NOT NULL default '',
+                                          `DevicePassword` varchar(255) NOT NULL default '',
+                                          PRIMARY KEY  (`Id`)
+                                        )";
+
+        private const string TblLedger = @"CREATE TABLE IF NOT EXISTS storage.ledger (
+                                          `Id` int(11) NOT NULL auto_increment,
+                                          `UserId` int(11) NOT NULL default '0',
+                                          PRIMARY KEY  (`Id`)
+                                        )";
+
+        private const string TblEvents = @"CREATE TABLE IF NOT EXISTS log.events (
+                                          `Id` int(11) NOT NULL auto_increment,
+                                          `EventType` varchar(255) NOT NULL default '',
+                                          `TimeStamp` bigint(20) NOT NULL default '0',
+                                          `Comment` varchar(1240) NOT NULL default '',
+                                          `UserId` int(11) NOT NULL default '0',
+                                          `UserName` varchar(500) NOT NULL default '',
+                                          `OriginalValue` varchar(1240) NOT NULL default '',
+                                          `ChangedValue` varchar(1240) NULL default '',
+                                          PRIMARY KEY  (`Id`)
+                                        )";
 
         private static Dictionary<string, List<string>> _dbTables =
             new Dictionary<string, List<string>>
@@ -483,6 +556,30 @@ namespace PrisaLor.Module
                     {
                         TblTemp,
                         TblKdsProcessed
+                    })
+                },
+                {
+                    "storage",
+                    new List<string>(new[]
+                    {
+                        TblZPayment, TblReturnedOrderItem, TblPaymentProducts, TblPaymentReceipts, TblLedger
+                    })
+                },
+                {
+                    "settings",
+                    new List<string>(new[]
+                    {
+                        TblAdditions, TblAreas, TblBarcodeToProduct, TblBarcodeFormat, TblBarcodeFormatPrefix, TblCategories,
+                        TblConfig, TblCustomers, TblDiscount, TblHappyHour, TblLevelDetails, TblLevels, TblMiscProducts,
+                        TblPaymentTypes, TblPersonal, TblPicInPicUrls, TblPluToEan, TblPrinters, TblPrintersInCategories,
+                        TblProductsChain, TblProducts, TblTax, TblSupplements, TblPaymentDevices
+                    })
+                },
+                {
+                    "log",
+                    new List<string>(new[]
+                    {
+                        TblEvents
                     })
                 }
             };
@@ -511,6 +608,14 @@ namespace PrisaLor.Module
             foreach (var schemaName in _dbNames)
             {
                 counter += await CreateDatabaseAsync(schemaName);
+            }
+
+            foreach (var schemaName in _dbNames)
+            {
+                foreach (var table in _dbTables[schemaName])
+                {
+                    counter += await new BaseDbAdapter(Constants.MySqlConnection, string.Empty).ExecuteRawAsync(table);
+                }
             }
 
             return counter;

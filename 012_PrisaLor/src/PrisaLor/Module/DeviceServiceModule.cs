@@ -1,4 +1,5 @@
 using Nancy;
+using HttpStatusCode = Nancy.HttpStatusCode;
 using Nancy.ModelBinding;
 using System;
 using System.IO;

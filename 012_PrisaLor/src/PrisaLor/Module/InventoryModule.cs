@@ -444,8 +444,8 @@ namespace PrisaLor.Module
 
                 if (category.Id == 0)
                 {
-                    await CategoriesModule.SaveCategory(category);
-                    var newbornCategory = await CategoriesModule.GetLastCreatedCategory();
+                    await LorsaLio.Module.CategoriesModule.SaveCategory(category);
+                    var newbornCategory = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory();
                     category = newbornCategory;
                     SessionDispatcher.SharedSession.Categories.Add(newbornCategory);
 

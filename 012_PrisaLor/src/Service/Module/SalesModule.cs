@@ -125,7 +125,7 @@ namespace PrisaLor.Module
                                  x.TableId == session.ActiveLevelDetail.Id))
                         order.IsSaldo = true;
 
-                    var CatList = (await CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
+                    var CatList = (await LorsaLio.Module.CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
 
                     if (SessionDispatcher.SharedSession.CurrentConfig.PrintSaldoSingleProducts)
                     {
@@ -262,7 +262,7 @@ namespace PrisaLor.Module
                                  order.OrderIdName == sessionId))
                         order.IsSaldo = true;
 
-                    var CatList = (await CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
+                    var CatList = (await LorsaLio.Module.CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
 
                     if (SessionDispatcher.SharedSession.CurrentConfig.PrintSaldoSingleProducts)
                     {

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using PrisaLor.Containers;
-using PrisaLor.Helper;
 using PrisaLor.Model;
 using LorsaLio.Module;
 using IxnoNo;
+using IxnoNo.Wrappers;
 using Nancy;
 using Nancy.ModelBinding;
 using Newtonsoft.Json;
@@ -72,7 +72,7 @@ namespace PrisaLor.Module
             });
             Post("/LoginUser", async _ =>
             {
-                var user = await UsersModule.GetUserByPassword(this.Bind<PassWrapper>().PotzWord);
+                var user = await LorsaLio.Module.UsersModule.GetUserByPassword(this.Bind<PassWrapper>().PotzWord);
                 if (user == null || !user.Settings[8])
                     return Response.AsJson("0");
                 user.Password = string.Empty;
@@ -93,7 +93,7 @@ namespace PrisaLor.Module
             });
             Post("/LoginPlebUser", async _ =>
             {
-                var user = await UsersModule.GetUserByPassword(this.Bind<PassWrapper>().PotzWord);
+                var user = await LorsaLio.Module.UsersModule.GetUserByPassword(this.Bind<PassWrapper>().PotzWord);
                 if (user == null)
                     return Response.AsJson("0");
                 user.Password = string.Empty;
@@ -114,7 +114,7 @@ namespace PrisaLor.Module
             });
             Post("/LoginUserMagnetic", async _ =>
             {
-                var user = await UsersModule.GetUserByMagneticKey(this.Bind<PassWrapper>().PotzWord);
+                var user = await LorsaLio.Module.UsersModule.GetUserByMagneticKey(this.Bind<PassWrapper>().PotzWord);
                 if (user == null)
                     return Response.AsJson("0");
                 user.Password = string.Empty;

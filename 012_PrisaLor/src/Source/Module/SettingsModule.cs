@@ -1,6 +1,5 @@
 using System.IO;
 using System.Security.Cryptography;
-using PrisaLor.Helper;
 using PrisaLor.Model;
 using Nancy;
 using Nancy.ModelBinding;

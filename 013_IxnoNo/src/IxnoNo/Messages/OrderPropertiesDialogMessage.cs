@@ -7,5 +7,23 @@ namespace IxnoNo.Messages
     /// </summary>
     public class OrderPropertiesDialogMessage : BaseMessage
     {
+        public enum DialogState
+        {
+            Undefined,
+            Yes,
+            No
+        }
+
+        private DialogState _state;
+
+        public new DialogState State
+        {
+            get => _state;
+            set
+            {
+                _state = value;
+                RaisePropertyChanged(nameof(State));
+            }
+        }
     }
 }

@@ -7,6 +7,10 @@ namespace IxnoNo.Messages
     /// </summary>
     public class PopupMessage : BaseMessage
     {
+        public PopupMessage()
+        {
+        }
+
         /// <summary>
         ///     constructor with dialog message
         /// </summary>

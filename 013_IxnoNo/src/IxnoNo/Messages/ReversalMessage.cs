@@ -8,13 +8,14 @@ namespace IxnoNo.Messages
     {
         Undefined = 0,
         Yes = 1,
-        No = 2
+        No = 2,
+        Ok = Yes
     }
 
     /// <summary>
     /// A container class acting as payload carrier for communication between different parts of the app
     /// </summary>
-    public class ReversalMessage : BaseMessage
+    public class ReversalMessage : DialogMessage
     {
         private string _reversalComment;
         public string ReversalComment
@@ -39,6 +40,7 @@ namespace IxnoNo.Messages
             MessageName = "ProductReversal";
             MessageTime = DateUtility.ToMillisecondEpoch(DateTime.Now);
             DialogMessageType = typeString;
+            Type = typeString;
 
             Payload = type;
         }
@@ -58,7 +60,12 @@ namespace IxnoNo.Messages
             //with warning dialog -> user respond -> message send to authority
             ReversalRefuse,
             //with response wait
-            ReversalRefuseUser
+            ReversalRefuseUser,
+
+            //reversal of a whole order
+            Order,
+            //instant cancel of the last order line
+            InstantCancel
         }
     }
 }

@@ -1,4 +1,4 @@
-using PosDeviceListener.TcpServices.Containers;
+using PrisaLor.Containers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

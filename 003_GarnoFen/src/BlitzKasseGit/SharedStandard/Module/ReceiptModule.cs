@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using GarnoFen.Converter;
-using GarnoFen.Data.DbAdapter;
-using GarnoFen.Utility;
+using LorsaLio.Converter;
+using LorsaLio.Data.DbAdapter;
+using LorsaLio.Utility;
 using IxnoNo;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class ReceiptModule
     {
@@ -64,7 +64,7 @@ namespace GarnoFen.Module
             var receiptTaxProductsList = ProductOrderItemConverter.ConvertTaxesToBonTaxProductsList(await TaxesModule.GetAllTaxes()).Distinct().ToList();
 
             // convert paid orders to bon
-            var receipt = ProductOrderItemConverter.ConvertPaidOrdersToBon(paidOrders);
+            var receipt = ProductOrderItemConverter.ConvertPaidOrderToReceipt(paidOrders);
             receipt.ReceiptItems = soldProductsList;
             receipt.SetBonTaxProductsList(receiptTaxProductsList);
 
@@ -97,7 +97,7 @@ namespace GarnoFen.Module
             
             var receiptItems = await PaymentModule.GetSoldProductsByBonNumber(paidOrders.ReceiptNumber);
             // convert paid orders to bon
-            var receipt = ProductOrderItemConverter.ConvertPaidOrdersToBon(paidOrders);
+            var receipt = ProductOrderItemConverter.ConvertPaidOrderToReceipt(paidOrders);
             
             receipt.ReceiptItems = receiptItems;
             receipt.SetBonTaxProductsList(receiptTaxProductsList);

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using GarnoFen.Data.DbAdapter;
+using LorsaLio.Data.DbAdapter;
 using IxnoNo;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class RedirectModule
     {

@@ -2,7 +2,7 @@ using System.Linq;
 using IxnoNo;
 using MySql.Data.MySqlClient;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public static class ResetModule
     {

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using GarnoFen.Data.DbAdapter;
+using LorsaLio.Data.DbAdapter;
 using IxnoNo;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
 
     public static class ReturnedOrderItemsModule
@@ -30,6 +30,12 @@ namespace GarnoFen.Module
         {
             return await new ReturnedOrderItemsDbAdapter(Constants.MySqlConnection)
                 .DeleteAllReturnedOrderItems() > 0;
+        }
+        
+        public static async Task<ReturnedOrderItem> GetReturnedOrderItemByOrderIdName(string orderIdName)
+        {
+            return await new ReturnedOrderItemsDbAdapter(Constants.MySqlConnection)
+                .GetReturnedOrderItemsByOrderItemIdName(orderIdName);
         }
         
         public static async Task<List<ReturnedOrderItem>> GetAllReturnedOrderItems()

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using GarnoFen.Data.DbAdapter;
+using LorsaLio.Data.DbAdapter;
 using IxnoNo;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
 
     public static class SettingsParameterModule
@@ -41,7 +41,7 @@ namespace GarnoFen.Module
         public static async Task<bool> IsSettingsParameterByName(string settingsParameterName)
         {
             var settingsParameter = await GetSettingsParameterByName(settingsParameterName);
-            return settingsParameter != null;
+            return settingsParameter?.Name != null;
         }
         
         public static async Task<byte[]> GetSettingsParameterByteArrayValueByName(string settingsParameterName, string spitter)
@@ -81,7 +81,7 @@ namespace GarnoFen.Module
             var dbAdapter = new SettingsParameterDbAdapter(Constants.MySqlConnection);
 
             var settingsParameterFromDb = await dbAdapter.GetSettingsParameterByName(settingsParameter.Name);
-            if (settingsParameterFromDb != null)
+            if (settingsParameterFromDb?.Name != null)
             {
                 return await dbAdapter.UpdateSettingsParameter(settingsParameter);
             }

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading.Tasks;
-using GarnoFen.Utility;
+using LorsaLio.Utility;
 using IxnoNo;
 using MySql.Data.MySqlClient;
 
-namespace GarnoFen.Data.DbAdapter
+namespace LorsaLio.Data.DbAdapter
 {
     public class ReturnedOrderItemsDbAdapter : BaseDbAdapter
     {

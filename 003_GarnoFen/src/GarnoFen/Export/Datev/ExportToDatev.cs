@@ -4,9 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using IxnoNo;
-using GarnoFen.Utility;
+using LorsaLio.Utility;
 
-namespace GarnoFen.Export.Datev
+namespace LorsaLio.Export.Datev
 {
     public class ExportToDatev
     {
@@ -193,7 +193,7 @@ namespace GarnoFen.Export.Datev
             return directory;
         }
 
-        public string CreateLedgerExport(IEnumerable<Receipt> receipts, string date, string exportName)
+        public string CreateLedgerExport(IEnumerable<Receipt> receipts, string reportClosingDate, string reportNo)
         {
             var list = receipts.ToList();
            
@@ -201,7 +201,7 @@ namespace GarnoFen.Export.Datev
             var receiptTotal = list.Sum(x => x.Summ);
             var directory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) +
                             Path.DirectorySeparatorChar + "BlitzKasseDownloads" + Path.DirectorySeparatorChar +
-                            exportName + Path.DirectorySeparatorChar;
+                            reportNo + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(directory);
             var xmlDocument = new XmlDocument();
             var archive = (XmlElement) xmlDocument.AppendChild(xmlDocument.CreateElement("archive"));
@@ -211,14 +211,14 @@ namespace GarnoFen.Export.Datev
             archive.SetAttribute("xmlns", "http://xml.datev.de/bedi/tps/document/v04.0");
             archive.SetAttribute("xsi:schemaLocation", "http://xml.datev.de/bedi/tps/document/v04.0 Document_v040.xsd");
             var header = (XmlElement)archive.AppendChild(xmlDocument.CreateElement("header"));
-            header.AppendChild(xmlDocument.CreateElement("date")).InnerText = date;
-            header.AppendChild(xmlDocument.CreateElement("description")).InnerText = exportName;
+            header.AppendChild(xmlDocument.CreateElement("date")).InnerText = reportClosingDate;
+            header.AppendChild(xmlDocument.CreateElement("description")).InnerText = reportNo;
             header.AppendChild(xmlDocument.CreateElement("clientName")).InnerText = _context.CompanyName;
             var content = (XmlElement)archive.AppendChild(xmlDocument.CreateElement("content"));
             var count = 1;
             foreach (var receipt in list)
             {
-                var cashLedgerDataFile = CreateCashLedger(receipt, receiptTotal, count,exportName);
+                var cashLedgerDataFile = CreateCashLedger(receipt, receiptTotal, count,reportNo);
 
                 count++;
                 var document = (XmlElement) content.AppendChild(xmlDocument.CreateElement("document"));

@@ -2,7 +2,7 @@ using System.IO;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 
-namespace GarnoFen.Utility
+namespace LorsaLio.Utility
 {
     public static class CompressionUtility
     {

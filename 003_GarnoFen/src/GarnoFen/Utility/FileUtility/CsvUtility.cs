@@ -3,7 +3,7 @@ using System.Data;
 using System.IO;
 using System.Text;
 
-namespace GarnoFen.Utility
+namespace LorsaLio.Utility
 {
     public static class CsvUtility
     {

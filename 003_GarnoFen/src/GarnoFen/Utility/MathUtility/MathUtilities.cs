@@ -1,4 +1,4 @@
-namespace GarnoFen.Utility
+namespace LorsaLio.Utility
 {
     public static class MathUtilities
     {

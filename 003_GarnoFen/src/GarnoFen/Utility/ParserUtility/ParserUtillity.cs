@@ -1,6 +1,6 @@
 using System;
 
-namespace GarnoFen.Utility
+namespace LorsaLio.Utility
 {
     public static class ParserUtility
     {
@@ -136,11 +136,11 @@ namespace GarnoFen.Utility
 
             return result;
         }
-        public static float RoundFloat(float value, int scale)
+        public static float RoundFloat(this float value, int scale)
         {
             return float.Parse(value.ToString("####0.00"));
         }
-        public static double RoundDouble(double value, int scale)
+        public static double RoundDouble(this double value, int scale)
         {
             return  double.Parse(value.ToString("####0.00"));
         }

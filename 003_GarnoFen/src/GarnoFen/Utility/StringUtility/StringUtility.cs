@@ -1,6 +1,6 @@
 using System;
 
-namespace GarnoFen.Utility
+namespace LorsaLio.Utility
 {
     public static class StringUtility
     {

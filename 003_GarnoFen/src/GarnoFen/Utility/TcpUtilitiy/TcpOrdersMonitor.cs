@@ -2,7 +2,7 @@ using System;
 using System.Net.Sockets;
 using System.Text;
 
-namespace GarnoFen.Utility
+namespace LorsaLio.Utility
 {
     public class TcpOrdersMonitor
     {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace GarnoFen.Utility
+namespace LorsaLio.Utility
 {
     public class CryptUtility
     {

@@ -1,12 +1,12 @@
-using GarnoFen.Data.DbAdapter;
-using GarnoFen.Utility;
+using LorsaLio.Data.DbAdapter;
+using LorsaLio.Utility;
 using IxnoNo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace GarnoFen.Module
+namespace LorsaLio.Module
 {
     public class CompositeOrderItemModule
     {
@@ -201,7 +201,7 @@ namespace GarnoFen.Module
         {
             var compositeOrderItemsList = new List<CompositeOrderItem>();
 
-            var allLevelsFromDb = await GarnoFen.Module.LevelsModule.GetAllLevelDetailsByLevelId(levelId);
+            var allLevelsFromDb = await LorsaLio.Module.LevelsModule.GetAllLevelDetailsByLevelId(levelId);
 
             if (allLevelsFromDb == null || allLevelsFromDb.Count == 0)
             {

@@ -1,14 +1,14 @@
-using GarnoFen.Converter;
+using LorsaLio.Converter;
 using IxnoNo;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.Common;
 using System.Threading.Tasks;
-using GarnoFen.Utility;
+using LorsaLio.Utility;
 using MySql.Data.MySqlClient;
 
-namespace GarnoFen.Data.DbAdapter
+namespace LorsaLio.Data.DbAdapter
 {
     public class CompositeOrderItemsDbAdapter : BaseDbAdapter
     {

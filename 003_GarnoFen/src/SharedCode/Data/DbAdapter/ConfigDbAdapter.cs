@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using IxnoNo;
 using MySql.Data.MySqlClient;
 
-namespace GarnoFen.Data.DbAdapter
+namespace LorsaLio.Data.DbAdapter
 {
     public class ConfigDbAdapter : BaseDbAdapter
     {

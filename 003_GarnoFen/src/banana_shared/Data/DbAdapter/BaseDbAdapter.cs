@@ -9,13 +9,13 @@ using System.Text;
 using System.Threading.Tasks;
 using IxnoNo;
 
-namespace GarnoFen.Data.DbAdapter
+namespace LorsaLio.Data.DbAdapter
 {
     public class BaseDbAdapter : IDisposable
     {
-        private static string ConnectionString { get; set; }
+        private string ConnectionString { get; set; }
 
-        private static string DbTableName { get; set; }
+        private string DbTableName { get; set; }
 
         public MySqlConnection Connection { get; set; }
 
@@ -70,7 +70,7 @@ namespace GarnoFen.Data.DbAdapter
             return count;
         }
 
-        public async Task<int> ExecuteRawAsync(string query, string[] parameters)
+        public async Task<int> ExecuteRawAsync(string query, params string[] parameters)
         {
             using (Connection = new MySqlConnection(ConnectionString))
             {
@@ -101,7 +101,7 @@ namespace GarnoFen.Data.DbAdapter
         }
 
 
-        public async Task<DbDataReader> RawQueryAsync(string query, string[] parameters)
+        public async Task<DbDataReader> RawQueryAsync(string query, params string[] parameters)
         {
             MySqlCommand command = new MySqlCommand()
             {
@@ -123,7 +123,7 @@ namespace GarnoFen.Data.DbAdapter
             }
         }
 
-        public MySqlCommand RawQueryCommand(string query, string[] parameters = null)
+        public MySqlCommand RawQueryCommand(string query, params string[] parameters)
         {
             MySqlCommand command = new MySqlCommand()
             {
@@ -145,7 +145,7 @@ namespace GarnoFen.Data.DbAdapter
             }
         }
 
-        public async Task<DataTable> RawTableAsync(string query, string[] parameters)
+        public async Task<DataTable> RawTableAsync(string query, params string[] parameters)
         {
             MySqlCommand command = new MySqlCommand()
             {
@@ -370,8 +370,8 @@ namespace GarnoFen.Data.DbAdapter
 
         //Updates the values of all columns provided through a hashtable
         //Pass the table name, a where clause and its parameter values as arguments
-        public async Task<int> UpdateAsync(string tableName, ContentValues contentValues, string whereString,
-            string[] parameterValues)
+        public async Task<int> UpdateAsync(string tableName, ContentValues contentValues, string whereString = null,
+            params string[] parameterValues)
         {
             string variablesString = contentValues.KeySet().Cast<string>()
                 .Aggregate("", (current, key) => current + " " + key + " = ? ,");
@@ -415,7 +415,7 @@ namespace GarnoFen.Data.DbAdapter
         }
 
         // delete a table row with rowid as parameter
-        public async Task<int> DeleteAsync(string tableName, string whereString, string[] parameterValuesArray)
+        public async Task<int> DeleteAsync(string tableName, string whereString = null, params string[] parameterValuesArray)
         {
             string strStmt = " DELETE FROM " + tableName.ToLower() + " WHERE 1=1 ";
             if (whereString != null && parameterValuesArray != null)
@@ -479,7 +479,7 @@ namespace GarnoFen.Data.DbAdapter
 
         //Helper methods for common crusor retrievals
         //Avoids cast exceptions and empty value exceptions by always returning a valid value
-        public int GetIntValueByName(DbDataReader reader, string fieldName)
+        public int GetIntValueByName(IDataRecord reader, string fieldName)
         {
             try
             {
@@ -491,7 +491,7 @@ namespace GarnoFen.Data.DbAdapter
             }
         }
 
-        public byte GetByteValueByName(DbDataReader reader, string fieldName)
+        public byte GetByteValueByName(IDataRecord reader, string fieldName)
         {
             try
             {
@@ -503,7 +503,7 @@ namespace GarnoFen.Data.DbAdapter
             }
         }
 
-        public float GetFloatValueByName(DbDataReader reader, string fieldName)
+        public float GetFloatValueByName(IDataRecord reader, string fieldName)
         {
             try
             {
@@ -515,7 +515,7 @@ namespace GarnoFen.Data.DbAdapter
             }
         }
 
-        public string GetStringValueByName(DbDataReader reader, string fieldName)
+        public string GetStringValueByName(IDataRecord reader, string fieldName)
         {
             try
             {
@@ -527,7 +527,7 @@ namespace GarnoFen.Data.DbAdapter
             }
         }
 
-        public long GetLongValueByName(DbDataReader reader, string fieldName)
+        public long GetLongValueByName(IDataRecord reader, string fieldName)
         {
             try
             {
@@ -539,7 +539,7 @@ namespace GarnoFen.Data.DbAdapter
             }
         }
 
-        public bool GetBooleanValueByName(DbDataReader reader, string fieldName)
+        public bool GetBooleanValueByName(IDataRecord reader, string fieldName)
         {
             try
             {
@@ -562,7 +562,7 @@ namespace GarnoFen.Data.DbAdapter
             return false;
         }
 
-        public byte[] GetByteArrayValueByName(DbDataReader reader, string fieldName, string spitter)
+        public byte[] GetByteArrayValueByName(IDataRecord reader, string fieldName, string spitter)
         {
             string[] values = reader[fieldName].ToString().Replace(".", ",").Split(spitter[0]);
             List<byte> resultList = new List<byte>();

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using IxnoNo;
 using Constants = IxnoNo.Constants;
 
-namespace GarnoFen.Data.DbAdapter
+namespace LorsaLio.Data.DbAdapter
 {
     public class CategoryDbAdapter : BaseDbAdapter
     {

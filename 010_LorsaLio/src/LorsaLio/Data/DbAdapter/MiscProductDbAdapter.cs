@@ -85,7 +85,7 @@ namespace LorsaLio.Data.DbAdapter
                 Tax = reader.GetFloat(reader.GetOrdinal("ProdTax")),
                 Color = reader.GetString(reader.GetOrdinal("ProdColor")),
                 SortId = reader.GetInt32(reader.GetOrdinal("SortID")),
-                KitchenName = reader.GetString(reader.GetOrdinal("ProductKitchenName"))
+                KitchenName = reader.GetString(reader.GetOrdinal("ProdKitchenName"))
             };
         }
 
@@ -100,7 +100,7 @@ namespace LorsaLio.Data.DbAdapter
             cv.Put("ProdTax", misc.Tax);
             cv.Put("ProdColor", misc.Color);
             cv.Put("SortID", misc.SortId);
-            cv.Put("ProductKitchenName", misc.KitchenName);
+            cv.Put("ProdKitchenName", misc.KitchenName);
             return cv;
         }
 

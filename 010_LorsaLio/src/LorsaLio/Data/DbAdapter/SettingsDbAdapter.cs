@@ -134,8 +134,8 @@ namespace LorsaLio.Data.DbAdapter
             // COMMON UPDATES, ALTER OR CREATE TABLES
             foreach (string query in new[]
                                      {
-                                       @"CREATE TABLE `ecrpayments` (
-	                                    `Id` int(11) NOT NULL,
+                                       @"CREATE TABLE IF NOT EXISTS storage.`ecrpayments` (
+	                                    `Id` int(11) NOT NULL AUTO_INCREMENT,
 	                                    `EcrType` int(11) DEFAULT NULL,
 	                                    `Exception` varchar(256) DEFAULT NULL,
 	                                    `CreditCardAdditional` varchar(2560) DEFAULT NULL,

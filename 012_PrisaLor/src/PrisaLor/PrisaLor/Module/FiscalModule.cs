@@ -11,6 +11,7 @@ using IxnoNo;
 using IxnoNo.Wrappers;
 using Newtonsoft.Json;
 using Nancy;
+using HttpStatusCode = Nancy.HttpStatusCode;
 using Nancy.ModelBinding;
 using Nancy.Responses.Negotiation;
 

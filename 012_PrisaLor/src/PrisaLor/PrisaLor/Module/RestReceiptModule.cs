@@ -23,6 +23,7 @@ using IxnoNo;
 using IxnoNo.Wrappers;
 using MoreLinq;
 using Nancy;
+using HttpStatusCode = Nancy.HttpStatusCode;
 using Nancy.ModelBinding;
 using Newtonsoft.Json;
 using QRCoder;

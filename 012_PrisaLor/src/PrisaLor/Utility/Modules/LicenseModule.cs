@@ -8,7 +8,7 @@ using PrisaLor.Utility;
 using static PrisaLor.Utility.GenerateRate;
 using LorsaLio.Module;
 using LorsaLio.Utility;
-using LorsaLio.Utility.Rest;
+using IxnoNo;
 using Nancy;
 using Nancy.ModelBinding;
 using Newtonsoft.Json;
@@ -69,7 +69,7 @@ namespace PrisaLor.Module
         {
             HttpWebRequest request =
                 (HttpWebRequest) WebRequest.Create(
-                    "http://licensing.example/BLGEN/actions/logCustomerOnlineVisitServiceAction.php?code=" +
+                    Program.Settings.LicenseServer + "/BLGEN/actions/logCustomerOnlineVisitServiceAction.php?code=" +
                     GenerateRate.CashRegisterKey() + "&frmVersion=" + LicenseData[0].Version);
             request.ContentType = "application/json";
             request.Method = "GET";
@@ -408,7 +408,7 @@ namespace PrisaLor.Module
             Get("/PhoneHome", param =>
             {
                 var request =
-                    (HttpWebRequest) WebRequest.Create("http://licensing.example/BLGEN/actions/logCustomerOnlineVisitServiceAction.php?code="
+                    (HttpWebRequest) WebRequest.Create(Program.Settings.LicenseServer + "/BLGEN/actions/logCustomerOnlineVisitServiceAction.php?code="
                                                        + GenerateRate.CashRegisterKey() + "&frmVersion=" + LicenseData[0].Version);
                 request.ContentType = "application/json";
                 request.Method = "GET";

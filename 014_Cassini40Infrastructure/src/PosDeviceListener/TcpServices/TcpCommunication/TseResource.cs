@@ -5,8 +5,9 @@ using global::Grapevine.Server;
 using global::Grapevine.Server.Attributes;
 using global::Grapevine.Shared;
 using Newtonsoft.Json;
-using PosDeviceListener.TcpServices.Containers;
+using PrisaLor.Containers;
 using PosDeviceListener.Tse;
+using TransactionResult = PosDeviceListener.Tse.TransactionResult;
 
 namespace PosDeviceListener.TcpServices.TcpCommunication
 {
@@ -182,7 +183,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         public IHttpContext HandleTseUnblockUser(IHttpContext context)
         {
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var userData = JsonConvert.DeserializeObject<UnlockUser>(context.Request.Payload);
+            var userData = JsonConvert.DeserializeObject<UnblockUser>(context.Request.Payload);
 
             TseClient = new TseNativeApi(userData.NewPin, userData.Puk, new byte[0], new byte[0], userData.DevicePath);
 
@@ -213,7 +214,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         public IHttpContext HandleTseUnblockSwissAdmin(IHttpContext context)
         {
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var userData = JsonConvert.DeserializeObject<UnlockUser>(context.Request.Payload);
+            var userData = JsonConvert.DeserializeObject<UnblockUser>(context.Request.Payload);
 
             if (!SwissBit.Status.PassedSelfTest)
             {
@@ -260,7 +261,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             {
                 try
                 {
-                    SwissBit.ResetAdminPin(pin, puk);
+                    SwissBit.ResetAdminPin(puk, pin);
                 }
                 catch (Exception)
                 {
@@ -291,7 +292,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             try
             {
                 result = ers.SerialNumber == null || ers.SerialNumber.Length == 0
-                    ? TseNativeApi.MapErsToKey(ers.RegisterId, null)
+                    ? TseNativeApi.MapErsToKey(ers.RegisterId)
                     : TseNativeApi.MapErsToKey(ers.RegisterId, ers.SerialNumber);
             }
             catch (Exception)
@@ -318,7 +319,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         [RestRoute(HttpMethod = HttpMethod.GET, PathInfo = "^/tseStatus")]
         public IHttpContext HandleTseStatus(IHttpContext context)
         {
-            if (!TseClient.Initialized)
+            if (TseClient == null || !TseClient.Initialized)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TseStatus {Exception = "Not Initialized"}));
                 return context;
@@ -412,7 +413,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         [RestRoute(HttpMethod = HttpMethod.POST, PathInfo = "^/tseSetTime")]
         public IHttpContext HandleSetTime(IHttpContext context)
         {
-            if (!TseClient.Initialized)
+            if (TseClient == null || !TseClient.Initialized)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TseStatus {Exception = "Not Initialized"}));
                 return context;
@@ -455,7 +456,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         {
             var trData = JsonConvert.DeserializeObject<TseTransactionRequest>(context.Request.Payload);
 
-            if (!TseClient.Initialized)
+            if (TseClient == null || !TseClient.Initialized)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult {Result = -1}));
                 return context;
@@ -497,7 +498,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
                 HandleSwissbitInit(context);
             }
 
-            if (!SwissBit.Status.IsInitialized)
+            if (SwissBit == null || !SwissBit.Status.IsInitialized)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult {Result = -5}));
                 return context;
@@ -524,7 +525,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         {
             var trData = JsonConvert.DeserializeObject<TseTransactionRequest>(context.Request.Payload);
 
-            if (!TseClient.Initialized)
+            if (TseClient == null || !TseClient.Initialized)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult {Result = -1}));
                 return context;
@@ -559,7 +560,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         {
             var trData = JsonConvert.DeserializeObject<TseTransactionRequest>(context.Request.Payload);
 
-            if (!TseClient.Initialized)
+            if (TseClient == null || !TseClient.Initialized)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult {Result = -1}));
                 return context;
@@ -600,7 +601,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         {
             var trData = JsonConvert.DeserializeObject<TseTransactionRequest>(context.Request.Payload);
 
-            if (!TseClient.Initialized)
+            if (TseClient == null || !TseClient.Initialized)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult {Result = -1}));
                 return context;
@@ -643,7 +644,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         {
             var exportData = JsonConvert.DeserializeObject<TseExportRequest>(context.Request.Payload);
 
-            if (!TseClient.Initialized)
+            if (TseClient == null || !TseClient.Initialized)
             {
                 context.Response.SendResponse(HttpStatusCode.BadRequest);
                 return context;
@@ -680,7 +681,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         [RestRoute(HttpMethod = HttpMethod.GET, PathInfo = "^/tseGetCertificates")]
         public IHttpContext HandleCertificateExports(IHttpContext context)
         {
-            if (!TseClient.Initialized)
+            if (TseClient == null || !TseClient.Initialized)
             {
                 context.Response.SendResponse(HttpStatusCode.BadRequest);
                 return context;

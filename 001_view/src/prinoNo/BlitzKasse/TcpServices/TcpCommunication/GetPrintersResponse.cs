@@ -1,4 +1,4 @@
-using Fenviza.TcpServices.Containers;
+using PrisaLor.Containers;
 using Grapevine.Interfaces.Server;
 using Grapevine.Server;
 using Grapevine.Server.Attributes;
@@ -9,10 +9,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management;
 using System.Text;
-using Fenviza.TcpServices.Print;
-using Fenviza.Utilities;
+using PosDeviceListener.TcpServices.Print;
+using PosDeviceListener.Utilities;
 
-namespace Fenviza.TcpServices.TcpCommunication
+namespace PosDeviceListener.TcpServices.TcpCommunication
 {
     [RestResource]
     public sealed class GetPrintersResponse
@@ -57,7 +57,7 @@ namespace Fenviza.TcpServices.TcpCommunication
 
             var request = JsonConvert.DeserializeObject<PrintRequest>(contents);
 
-            if (request.PrinterName.Equals("@SysDefault"))
+            if (request.PrinterName.Equals("@SysDefault") && !SystemUtility.RunningOnLinux())
             {
                 var query = new ObjectQuery(@"SELECT * FROM Win32_Printer");
                 var searcher = new ManagementObjectSearcher(query);
@@ -101,6 +101,7 @@ namespace Fenviza.TcpServices.TcpCommunication
             if ((p == 4) || (p == 6) || (p == 128))
             {
                 Console.WriteLine("Running on Unix");
+                printerList.AddRange(PrintByteCollectionLinux.GetPrinterNames().Select(name => new Printer(name)));
             }
 
             //We are running on Windows continue to get list of printers

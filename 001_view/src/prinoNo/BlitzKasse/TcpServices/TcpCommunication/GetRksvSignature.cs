@@ -1,7 +1,7 @@
 using System;
 using System.Management;
-using Fenviza.Properties;
-using Fenviza.TcpServices.Containers;
+using PosDeviceListener.Properties;
+using PrisaLor.Containers;
 using IxnoNo.Wrappers;
 using Grapevine.Interfaces.Server;
 using Grapevine.Server;
@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 using WindowsNative;
 using WindowsNative.Model;
 
-namespace Fenviza.TcpServices.TcpCommunication
+namespace PosDeviceListener.TcpServices.TcpCommunication
 {
     [RestResource]
     public sealed class GetRksvSignature

@@ -1,4 +1,4 @@
-using Fenviza.TcpServices.Containers;
+using PrisaLor.Containers;
 using Grapevine.Interfaces.Server;
 using Grapevine.Server;
 using Grapevine.Server.Attributes;
@@ -6,7 +6,7 @@ using Grapevine.Shared;
 using Newtonsoft.Json;
 using System;
 
-namespace Fenviza.TcpServices.TcpCommunication
+namespace PosDeviceListener.TcpServices.TcpCommunication
 {
     public class GrapeListener
     {

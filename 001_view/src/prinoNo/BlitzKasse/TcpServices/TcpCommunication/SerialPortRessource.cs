@@ -1,16 +1,13 @@
 using System;
-using Fenviza.TcpServices.Containers;
-using Fenviza.TcpServices.Print;
-using Cynox.ZvtEcrInterface;
+using PrisaLor.Containers;
+using PosDeviceListener.TcpServices.Print;
 using Grapevine.Interfaces.Server;
 using Grapevine.Server;
 using Grapevine.Server.Attributes;
 using Grapevine.Shared;
 using Newtonsoft.Json;
-using Wiffzack.Devices.CardTerminals.Commands;
-using ZvtEcrInterface;
 
-namespace Fenviza.TcpServices.TcpCommunication
+namespace PosDeviceListener.TcpServices.TcpCommunication
 {
     [RestResource]
     public class SerialPortRessource

@@ -1,6 +1,6 @@
 using System.Net.Sockets;
 
-namespace Fenviza.TcpServices.TcpCommunication
+namespace PosDeviceListener.TcpServices.TcpCommunication
 {
     public class TestResource
     {

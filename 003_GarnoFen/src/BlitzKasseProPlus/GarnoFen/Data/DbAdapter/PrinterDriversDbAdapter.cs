@@ -1,13 +1,13 @@
-using GarnoFen.Data;
+using LorsaLio.Data;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading.Tasks;
-using GarnoFen.Utility;
+using LorsaLio.Utility;
 using IxnoNo;
 using MySql.Data.MySqlClient;
 
-namespace GarnoFen.Data.DbAdapter
+namespace LorsaLio.Data.DbAdapter
 {
     public class PrinterDriversDbAdapter : BaseDbAdapter
     {

@@ -12,7 +12,7 @@ using LorsaLio.Module;
 using LorsaLio.Utility;
 using IxnoNo;
 using IxnoNo.Utility;
-using IxnoNo.Wrappers.ReportContainer;
+using static IxnoNo.Wrappers.ReportContainer;
 using Nancy;
 using Nancy.ModelBinding;
 using DateUtility = LorsaLio.Utility.DateUtility;
@@ -98,7 +98,7 @@ namespace PrisaLor.Module
                 var gettedDates = this.Bind<string[]>();
                 DrawerPullModel[] drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(gettedDates[0], CultureInfo.InvariantCulture).ToMillisecondEpoch(),
                     DateTime.Parse(gettedDates[1], CultureInfo.InvariantCulture).ToMillisecondEpoch());
-                var preview = await DrawerPullModule.PrintStatisticReceipt(new DrawerPull
+                var preview = await LorsaLio.Module.DrawerPullModule.PrintStatisticReceipt(new DrawerPull
                 {
                     StartDate = DateTime.Parse(drawerPullModel[0].StartDate).ToMillisecondEpoch(),
                     EndDate = DateTime.Parse(drawerPullModel[0].EndDate).ToMillisecondEpoch(),

@@ -17,7 +17,7 @@ using Grapevine.Server;
 using Grapevine.Server.Attributes;
 using Grapevine.Shared;
 using Newtonsoft.Json;
-using PosDeviceListener.TcpServices.Containers;
+using PrisaLor.Containers;
 using PosDeviceListener.Utilities.Logging;
 using Wiffzack.Devices.CardTerminals.Commands;
 using Wiffzack.Devices.CardTerminals.Protocols.ZVT.ApplicationLayer.Parameters;

@@ -16,7 +16,7 @@ using QUALARA.Error;
 using System.Net;
 using Cynox.ZvtEcrInterface;
 using Wiffzack.Devices.CardTerminals.Commands;
-using PosDeviceListener.TcpServices.Containers;
+using PrisaLor.Containers;
 
 
 

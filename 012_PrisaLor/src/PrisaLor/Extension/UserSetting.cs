@@ -1,0 +1,13 @@
+namespace PrisaLor.Extension
+{
+    /// <summary>
+    /// Stellen in User.Settings (UserSetting1..12 in settings.tbl_personal, ab 0 gezählt)
+    /// </summary>
+    public enum UserSetting
+    {
+        /// <summary>
+        /// Zugang zum Büro (Backoffice-Seiten), wie Settings[7] in den übrigen Modulen
+        /// </summary>
+        AccessToDeskIDs = 7
+    }
+}

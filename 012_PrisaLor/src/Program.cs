@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Threading;
+using IxnoNo;
+using LorsaLio.Data.DbAdapter;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+using PrisaLor.Model;
+using PrisaLor.Module;
+
+namespace PrisaLor
+{
+    /// <summary>
+    /// Der Kassenserver PrisaLor.exe: liest die Einstellungen (kasse.settings.json neben der exe oder die als
+    /// erstes Argument genannte Datei), legt beim ersten Start das Datenbankschema an, lädt die Konfiguration
+    /// und startet den Webdienst (Nancy-Module, SignalR-Hubs) auf dem eingestellten Port, 8001 ohne Angabe.
+    /// </summary>
+    public static class Program
+    {
+        /// <summary>
+        /// Kasse freigeschaltet oder im Demozeitraum; gesetzt vom LicenseModule.
+        /// </summary>
+        public static bool Active { get; set; }
+
+        public static ServerSettings Settings { get; private set; } = new ServerSettings();
+
+        public static void Main(string[] args)
+        {
+            var settingsFile = args.Length > 0
+                ? Path.GetFullPath(args[0])
+                : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Constants.SettingsFileName);
+            Settings = JsonConvert.DeserializeObject<ServerSettings>(File.ReadAllText(settingsFile));
+            Constants.MySqlConnection = Settings.MySqlConnection;
+
+            // Erster Start: Datenbanken und Tabellen anlegen; die Migrationen laufen bei jedem Start
+            if (!SchemaExists())
+            {
+                DatabaseCreationModule.CreateDefaultSchemaAsync().Wait();
+            }
+            SettingsDbAdapter.UpdateDatabase();
+
+            Console.WriteLine("Konfiguration geladen, Edition: '" + SessionDispatcher.SharedSession.CurrentConfig.SoftwareEdition + "'");
+
+            // Start() erzeugt jedes Modul einmal: der Konstruktor des LicenseModule wertet Lizenz und Demo aus
+            using (var host = Startup.Start(Settings.Port))
+            {
+                Console.WriteLine($"PrisaLor läuft auf Port {Settings.Port}, aktiv: {Active}");
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+
+        private static bool SchemaExists()
+        {
+            using (var connection = new MySqlConnection(Constants.MySqlConnection))
+            using (var command = new MySqlCommand("SELECT COUNT(*) FROM information_schema.SCHEMATA WHERE SCHEMA_NAME = 'settings'", connection))
+            {
+                connection.Open();
+                return Convert.ToInt32(command.ExecuteScalar()) > 0;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Inhalt von kasse.settings.json
+    /// </summary>
+    public class ServerSettings
+    {
+        public string MySqlConnection { get; set; }
+
+        public int Port { get; set; } = 8001;
+
+        /// <summary>
+        /// Adresse des Lizenzservers (PhoneHome, Online-Aktivierung, DATEV-Lizenz)
+        /// </summary>
+        public string LicenseServer { get; set; }
+
+        /// <summary>
+        /// Rechner des Geräte-Listeners (:8005) für Aufrufe mit ?local=true
+        /// </summary>
+        public string DeviceListenerHost { get; set; } = "localhost";
+    }
+}

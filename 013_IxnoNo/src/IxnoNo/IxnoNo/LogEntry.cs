@@ -1,0 +1,17 @@
+namespace IxnoNo
+{
+    /// <summary>
+    /// An entry of the event log (log.events)
+    /// </summary>
+    public class LogEntry
+    {
+        public int Id { get; set; }
+        public long TimeStamp { get; set; }
+        public string EntryType { get; set; }
+        public string Comment { get; set; }
+        public string OriginalValue { get; set; }
+        public string ChangedValue { get; set; }
+        public int UserId { get; set; }
+        public string UserName { get; set; }
+    }
+}

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+
+namespace IxnoNo
+{
+    /// <summary>
+    /// A user (waiter, cashier, administrator) of the register (settings.tbl_personal)
+    /// </summary>
+    public class User
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string Login { get; set; }
+        public string Password { get; set; }
+        public string MagneticKey { get; set; }
+        public float Discount { get; set; }
+        public int Status { get; set; }
+        public bool Active { get; set; }
+
+        /// <summary>
+        /// The rights of the user, UserSetting1..N as list index 0..N-1
+        /// </summary>
+        public List<bool> Settings { get; set; } = new List<bool>();
+
+        // Rechte aus den UserSettings (Index = UserSetting-Nummer - 1)
+        public bool CanCancelOrders => HasSetting(0);
+        public bool CanInstantlyCancel => HasSetting(1);
+        public bool CanRelocateOrder => HasSetting(2);
+        public bool CanManageCash => HasSetting(5);
+        public bool CanPrintReceipt => HasSetting(6);
+        public bool CanUseSplitPayment => HasSetting(9);
+        public bool CanUseNumericKeys => HasSetting(10);
+        public bool EnableInputInSalespage => HasSetting(11);
+
+        private bool HasSetting(int index)
+        {
+            return Settings != null && index < Settings.Count && Settings[index];
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}

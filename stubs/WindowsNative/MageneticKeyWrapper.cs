@@ -1,0 +1,60 @@
+// Stand-in für den Magnetschlüssel-Leser aus "WindowsNative" (Herstellerbibliothek, nicht erhältlich), geschrieben
+// aus dem Aufrufer 014 MagneticLockUtility. Der Leser meldet einen Schlüssel als Textzeile (Schlüsselcode); gelesen
+// wird die Gerätedatei aus der Umgebungsvariablen MAGNETIC_KEY_DEVICE (serieller Port oder pty). Ohne sie steckt
+// nie ein Schlüssel.
+using System;
+using System.IO;
+using System.Threading;
+
+namespace WindowsNative
+{
+    public class MagneticLockEventArgs : EventArgs
+    {
+        public MagneticLockEventArgs(string keyCode)
+        {
+            KeyCode = keyCode;
+        }
+
+        public string KeyCode { get; }
+    }
+
+    public class MageneticKeyWrapper
+    {
+        private volatile bool _stopped;
+
+        public event EventHandler Connected;
+
+        /// <summary>Beginnt sofort zu lesen.</summary>
+        public MageneticKeyWrapper()
+        {
+            var device = Environment.GetEnvironmentVariable("MAGNETIC_KEY_DEVICE");
+            if (!string.IsNullOrEmpty(device))
+                new Thread(() => Listen(device)) { IsBackground = true }.Start();
+        }
+
+        public void StopListener()
+        {
+            _stopped = true;
+        }
+
+        private void Listen(string device)
+        {
+            try
+            {
+                using (var reader = new StreamReader(new FileStream(device, FileMode.Open, FileAccess.Read)))
+                {
+                    string line;
+                    while (!_stopped && (line = reader.ReadLine()) != null)
+                    {
+                        if (!_stopped && line.Trim().Length > 0)
+                            Connected?.Invoke(this, new MagneticLockEventArgs(line.Trim()));
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("MagneticKey: " + e.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using IxnoNo;
+using MySql.Data.MySqlClient;
+
+namespace PrisaLor.Tests
+{
+    /// <summary>
+    /// The started server as its user has it: an empty MariaDB (a private mariadbd on a free port with an empty data
+    /// directory; with KASSE_DB, a connection string, that server with its databases settings/storage/temp/log dropped),
+    /// the licence-server stand-in on a free port and "mono PrisaLor.exe settings.json" on a free port.
+    /// </summary>
+    public class PrisaLorServer : IDisposable
+    {
+        private static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
+        private static readonly string Configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
+
+        private readonly string _directory = Path.Combine(Path.GetTempPath(), "prisalor-tests-" + Guid.NewGuid().ToString("N"));
+        private Process _database;
+        private Process _licenseServer;
+        private Process _server;
+        private readonly StringBuilder _serverOutput = new StringBuilder();
+
+        public string Connection { get; private set; }
+        public int Port { get; } = FreePort();
+        public List<string> LicenseServerRequests { get; } = new List<string>();
+
+        public PrisaLorServer()
+        {
+            try
+            {
+                Open();
+            }
+            catch (Exception)
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        private void Open()
+        {
+            Directory.CreateDirectory(_directory);
+            Connection = Environment.GetEnvironmentVariable("KASSE_DB");
+            if (string.IsNullOrWhiteSpace(Connection))
+            {
+                var dbPort = FreePort();
+                Run("mariadb-install-db", $"--no-defaults --datadir={_directory}/data --user={Environment.UserName} " +
+                                          "--auth-root-authentication-method=normal --skip-test-db");
+                _database = Start("mariadbd", $"--no-defaults --datadir={_directory}/data --user={Environment.UserName} --port={dbPort} " +
+                                              $"--bind-address=127.0.0.1 --socket={_directory}/mysqld.sock --pid-file={_directory}/mysqld.pid --skip-log-bin", null);
+                Connection = $"Server=127.0.0.1;Port={dbPort};Uid=root;Pwd=;SslMode=None;CharSet=utf8mb4";
+            }
+            WaitFor(() => Sql("SELECT 1"), () => null);
+            foreach (var database in new[] { "settings", "storage", "temp", "log" })
+                Sql($"DROP DATABASE IF EXISTS `{database}`");
+            Constants.MySqlConnection = Connection;
+
+            var licensePort = FreePort();
+            _licenseServer = Start("mono", Exe(Path.Combine("stubs", "LicenseServer"), "LicenseServer.exe") + " " + licensePort,
+                line => { lock (LicenseServerRequests) LicenseServerRequests.Add(line); });
+            File.WriteAllText(Path.Combine(_directory, "kasse.settings.json"),
+                "{\"MySqlConnection\": \"" + Connection + "\", \"Port\": " + Port + ", \"LicenseServer\": \"http://127.0.0.1:" + licensePort + "\"}");
+            StartServer();
+        }
+
+        public void StartServer()
+        {
+            _server = Start("mono", Exe("012_PrisaLor", "PrisaLor.exe") + " " + Path.Combine(_directory, "kasse.settings.json"),
+                line => { lock (_serverOutput) _serverOutput.AppendLine(line); });
+            WaitFor(() => Get("/Test"), () => _server.HasExited ? "PrisaLor ended: " + _serverOutput : null);
+        }
+
+        public void StopServer()
+        {
+            Stop(_server);
+        }
+
+        public (HttpStatusCode Status, string Body) Get(string path) => Send("GET", path, null);
+
+        public (HttpStatusCode Status, string Body) Post(string path, string json) => Send("POST", path, json);
+
+        private (HttpStatusCode, string) Send(string method, string path, string json)
+        {
+            var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + Port + path);
+            request.Method = method;
+            request.Timeout = 30000;
+            if (json != null)
+            {
+                request.ContentType = "application/json";
+                var bytes = Encoding.UTF8.GetBytes(json);
+                using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
+            }
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                response = (HttpWebResponse)e.Response;
+            }
+            using (response)
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return (response.StatusCode, reader.ReadToEnd());
+        }
+
+        public object Sql(string query)
+        {
+            using (var connection = new MySqlConnection(Connection))
+            using (var command = new MySqlCommand(query, connection))
+            {
+                connection.Open();
+                return command.ExecuteScalar();
+            }
+        }
+
+        public void Dispose()
+        {
+            Stop(_server);
+            Stop(_licenseServer);
+            Stop(_database);
+            try { Directory.Delete(_directory, true); } catch (Exception) { }
+        }
+
+        private static string Exe(string projectFolder, string name) =>
+            Path.Combine(Root, projectFolder, "bin", Configuration, "net48", name);
+
+        private static Process Start(string file, string arguments, Action<string> output)
+        {
+            var process = Process.Start(new ProcessStartInfo(file, arguments)
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) output?.Invoke(e.Data); };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) output?.Invoke(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
+        }
+
+        private static void Stop(Process process)
+        {
+            if (process == null || process.HasExited) return;
+            process.Kill();
+            process.WaitForExit(10000);
+        }
+
+        private static void Run(string file, string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(file, arguments)
+                       { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                process.StandardOutput.ReadToEnd();
+                var error = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                if (process.ExitCode != 0) throw new InvalidOperationException(file + " failed: " + error);
+            }
+        }
+
+        private static void WaitFor(Action probe, Func<string> failure)
+        {
+            for (var i = 0; ; i++)
+            {
+                var message = failure();
+                if (message != null) throw new InvalidOperationException(message);
+                try
+                {
+                    probe();
+                    return;
+                }
+                catch (Exception) when (i < 300)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
