@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 namespace PrisaLor.Utility
 {
     /// <summary>
-    /// Online-Prüfungen beim Lizenzserver (Adresse: "LicenseServer" in PrisaLor.settings.json).
+    /// Online-Prüfungen beim Lizenzserver (Adresse: "LicenseServer" in kasse.settings.json).
     /// Eine Freigabe müsste mit dem Schlüsselalgorithmus des Herstellers geprüft werden, der nicht im
     /// Quelltext steht: keine Antwort des Servers gibt frei; Ablehnung, Fehler oder Antwort ergeben false.
     /// </summary>

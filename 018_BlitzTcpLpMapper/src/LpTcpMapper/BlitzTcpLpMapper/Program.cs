@@ -86,6 +86,7 @@ namespace BlitzTcpLpMapper
                     Console.WriteLine("Sending EOF to lp command...");
                     printerProcess.StandardInput.BaseStream.Flush();
                     printerProcess.StandardInput.BaseStream.Close();
+                    printerProcess.WaitForExit(); // erst nach der Übergabe an CUPS den nächsten Auftrag annehmen, sonst kann er den vorigen überholen
 
                     Console.Write("Closing network connection...");
                     socket.Close();
