@@ -11,12 +11,12 @@ using QUALARA.Configuration.Log;
 using QUALARA.Shared.IO.Connections;
 using QUALARA.IO.Protocols.ZVT;
 using QUALARA.IO.Protocols.ZVT.Commands;
-using Wiffzack.Diagnostic.Log;
 using QUALARA.Error;
 using System.Net;
 using Cynox.ZvtEcrInterface;
 using Wiffzack.Devices.CardTerminals.Commands;
 using PrisaLor.Containers;
+using IxnoNo.Wrappers.Ecr;
 
 
 
