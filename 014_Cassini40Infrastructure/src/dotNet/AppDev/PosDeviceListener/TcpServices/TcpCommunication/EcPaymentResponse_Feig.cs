@@ -86,6 +86,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
                     Exception = "Log In failed"
                 };
                 context.Response.SendResponse(JsonConvert.SerializeObject(erroreZvtLogIn));
+                sslClientConnection.Disconnect();
                 return context;
             }
 
@@ -106,6 +107,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
                     Exception = "Could not 'Read Card'"
                 };
                 context.Response.SendResponse(JsonConvert.SerializeObject(errorReadCard));
+                sslClientConnection.Disconnect();
                 return context;
             }
 
@@ -121,6 +123,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
                     Exception = "Payment failed"
                 };
                 context.Response.SendResponse(JsonConvert.SerializeObject(error));
+                sslClientConnection.Disconnect();
                 return context;
             }
 
@@ -133,6 +136,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
                 PrintableBlob = print
             };
             context.Response.SendResponse(JsonConvert.SerializeObject(prepareEcPayment));
+            sslClientConnection.Disconnect();
             return context;
 
         }
@@ -198,6 +202,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
                     Exception = "Log In failed"
                 };
                 context.Response.SendResponse(JsonConvert.SerializeObject(erroreZvtLogIn));
+                sslClientConnection.Disconnect();
                 return context;
             }
 
@@ -224,6 +229,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             }
 
             zvtService.ExecuteCommand(new ZVTLogoutCommand());
+            sslClientConnection.Disconnect();
             return context;    
         }
     }

@@ -1,0 +1,21 @@
+// Stand-in für Cynox.ZvtEcrInterface.ZvtPaymentResult (Cynox ZvtEcrInterface, nicht erhältlich), geschrieben aus den
+// Aufrufern (014 EcPaymentResponse_Feig.cs baut es aus einem PaymentResult und schickt es als JSON; 001 EcModal liest
+// Success und ProtocolSpecificErrorDescription).
+using Wiffzack.Devices.CardTerminals.Commands;
+
+namespace Cynox.ZvtEcrInterface
+{
+    public class ZvtPaymentResult
+    {
+        private readonly PaymentResult _result;
+
+        public ZvtPaymentResult(PaymentResult result)
+        {
+            _result = result;
+        }
+
+        public bool Success => _result.Success;
+        public int ProtocolSpecificErrorCode => _result.ProtocolSpecificErrorCode;
+        public string ProtocolSpecificErrorDescription => _result.ProtocolSpecificErrorDescription;
+    }
+}
