@@ -1,7 +1,7 @@
 // Stand-in für den Lizenzserver des Herstellers (PhoneHome, Online-Aktivierung, DATEV-Lizenzprüfung von PrisaLor).
 // Kein echter Lizenzdienst: lauscht auf http://127.0.0.1:<port>/ und lehnt jede Anfrage ab
 // (HTTP 403, JSON wie PhoneHomeResponse mit errorMessage). Er stellt nie eine Lizenz aus.
-// Aufruf: mono LicenseServer.exe <port>   (der Port steht in PrisaLor.settings.json, "LicenseServer")
+// Aufruf: mono LicenseServer.exe <port>   (die Adresse steht in kasse.settings.json, "LicenseServer")
 using System;
 using System.Net;
 using System.Text;

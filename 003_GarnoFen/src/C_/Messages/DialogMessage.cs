@@ -1,4 +1,4 @@
-namespace GarnoFen.Messages
+namespace IxnoNo.Messages
 {
     public class DialogMessage : BaseMessage
     {
@@ -7,6 +7,8 @@ namespace GarnoFen.Messages
             Undefined,
             Yes,
             No,
+            Success = Yes,
+            Positive = Yes
         }
 
         private DialogState _state;

@@ -1,4 +1,4 @@
-namespace GarnoFen.Messages
+namespace IxnoNo.Messages
 {
     public class DiscountDialogMessage : DialogMessage
     {
