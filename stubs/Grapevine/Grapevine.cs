@@ -16,7 +16,7 @@ using Grapevine.Server.Attributes;
 
 namespace Grapevine.Shared
 {
-    public enum HttpMethod { ALL, GET, POST, PUT, DELETE, HEAD, OPTIONS, PATCH }
+    public enum HttpMethod { ALL, GET, POST }
 
     public enum HttpStatusCode
     {
@@ -242,7 +242,7 @@ namespace Grapevine.Server
         }
     }
 
-    public class RestServer : IDisposable
+    public class RestServer
     {
         private HttpListener _listener;
         private Thread _thread;
@@ -250,7 +250,6 @@ namespace Grapevine.Server
         public string Host { get; set; } = "localhost";
         public string Port { get; set; } = "1234";
         public Router Router { get; } = new Router();
-        public bool IsListening => _listener != null && _listener.IsListening;
 
         public void Start()
         {
@@ -267,11 +266,6 @@ namespace Grapevine.Server
             var listener = _listener;
             _listener = null;
             listener?.Close();
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         private void Listen()

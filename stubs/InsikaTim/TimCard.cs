@@ -48,7 +48,6 @@ namespace InsikaTim
         public uint BookingCounter { get; private set; }
         public uint EndOfDayCounter { get; private set; }
         public byte[] Certificate { get; }
-        public ECPublicKeyParameters PublicKey => (ECPublicKeyParameters)keyPair.Public;
 
         public TimCard()
         {

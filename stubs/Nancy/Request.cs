@@ -9,11 +9,9 @@ namespace Nancy
 {
     public class Request
     {
-        internal Request(string method, string path, DynamicDictionary query, DynamicDictionary form,
+        internal Request(DynamicDictionary query, DynamicDictionary form,
             MemoryStream body, IEnumerable<HttpFile> files, string contentType, string userHostAddress)
         {
-            Method = method;
-            Path = path;
             Query = query;
             Form = form;
             Body = body;
@@ -22,8 +20,6 @@ namespace Nancy
             UserHostAddress = userHostAddress;
         }
 
-        internal string Method { get; }
-        internal string Path { get; }
         internal DynamicDictionary Form { get; }
         internal string ContentType { get; }
 

@@ -1,4 +1,4 @@
-// Stand-in für pcsc-sharp PCSC.Iso7816: Kommando- und Antwort-APDU nach ISO/IEC 7816-4 (kurze Fälle 1–4).
+// Stand-in für pcsc-sharp PCSC.Iso7816: Kommando- und Antwort-APDU nach ISO/IEC 7816-4 (kurze Fälle 1–3).
 using System;
 using System.Collections.Generic;
 
@@ -8,8 +8,7 @@ namespace PCSC.Iso7816
     {
         Case1 = 0,       // CLA INS P1 P2
         Case2Short = 1,  // … Le
-        Case3Short = 2,  // … Lc Daten
-        Case4Short = 3   // … Lc Daten Le
+        Case3Short = 2   // … Lc Daten
     }
 
     public enum InstructionCode : byte
@@ -27,18 +26,15 @@ namespace PCSC.Iso7816
         public CommandApdu(IsoCase isoCase, SCardProtocol protocol)
         {
             Case = isoCase;
-            Protocol = protocol;
         }
 
         public IsoCase Case { get; }
-        public SCardProtocol Protocol { get; }
         public byte CLA { get; set; }
         public InstructionCode Instruction { get; set; }
-        public byte INS { get => (byte)Instruction; set => Instruction = (InstructionCode)value; }
         public byte P1 { get; set; }
         public byte P2 { get; set; }
 
-        /// <summary>Erwartete Antwortlänge (0 = 256); nur in Fall 2 und 4.</summary>
+        /// <summary>Erwartete Antwortlänge (0 = 256); nur in Fall 2.</summary>
         public int Le
         {
             get => le;
@@ -52,7 +48,7 @@ namespace PCSC.Iso7816
             }
         }
 
-        /// <summary>Kommandodaten (1–255 Byte); nur in Fall 3 und 4.</summary>
+        /// <summary>Kommandodaten (1–255 Byte); nur in Fall 3.</summary>
         public byte[] Data
         {
             get => data;
@@ -69,14 +65,14 @@ namespace PCSC.Iso7816
         public byte[] ToArray()
         {
             var apdu = new List<byte> { CLA, (byte)Instruction, P1, P2 };
-            if (Case == IsoCase.Case3Short || Case == IsoCase.Case4Short)
+            if (Case == IsoCase.Case3Short)
             {
                 if (data == null)
                     throw new InvalidOperationException("Data is required in " + Case + ".");
                 apdu.Add((byte)data.Length);
                 apdu.AddRange(data);
             }
-            if (Case == IsoCase.Case2Short || Case == IsoCase.Case4Short)
+            if (Case == IsoCase.Case2Short)
                 apdu.Add((byte)(le & 0xFF));
             return apdu.ToArray();
         }
@@ -91,12 +87,8 @@ namespace PCSC.Iso7816
             if (response == null || response.Length < 2)
                 throw new ArgumentException("A response APDU has at least SW1 SW2.", nameof(response));
             this.response = response;
-            Case = isoCase;
-            Protocol = protocol;
         }
 
-        public IsoCase Case { get; }
-        public SCardProtocol Protocol { get; }
         public byte SW1 => response[response.Length - 2];
         public byte SW2 => response[response.Length - 1];
     }

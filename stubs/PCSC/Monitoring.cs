@@ -21,8 +21,6 @@ namespace PCSC.Monitoring
         event EventHandler<CardStatusEventArgs> CardInserted;
         event EventHandler<CardStatusEventArgs> CardRemoved;
         void Start(string readerName);
-        void Start(string[] readerNames);
-        void Cancel();
     }
 
     public class MonitorFactory

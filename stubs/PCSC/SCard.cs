@@ -126,7 +126,6 @@ namespace PCSC
             this.context = context;
         }
 
-        public string ReaderName { get; private set; }
         public SCardProtocol ActiveProtocol { get; private set; } = SCardProtocol.Unset;
 
         public SCardError Connect(string readerName, SCardShareMode mode, SCardProtocol preferredProtocols)
@@ -137,7 +136,6 @@ namespace PCSC
             card = SCardContext.Open(address, 2000);
             if (card == null)
                 return SCardError.NoSmartcard;
-            ReaderName = readerName;
             // Die Karte spricht T=1; T=0 nur, wenn ausdrücklich nur T=0 verlangt wird
             ActiveProtocol = preferredProtocols == SCardProtocol.T0 ? SCardProtocol.T0 : SCardProtocol.T1;
             return SCardError.Success;

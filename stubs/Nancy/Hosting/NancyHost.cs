@@ -180,7 +180,7 @@ namespace Nancy.Hosting.Self
             var route = module.Routes.Where(r => Same(r, best.Route)).Skip(best.Occurrence).First();
             var captures = new DynamicDictionary();
             route.Match(segments, captures);
-            var context = new NancyContext(BuildRequest(listenerContext, path));
+            var context = new NancyContext(BuildRequest(listenerContext));
             module.Context = context;
 
             var pending = route.Action(captures);
@@ -189,7 +189,7 @@ namespace Nancy.Hosting.Self
             return context.Response;
         }
 
-        private static Request BuildRequest(HttpListenerContext context, string path)
+        private static Request BuildRequest(HttpListenerContext context)
         {
             var body = new MemoryStream();
             if (context.Request.HasEntityBody) context.Request.InputStream.CopyTo(body);
@@ -199,7 +199,7 @@ namespace Nancy.Hosting.Self
             var form = new DynamicDictionary();
             var files = new List<HttpFile>();
             BodyParser.Parse(context.Request.ContentType, body.ToArray(), form, files);
-            return new Request(context.Request.HttpMethod, path, query, form, body, files, context.Request.ContentType,
+            return new Request(query, form, body, files, context.Request.ContentType,
                 context.Request.RemoteEndPoint?.Address.ToString());
         }
 
