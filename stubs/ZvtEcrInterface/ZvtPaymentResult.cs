@@ -1,6 +1,7 @@
 // Stand-in für Cynox.ZvtEcrInterface.ZvtPaymentResult (Cynox ZvtEcrInterface, nicht erhältlich), geschrieben aus den
 // Aufrufern (014 EcPaymentResponse_Feig.cs baut es aus einem PaymentResult und schickt es als JSON; 001 EcModal liest
-// Success und ProtocolSpecificErrorDescription).
+// Success und ProtocolSpecificErrorDescription; 014 EcrExtensions.WrapResult liest die Statusinformation und den Beleg).
+using Newtonsoft.Json;
 using Wiffzack.Devices.CardTerminals.Commands;
 
 namespace Cynox.ZvtEcrInterface
@@ -17,5 +18,11 @@ namespace Cynox.ZvtEcrInterface
         public bool Success => _result.Success;
         public int ProtocolSpecificErrorCode => _result.ProtocolSpecificErrorCode;
         public string ProtocolSpecificErrorDescription => _result.ProtocolSpecificErrorDescription;
+
+        [JsonIgnore]
+        public StatusInformation StatusInformation => _result.StatusInformation;
+
+        [JsonIgnore]
+        public string PrintDocument => _result.PrintDocument;
     }
 }

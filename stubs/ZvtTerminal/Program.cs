@@ -1,12 +1,15 @@
 // Stand-in for a ZVT card payment terminal (PT) on the network, the device that QUALARA's ZVTService
 // (007_QUALARAIO) talks to over TCP or TLS (014 EcPaymentResponse_Feig, 001 EcModal). Written from those callers.
 //
-//   mono ZvtTerminal.exe [--port N] [--tls] [--max-amount CENTS] [--tid 8DIGITS]
+//   mono ZvtTerminal.exe [--port N] [--tls | --serial] [--max-amount CENTS] [--tid 8DIGITS]
 //
-// Listens on 127.0.0.1 (port 0 = a free port) and prints "ZvtTerminal listening on 127.0.0.1:<port> (TCP|TLS)".
+// Listens on 127.0.0.1 (port 0 = a free port) and prints "ZvtTerminal listening on 127.0.0.1:<port> (TCP|TLS)";
+// with --serial it is on a serial line instead (a pseudo terminal, see SerialLine.cs) and prints
+// "ZvtTerminal listening on <device> (serial)".
 // With --tls it makes itself a self-signed certificate (Portable.BouncyCastle) at start.
 // It answers the APDUs of the ECR as a PT does: 80 00 00 acknowledge, 04 FF intermediate status,
-// 04 0F status information with the amount asked for, 06 D1 print lines, 06 0F completion; it refuses what it
+// 04 0F status information with the amount asked for, 06 D1 print lines, 06 0F completion (payment 06 01, refund
+// 06 31, end-of-day 06 50); it refuses what it
 // cannot do: 84 83 (function not possible) for unknown commands, 84 6B before registration, 84 9A for a payment
 // without amount, abort 06 1E C3 for an amount above --max-amount. No card, no host: every payment up to the limit
 // is approved and counted for the end-of-day (06 50).
@@ -26,6 +29,7 @@ namespace ZvtTerminal
         {
             int port = 0;
             bool tls = false;
+            bool serial = false;
             long maxAmount = 999999;
             string tid = "52500001";
             for (int i = 0; i < args.Length; i++)
@@ -34,12 +38,22 @@ namespace ZvtTerminal
                 {
                     case "--port": port = int.Parse(args[++i]); break;
                     case "--tls": tls = true; break;
+                    case "--serial": serial = true; break;
                     case "--max-amount": maxAmount = long.Parse(args[++i]); break;
                     case "--tid": tid = args[++i]; break;
                     default:
-                        Console.Error.WriteLine("usage: ZvtTerminal.exe [--port N] [--tls] [--max-amount CENTS] [--tid 8DIGITS]");
+                        Console.Error.WriteLine("usage: ZvtTerminal.exe [--port N] [--tls | --serial] [--max-amount CENTS] [--tid 8DIGITS]");
                         return 2;
                 }
+            }
+
+            var terminal = new Terminal(tid, maxAmount);
+            if (serial)
+            {
+                FileStream master = SerialLine.OpenPseudoTerminal(out string device);
+                Console.WriteLine("ZvtTerminal listening on " + device + " (serial)");
+                Console.Out.Flush();
+                SerialLine.Serve(master, terminal);
             }
 
             X509Certificate2 certificate = tls ? SelfSignedCertificate.Create("CN=ZVT terminal stand-in") : null;
@@ -48,7 +62,6 @@ namespace ZvtTerminal
             Console.WriteLine("ZvtTerminal listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + (tls ? " (TLS)" : " (TCP)"));
             Console.Out.Flush();
 
-            var terminal = new Terminal(tid, maxAmount);
             while (true)
             {
                 using (TcpClient client = listener.AcceptTcpClient())

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace ZvtTerminal
@@ -42,7 +43,7 @@ namespace ZvtTerminal
                 {
                     Registration(data);
                 }
-                else if (!_registered && (command == 0x0601 || command == 0x06C0 || command == 0x0650 || command == 0x0602))
+                else if (!_registered && (command == 0x0601 || command == 0x0631 || command == 0x06C0 || command == 0x0650 || command == 0x0602))
                 {
                     Send(0x84, 0x6B); // ECR not logged in
                 }
@@ -57,7 +58,11 @@ namespace ZvtTerminal
                 }
                 else if (command == 0x0601)
                 {
-                    Payment(data);
+                    Payment(data, false);
+                }
+                else if (command == 0x0631)
+                {
+                    Payment(data, true);
                 }
                 else if (command == 0x0650)
                 {
@@ -99,10 +104,10 @@ namespace ZvtTerminal
             SendAndAwaitAck(0x04, 0x0F, info.ToArray());
         }
 
-        // 06 01: BMP 04 gives the amount (6 byte BCD, cents).
-        private void Payment(byte[] data)
+        // 06 01 payment, 06 31 refund (<password 3> first): BMP 04 gives the amount (6 byte BCD, cents).
+        private void Payment(byte[] data, bool refund)
         {
-            long amount = FindAmount(data);
+            long amount = refund ? (data.Length > 3 ? FindAmount(data.Skip(3).ToArray()) : -1) : FindAmount(data);
             if (amount < 0)
             {
                 Send(0x84, 0x9A); // ZVT protocol error
@@ -139,15 +144,15 @@ namespace ZvtTerminal
                 return;
             }
             _count++;
-            _total += amount;
+            _total += refund ? -amount : amount;
 
             if ((_configByte & 0x02) != 0 && !PrintLines(
-                    "Kartenzahlung", "girocard",
+                    refund ? "Gutschrift" : "Kartenzahlung", "girocard",
                     "Terminal-ID: " + _tid,
                     "Beleg-Nr.: " + _receipt.ToString("0000") + "  Trace-Nr.: " + _trace.ToString("000000"),
                     "Datum: " + now.ToString("dd.MM.yy") + "  Uhrzeit: " + now.ToString("HH:mm"),
                     "Betrag: EUR " + Euro(amount),
-                    "Zahlung erfolgt"))
+                    refund ? "Gutschrift erfolgt" : "Zahlung erfolgt"))
             {
                 return;
             }
@@ -271,7 +276,7 @@ namespace ZvtTerminal
 
         private static string Euro(long cents)
         {
-            return (cents / 100) + "," + (cents % 100).ToString("00");
+            return (cents < 0 ? "-" : "") + Math.Abs(cents / 100) + "," + Math.Abs(cents % 100).ToString("00");
         }
 
         private void Send(byte cls, byte ins, byte[] data = null)

@@ -9,16 +9,15 @@ using QUALARA.Error;
 using QUALARA.IO.Protocols.ZVT;
 using QUALARA.IO.Protocols.ZVT.Commands;
 using QUALARA.Shared.IO.Connections;
-using QUALARA.Shared.Log.LogEvents;
 using Cynox.ZvtEcrInterface;
 using Grapevine;
 using Grapevine.Interfaces.Server;
 using Grapevine.Server;
 using Grapevine.Server.Attributes;
 using Grapevine.Shared;
+using IxnoNo.Wrappers.Ecr;
 using Newtonsoft.Json;
 using PrisaLor.Containers;
-using PosDeviceListener.Utilities.Logging;
 using Wiffzack.Devices.CardTerminals.Commands;
 using Wiffzack.Devices.CardTerminals.Protocols.ZVT.ApplicationLayer.Parameters;
 using ZvtEcrInterface;
@@ -27,6 +26,7 @@ using IoHelper = PosDeviceListener.Utilities.IoHelper;
 
 namespace PosDeviceListener.TcpServices.TcpCommunication
 {
+#if ECR_ZVT_RESPONSE_WRAPPER_014 // nicht gebaut: 013 IxnoNo.Wrappers.Ecr.EcrZvtResponseWrapper ist die vollständigere Kopie
     public class EcrZvtResponseWrapper
     {
         public long TerminalReceiptId { get; set; }
@@ -44,6 +44,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
         public string Exception { get; set; } = string.Empty;
         public int EcrType { get; set; } = 1;
     }
+#endif
     
     [RestResource]
     public class EcPaymentResponse
@@ -70,7 +71,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             }
             finally
             {
-                Cursor.Current = Cursors.Default;
+                if (!Utilities.SystemUtility.RunningOnLinux()) Cursor.Current = Cursors.Default; // ohne Anzeige (Linux-Dienst) gibt es keinen Cursor
             }
         }
         
