@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Concurrent;
-using System.Diagnostics;
-using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -54,41 +50,6 @@ namespace PosDeviceListener.Tests
 
                 Assert.True((bool)answer["Success"]);
                 Assert.Contains(terminal.Output, line => line.StartsWith("ECR -> PT 06-50"));
-            }
-        }
-
-        /// <summary>Terminal-Stand-in mit TLS auf einem freien Port, Höchstbetrag 50,00 EUR.</summary>
-        private sealed class Terminal : IDisposable
-        {
-            private readonly Process _process;
-            private readonly int _port;
-            public readonly ConcurrentQueue<string> Output = new ConcurrentQueue<string>();
-
-            public Terminal()
-            {
-                _process = Tools.Mono("ZvtTerminal.exe", "--port", "0", "--tls", "--max-amount", "5000");
-                var first = _process.StandardOutput.ReadLine() ?? "";
-                var match = Regex.Match(first, @"127\.0\.0\.1:(\d+)");
-                if (!match.Success)
-                {
-                    Tools.Kill(_process);
-                    throw new InvalidOperationException("ZvtTerminal did not start: " + first);
-                }
-                _port = int.Parse(match.Groups[1].Value);
-                System.Threading.Tasks.Task.Run(() =>
-                {
-                    string line;
-                    while ((line = _process.StandardOutput.ReadLine()) != null)
-                        Output.Enqueue(line);
-                });
-            }
-
-            public object Container(int cents) =>
-                new { PaymentSum = cents, NetworkZvt = true, ZvtIpAddress = "127.0.0.1", ZvtNetworkPort = _port };
-
-            public void Dispose()
-            {
-                Tools.Kill(_process);
             }
         }
     }

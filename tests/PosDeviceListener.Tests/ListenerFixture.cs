@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -33,6 +35,8 @@ namespace PosDeviceListener.Tests
 
         private void Start()
         {
+            // die RKSV-Signaturkarte (Software) steckt: eine Kartendatei je Lauf
+            Environment.SetEnvironmentVariable("RKSV_CARD", Path.Combine(Tools.TempDirectory(), "rksv-card.txt"));
             _listener = Tools.Mono("PosDeviceListener.exe");
             _listener.OutputDataReceived += (s, e) => { };
             _listener.ErrorDataReceived += (s, e) => { };
@@ -83,6 +87,47 @@ namespace PosDeviceListener.Tests
     [CollectionDefinition("listener")]
     public class ListenerCollection : ICollectionFixture<ListenerFixture>
     {
+    }
+
+    /// <summary>
+    /// ZVT-Terminal-Stand-in (stubs/ZvtTerminal), Höchstbetrag 50,00 EUR: mit TLS ("--tls"), über TCP ("") oder an einer
+    /// seriellen Leitung ("--serial", ein pty).
+    /// </summary>
+    internal sealed class Terminal : IDisposable
+    {
+        private readonly Process _process;
+        private readonly string _address;
+        public readonly ConcurrentQueue<string> Output = new ConcurrentQueue<string>();
+
+        public Terminal(string mode = "--tls")
+        {
+            _process = Tools.Mono("ZvtTerminal.exe", "--port", "0", mode, "--max-amount", "5000");
+            var first = _process.StandardOutput.ReadLine() ?? "";
+            var match = Regex.Match(first, @"listening on (\S+)");
+            if (!match.Success)
+            {
+                Tools.Kill(_process);
+                throw new InvalidOperationException("ZvtTerminal did not start: " + first);
+            }
+            _address = match.Groups[1].Value;
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                string line;
+                while ((line = _process.StandardOutput.ReadLine()) != null)
+                    Output.Enqueue(line);
+            });
+        }
+
+        /// <summary>EcContainer für dieses Terminal: Netzwerk-ZVT an 127.0.0.1:Port oder die serielle Leitung.</summary>
+        public object Container(int cents) =>
+            _address.StartsWith("/")
+                ? (object)new { PaymentSum = cents, NetworkZvt = false, Port = _address, BaudRate = 9600, StopBits = "2" }
+                : new { PaymentSum = cents, NetworkZvt = true, ZvtIpAddress = "127.0.0.1", ZvtNetworkPort = int.Parse(_address.Split(':')[1]) };
+
+        public void Dispose()
+        {
+            Tools.Kill(_process);
+        }
     }
 
     internal static class Tools
