@@ -35,8 +35,9 @@ namespace PosDeviceListener.Tests
 
         private void Start()
         {
-            // die RKSV-Signaturkarte (Software) steckt: eine Kartendatei je Lauf
-            Environment.SetEnvironmentVariable("RKSV_CARD", Path.Combine(Tools.TempDirectory(), "rksv-card.txt"));
+            // die RKSV-Signaturkarte (Software) steckt: eine Kartendatei je Lauf, über Neustarts hinweg
+            if (Environment.GetEnvironmentVariable("RKSV_CARD") == null)
+                Environment.SetEnvironmentVariable("RKSV_CARD", Path.Combine(Tools.TempDirectory(), "rksv-card.txt"));
             _listener = Tools.Mono("PosDeviceListener.exe");
             _listener.OutputDataReceived += (s, e) => { };
             _listener.ErrorDataReceived += (s, e) => { };

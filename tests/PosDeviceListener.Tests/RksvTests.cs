@@ -17,6 +17,12 @@ namespace PosDeviceListener.Tests
     public class RksvTests
     {
         private const string Register = "KASSE-1";
+        private readonly ListenerFixture _listener;
+
+        public RksvTests(ListenerFixture listener)
+        {
+            _listener = listener;
+        }
 
         [Fact]
         public void Rksv_SignsEachReceipt_ChainsItToTheOneBefore_AndCountsTheTurnover()
@@ -60,6 +66,25 @@ namespace PosDeviceListener.Tests
 
             Assert.Equal("VFJB", training[10]);
             Assert.Equal(800, Turnover(next, aesKey));
+        }
+
+        [Fact]
+        public void Rksv_AfterARestart_TakesTheServersCounters_AndContinuesTheChainOfTheCard()
+        {
+            Activate(out var aesKey);
+            var first = Sign(3, 500, 0, 0, 0, 0);
+
+            _listener.Restart();
+            var aes = Convert.ToBase64String(aesKey);
+            var next = Code(ListenerFixture.PostJson("rksv", new
+            {
+                ServerConfig = new { RegisterName = Register, AesKey = aes, ReceiptPrefix = "B", Turnover = 500, LastReceiptId = 1 },
+                SignatureCreationData = new { Key = 3, Value = new long[] { 100, 0, 0, 0, 0 } }
+            }));
+
+            Assert.Equal("B2", next[3]);
+            Assert.Equal(600, Turnover(next, aesKey));
+            Assert.Equal(Chain((string)first["ReceiptSignature"]), next[12]);
         }
 
         private static JObject Activate(out byte[] aesKey)
