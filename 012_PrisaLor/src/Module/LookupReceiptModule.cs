@@ -800,7 +800,7 @@ namespace PrisaLor.Module
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(50, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
                     receipts = new List<PaidOrders>(tUpdateData);
 
@@ -961,7 +961,7 @@ namespace PrisaLor.Module
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(50, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
                     receipts = new List<PaidOrders>(tUpdateData);
 
@@ -1137,7 +1137,7 @@ namespace PrisaLor.Module
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(50, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
                     receipts = new List<PaidOrders>(tUpdateData);
 

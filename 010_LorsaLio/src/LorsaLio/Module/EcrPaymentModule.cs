@@ -20,7 +20,7 @@ namespace LorsaLio.Module
 
         public static async Task<bool> Insert(EcrZvtResponseWrapper toInsert)
         {
-            return await new EcrPaymentDataAdapter(Constants.MySqlConnection, "storage.ecrpayments").InsertEcrPayment(toInsert) == 0;
+            return await new EcrPaymentDataAdapter(Constants.MySqlConnection, "storage.ecrpayments").InsertEcrPayment(toInsert) != 0;
         }
     }
 }

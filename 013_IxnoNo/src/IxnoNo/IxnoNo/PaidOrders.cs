@@ -32,7 +32,7 @@ namespace IxnoNo
         public int LevelDetailId { get; set; }
         public string LevelDetailText { get; set; }
         public int ProductCount { get; set; }
-        public string CustomerNumber { get; set; }
+        public string CustomerNumber { get; set; } = "0";
         public string CustomerText { get; set; }
         public float CustomerDiscount { get; set; }
         public string ShippingAdress { get; set; }
