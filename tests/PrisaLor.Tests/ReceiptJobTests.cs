@@ -8,6 +8,8 @@ using System.Threading;
 using IxnoNo;
 using LorsaLio.Module;
 using LorsaLio.Utility;
+using PrisaLor.ApplicationModule.Fiscalisation;
+using PrisaLor.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -281,6 +283,37 @@ namespace PrisaLor.Tests
             var last = PaymentModule.Take(0, 2).Result;
             Assert.Contains(last, r => r.InputMoney == 50f && r.Comment == "Einlage");
             Assert.Contains(last, r => r.OutputMoney == 20f && r.Comment == "Wechselgeld");
+        }
+
+        [Fact]
+        public void RksvReceipts_WithoutSignatureCard_AreRefusedAndSalesRunInDamagedMode()
+        {
+            foreach (var route in new[] { "PrintRksvCollectionReceipt", "PrintRksvMonthlyReceipt", "PrintRksvAnnualReceipt" })
+                Assert.Equal("false", _server.Post("/" + route + "?me=" + _server.Session, "").Body);
+
+            var lines = new List<SoldProduct> { Line(_server.Cola, 2), Line(_server.Soup, 1) };
+            lines[0].Tax = 20f;
+            lines[1].Tax = 10f;
+            var config = SessionDispatcher.SharedSession.CurrentConfig;
+            var before = ConfigModule.GetConfig().Result.Turnover;
+
+            var regular = Rksv.RksvTransactionAsync(lines).Result;
+
+            Assert.Null(regular.Key[0]);
+            Assert.Equal(before + 1220, ConfigModule.GetConfig().Result.Turnover);
+            Assert.True(config.AwaitingCollectionReceipt);
+            Assert.Equal("True", SettingsParameterModule.GetSettingsParameterValueByName("RKSV_AWAITING_COLLECTION").Result);
+
+            config.RksvTrainingMode = true;
+            try
+            {
+                Rksv.RksvTransactionAsync(lines).Result.ToString();
+                Assert.Equal(before + 1220, ConfigModule.GetConfig().Result.Turnover);
+            }
+            finally
+            {
+                config.RksvTrainingMode = false;
+            }
         }
     }
 }
