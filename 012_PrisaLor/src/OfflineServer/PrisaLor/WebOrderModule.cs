@@ -1,24 +1,17 @@
-using PrisaLor.Controller;
 using PrisaLor.Model;
 using IxnoNo;
-using IxnoNo.Converter;
 using IxnoNo.Wrappers;
 using System.Collections.Generic;
 using System.Linq;
 using static LorsaLio.Module.CategoriesModule;
 using static LorsaLio.Module.CompositeOrderItemModule;
-using static LorsaLio.Module.CurrentSaleModule;
-using static LorsaLio.Module.ListFormatExtension;
 using static LorsaLio.Module.OrderItemsModule;
 using static LorsaLio.Module.ProductAdditionModule;
 using static LorsaLio.Module.ProductsModule;
 using static LorsaLio.Module.ProductSupplementModule;
-using static LorsaLio.Module.ServiceOrderItemModule;
-using static LorsaLio.Module.SettingValuesModule;
 using static LorsaLio.Module.TaxesModule;
 using static LorsaLio.Module.LevelsDetailModule;
 using static LorsaLio.Module.ChainProductModule;
-using static PrisaLor.Utility.JsonHelper;
 using Nancy.ModelBinding;
 
 namespace PrisaLor.Module
