@@ -1,0 +1,156 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using IxnoNo;
+using LorsaLio.Module;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace PrisaLor.Tests
+{
+    /// <summary>
+    /// Order taking at tables, the self-order terminal, the live display and the table limits, by HTTP against the
+    /// started server; kitchen prints go through the started device listener (fixed port 8005) to the receipt-printer
+    /// stand-in behind a CUPS raw queue.
+    /// </summary>
+    [Collection("PrisaLor server")]
+    public class OrderJobTests : IClassFixture<OrderJobTests.Server>
+    {
+        /// <summary>
+        /// The server with its master data made by the data modules: a waiter, a tax, a kitchen category with its
+        /// printer, two dishes, a level with one table.
+        /// </summary>
+        public class Server : PrisaLorServer
+        {
+            public const string Queue = "kasse_kitchen_test";
+
+            public Server()
+            {
+                UsersModule.SaveUser(new User { Name = "Kellner", Login = "kellner", Password = "2222",
+                    Settings = Enumerable.Repeat(true, Constants.UserSettingsArrayLength).ToList() }).Wait();
+                TaxesModule.SaveTax(new Tax { Name = "MwSt 19", Description = "19 %", TaxValue = 19 }).Wait();
+                CategoriesModule.SaveCategory(new Category { Name = "Küche", Color = "#fff", Mode = Category.CategoryFoodsMode }).Wait();
+                var category = CategoriesModule.GetLastCreatedCategory().Result.Id;
+                foreach (var (name, price) in new[] { ("Schnitzel", 12.5f), ("Salat", 6.9f) })
+                    ProductsModule.SaveProduct(new Product { Name = name, KitchenName = name, Plu = name.Substring(0, 3), Price = price,
+                        HappyHourPrice = price - 1, TaxId = 1, Tax = 19, CategoryId = category, ProductColor = "#fff" }).Wait();
+                PrinterDriversModule.SavePrinterDriver(KitchenPrinter()).Wait();
+                PrintersInCategoryModule.SavePrintersInCategory(new PrintersInCategory { CategoryId = category,
+                    PrinterId = PrinterDriversModule.GetAllPrinterDrivers().Result.Single().Id }).Wait();
+                LevelsModule.InsertLevel(new Level { Name = "Terrasse", Color = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
+                LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = "Tisch 1", LevelId = 1, ColorString = "#fff",
+                    Users = new[] { 1, 2, 3 } }).Wait();
+            }
+
+            private static PrinterDriver KitchenPrinter() => new PrinterDriver
+            {
+                Name = "Küchendrucker", WinHandle = Queue, LineCharCount = 42, AlignCenter = 1, AlignRight = 2,
+                InitPrinterCommand = new byte[] { 27, 64 }, CutPaperCommand = new byte[] { 29, 86, 0 },
+                LineFeedCommand = new byte[] { 10 }, OpenCashDrawerCommand = new byte[] { 27, 112, 0, 25, 250 },
+                SetCharsetCommand = new byte[] { 27, 116, 16 }, SetPrintModeCommand = new byte[] { 27, 33 },
+                SetTextAlignCommand = new byte[] { 27, 97 }, SetLineSpacingCommand = new byte[] { 27, 51 },
+                SetDefaultLineSpacingCommand = new byte[] { 27, 50 }, PrintNvImageCommand = new byte[] { 28, 112 },
+                PrintNvnImageCommandStart = new byte[] { 28, 112 }
+            };
+
+            /// <summary>
+            /// The receipt-printer stand-in behind the CUPS queue and the device listener on :8005; disposing stops them.
+            /// </summary>
+            public Devices StartDevices() => new Devices();
+
+            public sealed class Devices : IDisposable
+            {
+                private readonly string _output = Path.Combine(Path.GetTempPath(), "kitchen-" + Guid.NewGuid().ToString("N"));
+                private readonly Process _printer;
+                private readonly Process _listener;
+
+                public Devices()
+                {
+                    var port = FreePort();
+                    _printer = Start("mono", Exe(Path.Combine("stubs", "ReceiptPrinter"), "ReceiptPrinter.exe") + " " + port + " " + _output, null);
+                    var script = Path.Combine(Path.GetDirectoryName(Exe(Path.Combine("stubs", "ReceiptPrinter"), "x")), "..", "..", "..", "cups-queue.sh");
+                    using (var queue = Process.Start(new ProcessStartInfo("sh", script + " " + Queue + " " + port) { UseShellExecute = false }))
+                        queue.WaitForExit(60000);
+                    _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
+                    WaitFor(() => new System.Net.Sockets.TcpClient("127.0.0.1", 8005).Dispose(), () => null);
+                }
+
+                /// <summary>What the printer got, waiting until it holds the text.</summary>
+                public string Printed(string text)
+                {
+                    var printed = "";
+                    for (var i = 0; i < 100 && !printed.Contains(text); i++, Thread.Sleep(200))
+                        printed = File.Exists(_output) ? Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(_output)) : "";
+                    return printed;
+                }
+
+                public void Dispose()
+                {
+                    Stop(_listener);
+                    Stop(_printer);
+                    Process.Start("lpadmin", "-x " + Queue).WaitForExit(10000);
+                    File.Delete(_output);
+                }
+            }
+
+            public JToken Json(string path, object body = null)
+            {
+                var answer = body == null ? Get(path) : Post(path, body as string ?? JsonConvert.SerializeObject(body));
+                Assert.True(answer.Status == HttpStatusCode.OK, path + ": " + answer.Status + " " + answer.Body);
+                return JToken.Parse(answer.Body);
+            }
+
+            /// <summary>A waiter's session at the table "Tisch 1".</summary>
+            public string WaiterAtTable()
+            {
+                var session = Post("/LoginPlebUser", "{\"PotzWord\":\"2222\"}").Body.Trim('"');
+                var level = Json("/GetLevelsAndDetails")[0];
+                Assert.Equal("true", Post("/SelectLevel?me=" + session, level.ToString()).Body);
+                Assert.Equal("true", Post("/SelectLevelDetail?me=" + session, level["LevelDetails"][0].ToString()).Body);
+                return session;
+            }
+
+            public JToken Select(string session, string product, int count = 1) =>
+                Json("/SelectProduct?me=" + session, new { Payload = ProductsModule.GetAllProducts().Result.Single(p => p.Name == product), Supplement = "", Count = count });
+        }
+
+        private readonly Server _server;
+
+        public OrderJobTests(Server server)
+        {
+            _server = server;
+            Constants.MySqlConnection = server.Connection;
+        }
+
+        [Fact]
+        public void Waiter_OrdersAtTableAndSendsToKitchen_PrintReachesPrinterOnlyThroughListener()
+        {
+            var session = _server.WaiterAtTable();
+            var schnitzel = _server.Select(session, "Schnitzel");
+            _server.Select(session, "Salat");
+            schnitzel["ProductCount"] = 3;
+            Assert.Equal(3, (int)_server.Json("/SaveCompositeOrder", schnitzel.ToString())["ProductCount"]);
+            Assert.Equal(2, _server.Json("/GetCompositeOrderItems?me=" + session).Count());
+
+            Assert.Equal("true", _server.Post("/BalanceReceipts?me=" + session, "").Body);
+            PrisaLorServer.WaitFor(() => Assert.Contains("Druck an 127.0.0.1 fehlgeschlagen", _server.Output), () => null);
+            Assert.All(_server.Json("/GetCompositeOrderItems?me=" + session), item => Assert.True((bool)item["IsSaldo"]));
+
+            using (var devices = _server.StartDevices())
+            {
+                _server.Select(session, "Schnitzel", 2);
+                Assert.Equal("true", _server.Post("/BalanceReceipts?me=" + session, "").Body);
+
+                var printed = devices.Printed("Schnitzel");
+                Assert.Contains("Tisch 1", printed);
+                Assert.Contains("Schnitzel", printed);
+                Assert.DoesNotContain("Salat", printed);
+            }
+        }
+    }
+}
