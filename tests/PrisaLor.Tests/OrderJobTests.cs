@@ -150,6 +150,14 @@ namespace PrisaLor.Tests
                 Assert.Contains("Tisch 1", printed);
                 Assert.Contains("Schnitzel", printed);
                 Assert.DoesNotContain("Salat", printed);
+
+                var salat = _server.Json("/GetCompositeOrderItems?me=" + session).Single(item => (string)item["ProductName"] == "Salat");
+                Assert.True((bool)_server.Json("/InsertCancellation", new ReturnedOrderItem
+                    { ItemIdName = (string)salat["ItemIdName"], ProductName = "Salat", ProductCount = 1, ReversalComment = "falsch bestellt" }));
+
+                Assert.Contains("*** STORNO ***", devices.Printed("STORNO"));
+                Assert.DoesNotContain(_server.Json("/GetCompositeOrderItems?me=" + session), item => (string)item["ProductName"] == "Salat");
+                Assert.Equal("falsch bestellt", _server.Sql("SELECT tpReversalComment FROM storage.tbl_returned_order_items"));
             }
         }
     }

@@ -321,6 +321,7 @@ namespace LorsaLio.Data.DbAdapter
             {
                 Id = dataReader.GetInt32(dataReader.GetOrdinal("ID")),
                 OrderIdName = dataReader.GetString(dataReader.GetOrdinal("tpOrderItemIdName")),
+                ItemIdName = dataReader.GetString(dataReader.GetOrdinal("tpOrderItemIdName")),
                 TableId = dataReader.GetInt32(dataReader.GetOrdinal("tpTableID")),
                 TableName = dataReader.GetString(dataReader.GetOrdinal("tpTableName")),
                 ProductId = dataReader.GetInt32(dataReader.GetOrdinal("tpProdID")),
