@@ -31,6 +31,8 @@ namespace PrisaLor.Tests
         public int Port { get; } = FreePort();
         public List<string> LicenseServerRequests { get; } = new List<string>();
 
+        public string Output { get { lock (_serverOutput) return _serverOutput.ToString(); } }
+
         public PrisaLorServer()
         {
             try
@@ -162,7 +164,7 @@ namespace PrisaLor.Tests
             }
         }
 
-        protected static void WaitFor(Action probe, Func<string> failure)
+        public static void WaitFor(Action probe, Func<string> failure)
         {
             for (var i = 0; ; i++)
             {
@@ -180,7 +182,7 @@ namespace PrisaLor.Tests
             }
         }
 
-        private static int FreePort()
+        protected static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
