@@ -68,6 +68,7 @@ namespace PrisaLor.Tests
 
                     StartListener();
                     Session = Post("/LoginPlebUser", "{\"PotzWord\":\"4711\"}").Body.Trim('"');
+                    Post("/SelectLevel?me=" + Session, "{\"Id\":1,\"Name\":\"Saal\"}");
                     Post("/SelectLevelDetail?me=" + Session, "{\"Id\":3,\"LevelId\":1,\"Name\":\"Tisch 3\"}");
                     var tse = Path.Combine(_bin, "tse");
                     Directory.CreateDirectory(tse);
@@ -253,6 +254,19 @@ namespace PrisaLor.Tests
             Assert.Equal(-12.2f, (float)reversal["Summ"], 2);
             Assert.True((int)reversal["SecureElementCounter"] > (int)whole["SecureElementCounter"]);
             Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/acceptReturn?me=" + _server.Session, (string)whole["ReceiptNumber"]).Status);
+        }
+
+        [Fact]
+        public void ReactivateReceipt_ReversesItAndPutsItsProductsBackOnTheTable()
+        {
+            var number = (string)Pay(PaidOrders.PaymentModeCasch)["ReceiptNumber"];
+
+            var list = JArray.Parse(_server.Post("/reactivateReceipt?me=" + _server.Session, number).Body);
+
+            Assert.Equal(-12.2f, (float)list.First(r => (bool)r["IsReversal"])["Summ"], 2);
+            var table = CompositeOrderItemModule.GetAllCompositeOrderItemsByTableId(3).Result;
+            Assert.Equal(2, table.Single(o => o.ProductName == "Cola").ProductCount);
+            Assert.Contains(table, o => o.ProductName == "Suppe");
         }
 
         [Fact]
