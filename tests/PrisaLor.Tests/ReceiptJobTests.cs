@@ -130,7 +130,9 @@ namespace PrisaLor.Tests
         };
 
         /// <summary>Pays two lines (2 Cola at 19 %, 1 soup at 7 %) the way the till sends them to /ExecuteReceipt.</summary>
-        private JObject Pay(string paymentMode)
+        private JObject Pay(string paymentMode) => JObject.Parse(Send("/ExecuteReceipt", paymentMode));
+
+        private string Send(string route, string paymentMode)
         {
             Thread.Sleep(5);
             var paymentOrdersNumber = DateTime.Now.ToMillisecondEpoch().ToString();
@@ -147,9 +149,9 @@ namespace PrisaLor.Tests
                 OrderProducts = lines,
                 OrderPrecursors = new object[0]
             };
-            var answer = _server.Post("/ExecuteReceipt?me=" + _server.Session, JsonConvert.SerializeObject(wrapper));
+            var answer = _server.Post(route + "?me=" + _server.Session, JsonConvert.SerializeObject(wrapper));
             Assert.True(answer.Status == HttpStatusCode.OK, answer.Status + " " + answer.Body);
-            return JObject.Parse(answer.Body);
+            return answer.Body;
         }
 
         [Fact]
@@ -197,6 +199,31 @@ namespace PrisaLor.Tests
                 var receipt = Pay(PaidOrders.PaymentModeCasch);
                 Assert.Equal("TSE ConnectionFailed", (string)receipt["ReceiptsSignature"]);
                 Assert.Equal(before, PaymentModule.GetPaidOrdersCount().Result);
+            }
+            finally
+            {
+                _server.StartListener();
+            }
+        }
+
+        [Fact]
+        public void ExecuteRemoteReceipt_IsSignedStoredAndPrinted_NotStoredWhileTheTseIsUnreachable()
+        {
+            var printedBefore = _server.Printed().Length;
+
+            Assert.Equal("false", Send("/ExecuteRemoteReceipt", PaidOrders.PaymentModeCasch));
+
+            var stored = PaymentModule.GetLastPaidOrders().Result;
+            Assert.Equal(12.2f, stored.Summ, 2);
+            Assert.Equal("REG1", stored.SecureElementClient);
+            Assert.False(string.IsNullOrEmpty(stored.ReceiptsSignature));
+            Assert.Contains(stored.ReceiptNumber, _server.Printed().Substring(printedBefore));
+
+            _server.StopListener();
+            try
+            {
+                Assert.Contains("TSE ConnectionFailed", Send("/ExecuteRemoteReceipt", PaidOrders.PaymentModeCasch));
+                Assert.Equal(stored.ReceiptNumber, PaymentModule.GetLastPaidOrders().Result.ReceiptNumber);
             }
             finally
             {

@@ -2,6 +2,7 @@ namespace PrisaLor.Module
 {
     using System.Collections.Concurrent;
     using PrisaLor.ApplicationModule.Fiscalisation;
+    using PrisaLor.ApplicationModule.Print;
     using PrisaLor.Model;
     using PrisaLor.Utility;
     using LorsaLio.Module;
@@ -35,7 +36,7 @@ namespace PrisaLor.Module
                 requestObject.EnumerateOrders();
                 await Checkup.HandleFiscalAsync(requestObject, session, "127.0.0.1");
 
-                if (SessionDispatcher.SharedSession.CurrentConfig.TseInitialized == true && string.IsNullOrWhiteSpace(requestObject.Order.ReceiptsSignature))
+                if (SessionDispatcher.SharedSession.CurrentConfig.TseInitialized == true && (string.IsNullOrWhiteSpace(requestObject.Order.ReceiptsSignature) || requestObject.Order.ReceiptsSignature == "TSE ConnectionFailed"))
                 {
                     return this.Response
                         .AsJson(new Receipt{ReceiptsSignature = "TSE ConnectionFailed"}, HttpStatusCode.OK);
@@ -49,6 +50,7 @@ namespace PrisaLor.Module
                 }
 
                 await PaymentModule.DecrementSoldProductsConsisted(requestObject.OrderProducts);
+                await this.PrintReceiptAsync(requestObject, receipt, session);
 
                 return false;
             });
