@@ -244,7 +244,7 @@ namespace LorsaLio.Converter
 			return returnvalue;
 		}
 
-		public static OrderItem ConvertCompositeOrderItemToOrderItem(CompositeOrderItem compositeOrderItem)
+		public static OrderItem ConvertCompositeOrderItemToOrderItem(this CompositeOrderItem compositeOrderItem)
 		{
 
 		    if (compositeOrderItem == null) return null;

@@ -3,7 +3,6 @@ using PrisaLor.Utility;
 using LorsaLio.Converter;
 using LorsaLio.Module;
 using LorsaLio.Print;
-using LorsaLio.Singleton;
 using LorsaLio.Utility;
 using IxnoNo;
 using MoreLinq;

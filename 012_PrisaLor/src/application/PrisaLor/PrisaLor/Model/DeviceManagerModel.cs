@@ -8,7 +8,6 @@ using System.Linq;
 using System.Net;
 using LorsaLio.Module;
 using Newtonsoft.Json;
-using LorsaLio.Login;
 
 namespace PrisaLor.Model
 {
