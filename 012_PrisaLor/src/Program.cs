@@ -38,6 +38,7 @@ namespace PrisaLor
                 DatabaseCreationModule.CreateDefaultSchemaAsync().Wait();
             }
             SettingsDbAdapter.UpdateDatabase();
+            InstallTemplates();
 
             Console.WriteLine("Konfiguration geladen, Edition: '" + SessionDispatcher.SharedSession.CurrentConfig.SoftwareEdition + "'");
 
@@ -46,6 +47,21 @@ namespace PrisaLor
             {
                 Console.WriteLine($"PrisaLor läuft auf Port {Settings.Port}, aktiv: {Active}");
                 Thread.Sleep(Timeout.Infinite);
+            }
+        }
+
+        /// <summary>
+        /// Druckvorlagen, die mit dem Programm kommen (Templates neben der exe), nach ~/BlitzKasseSettings/Templates,
+        /// wo TemplateParser sie liest; vorhandene Vorlagen bleiben unverändert.
+        /// </summary>
+        private static void InstallTemplates()
+        {
+            var target = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "BlitzKasseSettings", "Templates");
+            Directory.CreateDirectory(target);
+            foreach (var template in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Templates")))
+            {
+                var file = Path.Combine(target, Path.GetFileName(template));
+                if (!File.Exists(file)) File.Copy(template, file);
             }
         }
 

@@ -8,43 +8,49 @@ using Newtonsoft.Json;
 
 namespace PrisaLor.Utility
 {
-    /// <summary>
-    /// RKSV-Signatur über den Geräte-Listener (host:8005): /rksv signiert einen Beleg, /ActivateRksv richtet die Signaturkarte ein.
-    /// </summary>
     public static class RksvSignature
     {
         /// <summary>
-        /// Signiert einen Beleg (Key = Belegart, Value = Umsätze je Steuersatz). Ohne Signatur bleiben alle Felder leer.
+        /// Lässt einen RKSV-Beleg vom Geräte-Listener signieren (POST http://host:8005/rksv mit RksvWrapper).
+        /// Key = Belegart, Value = Umsätze je Steuersatz in Cent. Ohne Signatur (Karte fehlt, Listener nicht
+        /// erreichbar) kommt eine leere Antwort zurück, deren OcrCode leer ist.
         /// </summary>
         public static RksvSignatureResponse RksvFromHttp(KeyValuePair<int, long[]> signatureCreationData, Config config, string host)
         {
-            var wrapper = new RksvWrapper { ServerConfig = config, SignatureCreationData = signatureCreationData };
-            return JsonConvert.DeserializeObject<RksvSignatureResponse>(HttpSend(wrapper, $"http://{host.Replace("::1", "localhost")}:8005/rksv"))
-                   ?? new RksvSignatureResponse();
+            var response = HttpSend(new RksvWrapper { ServerConfig = config, SignatureCreationData = signatureCreationData }, host, "rksv");
+            return JsonConvert.DeserializeObject<RksvSignatureResponse>(response ?? "") ?? new RksvSignatureResponse();
         }
 
         /// <summary>
-        /// Aktiviert die Signaturkarte und liefert ihre Daten (CIN, Zertifikat, AES-Schlüssel ...).
+        /// Aktiviert die Signatureinheit (POST http://host:8005/ActivateRksv) und liefert ihre Daten.
         /// </summary>
         public static RksvInfoWrapper RksvInfoFromHttp(ActivateRksvWrapper activation, string host)
         {
-            return JsonConvert.DeserializeObject<RksvInfoWrapper>(HttpSend(activation, $"http://{host.Replace("::1", "localhost")}:8005/ActivateRksv"));
+            var response = HttpSend(activation, host, "ActivateRksv");
+            return JsonConvert.DeserializeObject<RksvInfoWrapper>(response ?? "") ?? new RksvInfoWrapper();
         }
 
-        private static string HttpSend(object toSend, string requestUrl)
+        static string HttpSend(object toSend, string host, string route)
         {
-            var request = (HttpWebRequest)WebRequest.Create(requestUrl);
-            request.ContentType = "application/json";
-            request.Method = "POST";
-            using (var streamWriter = new StreamWriter(request.GetRequestStream()))
+            try
             {
-                streamWriter.Write(JsonConvert.SerializeObject(toSend));
-            }
+                var request = (HttpWebRequest)WebRequest.Create($"http://{host.Replace("::1", "localhost")}:8005/{route}");
+                request.ContentType = "application/json";
+                request.Method = "POST";
+                using (var streamWriter = new StreamWriter(request.GetRequestStream()))
+                {
+                    streamWriter.Write(JsonConvert.SerializeObject(toSend));
+                }
 
-            using (var response = (HttpWebResponse)request.GetResponse())
-            using (var streamReader = new StreamReader(response.GetResponseStream() ?? throw new InvalidOperationException()))
+                using (var streamReader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream() ?? throw new InvalidOperationException()))
+                {
+                    return streamReader.ReadToEnd();
+                }
+            }
+            catch (WebException ex)
             {
-                return streamReader.ReadToEnd();
+                Console.WriteLine("RKSV an " + host + " fehlgeschlagen: " + ex.Message);
+                return null;
             }
         }
     }

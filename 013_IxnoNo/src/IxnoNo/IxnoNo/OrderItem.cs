@@ -27,6 +27,6 @@ namespace IxnoNo
         public string ProductSupplementName { get; set; }
         public int CategoryId { get; set; }
         public int CategoryMode { get; set; }
-        public ObservableCollection<ProductAddition> ProductAdditionsList { get; set; }
+        public ObservableCollection<ProductAddition> ProductAdditionsList { get; set; } = new ObservableCollection<ProductAddition>();
     }
 }

@@ -539,7 +539,7 @@ namespace PrisaLor.Module
             Get<Response>("/GetSwissBitStatus", o =>
             {
                 var status = InitSwissStatus(!string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
-                    ? "127.0.0.1"
+                    ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                     : Request.UserHostAddress);
                 return Response.AsJson(status);
             });
@@ -561,7 +561,7 @@ namespace PrisaLor.Module
                 return status;
             });
 
-            Get<int>("/UnblockAdmin", o =>
+            Get<Response>("/UnblockAdmin", o =>
             {
                 var puk = ((string)Request.Query.puk.Value).Replace("\"", "").Replace("/", "");
                 var newPin = ((string)Request.Query.newPin.Value).Replace("\"", "").Replace("/", "");
@@ -576,10 +576,10 @@ namespace PrisaLor.Module
                     !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                         ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                         : Request.UserHostAddress);
-                return status;
+                return Response.AsJson(status);
             });
 
-            Get<int>("/UnblockTimeAdmin", async o =>
+            Get<Response>("/UnblockTimeAdmin", async o =>
             {
                 var puk = ((string)Request.Query.puk.Value).Replace("\"", "").Replace("/", "");
                 var newPin = ((string)Request.Query.newPin.Value).Replace("\"", "").Replace("/", "");
@@ -596,11 +596,11 @@ namespace PrisaLor.Module
                         : Request.UserHostAddress);
                 if (status != 0)
                 {
-                    return status;
+                    return Response.AsJson(status);
                 }
                 SessionDispatcher.SharedSession.CurrentConfig.TseTimeAdminPin = newPin;
                 await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("TSE_TIME_ADMIN_PIN", newPin));
-                return status;
+                return Response.AsJson(status);
             });
         }
     }
