@@ -20,7 +20,7 @@ namespace PrisaLor.Tests
     public class DeviceJobTests : IClassFixture<DeviceJobTests.Server>
     {
         /// <summary>
-        /// The server with a receipt printer driver as default printer and one open kitchen order (Schnitzel at table 12),
+        /// The server with a receipt printer driver (standard ESC/POS commands) as default printer and one open kitchen order (Schnitzel at table 12),
         /// restarted so that it loads them; the device listener on this machine and the two device stand-ins.
         /// </summary>
         public class Server : PrisaLorServer, IDisposable
@@ -44,9 +44,9 @@ namespace PrisaLor.Tests
                 System.IO.Directory.CreateDirectory(Path.Combine(Directory, "tse"));
                 UsersModule.SaveUser(new User { Name = "Anna", Login = "anna", Password = "4711",
                     Settings = Enumerable.Repeat(true, Constants.UserSettingsArrayLength).ToList() }).Wait();
-                Sql("INSERT INTO settings.tbl_printers (tpPrinterName) VALUES ('Bondrucker')");
+                PrinterDriversModule.SavePrinterDriver(new PrinterDriver { Name = "Bondrucker", WinHandle = "", IpAdress = "", UseStandartCommands = true }).Wait();
                 SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("DEFAULT_PRINTER_ID",
-                    Convert.ToString(Sql("SELECT MAX(ID) FROM settings.tbl_printers")))).Wait();
+                    PrinterDriversModule.GetAllPrinterDrivers().Result.Single().Id.ToString())).Wait();
                 CompositeOrderItemModule.SaveCompositeOrderItem(new CompositeOrderItem
                 {
                     OrderIdName = "Anna_12_1", ItemIdName = "Anna_12_1", Plu = "501", ProductName = "Schnitzel", ProductCount = 1,
