@@ -1,7 +1,7 @@
 // Stand-in für den Magnetschlüssel-Leser aus "WindowsNative" (Herstellerbibliothek, nicht erhältlich), geschrieben
 // aus dem Aufrufer 014 MagneticLockUtility. Der Leser meldet einen Schlüssel als Textzeile (Schlüsselcode); gelesen
 // wird die Gerätedatei aus der Umgebungsvariablen MAGNETIC_KEY_DEVICE (serieller Port oder pty). Ohne sie steckt
-// nie ein Schlüssel.
+// nie ein Schlüssel. Eine leere Zeile meldet, dass der Schlüssel abgezogen wurde (Disconneted, so heißt das Ereignis beim Aufrufer).
 using System;
 using System.IO;
 using System.Threading;
@@ -21,15 +21,28 @@ namespace WindowsNative
     public class MageneticKeyWrapper
     {
         private volatile bool _stopped;
+        private volatile bool _listening;
 
         public event EventHandler Connected;
+
+        public event EventHandler Disconneted;
 
         /// <summary>Beginnt sofort zu lesen.</summary>
         public MageneticKeyWrapper()
         {
+            StartListener();
+        }
+
+        /// <summary>Liest (wieder), wenn nicht schon gelesen wird.</summary>
+        public void StartListener()
+        {
+            _stopped = false;
             var device = Environment.GetEnvironmentVariable("MAGNETIC_KEY_DEVICE");
-            if (!string.IsNullOrEmpty(device))
+            if (!_listening && !string.IsNullOrEmpty(device))
+            {
+                _listening = true;
                 new Thread(() => Listen(device)) { IsBackground = true }.Start();
+            }
         }
 
         public void StopListener()
@@ -46,8 +59,12 @@ namespace WindowsNative
                     string line;
                     while (!_stopped && (line = reader.ReadLine()) != null)
                     {
-                        if (!_stopped && line.Trim().Length > 0)
+                        if (_stopped)
+                            break;
+                        if (line.Trim().Length > 0)
                             Connected?.Invoke(this, new MagneticLockEventArgs(line.Trim()));
+                        else
+                            Disconneted?.Invoke(this, EventArgs.Empty);
                     }
                 }
             }
@@ -55,6 +72,7 @@ namespace WindowsNative
             {
                 Console.WriteLine("MagneticKey: " + e.Message);
             }
+            _listening = false;
         }
     }
 }

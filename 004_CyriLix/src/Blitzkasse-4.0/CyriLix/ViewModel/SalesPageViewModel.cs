@@ -257,7 +257,7 @@ namespace CyriLix.ViewModel
             }
         }
 
-        private List<ChainedProduct> ProductChains { get; }
+        public List<ChainedProduct> ProductChains { get; }
 
         public Visibility ProductCustomizing
         {
@@ -470,6 +470,17 @@ namespace CyriLix.ViewModel
         {
             get { return _sum; }
             set { _sum = value; RaisePropertyChanged("Sum"); }
+        }
+
+        private double _delayedSum;
+
+        /// <summary>
+        ///     Die Summe, nachdem eine Änderung der Bestellung fertig ist (die Aufrufer setzen sie nach CalcSum).
+        /// </summary>
+        public double DelayedSum
+        {
+            get { return _delayedSum; }
+            set { _delayedSum = value; RaisePropertyChanged("DelayedSum"); }
         }
 
         private string _reversalComment;
@@ -1369,7 +1380,7 @@ namespace CyriLix.ViewModel
                                        foreach (Product product in products)
                                        {
                                            CompositeOrderItem compositeOrderItem =
-                                               await _httpDataService.AddOrder(ExecuteSelectProduct(product));
+                                               await _httpDataService.AddOrderAsync(ExecuteSelectProduct(product));
                                            if (compositeOrderItem == null) return;
                                            _httpDataService.Orders.Add(compositeOrderItem);
                                        }
@@ -1380,7 +1391,7 @@ namespace CyriLix.ViewModel
                                    {
                                        ProductOrderWrapper productOrderWrapper = ExecuteSelectProduct((Product)param);
                                        CompositeOrderItem compositeOrderItem =
-                                           await _httpDataService.AddOrder(productOrderWrapper);
+                                           await _httpDataService.AddOrderAsync(productOrderWrapper);
                                        if (compositeOrderItem == null) return;
                                        _httpDataService.Orders.Add(compositeOrderItem);
                                        ActiveOrderItem = ShoppingCartView.Cast<CompositeOrderItem>().ToList().Last();
@@ -1390,7 +1401,7 @@ namespace CyriLix.ViewModel
                                {
                                    ProductOrderWrapper productOrderWrapper =
                                        ExecuteSelectProduct(param);
-                                   CompositeOrderItem compositeOrderItem = await _httpDataService.AddOrder(productOrderWrapper);
+                                   CompositeOrderItem compositeOrderItem = await _httpDataService.AddOrderAsync(productOrderWrapper);
                                    if (compositeOrderItem == null) return;
                                    _httpDataService.Orders.Add(compositeOrderItem);
                                    ActiveOrderItem = ShoppingCartView.Cast<CompositeOrderItem>().ToList().Last();
@@ -1723,8 +1734,11 @@ namespace CyriLix.ViewModel
                                 if (await _httpDataService.BulkInsertCancellations(insertReturnedList))
                                 {
                                     // ReSharper disable once PossibleNullReferenceException
-                                    _httpDataService.Orders.Remove(
-                                        x => x.TableId == _httpDataService.ActiveLevelDetail.Id);
+                                    foreach (var removed in _httpDataService.Orders.Where(
+                                        x => x.TableId == _httpDataService.ActiveLevelDetail.Id).ToList())
+                                    {
+                                        _httpDataService.Orders.Remove(removed);
+                                    }
                                 }
                             }
                             catch (Exception ex)
@@ -2092,7 +2106,7 @@ namespace CyriLix.ViewModel
 
                                 ProductOrderWrapper productOrderWrapper = ExecuteSelectProduct(product);
                                 CompositeOrderItem compositeOrderItem =
-                                    await _httpDataService.AddOrder(productOrderWrapper);
+                                    await _httpDataService.AddOrderAsync(productOrderWrapper);
                                 if (compositeOrderItem == null) return;
                                 _httpDataService.Orders.Add(compositeOrderItem);
                                 CalcSum();
@@ -2255,6 +2269,16 @@ namespace CyriLix.ViewModel
                 ShoppingCartView.Refresh();
                 CalcSum();
             }
+        }
+
+        /// <summary>
+        ///     Baut die Warenkorb-Ansicht neu aus den Bestellungen des Servers (nach Änderungen an HttpDataService.Orders).
+        /// </summary>
+        public void UpdateOrders()
+        {
+            ShoppingCartView = CollectionViewSource.GetDefaultView(_httpDataService.Orders);
+            ShoppingCartView.Filter = ShoppingCartFilter;
+            ShoppingCartView.Refresh();
         }
 
         public void CalcSum()

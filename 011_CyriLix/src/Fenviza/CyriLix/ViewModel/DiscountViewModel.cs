@@ -168,7 +168,7 @@ namespace CyriLix.ViewModel
                 
 
                 //update Billing
-                _parent.SetSoldProducts(_parent.BillingItems);
+                _parent.SetSoldProducts(_parent.BillingItems, _parent.Precursors);
 
                 //Get back to billing page
                 _navigationService.GoBack();
@@ -213,7 +213,7 @@ namespace CyriLix.ViewModel
                         Count = 1,
                         Date = DateUtility.ToMillisecondEpoch(DateTime.Now),
                         Id = -125,
-                        Mode = Mode.Billing,
+                        Mode = 0,
                         Name = chosenDiscount + " " +chosenDiscount.DiscountValue,
                         CategoryName = "Rabatte",
                         PaymentOrderNumber = _parent.BillingItems[0].PaymentOrderNumber,
@@ -227,7 +227,7 @@ namespace CyriLix.ViewModel
                         IsProcessed = 1
                     });
 
-                _parent.SetSoldProducts(_parent.BillingItems);
+                _parent.SetSoldProducts(_parent.BillingItems, _parent.Precursors);
 
                 _navigationService.GoBack();
             }
