@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
+using CyriLix.HttpUtilities;
 using CyriLix.Interfaces;
 
 namespace CyriLix.Services

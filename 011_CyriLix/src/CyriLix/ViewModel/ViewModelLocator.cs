@@ -1,4 +1,5 @@
 using System;
+using CyriLix.HttpUtilities;
 using CyriLix.Interfaces;
 using CyriLix.Model;
 using CyriLix.Services;
@@ -39,6 +40,7 @@ namespace CyriLix.ViewModel
 
 			SimpleIoc.Default.Register<IFrameNavigationService>(() => navigationService);
 			SimpleIoc.Default.Register<IDialogCoordinator>(() => DialogCoordinator.Instance);
+			SimpleIoc.Default.Register<IHttpDataService, HttpDataService>();
 			SimpleIoc.Default.Register<IDataService, DataService>();
 			SimpleIoc.Default.Register<IDeviceService, DeviceService>();
 
