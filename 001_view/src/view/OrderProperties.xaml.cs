@@ -1,5 +1,4 @@
 using System.Windows;
-using FenvizaModels;
 using MahApps.Metro.Controls;
 
 namespace Fenviza.View {

@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using FenvizaModels;
-using CardTerminalLibrary;
-using ZvtEcrInterface;
 using QUALARA.Error;
 
 namespace Fenviza.View { 

@@ -11,7 +11,7 @@ namespace CyriLix.ViewModel
 {
 	/// <summary>
 	/// Meldet die Dienste und View-Models beim Container an (einmal, beim ersten Aufruf) und gibt das Haupt-View-Model.
-	/// Die Seiten der Navigation liegen in der Anwendung (Fenviza), ihre Adressen sind relativ zu ihr.
+	/// Die Seiten der Navigation liegen in der Anwendung (Fenviza).
 	/// </summary>
 	public class ViewModelLocator
 	{
@@ -20,23 +20,23 @@ namespace CyriLix.ViewModel
 			ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
 
 			var navigationService = new FrameNavigationService();
-			navigationService.Configure("LoginPage", new Uri("view/pages/LoginPage.xaml", UriKind.Relative));
-			navigationService.Configure("LevelGimped", new Uri("view/pages/Gimped/LevelGimped.xaml", UriKind.Relative));
-			navigationService.Configure("LevelsAndDetails", new Uri("view/pages/LevelsAndDetails.xaml", UriKind.Relative));
-			navigationService.Configure("Level", new Uri("view/pages/Level.xaml", UriKind.Relative));
-			navigationService.Configure("LevelDetails", new Uri("view/pages/LevelDetailsSelect.xaml", UriKind.Relative));
-			navigationService.Configure("SalesPage", new Uri("view/pages/SalesMask.xaml", UriKind.Relative));
-			navigationService.Configure("SalesPageAlternate", new Uri("view/pages/SalesPageAlternate.xaml", UriKind.Relative));
-			navigationService.Configure("CustomerSelectDialog", new Uri("view/pages/CustomerSelectDialog.xaml", UriKind.Relative));
-			navigationService.Configure("AddCustomerDialog", new Uri("view/pages/AddCustomerdialog.xaml", UriKind.Relative));
-			navigationService.Configure("LookupReceipt", new Uri("view/pages/LookupReceipt.xaml", UriKind.Relative));
-			navigationService.Configure("OfficeBrowser", new Uri("view/pages/OfficeBrowser.xaml", UriKind.Relative));
-			navigationService.Configure("DrawerPullSingle", new Uri("view/pages/DrawerPullSingle.xaml", UriKind.Relative));
-			navigationService.Configure("Split", new Uri("view/pages/Split.xaml", UriKind.Relative));
-			navigationService.Configure("TransferSelectLevel", new Uri("view/pages/TransferSelectLevel.xaml", UriKind.Relative));
-			navigationService.Configure("TransferDetailSelect", new Uri("view/pages/TransferDetailSelect.xaml", UriKind.Relative));
-			navigationService.Configure("Transfer", new Uri("view/pages/TransferOrders.xaml", UriKind.Relative));
-			navigationService.Configure("Discount", new Uri("view/pages/Discount.xaml", UriKind.Relative));
+			navigationService.Configure("LoginPage", Page("src/view/pages/LoginPage.xaml"));
+			navigationService.Configure("LevelGimped", Page("src/Pages/Gimped/LevelGimped.xaml"));
+			navigationService.Configure("LevelsAndDetails", Page("src/view/pages/LevelsAndDetails.xaml"));
+			navigationService.Configure("Level", Page("src/view/pages/Level.xaml"));
+			navigationService.Configure("LevelDetails", Page("src/view/pages/LevelDetailsSelect.xaml"));
+			navigationService.Configure("SalesPage", Page("src/FenvizaRKSV/view/pages/SalesMask.xaml"));
+			navigationService.Configure("SalesPageAlternate", Page("src/view/pages/SalesPageAlternate.xaml"));
+			navigationService.Configure("CustomerSelectDialog", Page("src/view/pages/CustomerSelectDialog.xaml"));
+			navigationService.Configure("AddCustomerDialog", Page("src/view/pages/AddCustomerdialog.xaml"));
+			navigationService.Configure("LookupReceipt", Page("src/view/pages/LookupReceipt.xaml"));
+			navigationService.Configure("OfficeBrowser", Page("src/FenvizaRKSV/view/pages/OfficeBrowser.xaml"));
+			navigationService.Configure("DrawerPullSingle", Page("src/view/pages/DrawerPullSingle.xaml"));
+			navigationService.Configure("Split", Page("src/view/pages/Split.xaml"));
+			navigationService.Configure("TransferSelectLevel", Page("src/view/pages/TransferSelectLevel.xaml"));
+			navigationService.Configure("TransferDetailSelect", Page("src/view/pages/TransferDetailSelect.xaml"));
+			navigationService.Configure("Transfer", Page("src/view/pages/TransferOrders.xaml"));
+			navigationService.Configure("Discount", Page("src/view/pages/Discount.xaml"));
 
 			SimpleIoc.Default.Register<IFrameNavigationService>(() => navigationService);
 			SimpleIoc.Default.Register<IDialogCoordinator>(() => DialogCoordinator.Instance);
@@ -62,5 +62,7 @@ namespace CyriLix.ViewModel
 		}
 
 		public MainViewModel Main => ServiceLocator.Current.GetInstance<MainViewModel>();
+
+		private static Uri Page(string path) => new Uri("/Fenviza;component/" + path, UriKind.Relative);
 	}
 }

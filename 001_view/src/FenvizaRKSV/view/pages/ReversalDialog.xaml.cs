@@ -1,5 +1,3 @@
-using CyriLix.Utilities;
-using CyriLix.View.Base;
 using CyriLix.ViewModel;
 using GalaSoft.MvvmLight.Command;
 using MahApps.Metro.Controls;

@@ -2,8 +2,6 @@ using GalaSoft.MvvmLight.Command;
 using Microsoft.Practices.ServiceLocation;
 using System.Windows;
 using System.Windows.Controls;
-using Fenviza.Model;
-using CyriLix.Utilities;
 using CyriLix.ViewModel;
 
 namespace Fenviza.View.Pages

@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight.Ioc;
 using MahApps.Metro.Controls;
 using Microsoft.Practices.ServiceLocation;
 using System.Windows;
-using CyriLix.Utilities;
 using CyriLix.ViewModel;
 using Path = System.IO.Path;
 

@@ -1,0 +1,10 @@
+namespace Fenviza.View.Pages
+{
+    public partial class LevelDetailsSelect
+    {
+        public LevelDetailsSelect()
+        {
+            InitializeComponent();
+        }
+    }
+}
