@@ -59,6 +59,21 @@ namespace CyriLix.HttpUtilities
 
 		#region Abfragen
 
+		/// <summary>
+		/// Die Konfiguration des Servers; null, solange er nicht erreichbar ist (der Start fragt bis zu zehnmal).
+		/// </summary>
+		public new static Config GetConfig()
+		{
+			try
+			{
+				return ExpressKasseHandelNet.HttpUtilities.Services.HttpDataService.GetConfig();
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+
 		Task<List<Product>> IHttpDataService.GetProductsByBarcode(string barcode) => GetProductsByBarcodeAsync(barcode);
 
 		Task<List<CompositeOrderItem>> IHttpDataService.GetCompositeOrderItems() => GetCompositeOrderItemsAsync();

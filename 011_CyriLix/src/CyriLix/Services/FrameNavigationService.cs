@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using CyriLix.Interfaces;
 
 namespace CyriLix.Services
@@ -44,11 +46,35 @@ namespace CyriLix.Services
 			{
 				throw new ArgumentException("Keine Seite mit diesem Schlüssel: " + pageKey, nameof(pageKey));
 			}
-			if (Application.Current?.MainWindow?.FindName("MainWindowFrame") is Frame frame)
+			CurrentPageKey = pageKey;
+			var frame = FindFrame();
+			if (frame != null)
 			{
 				frame.Source = pageUri;
 			}
-			CurrentPageKey = pageKey;
+			else
+			{
+				// das Hauptfenster wird noch aufgebaut (sein View-Model navigiert schon im Konstruktor): danach zeigen
+				Application.Current?.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>
+				{
+					if (CurrentPageKey == pageKey)
+					{
+						var loadedFrame = FindFrame();
+						if (loadedFrame != null)
+						{
+							loadedFrame.Source = pageUri;
+						}
+					}
+				}));
+			}
+		}
+
+		private static Frame FindFrame()
+		{
+			return Application.Current?.Windows.OfType<Window>()
+				.Select(window => window.FindName("MainWindowFrame"))
+				.OfType<Frame>()
+				.FirstOrDefault();
 		}
 	}
 }
