@@ -1073,16 +1073,15 @@ namespace CyriLix.ViewModel
             }
         }
 
-        public Task ExecuteInstantPayment()
+        public async Task ExecuteInstantPayment()
         {
             List<SoldProduct> jsonSoldProducts = PreparePayment();
-            if (jsonSoldProducts == null) return null;
+            if (jsonSoldProducts == null) return;
             var instance = ServiceLocator.Current.GetInstance<BillingViewModel>();
             instance.SetSoldProducts(jsonSoldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
             ShowBilling = !ShowBilling;
             ShowAdditions = false;
-            instance.ExecuteAcceptExternal().RunSynchronously();
-            return null;
+            await instance.ExecuteAcceptExternal();
         }
 
         /// <summary>
