@@ -1,5 +1,6 @@
 // Stand-in für die TLV-Parameter der Wiffzack CardTerminalLibrary (ZVT-Anwendungsschicht, nicht erhältlich), geschrieben
-// aus dem Aufrufer 014 EcPaymentResponse.Register: new TLVItem(new TLV.TLVTag(TagValue.X), daten), SubItems.
+// aus den Aufrufern 014 EcPaymentResponse.Register und 001 EcModal.Register: new TLVItem(new TLV.TLVTag(TagValue.X), daten),
+// SubItems.
 // Ein TLVItem wird BER-TLV-kodiert in den TLV-Container (BMP 06) der Registrierung gelegt.
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +11,8 @@ namespace Wiffzack.Devices.CardTerminals.Protocols.ZVT.ApplicationLayer.Paramete
     /// <summary>ZVT-TLV-Tags (Tag-Nummer als Wert).</summary>
     public enum TagValue
     {
-        RegistrationConfigurationByte = 0x1F73 // Wert gewählt: aus den Aufrufern nicht ersichtlich
+        RegistrationConfigurationByte = 0x1F73, // Wert gewählt: aus den Aufrufern nicht ersichtlich
+        PAT_OPT = 0x1F74 // Container der PAT-Optionen (001 EcModal.Register); Wert gewählt wie oben
     }
 
     public static class TLV
@@ -56,9 +58,10 @@ namespace Wiffzack.Devices.CardTerminals.Protocols.ZVT.ApplicationLayer.Paramete
 
 namespace Wiffzack.Diagnostic.Log
 {
-    /// <summary>Protokollstufe des ZVT-Clients; bei All schreibt er jede ZVT-Nachricht in den übergebenen TextWriter.</summary>
+    /// <summary>Protokollstufe des ZVT-Clients; bei All (= MaxLevel) schreibt er jede ZVT-Nachricht in den übergebenen TextWriter.</summary>
     public enum LogLevel
     {
-        All
+        All,
+        MaxLevel = All
     }
 }

@@ -4,12 +4,16 @@
 // (ZvtSerialPortSettings). Die ZVT-Arbeit macht der ZVT-Stack der Suite: QUALARA.IO ZVTService mit ZVTSocketProtocol
 // bzw. ZVTIsoProtocol (DLE/STX-Rahmen, CRC, ACK). Die Verbindung öffnet das erste Kommando; Register lässt sie für das
 // folgende Kommando offen, Pay/Refund/EndOfDay schließen sie. Pay registriert sich zuerst, wenn dieser Client es noch
-// nicht getan hat. Verbindungsfehler werfen eine IOException.
+// nicht getan hat. Verbindungsfehler werfen eine IOException. PayAsync (001 EcModal) zahlt im Hintergrund und ruft
+// mit dem Ergebnis oder der Ausnahme im Kontext des Aufrufers (dem UI-Thread) zurück; Dispose bricht ab.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using QUALARA.Configuration.App;
 using QUALARA.Configuration.App.Sections;
 using QUALARA.Configuration.Log;
@@ -53,7 +57,7 @@ namespace ZvtEcrInterface
         public int Port { get; }
     }
 
-    public class ZvtCommunication
+    public class ZvtCommunication : IDisposable
     {
         private readonly ZvtSerialPortSettings _serialSettings;
         private readonly ZvtNetworkSettings _networkSettings;
@@ -91,7 +95,7 @@ namespace ZvtEcrInterface
         public CommandResult Register(List<TLVItem> items)
         {
             var result = new CommandResult();
-            Execute(new RegistrationCommand(items), result);
+            Execute(new RegistrationCommand(items ?? new List<TLVItem>()), result);
             _registered = result.Success;
             return result;
         }
@@ -114,6 +118,30 @@ namespace ZvtEcrInterface
             {
                 Close();
             }
+        }
+
+        /// <summary>Zahlung wie Pay im Hintergrund; der Rückruf läuft im Synchronisationskontext des Aufrufers.</summary>
+        public void PayAsync(uint amount, Action<ZvtPaymentResult, Exception> callback)
+        {
+            var context = SynchronizationContext.Current;
+            Task.Run(() =>
+            {
+                ZvtPaymentResult result = null;
+                Exception exception = null;
+                try
+                {
+                    result = Pay(amount);
+                }
+                catch (Exception e)
+                {
+                    exception = e;
+                }
+
+                if (context != null)
+                    context.Post(_ => callback(result, exception), null);
+                else
+                    callback(result, exception);
+            });
         }
 
         /// <summary>Gutschrift 06 31 über den Betrag in Cent.</summary>
@@ -204,6 +232,12 @@ namespace ZvtEcrInterface
 
             protocol.TraceEvent += trace => _writer?.Write(trace);
             _service = new ZVTService(protocol);
+        }
+
+        /// <summary>Schließt die Verbindung zum Terminal; ein laufendes Kommando scheitert damit.</summary>
+        public void Dispose()
+        {
+            Close();
         }
 
         private void Close()

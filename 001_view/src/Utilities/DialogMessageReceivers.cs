@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using CyriLix.Interfaces;
 using CyriLix.ViewModel;
+using Fenviza.View;
 using Fenviza.View.Controls;
 using Fenviza.View.Pages;
 using GalaSoft.MvvmLight.Messaging;
@@ -61,6 +62,10 @@ public static class DialogMessageReceivers
             message.State = ShowDialog(window, ServiceLocator.Current.GetInstance<RksvViewModel>()) ? DialogState.Yes : DialogState.No;
         });
 
+        // EC-Zahlung am Terminal: EcModal zahlt beim Öffnen und schließt sich mit dem Ergebnis (oder "Manuell bestätigen")
+        messenger.Register<EcPaymentMessage>(Recipient, message =>
+            message.State = ShowModal(new EcModal(message)) ? DialogState.Ok : DialogState.No);
+
         messenger.Register<CriticalConsistencyMessage>(Recipient, message => new CriticalStock().Show());
 
         messenger.Register<CloseWindowMessage>(Recipient, message => AppWindowUtility.CloseWindowByName((string)message.Payload));
@@ -89,6 +94,14 @@ public static class DialogMessageReceivers
         viewModel.GetType().GetProperty("DialogResult")?.SetValue(viewModel, null);
         window.DataContext = viewModel;
         window.SetBinding(DialogCloser.DialogResultProperty, new Binding("DialogResult"));
+        return ShowModal(window);
+    }
+
+    /// <summary>
+    /// Zeigt das Fenster modal über dem Hauptfenster.
+    /// </summary>
+    private static bool ShowModal(Window window)
+    {
         var owner = Application.Current.MainWindow;
         if (owner != null && owner != window && owner.IsVisible)
         {

@@ -22,7 +22,7 @@ using QUALARA.Shared.IO.Connections;
 using Wiffzack.Diagnostic.Log;
 using Wiffzack.Devices.CardTerminals.Commands;
 using Wiffzack.Devices.CardTerminals.Protocols.ZVT.ApplicationLayer.Parameters;
-using Wiffzack.Devices.CardTerminals.Protocols.ZVT.ApplicationLayer.Parameters.TLV;
+using static Wiffzack.Devices.CardTerminals.Protocols.ZVT.ApplicationLayer.Parameters.TLV;
 using WindowsNative;
 using ZvtEcrInterface;
 using Cursor = System.Windows.Forms.Cursor;
@@ -234,7 +234,7 @@ namespace Fenviza.View
             }
             finally
             {
-                Cursor.Current = Cursors.Default;
+                System.Windows.Forms.Cursor.Current = Cursors.Default;
             }
         }
 
