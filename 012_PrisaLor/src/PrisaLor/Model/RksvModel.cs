@@ -1,30 +1,14 @@
+using IxnoNo.Wrappers;
+
 namespace PrisaLor.Model
 {
     /// <summary>
-    /// RKSV-Einstellungen für die Seite RksvSettings (die Daten der Signatureinheit aus der Konfiguration).
+    /// RKSV-Einstellungen für die Seite RksvSettings: die Daten der Signatureinheit (RksvInfoWrapper) aus der Konfiguration.
     /// </summary>
-    public class RksvModel
+    public class RksvModel : RksvInfoWrapper
     {
         public bool UseRksvModule { get; set; }
         public bool RksvConfigured { get; set; }
-        public bool IsActive { get; set; }
-        public string AesKey { get; set; }
-        public string AesChecksum { get; set; }
-        public string Cin { get; set; }
-        public string Certificate { get; set; }
-        public int LastReceiptId { get; set; }
-        public string Pin { get; set; }
-        public string ReceiptPrefix { get; set; }
-        public bool AwaitingCollectionReceipt { get; set; }
-        public string FirstDamagedReceiptSignature { get; set; }
-        public string LastDamagedReceiptSignature { get; set; }
-        public long Turnover { get; set; }
-        public string Uid { get; set; }
-        public string DeviceDamagedStartDate { get; set; }
-        public string RegisterName { get; set; }
-        public string LastSignature { get; set; }
-        public bool StartReceiptPrinted { get; set; }
-        public bool TrainingMode { get; set; }
         public bool AllowChanges { get; set; }
     }
 }
