@@ -9,7 +9,6 @@ using PrisaLor.Model;
 using PrisaLor.Utility;
 using LorsaLio.Export.Datev;
 using IxnoNo;
-using IxnoNo.Utility;
 using IxnoNo.Wrappers;
 using Nancy;
 using HttpStatusCode = Nancy.HttpStatusCode;

@@ -11,7 +11,6 @@ using LorsaLio.Export.Datev;
 using LorsaLio.Module;
 using LorsaLio.Utility;
 using IxnoNo;
-using IxnoNo.Utility;
 using static IxnoNo.Wrappers.ReportContainer;
 using Nancy;
 using Nancy.ModelBinding;
