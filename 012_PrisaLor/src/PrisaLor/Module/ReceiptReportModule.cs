@@ -14,7 +14,7 @@ namespace PrisaLor.Module
         {
             Get("/ReceiptReport", _ =>
             {
-                var sessionId = ((string) Request.Query.Value.me).Replace("\"", "").Replace("/", "");
+                var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;
@@ -32,7 +32,7 @@ namespace PrisaLor.Module
 
             Get("/ReceiptReportBlank", _ =>
             {
-                var sessionId = ((string) Request.Query.Value.me).Replace("\"", "").Replace("/", "");
+                var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;

@@ -1,3 +1,6 @@
+using System;
+using IxnoNo.Utility;
+
 namespace IxnoNo
 {
     /// <summary>
@@ -6,7 +9,10 @@ namespace IxnoNo
     public class LogEntry
     {
         public int Id { get; set; }
-        public long TimeStamp { get; set; }
+        /// <summary>
+        /// Time of creation in milliseconds since 1970 (UTC), the unit LogModule reads back
+        /// </summary>
+        public long TimeStamp { get; set; } = DateTime.Now.ToMillisecondEpoch();
         public string EntryType { get; set; }
         public string Comment { get; set; }
         public string OriginalValue { get; set; }
