@@ -47,7 +47,7 @@ namespace PrisaLor.Tests
                 {
                     ItemIdName = "Anna_3_1", ProductName = "Kuchen", ProductCount = 1, ProductPrice = 5f, ProductTax = 7f,
                     LevelDetailName = "Tisch 3", ReversalComment = "zu trocken", ReversalUserName = "Anna", UserId = 1,
-                    Date = At(15), ReversalDate = At(15)
+                    Date = At(15)
                 }).Wait();
             }
 
@@ -115,6 +115,106 @@ namespace PrisaLor.Tests
 
             Assert.Equal((2, 4, 4), (second.ReportNumber, second.StartReceiptNumber, second.EndReceiptNumber));
             Assert.Equal(3.0, Math.Round(second.SumTaxed, 2));
+            // the statistics of the day end at midnight: the next day's receipt stays out
+            var day = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/dynamicLookup", DayRange).Body).Single();
+            Assert.Equal(3, day.EndReceiptNumber);
+        }
+
+        private const string DayRange = "[\"2026-03-02T00:00:00\",\"2026-03-02T23:59:59\"]";
+
+        [Fact]
+        public void DynamicLookup_GivesTheStatisticsOfTheDay()
+        {
+            var day = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/dynamicLookup", DayRange).Body).Single();
+
+            Assert.Equal((1, 3, 3), (day.StartReceiptNumber, day.EndReceiptNumber, day.ReceiptsCount));
+            Assert.Equal(14.5, Math.Round(day.SumTaxed, 2));
+            Assert.Equal(new[] { ("Speisen", 8f), ("Getränke", 6.5f) }, day.CategoryEntries.Select(c => (c.CategoryName, c.CategorySum)));
+            Assert.Equal(-5.0, Math.Round(day.CanceledSum, 2));
+        }
+
+        [Fact]
+        public void DynamicLedgerLookup_ListsTheCashReceiptsOfTheDay()
+        {
+            var ledger = JsonConvert.DeserializeObject<LedgerModel[]>(_server.Post("/dynamicLedgerLookup", DayRange).Body).Single();
+
+            Assert.Equal(new[] { (1, 10.0), (3, -5.0) }, ledger.Entries.Select(e => (e.ReceiptId, Math.Round(e.Sum, 2))).OrderBy(e => e.ReceiptId));
+            Assert.Equal(5.0, Math.Round(ledger.CashInDrawer, 2));
+            Assert.Equal(9.5, Math.Round(ledger.ElectronicCashSum, 2));
+        }
+
+        [Fact]
+        public void FilterTopAndFlop_OrderTheProductsOfTheDayByCount()
+        {
+            const string filter = "{\"ReturnStartDate\":\"2026-03-02T00:00:00\",\"ReturnEndDate\":\"2026-03-02T23:59:59\",\"Count\":2}";
+
+            var top = JsonConvert.DeserializeObject<TopReportModel[]>(_server.Post("/FilterTop", filter).Body).Single();
+            var flop = JsonConvert.DeserializeObject<TopReportModel[]>(_server.Post("/FilterFlop", filter).Body).Single();
+
+            Assert.Equal(2, top.ReportBodyRows.Length);
+            Assert.Equal("Kaffee", top.ReportBodyRows[0].ProductName);
+            Assert.Equal(2, flop.ReportBodyRows.Length);
+            Assert.DoesNotContain(flop.ReportBodyRows, r => r.ProductName == "Kaffee");
+        }
+
+        [Fact]
+        public void ReturnsDateLookup_ListsTheReturnedLineWithItsReason()
+        {
+            // the data module stamps a return with the time it is booked
+            string Range(DateTime day) => "{\"ReturnStartDate\":\"" + day.ToString("s") + "\",\"ReturnEndDate\":\"" + day.AddDays(1).AddSeconds(-1).ToString("s") + "\"}";
+
+            var answer = _server.Post("/returnsDateLookup", Range(DateTime.Today));
+
+            Assert.Equal(HttpStatusCode.OK, answer.Status);
+            Assert.Contains("\"ReversalComment\":\"zu trocken\"", answer.Body);
+            Assert.DoesNotContain("zu trocken", _server.Post("/returnsDateLookup", Range(DateTime.Today.AddDays(1))).Body);
+        }
+
+        [Fact]
+        public void ReceiptDateLookup_GivesTheSoldProductsOfTheDay()
+        {
+            Assert.Equal("true", _server.Post("/ReceiptDateLookup", "{\"ReturnStartDate\":\"2026-03-02T00:00:00\",\"ReturnEndDate\":\"2026-03-02T23:59:59\"}").Body);
+
+            var report = JsonConvert.DeserializeObject<PrisaLor.Model.ReceiptReportModel[]>(_server.Get("/ReceiptResponseData").Body).Single();
+            Assert.Equal(2, report.Entries.Single(e => e.ProductName == "Kaffee").ProductCount);
+            Assert.Equal(14.5f, report.UserEntries.Single().UserSum);
+        }
+
+        [Fact]
+        public void DownloadFiscalReport_WritesTheDsfinvkFilesOfTheClosedDay()
+        {
+            Assert.Equal(1, _server.FirstPull.ReportNumber);
+
+            Assert.Equal("user/downloads/DSFINVK.zip", _server.Post("/DownloadFiscalReport", "").Body);
+
+            var folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "BlitzKasseDownloads");
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folder, "DSFINVK.zip")));
+            var lines = System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "DSFINVK-Export", "lines.csv"));
+            Assert.Contains("Kaffee", lines);
+            Assert.Contains("Pizza", lines);
+            Assert.Contains("2026-03-02", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "DSFINVK-Export", "transactions.csv")));
+        }
+
+        [Fact]
+        public void ExportInvoices_DatevExport_IsRefusedByTheLicenseServer()
+        {
+            var answer = _server.Post("/ExportInvoices", "{\"ReportNumber\":1,\"StartReceiptNumber\":1,\"EndReceiptNumber\":3}");
+
+            Assert.Equal("", answer.Body);
+            lock (_server.LicenseServerRequests)
+                Assert.Contains(_server.LicenseServerRequests, line => line.Contains("checkDatevLicense"));
+        }
+
+        [Fact]
+        public void DownloadLogfile_ShowsTheLoginOfTodayWithItsTime()
+        {
+            var page = _server.Get("/DownloadLogfile").Body;
+            var link = System.Text.RegularExpressions.Regex.Match(page, "href=\"(/user/downloads/[^\"]+)\"").Groups[1].Value;
+
+            var log = _server.Get(link);
+            Assert.Equal(HttpStatusCode.OK, log.Status);
+            var login = log.Body.Split('\n').First(l => l.Contains("LOGIN"));
+            Assert.Contains(DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), login);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Reflection;
 using System.Text;
+using LorsaLio.Export.Dsfinvk;
 using LorsaLio.Module;
 using Nancy;
 
@@ -29,6 +30,13 @@ namespace PrisaLor.Module
                         ContentType = "text/html", Contents = s => { s.Write(toReturn, 0, toReturn.Length);}
                     };
                 }
+            });
+
+            // DSFinV-K-Export aller Kassenabschlüsse; die Kasse lädt danach user/downloads/DSFINVK.zip
+            Post("/DownloadFiscalReport", async _ =>
+            {
+                await new CreateExport().FullAsync();
+                return "user/downloads/DSFINVK.zip";
             });
         }
     }
