@@ -38,6 +38,13 @@ namespace PrisaLor.Tests
                 UsersModule.SaveUser(new User { Name = "Anna", Login = "anna", Password = "4711",
                     Settings = Enumerable.Repeat(true, Constants.UserSettingsArrayLength).ToList() }).Wait();
                 Session = Post("/LoginUser", "{\"PotzWord\":\"4711\"}").Body.Trim('"');
+                PrinterDriversModule.SavePrinterDriver(new PrinterDriver
+                {
+                    Name = "Bon", WinHandle = "Bondrucker", LineCharCount = 42, InitPrinterCommand = new byte[] { 27, 64 },
+                    CutPaperCommand = new byte[] { 29, 86, 0 }, LineFeedCommand = new byte[] { 10 }, SetTextAlignCommand = new byte[] { 27, 97 },
+                    SetPrintModeCommand = new byte[] { 27, 33 }, AlignLeft = 48, AlignCenter = 49, AlignRight = 50
+                }).Wait();
+                Post("/SaveSpecificConfig", "{\"Name\":\"DEFAULT_PRINTER_ID\",\"Value\":\"" + PrinterDriversModule.GetPrinterDriverByName("Bon").Result.Id + "\"}");
                 Receipt("1", 10f, true, 9, Sold("Kaffee", 2, 2.5f, 19f, "Getränke"), Sold("Kuchen", 1, 5f, 7f, "Speisen"));
                 Receipt("2", 9.5f, false, 12, Sold("Pizza", 1, 8f, 7f, "Speisen"), Sold("Wasser", 1, 1.5f, 19f, "Getränke"));
                 var reversal = Sold("Kuchen", 1, -5f, 7f, "Speisen");
@@ -194,6 +201,57 @@ namespace PrisaLor.Tests
             Assert.Contains("Pizza", lines);
             Assert.Contains("2026-03-02", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "DSFINVK-Export", "transactions.csv")));
         }
+
+        [Fact]
+        public void PullPrintPreviewAndStatisticPreview_RenderTheReceiptsForTheDefaultPrinter()
+        {
+            Assert.Equal(1, _server.FirstPull.ReportNumber);
+
+            var pull = JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(_server.Post("/GetPullPrintPreview", "{\"ReportNumber\":1}").Body);
+            var statistic = JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(_server.Post("/dynamicLookupPreview", DayRange).Body);
+
+            Assert.Equal("Bondrucker", pull.PrinterName);
+            Assert.Contains("Z-BERICHT Nr. 1", Text(pull.Payload));
+            Assert.Equal("Bondrucker", statistic.PrinterName);
+            Assert.Contains("14.50", Text(statistic.Payload).Replace(',', '.'));
+        }
+
+        [Fact]
+        public void PrintPullReceipt_SendsTheZReportToTheDeviceListenerOfTheCaller()
+        {
+            Assert.Equal(1, _server.FirstPull.ReportNumber);
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:8005/");
+                listener.Start();
+                var received = listener.GetContextAsync().ContinueWith(t =>
+                {
+                    string body;
+                    using (var reader = new System.IO.StreamReader(t.Result.Request.InputStream)) body = reader.ReadToEnd();
+                    t.Result.Response.Close();
+                    return (t.Result.Request.Url.AbsolutePath, JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(body));
+                });
+
+                Assert.Equal("true", _server.Post("/PrintPullReceipt", "{\"ReportNumber\":1}").Body);
+
+                Assert.Equal("/print", received.Result.AbsolutePath);
+                Assert.Equal("Bondrucker", received.Result.Item2.PrinterName);
+                Assert.Contains("Z-BERICHT Nr. 1", Text(received.Result.Item2.Payload));
+            }
+        }
+
+        [Fact]
+        public void ExportLedger_ZipsTheDatevCashLedgerOfThePull()
+        {
+            var link = _server.Post("/ExportLedger", "{\"ReportNumber\":1,\"StartReceiptNumber\":1,\"EndReceiptNumber\":3}").Body;
+
+            Assert.Equal("user/downloads/ZBerichtNo1.zip", link);
+            var zip = _server.Get("/" + link);
+            Assert.Equal(HttpStatusCode.OK, zip.Status);
+            Assert.Contains("document.xml", zip.Body);
+        }
+
+        private static string Text(byte[] bytes) => new string(bytes.Select(b => (char)b).ToArray());
 
         [Fact]
         public void ExportInvoices_DatevExport_IsRefusedByTheLicenseServer()

@@ -233,7 +233,7 @@ namespace LorsaLio.Export.Datev
                 kasse.SetAttribute("value","Kasse");
             }
             xmlDocument.Save(directory + Path.DirectorySeparatorChar+"document.xml");
-            return directory;
+            return directory.TrimEnd(Path.DirectorySeparatorChar);
         }
 
         private static string CreateCashLedger(Receipt toExport, double consolidated, int count,string exportName)
