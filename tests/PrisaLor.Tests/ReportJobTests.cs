@@ -194,8 +194,8 @@ namespace PrisaLor.Tests
 
             Assert.Equal("user/downloads/DSFINVK.zip", _server.Post("/DownloadFiscalReport", "").Body);
 
+            Assert.Contains("lines.csv", _server.Get("/user/downloads/DSFINVK.zip").Body);
             var folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "BlitzKasseDownloads");
-            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folder, "DSFINVK.zip")));
             var lines = System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "DSFINVK-Export", "lines.csv"));
             Assert.Contains("Kaffee", lines);
             Assert.Contains("Pizza", lines);

@@ -45,7 +45,7 @@ namespace LorsaLio.Utility
 
             zipStream.SetLevel(3);
             zipStream.Password = string.IsNullOrWhiteSpace(password) ? null : password;
-            int folderOffset = folderName.Length + (folderName.EndsWith("\\") ? 0 : 1);
+            int folderOffset = folderName.Length + (folderName.EndsWith(Path.DirectorySeparatorChar.ToString()) ? 0 : 1);
 
             CompressFolder(folderName, zipStream, folderOffset);
 
