@@ -217,27 +217,33 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
-        public void PrintPullReceipt_SendsTheZReportToTheDeviceListenerOfTheCaller()
+        public void ExecutePullAndPrintPullReceipt_SendTheZReportToTheDeviceListenerOfTheCaller()
         {
             Assert.Equal(1, _server.FirstPull.ReportNumber);
+            var printed = new List<(string Path, PrisaLor.Containers.PrintRequest Request)>();
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add("http://127.0.0.1:8005/");
                 listener.Start();
-                var received = listener.GetContextAsync().ContinueWith(t =>
+                var receiving = System.Threading.Tasks.Task.Run(() =>
                 {
-                    string body;
-                    using (var reader = new System.IO.StreamReader(t.Result.Request.InputStream)) body = reader.ReadToEnd();
-                    t.Result.Response.Close();
-                    return (t.Result.Request.Url.AbsolutePath, JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(body));
+                    for (var i = 0; i < 2; i++)
+                    {
+                        var context = listener.GetContext();
+                        using (var reader = new System.IO.StreamReader(context.Request.InputStream))
+                            printed.Add((context.Request.Url.AbsolutePath, JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(reader.ReadToEnd())));
+                        context.Response.Close();
+                    }
                 });
 
+                // no new receipts: the execution prints the last Z report again
+                Assert.Contains("\"ReportNumber\":", _server.Get("/ExecutePull?me=" + _server.Session).Body);
                 Assert.Equal("true", _server.Post("/PrintPullReceipt", "{\"ReportNumber\":1}").Body);
 
-                Assert.Equal("/print", received.Result.AbsolutePath);
-                Assert.Equal("Bondrucker", received.Result.Item2.PrinterName);
-                Assert.Contains("Z-BERICHT Nr. 1", Text(received.Result.Item2.Payload));
+                Assert.True(receiving.Wait(10000));
             }
+            Assert.All(printed, p => Assert.Equal(("/print", "Bondrucker"), (p.Path, p.Request.PrinterName)));
+            Assert.Contains("Z-BERICHT Nr. 1", Text(printed[1].Request.Payload));
         }
 
         [Fact]
