@@ -7,7 +7,7 @@ namespace PrisaLor
 {
     /// <summary>
     /// Webdienst: alle Nancy-Module, die Bilder (/user/images) und Downloads (/user/downloads) aus dem
-    /// Benutzerordner und die SignalR-Hubs (/signalr).
+    /// Benutzerordner, /Content neben der exe und die SignalR-Hubs (/signalr).
     /// </summary>
     public static class Startup
     {
@@ -22,6 +22,8 @@ namespace PrisaLor
             var host = new NancyHost(new Uri("http://localhost:" + port));
             host.MapStaticFolder("/user/images", Path.Combine(home, "FenviZaImages"), Path.Combine(home, "BlitzKasseImages"));
             host.MapStaticFolder("/user/downloads", Path.Combine(home, "BlitzKasseDownloads"));
+            // Nancys Standard-Konvention: statische Dateien aus dem Ordner Content neben der exe
+            host.MapStaticFolder("/Content", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content"));
             host.Map("/signalr", GlobalHost.HandleRequest);
             host.Start();
             return host;
