@@ -16,6 +16,8 @@ namespace IxnoNo
         public int Mode { get; set; }
         public int SortId { get; set; }
         public bool NoOrderPrint { get; set; }
+        /// <summary>Drucker der Kategorie, wie ihn die Office-Seite sendet (settings.tbl_printersincategories)</summary>
+        public int PrinterId { get; set; }
 
         public string ToCsv()
         {
