@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 namespace IxnoNo
 {
@@ -30,6 +31,17 @@ namespace IxnoNo
         public bool CanUseSplitPayment => HasSetting(9);
         public bool CanUseNumericKeys => HasSetting(10);
         public bool EnableInputInSalespage => HasSetting(11);
+
+        /// <summary>
+        /// Seiten und Kassen senden die Rechte unvollständig oder gar nicht: die fehlenden Rechte sind nicht gesetzt,
+        /// damit jeder gebundene Benutzer alle UserSetting-Spalten (und danach Status, aktiv, MagneticKey) schreibt.
+        /// </summary>
+        [OnDeserialized]
+        internal void FillSettings(StreamingContext context)
+        {
+            if (Settings == null) Settings = new List<bool>();
+            while (Settings.Count < Constants.UserSettingsArrayLength) Settings.Add(false);
+        }
 
         private bool HasSetting(int index)
         {
