@@ -19,7 +19,7 @@ namespace PrisaLor
         public static NancyHost Start(int port)
         {
             var home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            foreach (var folder in new[] { "FenviZaImages", "BlitzKasseImages", "BlitzKasseDownloads" })
+            foreach (var folder in new[] { "FenviZaImages", "BlitzKasseImages", "BlitzKasseDownloads", Path.Combine("BlitzKasseSettings", "Templates") })
                 Directory.CreateDirectory(Path.Combine(home, folder));
             var host = new NancyHost(new Uri("http://localhost:" + port));
             host.MapStaticFolder("/user/images", Path.Combine(home, "FenviZaImages"), Path.Combine(home, "BlitzKasseImages"));

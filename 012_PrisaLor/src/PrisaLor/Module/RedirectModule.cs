@@ -13,7 +13,7 @@ namespace PrisaLor.Module
         {
             Get("/ElecticEye", _ =>
             {
-                var sessionId = ((string) Request.Query.Value.me).Replace("\"", "").Replace("/", "");
+                var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;
