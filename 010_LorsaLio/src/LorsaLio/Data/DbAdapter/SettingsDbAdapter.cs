@@ -103,7 +103,7 @@ namespace LorsaLio.Data.DbAdapter
         {
             try
             {
-                if (BarcodeFormatModule.GetBarcodeFormatsCount().Result < 0)
+                if (BarcodeFormatModule.GetBarcodeFormatsCount().Result == 0)
                 {
                     RawQuery(
                         "INSERT INTO settings.tbl_barcodeformat (BarcodeFormatName, BarcodeFormatPrefix, BarcodeFormatLength, BarcodeFormatTaxID, BarcodeFormatTax) VALUES('Presse 7%', '419', '13', '2', '7');");
@@ -114,7 +114,7 @@ namespace LorsaLio.Data.DbAdapter
                     RawQuery(
                         "INSERT INTO settings.tbl_barcodeformat (BarcodeFormatName, BarcodeFormatPrefix, BarcodeFormatLength, BarcodeFormatTaxID, BarcodeFormatTax) VALUES('Presse 19%', '434', '13', '1', '19');");
                 }
-                if (BarcodeFormatFieldModule.GetAllBarcodeFormatFields().Result.Count < 0)
+                if (BarcodeFormatFieldModule.GetAllBarcodeFormatFields().Result.Count == 0)
                 {
                     RawQuery("INSERT INTO settings.tbl_barcodeformatfields (BarcodeFormatID, BarcodeFormatFieldTyp, BarcodeFormatFieldStart, BarcodeFormatFieldStop) VALUES('1', '1', '9', '12');");
                     RawQuery("INSERT INTO settings.tbl_barcodeformatfields (BarcodeFormatID, BarcodeFormatFieldTyp, BarcodeFormatFieldStart, BarcodeFormatFieldStop) VALUES('2', '1', '9', '12');");

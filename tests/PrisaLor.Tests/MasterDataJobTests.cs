@@ -1,0 +1,236 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using IxnoNo;
+using IxnoNo.Wrappers;
+using LorsaLio.Module;
+using Newtonsoft.Json;
+using PrisaLor.ApplicationModule.Import;
+using Xunit;
+
+namespace PrisaLor.Tests
+{
+    /// <summary>
+    /// The office's master-data jobs and the routes the tills call, by HTTP against the started program.
+    /// </summary>
+    [Collection("PrisaLor server")]
+    public class MasterDataJobTests : IClassFixture<MasterDataJobTests.Server>
+    {
+        /// <summary>
+        /// The server on an empty database with what the office sets up first: the two tax rates (/SaveTaxRates),
+        /// a receipt printer (made by the device manager, here through the program's printer module), a drinks
+        /// category (/SaveCategorySingle) and the first user (/SaveUser, all rights) with a session.
+        /// </summary>
+        public class Server : PrisaLorServer
+        {
+            public int Category { get; }
+            public string Session { get; }
+
+            public Server()
+            {
+                Post("/SaveTaxRates", "[{\"Name\":\"MwSt 19\",\"TaxValue\":19,\"Status\":1},{\"Name\":\"MwSt 7\",\"TaxValue\":7,\"Status\":1}]");
+                PrinterDriversModule.SavePrinterDriver(new PrinterDriver { Name = "Bon", WinHandle = "@SysDefault", LineCharCount = 42 }).Wait();
+                Category = JsonConvert.DeserializeObject<Category[]>(
+                    Post("/SaveCategorySingle", "{\"Name\":\"Getränke\",\"Color\":\"#00ff00\",\"Mode\":2}").Body).Single().Id;
+                Post("/SaveUser", "{\"Name\":\"Chef\",\"Login\":\"admin\",\"Password\":\"9999\",\"Settings\":" +
+                                  JsonConvert.SerializeObject(Enumerable.Repeat(true, Constants.UserSettingsArrayLength)) + "}");
+                Session = JsonConvert.DeserializeObject<string>(Post("/LoginUser", "{\"PotzWord\":\"9999\"}").Body);
+            }
+
+            public int TaxId(float value) =>
+                JsonConvert.DeserializeObject<Tax[]>(Get("/GetTaxes").Body).Single(x => x.TaxValue == value).Id;
+
+            public T Get<T>(string path) => JsonConvert.DeserializeObject<T>(Get(path).Body);
+
+            public T Post<T>(string path, object body) => JsonConvert.DeserializeObject<T>(Post(path, JsonConvert.SerializeObject(body)).Body);
+        }
+
+        private readonly Server _server;
+
+        public MasterDataJobTests(Server server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void Product_CreateListChangeDelete_WithCategoryTaxAndBarcode()
+        {
+            _server.Post("/SaveProduct", JsonConvert.SerializeObject(new WrappedProduct
+            {
+                ProductName = "Cola", ProductPlu = "100", ProductBarcode = "4000000000100", ProductPrice = 2.5f,
+                ProductCategoryId = _server.Category, ProductTaxId = _server.TaxId(19)
+            }));
+            var cola = _server.Get<Product[]>("/GetProducts").Single(x => x.Plu == "100");
+            Assert.Equal(new object[] { "Cola", 2.5f, 19f, _server.Category }, new object[] { cola.Name, cola.Price, cola.Tax, cola.CategoryId });
+
+            _server.Post("/SaveProduct", JsonConvert.SerializeObject(new WrappedProduct
+            {
+                ProductId = cola.Id, ProductName = "Cola Zero", ProductPlu = "100", ProductBarcode = "4000000000100",
+                ProductPrice = 2.7f, ProductCategoryId = _server.Category, ProductTaxId = _server.TaxId(7)
+            }));
+            var changed = _server.Post<Product>("/GetProductById", cola.Id);
+            Assert.Equal(new object[] { "Cola Zero", 2.7f, 7f }, new object[] { changed.Name, changed.Price, changed.Tax });
+
+            _server.Post("/DeleteProduct", JsonConvert.SerializeObject(new WrappedProduct { ProductId = cola.Id, ProductCategoryId = _server.Category }));
+            Assert.DoesNotContain(_server.Get<Product[]>("/GetProducts"), x => x.Id == cola.Id);
+            Assert.Empty(_server.Post<Product[]>("/GetProductsByBarcode", "4000000000100"));
+        }
+
+        [Fact]
+        public void ProductLookup_ByPluAndBarcode_UnknownCodeGivesEmptyListAndNoProduct()
+        {
+            _server.Post("/SaveProduct", JsonConvert.SerializeObject(new WrappedProduct
+            {
+                ProductName = "Wasser", ProductPlu = "200", ProductBarcode = "4000000000200", ProductPrice = 1.5f,
+                ProductCategoryId = _server.Category, ProductTaxId = _server.TaxId(19)
+            }));
+
+            var byPlu = _server.Post<Product[]>("/GetProductsByPlu", "200").Single();
+            Assert.Equal("Wasser", _server.Post<Product[]>("/GetProductsByBarcode", "4000000000200").Single().Name);
+            Assert.Equal("4000000000200", _server.Get<string>("/BarcodeByProduct?productId=" + byPlu.Id));
+            Assert.Empty(_server.Post<Product[]>("/GetProductsByPlu", "99999"));
+            Assert.Empty(_server.Post<Product[]>("/GetProductsByBarcode", "0000000000000"));
+            Assert.Null(_server.Post<Product>("/GetProductById", 424242));
+        }
+
+        [Fact]
+        public void User_SavedWithoutRights_LogsInByPinAndMagneticKey_ThenChangedAndDeleted()
+        {
+            // the till sends a user without its rights list: status, aktiv and the magnetic key must still be written
+            var users = _server.Post<User[]>("/SaveUser", new { Name = "Kellner", Login = "kellner", Password = "4242", MagneticKey = "MK-4242" });
+            var waiter = users.Single(x => x.Login == "kellner");
+            Assert.Equal("", waiter.Password);
+            Assert.Equal("MK-4242", waiter.MagneticKey);
+
+            var byPin = _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" });
+            var byKey = _server.Post<string>("/LoginUserMagnetic", new { PotzWord = "MK-4242" });
+            Assert.Equal("Kellner", _server.Get<User>("/GetActiveUser?me=" + byPin).Name);
+            Assert.Equal("Kellner", _server.Get<User>("/GetActiveUser?me=" + byKey).Name);
+            Assert.Equal("0", _server.Post<string>("/LoginUser", new { PotzWord = "4242" }));
+
+            waiter.Name = "Oberkellner";
+            waiter.Password = "";
+            _server.Post("/SaveUser", JsonConvert.SerializeObject(waiter));
+            Assert.Contains(_server.Get<User[]>("/GetUsers"), x => x.Id == waiter.Id && x.Name == "Oberkellner");
+            Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" }));
+
+            _server.Post("/DeleteUser", JsonConvert.SerializeObject(waiter));
+            Assert.DoesNotContain(_server.Get<User[]>("/GetUsers"), x => x.Id == waiter.Id);
+            Assert.Equal("0", _server.Post<string>("/LoginUserMagnetic", new { PotzWord = "MK-4242" }));
+        }
+
+        [Fact]
+        public void UsersPage_OnlyForTheFirstUser()
+        {
+            Assert.Equal(HttpStatusCode.OK, _server.Get("/Users?me=" + _server.Session).Status);
+            var other = _server.Post<User[]>("/SaveUser", new { Name = "Gast", Login = "gast", Password = "5151", MagneticKey = "MK-5151" });
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Get("/Users?me=" + _server.Post<string>("/LoginPlebUser", new { PotzWord = "5151" })).Status);
+            _server.Post("/DeleteUser", JsonConvert.SerializeObject(other.Single(x => x.Login == "gast")));
+        }
+
+        [Fact]
+        public void Customer_CreateFindChangeDelete()
+        {
+            var created = _server.Post<Customer>("/SaveCustomerSingle", new Customer { CustomerName = "Meier", CustomerNumber = "K-1", CustomerCity = "Berlin" });
+            Assert.NotEqual(0, created.CustomerId);
+            Assert.Equal(created.CustomerId, _server.Get<Customer[]>("/GetCustomers?search=meI").Single().CustomerId);
+            Assert.Empty(_server.Get<Customer[]>("/GetCustomers?search=Schulze"));
+
+            created.CustomerName = "Meier GmbH";
+            Assert.Contains(_server.Post<Customer[]>("/SaveCustomer", created), x => x.CustomerName == "Meier GmbH");
+
+            Assert.DoesNotContain(_server.Post<Customer[]>("/DeleteCustomer", created), x => x.CustomerId == created.CustomerId);
+        }
+
+        [Fact]
+        public void Discount_CreateChangeDelete()
+        {
+            var discount = _server.Post<Discount[]>("/SaveDiscount", new { DiscountName = "Stammgast", DiscountValue = 10, IsPercentualDiscount = true })
+                .Single(x => x.DiscountName == "Stammgast");
+
+            var changed = _server.Post<Discount[]>("/SaveDiscount", new { discount.DiscountId, DiscountName = "Stammgast", DiscountValue = 15, IsPercentualDiscount = true });
+            Assert.Equal(15f, changed.Single(x => x.DiscountId == discount.DiscountId).DiscountValue);
+            Assert.Equal(15f, _server.Get<Discount[]>("/GetDiscounts").Single(x => x.DiscountId == discount.DiscountId).DiscountValue);
+
+            Assert.DoesNotContain(_server.Post<Discount[]>("/DeleteDiscount", new { discount.DiscountId }), x => x.DiscountId == discount.DiscountId);
+        }
+
+        [Fact]
+        public void CsvImport_TwoRowsAndMalformedRow_ImportsTheTwoAndReturnsTheFaultLines()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, "Name;Plu;Price;ProductBarcode\nTee;300;1.80;4000000000300\nKaffee;301;2.20;4000000000301\nkaputt;302;zwei Euro\n");
+            string rows;
+            using (var client = new WebClient())
+                rows = System.Text.Encoding.UTF8.GetString(client.UploadFile($"http://127.0.0.1:{_server.Port}/CsvToProductRows?separator=;", file));
+            File.Delete(file);
+
+            var faults = JsonConvert.DeserializeObject<dynamic[]>(_server.Post("/RowCollectionToProducts",
+                "{\"ColumnOptions\":[{\"Name\":\"Name\"},{\"Name\":\"Plu\"},{\"Name\":\"Price\"},{\"Name\":\"ProductBarcode\"}]," +
+                "\"SelectedCategory\":{\"Id\":" + _server.Category + "},\"Rows\":" + rows + "}").Body);
+
+            // the header line (no price) and the malformed line come back
+            Assert.Equal(new[] { "Name", "kaputt" }, faults.Select(x => (string)x.Data[0].Data));
+            var coffee = _server.Post<Product[]>("/GetProductsByBarcode", "4000000000301").Single();
+            Assert.Equal(new object[] { "Kaffee", "301", 2.2f, _server.Category }, new object[] { coffee.Name, coffee.Plu, coffee.Price, coffee.CategoryId });
+            Assert.Single(_server.Post<Product[]>("/GetProductsByPlu", "300"));
+            Assert.Empty(_server.Post<Product[]>("/GetProductsByPlu", "302"));
+        }
+
+        [Fact]
+        public void ImportParsing_AutoDelimiter_NoneColumnSkipped_UnparsableRowIsFaultLine()
+        {
+            // no delimiter given: the one that occurs more often wins; quotes are dropped
+            var rows = ParseImport.CreateRowCollection(new[] { "\"Brot\";1,5;1", "Milch;0,9;zwei" }, ' ');
+            Assert.Equal(new[] { "Brot", "1,5", "1" }, rows[0].Data.Select(x => x.Data));
+
+            foreach (var row in rows)
+            {
+                row.Data[0].Name = "Name";
+                row.Data[1].Name = "NONE";
+                row.Data[2].Name = "SortId";
+            }
+            var faults = new System.Collections.Generic.List<PrisaLor.Containers.ImportRow>();
+            var products = rows.ToObject<WrappedProduct>(ref faults);
+
+            Assert.Equal("Milch", faults.Single().Data[0].Data);
+            var bread = products.Single();
+            Assert.Equal(new object[] { "Brot", 1, 0f }, new object[] { bread.Name, bread.SortId, bread.Price });
+        }
+
+        [Fact]
+        public void PressProduct_SavedFormat_MatchesScannedCodeByPrefixAndLength_PriceFromDigitsNineToTwelve()
+        {
+            _server.Post("/SavePressProduct", JsonConvert.SerializeObject(new BarcodeFormat
+            {
+                BarcodeFormatName = "Zeitschrift", BarcodeFormatPrefix = "977", BarcodeFormatLength = 13, BarcodeFormatTaxId = _server.TaxId(7)
+            }));
+
+            var format = _server.Post<BarcodeFormat>("/GetBarcodeFormatByBarcode?me=" + _server.Session, "9770000003455");
+
+            Assert.Equal(new object[] { "Zeitschrift", 7f }, new object[] { format.BarcodeFormatName, format.BarcodeFormatTax });
+            Assert.Equal(3.45f, format.GetBarcodeFormatPrice("9770000003455"));
+            Assert.Null(_server.Post<BarcodeFormat>("/GetBarcodeFormatByBarcode?me=" + _server.Session, "97700000345"));
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/GetBarcodeFormatByBarcode?me=unbekannt", "\"9770000034505\"").Status);
+        }
+
+        [Fact]
+        public void CompanyInfo_Saved_WritesReceiptHeaderTemplateAndConfig()
+        {
+            _server.Post("/CompanyInfo", JsonConvert.SerializeObject(new
+            {
+                CompanyName = "Imbiss am Eck", CompanyAdress = "Hauptstr. 1", CompanyCity = "Berlin", CompanyPhone = "030 123",
+                PrintName = true, PrintAdress = true, PrintPhone = false
+            }));
+
+            var header = File.ReadAllLines(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal),
+                "BlitzKasseSettings", "Templates", "Bon_header.tpl"));
+            Assert.Equal(new[] { "Imbiss am Eck", "<br>", "Hauptstr. 1", "<br>" }, header);
+            var info = _server.Get<dynamic[]>("/CompanyInfoVm")[0];
+            Assert.Equal("Imbiss am Eck", (string)info.CompanyName);
+            Assert.True((bool)info.PrintAdress);
+            Assert.False((bool)info.PrintPhone);
+        }
+    }
+}
