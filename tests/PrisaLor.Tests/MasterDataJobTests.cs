@@ -31,6 +31,7 @@ namespace PrisaLor.Tests
             {
                 Post("/SaveTaxRates", "[{\"Name\":\"MwSt 19\",\"TaxValue\":19,\"Status\":1},{\"Name\":\"MwSt 7\",\"TaxValue\":7,\"Status\":1}]");
                 PrinterDriversModule.SavePrinterDriver(new PrinterDriver { Name = "Bon", WinHandle = "@SysDefault", LineCharCount = 42 }).Wait();
+                PrinterDriversModule.SavePrinterDriver(new PrinterDriver { Name = "Küche", WinHandle = "kueche", LineCharCount = 42 }).Wait();
                 Category = JsonConvert.DeserializeObject<Category[]>(
                     Post("/SaveCategorySingle", "{\"Name\":\"Getränke\",\"Color\":\"#00ff00\",\"Mode\":2}").Body).Single().Id;
                 Post("/SaveUser", "{\"Name\":\"Chef\",\"Login\":\"admin\",\"Password\":\"9999\",\"Settings\":" +
@@ -75,6 +76,36 @@ namespace PrisaLor.Tests
             _server.Post("/DeleteProduct", JsonConvert.SerializeObject(new WrappedProduct { ProductId = cola.Id, ProductCategoryId = _server.Category }));
             Assert.DoesNotContain(_server.Get<Product[]>("/GetProducts"), x => x.Id == cola.Id);
             Assert.Empty(_server.Post<Product[]>("/GetProductsByBarcode", "4000000000100"));
+        }
+
+        [Fact]
+        public void Category_SavedWithItsPrinter_AndFoundByMode()
+        {
+            var kitchen = _server.Get<PrinterDriver[]>("/GetPrinterDrivers").Single(x => x.Name == "Küche").Id;
+
+            var food = _server.Post<Category[]>("/SaveCategorySingle", new { Name = "Speisen", Mode = Category.CategoryFoodsMode, PrinterId = kitchen })
+                .Single(x => x.Name == "Speisen");
+
+            Assert.Contains(_server.Get<PrintersInCategory[]>("/GetPrintersInCategories"), x => x.CategoryId == food.Id && x.PrinterId == kitchen);
+            Assert.Equal(new[] { "Speisen" }, _server.Post<Category[]>("/SelectCategoryByMode", Category.CategoryFoodsMode).Select(x => x.Name));
+        }
+
+        [Fact]
+        public void ProductSet_SavedChainListedAndOneLinkRemoved()
+        {
+            var ids = new[] { "Menü", "Burger", "Pommes" }.Select(name =>
+            {
+                _server.Post("/SaveProduct", JsonConvert.SerializeObject(new WrappedProduct
+                    { ProductName = name, ProductPlu = "M-" + name, ProductPrice = 5, ProductCategoryId = _server.Category, ProductTaxId = _server.TaxId(19) }));
+                return _server.Post<Product[]>("/GetProductsByPlu", "M-" + name).Single().Id;
+            }).ToArray();
+
+            Assert.Equal(new[] { "Burger", "Pommes" }, _server.Post<WrappedProduct[]>("/saveProductSet", ids).Select(x => x.ProductName));
+            Assert.Equal(2, _server.Get<ChainedProduct[]>("/GetProductChains").Count(x => x.MasterId == ids[0]));
+
+            var rest = _server.Post<WrappedProduct[]>("/removeChainProduct", new[] { new { ProductId = ids[0] }, new { ProductId = ids[2] } });
+            Assert.Equal(new[] { "Burger" }, rest.Select(x => x.ProductName));
+            Assert.Equal(new[] { "Burger" }, _server.Post<WrappedProduct[]>("/getProductSet", new { ProductId = ids[0] }).Select(x => x.ProductName));
         }
 
         [Fact]
@@ -231,6 +262,40 @@ namespace PrisaLor.Tests
             Assert.Equal("Imbiss am Eck", (string)info.CompanyName);
             Assert.True((bool)info.PrintAdress);
             Assert.False((bool)info.PrintPhone);
+        }
+    }
+
+    /// <summary>
+    /// The office views that depend on the edition (SOFTWARE_EDITION): gastronomy, and retail "HandelJ".
+    /// </summary>
+    [Collection("PrisaLor server")]
+    public class EditionViewTests : IClassFixture<PrisaLorServer>
+    {
+        private readonly PrisaLorServer _server;
+
+        public EditionViewTests(PrisaLorServer server)
+        {
+            _server = server;
+        }
+
+        private string Login() => JsonConvert.DeserializeObject<string>(_server.Post("/LoginUser", "{\"PotzWord\":\"7777\"}").Body);
+
+        [Fact]
+        public void HandelJEdition_ServesRetailMenuAndRetailInventory()
+        {
+            _server.Post("/SaveUser", "{\"Name\":\"Chef\",\"Password\":\"7777\",\"Settings\":" +
+                                      JsonConvert.SerializeObject(Enumerable.Repeat(true, Constants.UserSettingsArrayLength)) + "}");
+            Assert.Contains("<title>Backoffice</title>", _server.Get("/").Body);
+            Assert.Contains("Artikelverwaltung (Gastronomie)", _server.Get("/Inventory?me=" + Login()).Body);
+
+            _server.StopServer();
+            Constants.MySqlConnection = _server.Connection;
+            SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("SOFTWARE_EDITION", "HandelJ")).Wait();
+            _server.StartServer();
+
+            Assert.Contains("<title>Backoffice Handel J</title>", _server.Get("/").Body);
+            Assert.Contains("Artikelverwaltung (Handel J)", _server.Get("/Inventory?me=" + Login()).Body);
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Get("/Inventory?me=unbekannt").Status);
         }
     }
 }

@@ -53,6 +53,7 @@ namespace PrisaLor.Module
                     {
                         var test = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
                         SessionDispatcher.SharedSession.Categories.Add(test);
+                        test.PrinterId = category.PrinterId;
                         category = test;
                     }
                 }
@@ -112,6 +113,7 @@ namespace PrisaLor.Module
                     {
                         var test = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
                         SessionDispatcher.SharedSession.Categories.Add(test);
+                        test.PrinterId = category.PrinterId;
                         category = test;
                     }
                 }

@@ -336,8 +336,9 @@ namespace PrisaLor.Module
 
                 //previous chains were deleted
                 var productsToChain = productIdSet.ToList();
-                ChainProductModule.SaveChain(productsToChain.GetRange(1, productsToChain.Count - 1),
-                    productsToChain[0]);
+                foreach (var link in ChainProductModule.SaveChain(productsToChain.GetRange(1, productsToChain.Count - 1),
+                    productsToChain[0]))
+                    await ChainProductModule.SaveChainedProduct(link);
 
                 SessionDispatcher.SharedSession.LinkedProducts = await ChainProductModule.GetAllChainedProducts();
 
