@@ -7,7 +7,7 @@ namespace PrisaLor
 {
     /// <summary>
     /// Webdienst: alle Nancy-Module, die Bilder (/user/images) und Downloads (/user/downloads) aus dem
-    /// Benutzerordner, /Content neben der exe und die SignalR-Hubs (/signalr).
+    /// Benutzerordner und die SignalR-Hubs (/signalr).
     /// </summary>
     public static class Startup
     {
@@ -19,10 +19,12 @@ namespace PrisaLor
         public static NancyHost Start(int port)
         {
             var home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            foreach (var folder in new[] { "FenviZaImages", "BlitzKasseImages", "BlitzKasseDownloads", Path.Combine("BlitzKasseSettings", "Templates") })
+                Directory.CreateDirectory(Path.Combine(home, folder));
             var host = new NancyHost(new Uri("http://localhost:" + port));
             host.MapStaticFolder("/user/images", Path.Combine(home, "FenviZaImages"), Path.Combine(home, "BlitzKasseImages"));
             host.MapStaticFolder("/user/downloads", Path.Combine(home, "BlitzKasseDownloads"));
-            // Nancys Standard-Konvention: statische Dateien aus dem Ordner Content neben der exe
+            // Nancys Standard-Konvention für statische Inhalte: der Ordner Content neben der exe (Skripte der Office-Seiten)
             host.MapStaticFolder("/Content", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content"));
             host.Map("/signalr", GlobalHost.HandleRequest);
             host.Start();

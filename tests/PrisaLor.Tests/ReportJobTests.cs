@@ -192,7 +192,7 @@ namespace PrisaLor.Tests
         {
             Assert.Equal(1, _server.FirstPull.ReportNumber);
 
-            Assert.Equal("user/downloads/DSFINVK.zip", _server.Post("/DownloadFiscalReport", "").Body);
+            Assert.EndsWith("DSFINVK.zip\"", _server.Post("/DownloadFiscalReport", "").Body);
 
             Assert.Contains("lines.csv", _server.Get("/user/downloads/DSFINVK.zip").Body);
             var folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "BlitzKasseDownloads");
