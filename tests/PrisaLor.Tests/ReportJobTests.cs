@@ -220,6 +220,21 @@ namespace PrisaLor.Tests
         public void ExecutePullAndPrintPullReceipt_SendTheZReportToTheDeviceListenerOfTheCaller()
         {
             Assert.Equal(1, _server.FirstPull.ReportNumber);
+
+            var printed = Printed(2, () =>
+            {
+                // no new receipts: the execution prints the last Z report again
+                Assert.Contains("\"ReportNumber\":", _server.Get("/ExecutePull?me=" + _server.Session).Body);
+                Assert.Equal("true", _server.Post("/PrintPullReceipt", "{\"ReportNumber\":1}").Body);
+            });
+
+            Assert.All(printed, p => Assert.Equal(("/print", "Bondrucker"), (p.Path, p.Request.PrinterName)));
+            Assert.Contains("Z-BERICHT Nr. 1", Text(printed[1].Request.Payload));
+        }
+
+        /// <summary>What the calls send to the device listener's port 8005 on this machine (count requests)</summary>
+        public static List<(string Path, PrisaLor.Containers.PrintRequest Request)> Printed(int count, Action calls)
+        {
             var printed = new List<(string Path, PrisaLor.Containers.PrintRequest Request)>();
             using (var listener = new HttpListener())
             {
@@ -227,7 +242,7 @@ namespace PrisaLor.Tests
                 listener.Start();
                 var receiving = System.Threading.Tasks.Task.Run(() =>
                 {
-                    for (var i = 0; i < 2; i++)
+                    for (var i = 0; i < count; i++)
                     {
                         var context = listener.GetContext();
                         using (var reader = new System.IO.StreamReader(context.Request.InputStream))
@@ -235,15 +250,10 @@ namespace PrisaLor.Tests
                         context.Response.Close();
                     }
                 });
-
-                // no new receipts: the execution prints the last Z report again
-                Assert.Contains("\"ReportNumber\":", _server.Get("/ExecutePull?me=" + _server.Session).Body);
-                Assert.Equal("true", _server.Post("/PrintPullReceipt", "{\"ReportNumber\":1}").Body);
-
+                calls();
                 Assert.True(receiving.Wait(10000));
             }
-            Assert.All(printed, p => Assert.Equal(("/print", "Bondrucker"), (p.Path, p.Request.PrinterName)));
-            Assert.Contains("Z-BERICHT Nr. 1", Text(printed[1].Request.Payload));
+            return printed;
         }
 
         [Fact]
@@ -257,7 +267,7 @@ namespace PrisaLor.Tests
             Assert.Contains("document.xml", zip.Body);
         }
 
-        private static string Text(byte[] bytes) => new string(bytes.Select(b => (char)b).ToArray());
+        public static string Text(byte[] bytes) => new string(bytes.Select(b => (char)b).ToArray());
 
         [Fact]
         public void ExportInvoices_DatevExport_IsRefusedByTheLicenseServer()
@@ -279,6 +289,31 @@ namespace PrisaLor.Tests
             Assert.Equal(HttpStatusCode.OK, log.Status);
             var login = log.Body.Split('\n').First(l => l.Contains("LOGIN"));
             Assert.Contains(DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), login);
+        }
+    }
+
+    /// <summary>
+    /// The X (user) report over a second server with the same day and no Z report yet.
+    /// </summary>
+    [Collection("PrisaLor server")]
+    public class UserReportTests : IClassFixture<ReportJobTests.Server>
+    {
+        private readonly ReportJobTests.Server _server;
+
+        public UserReportTests(ReportJobTests.Server server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void PrintUserReport_PrintsTheWaitersSalesSinceTheLastZReport()
+        {
+            var printed = ReportJobTests.Printed(1, () => _server.Get("/PrintUserReport?me=" + _server.Session));
+
+            var text = ReportJobTests.Text(printed.Single().Request.Payload);
+            Assert.Contains("BEDIENERBERICHT (X)", text);
+            Assert.Contains("Anna", text);
+            Assert.Contains("14.50", text.Replace(',', '.'));
         }
     }
 }

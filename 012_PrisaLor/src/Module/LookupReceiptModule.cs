@@ -2,15 +2,10 @@ using PrisaLor.ApplicationModule.Fiscalisation;
 using PrisaLor.ApplicationModule.Fiscalisation.Tse;
 using PrisaLor.Containers;
 using PrisaLor.Containers.Interfaces;
-using PrisaLor.Containers.Requests;
-using PrisaLor.Controller;
 using PrisaLor.Model;
-using PrisaLor.Service;
 using PrisaLor.Utility;
 using PrisaLor.Utility.Tse;
-using PrisaLor.View;
 using LorsaLio.Module;
-using LorsaLio.NetOrder;
 using LorsaLio.Print;
 using LorsaLio.Utility;
 using IxnoNo;
@@ -805,7 +800,7 @@ namespace PrisaLor.Module
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(50, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
                     receipts = new List<PaidOrders>(tUpdateData);
 
@@ -966,7 +961,7 @@ namespace PrisaLor.Module
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(50, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
                     receipts = new List<PaidOrders>(tUpdateData);
 
@@ -1142,7 +1137,7 @@ namespace PrisaLor.Module
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(50, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
                     receipts = new List<PaidOrders>(tUpdateData);
 
