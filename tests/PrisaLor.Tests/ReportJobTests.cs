@@ -125,6 +125,12 @@ namespace PrisaLor.Tests
             // the statistics of the day end at midnight: the next day's receipt stays out
             var day = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/dynamicLookup", DayRange).Body).Single();
             Assert.Equal(3, day.EndReceiptNumber);
+            // the first pull is looked up again by its receipts, and listed among the express pulls
+            var lookup = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/PullLookup",
+                "{\"StartReceiptNumber\":1,\"EndReceiptNumber\":3,\"PullDate\":\"\"}").Body).Single();
+            Assert.Equal((1, 14.5), (lookup.ReportNumber, Math.Round(lookup.SumTaxed, 2)));
+            var express = JsonConvert.DeserializeObject<ExpressPullDisplay[]>(_server.Get("/ExpressPulls").Body);
+            Assert.Equal(new[] { (1, "Anna", 14.5f), (2, "Anna", 3f) }, express.Select(e => (e.ReportNumber, e.UserName, e.Sum)));
         }
 
         private const string DayRange = "[\"2026-03-02T00:00:00\",\"2026-03-02T23:59:59\"]";
