@@ -24,6 +24,8 @@ namespace PrisaLor
             var host = new NancyHost(new Uri("http://localhost:" + port));
             host.MapStaticFolder("/user/images", Path.Combine(home, "FenviZaImages"), Path.Combine(home, "BlitzKasseImages"));
             host.MapStaticFolder("/user/downloads", Path.Combine(home, "BlitzKasseDownloads"));
+            // Nancys Standard-Konvention für statische Inhalte: der Ordner Content neben der exe (Skripte der Office-Seiten)
+            host.MapStaticFolder("/Content", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content"));
             host.Map("/signalr", GlobalHost.HandleRequest);
             host.Start();
             return host;
