@@ -126,6 +126,41 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
+        public void PrintLowStockItems_PrintsProductsAtOrBelowTheLimitOnTheDefaultPrinter()
+        {
+            var kitchen = _server.Get<PrinterDriver[]>("/GetPrinterDrivers").Single(x => x.Name == "Küche").Id;
+            _server.Post("/SaveSpecificConfig", JsonConvert.SerializeObject(new SettingsParameter("DEFAULT_PRINTER_ID", kitchen.ToString())));
+            _server.Post("/SaveSpecificConfig", JsonConvert.SerializeObject(new SettingsParameter("MESSAGE_BY_PRODUCT_CONSISTED_LITTLE_AS", "3")));
+            foreach (var (name, stock) in new[] { ("Restposten", 2), ("Vorrat", 50) })
+                _server.Post("/SaveProduct", JsonConvert.SerializeObject(new WrappedProduct
+                    { ProductName = name, ProductPlu = name, ProductPrice = 1, ProductInventoryCount = stock, ProductCategoryId = _server.Category, ProductTaxId = _server.TaxId(19) }));
+
+            // the device listener of the calling till (:8005 on 127.0.0.1)
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:8005/");
+                listener.Start();
+                var print = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var context = listener.GetContext();
+                    string body;
+                    using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
+                    context.Response.Close(System.Text.Encoding.UTF8.GetBytes("true"), false);
+                    return (context.Request.Url.AbsolutePath, JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(body));
+                });
+
+                Assert.Equal("true", _server.Get("/PrintLowStockItems").Body);
+
+                var (path, request) = print.Result;
+                var text = System.Text.Encoding.ASCII.GetString(request.Payload);
+                Assert.Equal(new object[] { "/print", "kueche" }, new object[] { path, request.PrinterName });
+                Assert.Contains("Mindestbestand 3", text);
+                Assert.Contains("Restposten Restposten: 2", text);
+                Assert.DoesNotContain("Vorrat", text);
+            }
+        }
+
+        [Fact]
         public void User_SavedWithoutRights_LogsInByPinAndMagneticKey_ThenChangedAndDeleted()
         {
             // the till sends a user without its rights list: status, aktiv and the magnetic key must still be written
@@ -161,12 +196,22 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
-        public void Customer_CreateFindChangeDelete()
+        public void Customer_CreateFindChangeDelete_WithAnImage()
         {
             var created = _server.Post<Customer>("/SaveCustomerSingle", new Customer { CustomerName = "Meier", CustomerNumber = "K-1", CustomerCity = "Berlin" });
             Assert.NotEqual(0, created.CustomerId);
             Assert.Equal(created.CustomerId, _server.Get<Customer[]>("/GetCustomers?search=meI").Single().CustomerId);
             Assert.Empty(_server.Get<Customer[]>("/GetCustomers?search=Schulze"));
+
+            var picture = Path.GetTempFileName();
+            File.WriteAllText(picture, "Bild");
+            using (var client = new WebClient())
+                client.UploadFile($"http://127.0.0.1:{_server.Port}/UploadCustomerImage?me={created.CustomerId}", picture);
+            File.Delete(picture);
+            var image = _server.Post<CustomerToImage[]>("/GetCustomerImages", created.CustomerId).Single();
+            Assert.Equal("Bild", _server.Get(image.ImageUrl).Body);
+            Assert.Empty(_server.Post<CustomerToImage[]>("/DeleteCustomerImage", image));
+            Assert.Equal(HttpStatusCode.NotFound, _server.Get(image.ImageUrl).Status);
 
             created.CustomerName = "Meier GmbH";
             Assert.Contains(_server.Post<Customer[]>("/SaveCustomer", created), x => x.CustomerName == "Meier GmbH");

@@ -43,13 +43,13 @@ namespace PrisaLor.Module
                 var limit = SessionDispatcher.SharedSession.CurrentConfig.MessageByProductConsistedLittleAs;
                 var lines = (await ProductsModule.GetAllProducts())
                     .Where(x => x.ProductConsisted <= limit)
-                    .Select(x => x.Plu + " " + x.Name + ": " + x.ProductConsisted)
+                    .Select(x => x.Plu + " " + x.Name + ": " + x.ProductConsisted + "<br>")
                     .ToList();
                 if (!lines.Any())
                     return Response.AsJson(false);
-                lines.Insert(0, "Mindestbestand " + limit);
+                lines.Insert(0, "Mindestbestand " + limit + "<br>");
                 var driver = await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession.CurrentConfig.DefaultPrinterId);
-                var request = new PrintRequest { PrinterName = "@SysDefault", Payload = TemplateParser.GetRawPrint(lines, driver) };
+                var request = new PrintRequest { PrinterName = driver.WinHandle, Payload = TemplateParser.GetRawPrint(lines, driver) };
                 return Response.AsJson(request.PrintToHttp(Request.UserHostAddress));
             });
 
