@@ -292,6 +292,28 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
+        public void ImageUploads_AreServedUnderUserImages_KitchenImageDeletedAgain()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, "Logo");
+            string url;
+            using (var client = new WebClient())
+                url = System.Text.Encoding.UTF8.GetString(client.UploadFile($"http://127.0.0.1:{_server.Port}/UploadImage", file));
+            Assert.Equal("/user/images/" + Path.GetFileName(file), url);
+            Assert.Equal("Logo", _server.Get(url).Body);
+
+            // a 1x1 bitmap, stored as KitchenImage<me>.bmp where the kitchen print template looks for it
+            File.WriteAllBytes(file, Convert.FromBase64String("Qk06AAAAAAAAADYAAAAoAAAAAQAAAAEAAAABABgAAAAAAAQAAAAAAAAAAAAAAAAAAAAAAAAAAAD/AA=="));
+            using (var client = new WebClient())
+                client.UploadFile($"http://127.0.0.1:{_server.Port}/UploadKitchenImage?me=4711", file);
+            File.Delete(file);
+            Assert.Equal(HttpStatusCode.OK, _server.Get("/user/images/KitchenImage4711.bmp").Status);
+            Assert.True(File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "FenviZaImages", "KitchenImage4711.bmp")));
+            _server.Post("/DeleteKitchenImage?me=4711", "{}");
+            Assert.Equal(HttpStatusCode.NotFound, _server.Get("/user/images/KitchenImage4711.bmp").Status);
+        }
+
+        [Fact]
         public void CompanyInfo_Saved_WritesReceiptHeaderTemplateAndConfig()
         {
             _server.Post("/CompanyInfo", JsonConvert.SerializeObject(new

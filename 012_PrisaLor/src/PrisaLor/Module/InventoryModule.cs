@@ -61,7 +61,7 @@ namespace PrisaLor.Module
                 var forUpload = Request.Files.Single();
                 var imageName = "KitchenImage" +sessionId+".bmp";
                 var testing = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar
-                                                                                            +"BlitzKasseImages"+ Path.DirectorySeparatorChar + imageName;
+                                                                                            +"FenviZaImages"+ Path.DirectorySeparatorChar + imageName;
 
                 Image.FromStream(forUpload.Value)
                     .Save(testing, ImageFormat.Bmp);
@@ -75,7 +75,7 @@ namespace PrisaLor.Module
             
                 var imageName = "KitchenImage" + sessionId + ".bmp";
                 var testing = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar
-                                                                                            + "BlitzKasseImages" + Path.DirectorySeparatorChar + imageName;
+                                                                                            + "FenviZaImages" + Path.DirectorySeparatorChar + imageName;
 
                 File.Delete(testing);
 
