@@ -161,7 +161,7 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
-        public void User_SavedWithoutRights_LogsInByPinAndMagneticKey_ThenChangedAndDeleted()
+        public void User_SavedWithoutRights_LogsInByPinAndMagneticKey_ThenRenamedNewPinAndDeleted()
         {
             // the till sends a user without its rights list: status, aktiv and the magnetic key must still be written
             var users = _server.Post<User[]>("/SaveUser", new { Name = "Kellner", Login = "kellner", Password = "4242", MagneticKey = "MK-4242" });
@@ -180,6 +180,10 @@ namespace PrisaLor.Tests
             _server.Post("/SaveUser", JsonConvert.SerializeObject(waiter));
             Assert.Contains(_server.Get<User[]>("/GetUsers"), x => x.Id == waiter.Id && x.Name == "Oberkellner");
             Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" }));
+            waiter.Password = "4343";
+            _server.Post("/SaveUser", JsonConvert.SerializeObject(waiter));
+            Assert.Equal("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" }));
+            Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4343" }));
 
             _server.Post("/DeleteUser", JsonConvert.SerializeObject(waiter));
             Assert.DoesNotContain(_server.Get<User[]>("/GetUsers"), x => x.Id == waiter.Id);

@@ -93,7 +93,7 @@ namespace PrisaLor.Module
                         var current = (await LorsaLio.Module.UsersModule.GetAllUsers()).First(x => x.Id == result.Id);
                         if (!string.IsNullOrWhiteSpace(result.Password))
                         {
-                            current.Password = result.Password;
+                            current.Password = CryptUtility.EncryptText(result.Password);
                         }
 
                         result.Password = CryptUtility.DecryptText(current.Password);
