@@ -79,7 +79,7 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
-        public void Category_SavedWithItsPrinter_AndFoundByMode()
+        public void Category_SavedWithItsPrinter_FoundByMode_SecondPrinterAddedAndRemoved()
         {
             var kitchen = _server.Get<PrinterDriver[]>("/GetPrinterDrivers").Single(x => x.Name == "Küche").Id;
 
@@ -88,6 +88,74 @@ namespace PrisaLor.Tests
 
             Assert.Contains(_server.Get<PrintersInCategory[]>("/GetPrintersInCategories"), x => x.CategoryId == food.Id && x.PrinterId == kitchen);
             Assert.Equal(new[] { "Speisen" }, _server.Post<Category[]>("/SelectCategoryByMode", Category.CategoryFoodsMode).Select(x => x.Name));
+
+            // a second printer for the category, and off again
+            var receipt = _server.Get<PrinterDriver[]>("/GetPrinterDrivers").Single(x => x.Name == "Bon").Id;
+            _server.Post("/addPrinterToCategory", JsonConvert.SerializeObject(new { CategoryId = food.Id, PrinterId = receipt }));
+            var added = _server.Get<PrintersInCategory[]>("/GetPrintersInCategories").Single(x => x.CategoryId == food.Id && x.PrinterId == receipt);
+            _server.Post("/removePrinterInCategory", JsonConvert.SerializeObject(new { added.Id }));
+            Assert.DoesNotContain(_server.Get<PrintersInCategory[]>("/GetPrintersInCategories"), x => x.Id == added.Id);
+        }
+
+        [Fact]
+        public void Area_SavedListedDeleted()
+        {
+            _server.Post("/saveArea", "{\"AreaName\":\"Terrasse\",\"AreaMode\":1}");
+            var area = _server.Get<Area[]>("/GetAreas").Single(x => x.AreaName == "Terrasse");
+
+            _server.Post("/deleteArea", JsonConvert.SerializeObject(area));
+
+            Assert.DoesNotContain(_server.Get<Area[]>("/GetAreas"), x => x.AreaId == area.AreaId);
+        }
+
+        [Fact]
+        public void AdditionSupplementAndRedirect_CreateChangeDelete()
+        {
+            var addition = _server.Post<ProductAddition[]>("/SaveAddition", new { Name = "Sahne", Price1 = 0.5 }).Single(x => x.Name == "Sahne");
+            addition.Price1 = 0.7f;
+            Assert.Equal(0.7f, _server.Post<ProductAddition[]>("/SaveAddition", addition).Single(x => x.Id == addition.Id).Price1);
+            Assert.DoesNotContain(_server.Post<ProductAddition[]>("/DeleteAddition", addition), x => x.Id == addition.Id);
+
+            var supplement = _server.Post<ProductSupplement[]>("/SaveSupplement", new { Name = "groß", CategoryId = _server.Category }).Single(x => x.Name == "groß");
+            supplement.SortId = 3;
+            Assert.Equal(3, _server.Post<ProductSupplement[]>("/SaveSupplement", supplement).Single(x => x.Id == supplement.Id).SortId);
+            Assert.DoesNotContain(_server.Post<ProductSupplement[]>("/DeleteSupplement", supplement), x => x.Id == supplement.Id);
+
+            var redirect = _server.Post<Redirect[]>("/SaveRedirect", new { Name = "Shop", Url = "http://127.0.0.1/shop" }).Single(x => x.Name == "Shop");
+            Assert.Equal(HttpStatusCode.OK, _server.Get("/ElecticEye?me=" + _server.Session).Status);
+            Assert.DoesNotContain(_server.Post<Redirect[]>("/DeleteRedirect", redirect), x => x.Id == redirect.Id);
+        }
+
+        [Fact]
+        public void TaxRate_AddedInRegisterSettings_ChangedRateReachesItsProducts_Deleted()
+        {
+            _server.Post("/SaveTax", JsonConvert.SerializeObject(new { Taxes = new object[0], NewTaxName = "MwSt 10", NewTaxValue = 10, DefaultTaxID = _server.TaxId(19) }));
+            var tax = _server.Get<Tax[]>("/GetTaxes").Single(x => x.Name == "MwSt 10");
+            _server.Post("/SaveProduct", JsonConvert.SerializeObject(new WrappedProduct
+                { ProductName = "Blume", ProductPlu = "B-1", ProductPrice = 3, ProductCategoryId = _server.Category, ProductTaxId = tax.Id }));
+
+            tax.TaxValue = 13;
+            _server.Post("/SaveTaxRates", JsonConvert.SerializeObject(new[] { tax }));
+
+            Assert.Equal(13f, _server.Get<Tax>("/GetTaxById/?taxId=" + tax.Id).TaxValue);
+            Assert.Equal(13f, _server.Post<Product[]>("/GetProductsByPlu", "B-1").Single().Tax);
+            _server.Post("/DeleteTax", tax.Id.ToString());
+            Assert.DoesNotContain(_server.Get<Tax[]>("/GetTaxes"), x => x.Id == tax.Id);
+        }
+
+        [Fact]
+        public void RegisterSettings_Saved_ReachConfigAndView()
+        {
+            var model = _server.Get<Newtonsoft.Json.Linq.JObject[]>("/RegisterVm?me=" + _server.Session)[0];
+            model["ReceiptFooter"] = "Danke und bis bald";
+            model["SingleUserMode"] = true;
+
+            Assert.Equal("true", _server.Post("/SaveRegisterSettings?me=" + _server.Session, model.ToString()).Body);
+
+            var config = _server.Get<Config>("/ConfigComplete");
+            Assert.Equal("Danke und bis bald", config.ReceiptFooter);
+            Assert.True(config.SingleUserMode);
+            Assert.Equal("Danke und bis bald", (string)_server.Get<Newtonsoft.Json.Linq.JObject[]>("/RegisterVm?me=" + _server.Session)[0]["ReceiptFooter"]);
         }
 
         [Fact]
