@@ -386,6 +386,18 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
+        public void FirstUseSetup_ClearsTheSalesAndLogsWhoDidIt()
+        {
+            _server.Sql("INSERT INTO storage.tbl_paymentreceipts (bonNumber) VALUES (1)");
+
+            Assert.Equal("false", _server.Post("/FirstUseSetup?me=" + _server.Session, "{}").Body);
+
+            Assert.Equal(0L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM storage.tbl_paymentreceipts")));
+            Assert.Equal("Chef", _server.Sql("SELECT Comment FROM log.events WHERE EventType = 'FIRSTRUN_SETUP'"));
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/FirstUseSetup?me=unbekannt", "{}").Status);
+        }
+
+        [Fact]
         public void CompanyInfo_Saved_WritesReceiptHeaderTemplateAndConfig()
         {
             _server.Post("/CompanyInfo", JsonConvert.SerializeObject(new
@@ -435,6 +447,34 @@ namespace PrisaLor.Tests
             Assert.Contains("<title>Backoffice Handel J</title>", _server.Get("/").Body);
             Assert.Contains("Artikelverwaltung (Handel J)", _server.Get("/Inventory?me=" + Login()).Body);
             Assert.Equal(HttpStatusCode.BadRequest, _server.Get("/Inventory?me=unbekannt").Status);
+        }
+    }
+
+    /// <summary>
+    /// /ResetInventory on its own server: it empties the master-data tables the other tests build on.
+    /// </summary>
+    [Collection("PrisaLor server")]
+    public class InventoryResetTests : IClassFixture<PrisaLorServer>
+    {
+        private readonly PrisaLorServer _server;
+
+        public InventoryResetTests(PrisaLorServer server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void ResetInventory_EmptiesAdditionsSupplementsAndCustomers()
+        {
+            _server.Post("/SaveAddition", "{\"Name\":\"Sahne\"}");
+            _server.Post("/SaveSupplement", "{\"Name\":\"groß\",\"CategoryId\":1}");
+            _server.Post("/SaveCustomerSingle", "{\"CustomerName\":\"Meier\"}");
+
+            _server.Post("/ResetInventory", "{}");
+
+            foreach (var table in new[] { "tbl_additions", "tbl_supplements", "tbl_customers" })
+                Assert.Equal(0L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM settings." + table)));
+            Assert.Equal("[]", _server.Get("/GetCustomers").Body);
         }
     }
 }

@@ -535,6 +535,16 @@ namespace PrisaLor.Module
                                           PRIMARY KEY  (`Id`)
                                         )";
 
+        // Steuersummen je Beleg (IxnoNo.ReceiptTaxProducts); /FirstUseSetup leert sie mit den übrigen Belegtabellen
+        private const string TblPaymentTaxProducts = @"CREATE TABLE IF NOT EXISTS storage.tbl_paymenttaxproducts (
+                                          `Id` int(11) NOT NULL auto_increment,
+                                          `TaxValue` float NOT NULL default '0',
+                                          `TotalBrutto` float NOT NULL default '0',
+                                          `TotalNetto` float NOT NULL default '0',
+                                          `TotalAbsoluteTax` float NOT NULL default '0',
+                                          PRIMARY KEY  (`Id`)
+                                        )";
+
         private const string TblEvents = @"CREATE TABLE IF NOT EXISTS log.events (
                                           `Id` int(11) NOT NULL auto_increment,
                                           `EventType` varchar(255) NOT NULL default '',
@@ -562,7 +572,7 @@ namespace PrisaLor.Module
                     "storage",
                     new List<string>(new[]
                     {
-                        TblZPayment, TblReturnedOrderItem, TblPaymentProducts, TblPaymentReceipts, TblLedger
+                        TblZPayment, TblReturnedOrderItem, TblPaymentProducts, TblPaymentReceipts, TblPaymentTaxProducts, TblLedger
                     })
                 },
                 {
