@@ -373,6 +373,7 @@ namespace PrisaLor.Tests
                 url = System.Text.Encoding.UTF8.GetString(client.UploadFile($"http://127.0.0.1:{_server.Port}/UploadImage", file));
             Assert.Equal("/user/images/" + Path.GetFileName(file), url);
             Assert.Equal("Logo", _server.Get(url).Body);
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "FenviZaImages", Path.GetFileName(file)));
 
             // a 1x1 bitmap, stored as KitchenImage<me>.bmp where the kitchen print template looks for it
             File.WriteAllBytes(file, Convert.FromBase64String("Qk06AAAAAAAAADYAAAAoAAAAAQAAAAEAAAABABgAAAAAAAQAAAAAAAAAAAAAAAAAAAAAAAAAAAD/AA=="));
