@@ -79,7 +79,7 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
-        public void Category_SavedWithItsPrinter_AndFoundByMode()
+        public void Category_SavedWithItsPrinter_FoundByMode_SecondPrinterAddedAndRemoved()
         {
             var kitchen = _server.Get<PrinterDriver[]>("/GetPrinterDrivers").Single(x => x.Name == "Küche").Id;
 
@@ -88,6 +88,74 @@ namespace PrisaLor.Tests
 
             Assert.Contains(_server.Get<PrintersInCategory[]>("/GetPrintersInCategories"), x => x.CategoryId == food.Id && x.PrinterId == kitchen);
             Assert.Equal(new[] { "Speisen" }, _server.Post<Category[]>("/SelectCategoryByMode", Category.CategoryFoodsMode).Select(x => x.Name));
+
+            // a second printer for the category, and off again
+            var receipt = _server.Get<PrinterDriver[]>("/GetPrinterDrivers").Single(x => x.Name == "Bon").Id;
+            _server.Post("/addPrinterToCategory", JsonConvert.SerializeObject(new { CategoryId = food.Id, PrinterId = receipt }));
+            var added = _server.Get<PrintersInCategory[]>("/GetPrintersInCategories").Single(x => x.CategoryId == food.Id && x.PrinterId == receipt);
+            _server.Post("/removePrinterInCategory", JsonConvert.SerializeObject(new { added.Id }));
+            Assert.DoesNotContain(_server.Get<PrintersInCategory[]>("/GetPrintersInCategories"), x => x.Id == added.Id);
+        }
+
+        [Fact]
+        public void Area_SavedListedDeleted()
+        {
+            _server.Post("/saveArea", "{\"AreaName\":\"Terrasse\",\"AreaMode\":1}");
+            var area = _server.Get<Area[]>("/GetAreas").Single(x => x.AreaName == "Terrasse");
+
+            _server.Post("/deleteArea", JsonConvert.SerializeObject(area));
+
+            Assert.DoesNotContain(_server.Get<Area[]>("/GetAreas"), x => x.AreaId == area.AreaId);
+        }
+
+        [Fact]
+        public void AdditionSupplementAndRedirect_CreateChangeDelete()
+        {
+            var addition = _server.Post<ProductAddition[]>("/SaveAddition", new { Name = "Sahne", Price1 = 0.5 }).Single(x => x.Name == "Sahne");
+            addition.Price1 = 0.7f;
+            Assert.Equal(0.7f, _server.Post<ProductAddition[]>("/SaveAddition", addition).Single(x => x.Id == addition.Id).Price1);
+            Assert.DoesNotContain(_server.Post<ProductAddition[]>("/DeleteAddition", addition), x => x.Id == addition.Id);
+
+            var supplement = _server.Post<ProductSupplement[]>("/SaveSupplement", new { Name = "groß", CategoryId = _server.Category }).Single(x => x.Name == "groß");
+            supplement.SortId = 3;
+            Assert.Equal(3, _server.Post<ProductSupplement[]>("/SaveSupplement", supplement).Single(x => x.Id == supplement.Id).SortId);
+            Assert.DoesNotContain(_server.Post<ProductSupplement[]>("/DeleteSupplement", supplement), x => x.Id == supplement.Id);
+
+            var redirect = _server.Post<Redirect[]>("/SaveRedirect", new { Name = "Shop", Url = "http://127.0.0.1/shop" }).Single(x => x.Name == "Shop");
+            Assert.Equal(HttpStatusCode.OK, _server.Get("/ElecticEye?me=" + _server.Session).Status);
+            Assert.DoesNotContain(_server.Post<Redirect[]>("/DeleteRedirect", redirect), x => x.Id == redirect.Id);
+        }
+
+        [Fact]
+        public void TaxRate_AddedInRegisterSettings_ChangedRateReachesItsProducts_Deleted()
+        {
+            _server.Post("/SaveTax", JsonConvert.SerializeObject(new { Taxes = new object[0], NewTaxName = "MwSt 10", NewTaxValue = 10, DefaultTaxID = _server.TaxId(19) }));
+            var tax = _server.Get<Tax[]>("/GetTaxes").Single(x => x.Name == "MwSt 10");
+            _server.Post("/SaveProduct", JsonConvert.SerializeObject(new WrappedProduct
+                { ProductName = "Blume", ProductPlu = "B-1", ProductPrice = 3, ProductCategoryId = _server.Category, ProductTaxId = tax.Id }));
+
+            tax.TaxValue = 13;
+            _server.Post("/SaveTaxRates", JsonConvert.SerializeObject(new[] { tax }));
+
+            Assert.Equal(13f, _server.Get<Tax>("/GetTaxById/?taxId=" + tax.Id).TaxValue);
+            Assert.Equal(13f, _server.Post<Product[]>("/GetProductsByPlu", "B-1").Single().Tax);
+            _server.Post("/DeleteTax", tax.Id.ToString());
+            Assert.DoesNotContain(_server.Get<Tax[]>("/GetTaxes"), x => x.Id == tax.Id);
+        }
+
+        [Fact]
+        public void RegisterSettings_Saved_ReachConfigAndView()
+        {
+            var model = _server.Get<Newtonsoft.Json.Linq.JObject[]>("/RegisterVm?me=" + _server.Session)[0];
+            model["ReceiptFooter"] = "Danke und bis bald";
+            model["SingleUserMode"] = true;
+
+            Assert.Equal("true", _server.Post("/SaveRegisterSettings?me=" + _server.Session, model.ToString()).Body);
+
+            var config = _server.Get<Config>("/ConfigComplete");
+            Assert.Equal("Danke und bis bald", config.ReceiptFooter);
+            Assert.True(config.SingleUserMode);
+            Assert.Equal("Danke und bis bald", (string)_server.Get<Newtonsoft.Json.Linq.JObject[]>("/RegisterVm?me=" + _server.Session)[0]["ReceiptFooter"]);
         }
 
         [Fact]
@@ -126,7 +194,42 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
-        public void User_SavedWithoutRights_LogsInByPinAndMagneticKey_ThenChangedAndDeleted()
+        public void PrintLowStockItems_PrintsProductsAtOrBelowTheLimitOnTheDefaultPrinter()
+        {
+            var kitchen = _server.Get<PrinterDriver[]>("/GetPrinterDrivers").Single(x => x.Name == "Küche").Id;
+            _server.Post("/SaveSpecificConfig", JsonConvert.SerializeObject(new SettingsParameter("DEFAULT_PRINTER_ID", kitchen.ToString())));
+            _server.Post("/SaveSpecificConfig", JsonConvert.SerializeObject(new SettingsParameter("MESSAGE_BY_PRODUCT_CONSISTED_LITTLE_AS", "3")));
+            foreach (var (name, stock) in new[] { ("Restposten", 2), ("Vorrat", 50) })
+                _server.Post("/SaveProduct", JsonConvert.SerializeObject(new WrappedProduct
+                    { ProductName = name, ProductPlu = name, ProductPrice = 1, ProductInventoryCount = stock, ProductCategoryId = _server.Category, ProductTaxId = _server.TaxId(19) }));
+
+            // the device listener of the calling till (:8005 on 127.0.0.1)
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:8005/");
+                listener.Start();
+                var print = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var context = listener.GetContext();
+                    string body;
+                    using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
+                    context.Response.Close(System.Text.Encoding.UTF8.GetBytes("true"), false);
+                    return (context.Request.Url.AbsolutePath, JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(body));
+                });
+
+                Assert.Equal("true", _server.Get("/PrintLowStockItems").Body);
+
+                var (path, request) = print.Result;
+                var text = System.Text.Encoding.ASCII.GetString(request.Payload);
+                Assert.Equal(new object[] { "/print", "kueche" }, new object[] { path, request.PrinterName });
+                Assert.Contains("Mindestbestand 3", text);
+                Assert.Contains("Restposten Restposten: 2", text);
+                Assert.DoesNotContain("Vorrat", text);
+            }
+        }
+
+        [Fact]
+        public void User_SavedWithoutRights_LogsInByPinAndMagneticKey_ThenRenamedNewPinAndDeleted()
         {
             // the till sends a user without its rights list: status, aktiv and the magnetic key must still be written
             var users = _server.Post<User[]>("/SaveUser", new { Name = "Kellner", Login = "kellner", Password = "4242", MagneticKey = "MK-4242" });
@@ -145,6 +248,10 @@ namespace PrisaLor.Tests
             _server.Post("/SaveUser", JsonConvert.SerializeObject(waiter));
             Assert.Contains(_server.Get<User[]>("/GetUsers"), x => x.Id == waiter.Id && x.Name == "Oberkellner");
             Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" }));
+            waiter.Password = "4343";
+            _server.Post("/SaveUser", JsonConvert.SerializeObject(waiter));
+            Assert.Equal("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" }));
+            Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4343" }));
 
             _server.Post("/DeleteUser", JsonConvert.SerializeObject(waiter));
             Assert.DoesNotContain(_server.Get<User[]>("/GetUsers"), x => x.Id == waiter.Id);
@@ -161,12 +268,22 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
-        public void Customer_CreateFindChangeDelete()
+        public void Customer_CreateFindChangeDelete_WithAnImage()
         {
             var created = _server.Post<Customer>("/SaveCustomerSingle", new Customer { CustomerName = "Meier", CustomerNumber = "K-1", CustomerCity = "Berlin" });
             Assert.NotEqual(0, created.CustomerId);
             Assert.Equal(created.CustomerId, _server.Get<Customer[]>("/GetCustomers?search=meI").Single().CustomerId);
             Assert.Empty(_server.Get<Customer[]>("/GetCustomers?search=Schulze"));
+
+            var picture = Path.GetTempFileName();
+            File.WriteAllText(picture, "Bild");
+            using (var client = new WebClient())
+                client.UploadFile($"http://127.0.0.1:{_server.Port}/UploadCustomerImage?me={created.CustomerId}", picture);
+            File.Delete(picture);
+            var image = _server.Post<CustomerToImage[]>("/GetCustomerImages", created.CustomerId).Single();
+            Assert.Equal("Bild", _server.Get(image.ImageUrl).Body);
+            Assert.Empty(_server.Post<CustomerToImage[]>("/DeleteCustomerImage", image));
+            Assert.Equal(HttpStatusCode.NotFound, _server.Get(image.ImageUrl).Status);
 
             created.CustomerName = "Meier GmbH";
             Assert.Contains(_server.Post<Customer[]>("/SaveCustomer", created), x => x.CustomerName == "Meier GmbH");
@@ -247,6 +364,41 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
+        public void ImageUploads_AreServedUnderUserImages_KitchenImageDeletedAgain()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, "Logo");
+            string url;
+            using (var client = new WebClient())
+                url = System.Text.Encoding.UTF8.GetString(client.UploadFile($"http://127.0.0.1:{_server.Port}/UploadImage", file));
+            Assert.Equal("/user/images/" + Path.GetFileName(file), url);
+            Assert.Equal("Logo", _server.Get(url).Body);
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "FenviZaImages", Path.GetFileName(file)));
+
+            // a 1x1 bitmap, stored as KitchenImage<me>.bmp where the kitchen print template looks for it
+            File.WriteAllBytes(file, Convert.FromBase64String("Qk06AAAAAAAAADYAAAAoAAAAAQAAAAEAAAABABgAAAAAAAQAAAAAAAAAAAAAAAAAAAAAAAAAAAD/AA=="));
+            using (var client = new WebClient())
+                client.UploadFile($"http://127.0.0.1:{_server.Port}/UploadKitchenImage?me=4711", file);
+            File.Delete(file);
+            Assert.Equal(HttpStatusCode.OK, _server.Get("/user/images/KitchenImage4711.bmp").Status);
+            Assert.True(File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "FenviZaImages", "KitchenImage4711.bmp")));
+            _server.Post("/DeleteKitchenImage?me=4711", "{}");
+            Assert.Equal(HttpStatusCode.NotFound, _server.Get("/user/images/KitchenImage4711.bmp").Status);
+        }
+
+        [Fact]
+        public void FirstUseSetup_ClearsTheSalesAndLogsWhoDidIt()
+        {
+            _server.Sql("INSERT INTO storage.tbl_paymentreceipts (bonNumber) VALUES (1)");
+
+            Assert.Equal("false", _server.Post("/FirstUseSetup?me=" + _server.Session, "{}").Body);
+
+            Assert.Equal(0L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM storage.tbl_paymentreceipts")));
+            Assert.Equal("Chef", _server.Sql("SELECT Comment FROM log.events WHERE EventType = 'FIRSTRUN_SETUP'"));
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/FirstUseSetup?me=unbekannt", "{}").Status);
+        }
+
+        [Fact]
         public void CompanyInfo_Saved_WritesReceiptHeaderTemplateAndConfig()
         {
             _server.Post("/CompanyInfo", JsonConvert.SerializeObject(new
@@ -296,6 +448,34 @@ namespace PrisaLor.Tests
             Assert.Contains("<title>Backoffice Handel J</title>", _server.Get("/").Body);
             Assert.Contains("Artikelverwaltung (Handel J)", _server.Get("/Inventory?me=" + Login()).Body);
             Assert.Equal(HttpStatusCode.BadRequest, _server.Get("/Inventory?me=unbekannt").Status);
+        }
+    }
+
+    /// <summary>
+    /// /ResetInventory on its own server: it empties the master-data tables the other tests build on.
+    /// </summary>
+    [Collection("PrisaLor server")]
+    public class InventoryResetTests : IClassFixture<PrisaLorServer>
+    {
+        private readonly PrisaLorServer _server;
+
+        public InventoryResetTests(PrisaLorServer server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void ResetInventory_EmptiesAdditionsSupplementsAndCustomers()
+        {
+            _server.Post("/SaveAddition", "{\"Name\":\"Sahne\"}");
+            _server.Post("/SaveSupplement", "{\"Name\":\"groß\",\"CategoryId\":1}");
+            _server.Post("/SaveCustomerSingle", "{\"CustomerName\":\"Meier\"}");
+
+            _server.Post("/ResetInventory", "{}");
+
+            foreach (var table in new[] { "tbl_additions", "tbl_supplements", "tbl_customers" })
+                Assert.Equal(0L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM settings." + table)));
+            Assert.Equal("[]", _server.Get("/GetCustomers").Body);
         }
     }
 }
