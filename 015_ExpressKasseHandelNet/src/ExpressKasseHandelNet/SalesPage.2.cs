@@ -2,9 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
-using CefSharp;
-using CefSharp.WinForms;
-using BlitzkasseBarcodeMaker;
 using IxnoNo;
 
 

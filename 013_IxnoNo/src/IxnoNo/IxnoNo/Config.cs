@@ -93,6 +93,7 @@ namespace IxnoNo
         public int CustomerDisplayServerPort { get; set; } // CUSTOMER_DISPLAY_SERVER_PORT
         public int DefaultPrinterId { get; set; } // DEFAULT_PRINTER_ID
         public int DefaultPrintServerPort { get; set; } // DEFAULT_PRINTER_ID
+        public int SecondaryPrinterId { get; set; } // SECONDARY_PRINTER_ID
         public int FtpServerPort { get; set; } // FTP_SERVER_PORT
         public int KdsLimit { get; set; } // KDS_LIMIT
         public int LastReceiptId { get; set; } // RKSV_LAST_RECEIPT_ID

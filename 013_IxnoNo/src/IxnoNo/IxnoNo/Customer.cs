@@ -14,6 +14,7 @@ namespace IxnoNo
         public string CustomerCity { get; set; }
         public string CustomerCard { get; set; }
         public string CustomerComment { get; set; }
+        public string CustomerImageUrl { get; set; }
         public float CustomerDiscount { get; set; }
         public long CustomerBirthday { get; set; }
         public long CustomerCreationDate { get; set; }

@@ -27,6 +27,7 @@ namespace IxnoNo
         public bool CanRelocateOrder => HasSetting(2);
         public bool CanManageCash => HasSetting(5);
         public bool CanPrintReceipt => HasSetting(6);
+        public bool CanUseOffice => HasSetting(7);
         public bool CanUseSplitPayment => HasSetting(9);
         public bool CanUseNumericKeys => HasSetting(10);
         public bool EnableInputInSalespage => HasSetting(11);

@@ -12,6 +12,7 @@ namespace IxnoNo.SpecialNeedsConfig
         public bool DisableBusinessReceiptButton { get; set; }
         public bool DisableCardPaymentButton { get; set; }
         public bool DisableCashDrawerButton { get; set; }
+        public bool AlwaysPrintShipmentReceipt { get; set; }
         public bool DisableCustomerButton { get; set; }
         public bool DisableDeliveryAddressField { get; set; }
         public bool DisableDepositButton { get; set; }

@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 using Formatting = Newtonsoft.Json.Formatting;
 using PrinterDriver = IxnoNo.PrinterDriver;
 using IxnoNo.Wrappers.Invoice;
-using ExpressKasseHandelNet.Utilities.InvoiceUtilities;
 
 namespace ExpressKasseHandelNet.HttpUtilities.Services
 {

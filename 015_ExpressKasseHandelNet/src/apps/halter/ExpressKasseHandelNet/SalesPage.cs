@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using BlitzkasseBarcodeMaker;
 using IxnoNo;
 using IxnoNo.Converters;
 using IxnoNo.Wrappers;
@@ -21,12 +20,6 @@ namespace ExpressKasseHandelNet
 {
     public sealed partial class SalesPage
     {
-        private string FontAdjustmentPath { get; set; }
-        private Category ActiveCategory { get; set; }
-
-        private int Quantity { get; set; }
-        private bool EanEntry { get; set; }
-
         private void NumPlus_Click(object sender, EventArgs e)
         {
             if (ShoppingCartDisplay.SelectedRows.Count == 0) return;
