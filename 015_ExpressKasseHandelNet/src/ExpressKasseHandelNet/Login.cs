@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using IxnoNo;
+using ExpressKasseHandelNet.Utilities;
 
 namespace ExpressKasseHandelNet
 {
@@ -63,6 +65,9 @@ namespace ExpressKasseHandelNet
                 return;
             }
 
+            // Sofortverkauf: Stornos der Verkaufsseite buchen auf LevelDetailId -120 "SofortVerkauf"
+            AsyncHelpers.RunSync(() => Program.DataService.SelectLevelAsync(new Level { Id = -120, Name = "SofortVerkauf" }));
+            AsyncHelpers.RunSync(() => Program.DataService.SelectLevelDetailAsync(new LevelDetail { Id = -120, LevelId = -120, Name = "SofortVerkauf" }));
             this.Hide();
             new SalesPage().Show();
         }

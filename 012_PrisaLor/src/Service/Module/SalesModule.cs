@@ -22,6 +22,8 @@ namespace PrisaLor.Module
         public static async Task<CompositeOrderItem> SelectProductAsync(ProductOrderWrapper fromJson,
             CompositeSession session)
         {
+            session.AllCategories = SessionDispatcher.SharedSession.Categories;
+            session.ActiveCategory = await LorsaLio.Module.CategoriesModule.GetCategoryById(fromJson.Payload.CategoryId);
             var compositeOrder = await OrderItemsModule.AddOrderToListAsync(fromJson.Payload, session,
                 SessionDispatcher.SharedSession.Orders.Count, fromJson.Supplement, 1, false);
 
