@@ -28,7 +28,7 @@ namespace PrisaLor.Tests
         private readonly StringBuilder _serverOutput = new StringBuilder();
 
         public string Connection { get; private set; }
-        public int Port { get; } = FreePort();
+        public virtual int Port { get; } = FreePort();
         public List<string> LicenseServerRequests { get; } = new List<string>();
 
         public PrisaLorServer()
@@ -162,7 +162,7 @@ namespace PrisaLor.Tests
             }
         }
 
-        private static void WaitFor(Action probe, Func<string> failure)
+        public static void WaitFor(Action probe, Func<string> failure)
         {
             for (var i = 0; ; i++)
             {

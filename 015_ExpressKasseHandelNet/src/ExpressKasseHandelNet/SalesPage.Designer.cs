@@ -194,6 +194,8 @@ namespace ExpressKasseHandelNet
                 components.Dispose();
             }
 
+            // Mono löst die Bindung an die gemeinsame Bestellliste beim Schließen nicht selbst
+            ShoppingCartDisplay.DataSource = null;
             base.Dispose(disposing);
         }
     }

@@ -149,7 +149,7 @@ namespace LorsaLio.Converter
 		        StaticTax = toConvert.StaticTax,
 		        CategoryId = toConvert.CategoryId,
 		        ProductId = toConvert.Id,
-                CategoryMode = activeSession.ActiveCategory.Mode,
+                CategoryMode = activeSession.ActiveCategory?.Mode ?? 0, // Diverse, Pfand, Leergut, Waage: keine Warengruppe
                 Date = DateUtility.ToMillisecondEpoch(System.DateTime.Now),
                 OrderIdName = OrderItemsModule.GenerateOrderItemIdName(activeSession.ShoppingCart.Count,activeSession.ActiveUser.Name,activeSession.ActiveLevelDetail.Id),
                 TableId = activeSession.ActiveLevelDetail.Id,
