@@ -165,6 +165,50 @@ namespace ExpressKasseHandelNet.Tests
             Assert.Equal(5, _till.Cart().Count);
         }
 
+        [Fact]
+        public void InstantPayment_StoresSignsAndPrintsTheReceipt()
+        {
+            var receipts = Count("storage.tbl_paymentreceipts");
+            var printed = _till.Printed().Length;
+            Sell("Cola");
+            Sell("Wasser");
+            _till.Click(_till.Page, "InstantPayment");
+
+            Assert.Empty(_till.Cart());
+            Assert.Equal(receipts + 1, Count("storage.tbl_paymentreceipts"));
+            Assert.Equal(1L, Count("storage.tbl_paymentreceipts", "id = (SELECT MAX(id) FROM storage.tbl_paymentreceipts) AND paymentMode = 'Cash' " +
+                                                                  "AND receiptSignature LIKE '%^4.30_0.00_0.00_0.00_0.00^4.30:Bar;%'"));
+            Assert.Contains("Cola", _till.Printed().Substring(printed));
+        }
+
+        [Fact]
+        public void ReprintLastReceipt_PrintsItAgain()
+        {
+            Sell("Wasser");
+            _till.Click(_till.Page, "InstantPayment");
+            var printed = _till.Printed().Length;
+
+            _till.Click(_till.Page, "ReprintReceipt");
+
+            Assert.Contains("Wasser", _till.Printed().Substring(printed));
+        }
+
+        [Fact]
+        public void UserReport_IsPrinted()
+        {
+            var printed = _till.Printed().Length;
+            _till.Click(_till.Page, "UserReport");
+            Assert.Contains("Anna", _till.Printed().Substring(printed));
+        }
+
+        [Fact]
+        public void OpenCashDrawer_SendsTheDrawerCommandToTheReceiptPrinter()
+        {
+            var printed = _till.Printed().Length;
+            _till.Click(_till.Page, "OpenCashDrawer");
+            Assert.EndsWith("\u001bp\0xx", _till.Printed().Substring(printed));
+        }
+
         private static string Invariant(string line) => line.Replace(",", ".");
     }
 }

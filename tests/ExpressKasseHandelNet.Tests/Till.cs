@@ -18,13 +18,15 @@ namespace ExpressKasseHandelNet.Tests
     /// a category with three articles, an EAN and a scale price format; an X display (Xvfb) and the program's own start
     /// (Program.Start, the Login form in Application.Run) on its own UI thread. The tests click and type through it.
     /// </summary>
-    public class Till : PrisaLorServer, IDisposable
+    public class Till : PrisaLorServer
     {
         public const string Pin = "4711";
         public const string ColaEan = "4001234567890";
         public const string WaterEan = "4001234567906";
 
+        private readonly string _bin = Path.Combine(Path.GetTempPath(), "kasse-till-" + Guid.NewGuid().ToString("N"));
         private Process _display;
+        private Process _listener;
         private readonly Thread _ui;
         private readonly ManualResetEventSlim _ready = new ManualResetEventSlim();
 
@@ -44,10 +46,24 @@ namespace ExpressKasseHandelNet.Tests
             Sql($"INSERT INTO settings.tbl_barcode_to_product (Barcode, ProductId) VALUES ('{ColaEan}', 1), ('{WaterEan}', 2)");
             Sql("INSERT INTO settings.tbl_barcodeformat (BarcodeFormatName, BarcodeFormatPrefix, BarcodeFormatLength, BarcodeFormatTaxID, BarcodeFormatTax) VALUES ('Waage', '22', 13, 1, 19)");
             Sql("INSERT INTO settings.tbl_barcodeformatfields (BarcodeFormatID, BarcodeFormatFieldTyp, BarcodeFormatFieldStart, BarcodeFormatFieldStop) VALUES (1, 1, 9, 12)");
-            Sql("INSERT INTO settings.tbl_config (Setting, Value) VALUES ('CUSTOMER_DISPLAY_HANDLE', 'Nicht vorhanden')");
+            Sql("INSERT INTO settings.tbl_config (Setting, Value) VALUES ('CUSTOMER_DISPLAY_HANDLE', 'Nicht vorhanden'), ('CASH_DRAWER_PORT', 'An Rechnungsdrucker angeschlossen')");
+            PrinterDriversModule.SavePrinterDriver(new PrinterDriver
+            {
+                Name = "Bon", WinHandle = "kasse_bon", LineCharCount = 42, InitPrinterCommand = new byte[] { 27, 64 },
+                CutPaperCommand = new byte[] { 27, 105 }, LineFeedCommand = new byte[] { 10 }, OpenCashDrawerCommand = new byte[] { 27, 112, 0, 120, 120 },
+                SetTextAlignCommand = new byte[] { 27, 97 }, SetPrintModeCommand = new byte[] { 27, 33 }, SetCharsetCommand = new byte[] { 27, 116 },
+                SetLineSpacingCommand = new byte[] { 27, 51 }, SetDefaultLineSpacingCommand = new byte[] { 27, 50 }, AlignLeft = 48, AlignCenter = 49, AlignRight = 50
+            }).Wait();
+            SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("DEFAULT_PRINTER_ID",
+                PrinterDriversModule.GetPrinterDriverByName("Bon").Result.Id.ToString())).Wait();
             // the server reads master data and settings at its start
             StopServer();
             StartServer();
+            StartListener();
+            var session = Post("/LoginPlebUser", "{\"PotzWord\":\"" + Pin + "\"}").Body.Trim('"');
+            Directory.CreateDirectory(Path.Combine(_bin, "tse"));
+            Post("/FirstRunTse?me=" + session, "{\"AdminPin\":\"MTIzNDU=\",\"AdminPuk\":\"MTIzNDU2\",\"TimeAdminPin\":\"MTExMTE=\"," +
+                                               "\"TimeAdminPuk\":\"MTExMTEx\",\"DevicePath\":\"" + Path.Combine(_bin, "tse") + "\",\"ClientId\":\"REG1\"}");
 
             StartDisplay();
             _ui = new Thread(() =>
@@ -76,12 +92,35 @@ namespace ExpressKasseHandelNet.Tests
             }
         }
 
-        public new void Dispose()
+        /// <summary>The device listener on :8005, with an "lp" on its PATH that appends each print job to Printed.</summary>
+        private void StartListener()
+        {
+            Directory.CreateDirectory(_bin);
+            File.WriteAllText(Path.Combine(_bin, "lp"), "#!/bin/sh\ncat >> \"" + Path.Combine(_bin, "printed") + "\"\n");
+            Start("chmod", "+x " + Path.Combine(_bin, "lp"), null).WaitForExit();
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", _bin + ":" + path);
+            _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
+            Environment.SetEnvironmentVariable("PATH", path);
+            WaitFor(() => new System.Net.Sockets.TcpClient().Connect("127.0.0.1", 8005), () => _listener.HasExited ? "listener ended" : null);
+        }
+
+        /// <summary>What the receipt printer got so far (the print jobs are sent in the background).</summary>
+        public string Printed()
+        {
+            Thread.Sleep(500);
+            var file = Path.Combine(_bin, "printed");
+            return File.Exists(file) ? File.ReadAllText(file, System.Text.Encoding.GetEncoding("ISO-8859-1")) : string.Empty;
+        }
+
+        public override void Dispose()
         {
             try { On(() => Application.ExitThread()); } catch (Exception) { }
             _ui?.Join(5000);
             if (_display != null && !_display.HasExited) _display.Kill();
+            Stop(_listener);
             base.Dispose();
+            try { Directory.Delete(_bin, true); } catch (Exception) { }
         }
 
         /// <summary>Runs on the UI thread and waits for it.</summary>

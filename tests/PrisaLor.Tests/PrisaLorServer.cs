@@ -121,7 +121,7 @@ namespace PrisaLor.Tests
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Stop(_server);
             Stop(_licenseServer);
@@ -129,10 +129,10 @@ namespace PrisaLor.Tests
             try { Directory.Delete(_directory, true); } catch (Exception) { }
         }
 
-        private static string Exe(string projectFolder, string name) =>
+        protected static string Exe(string projectFolder, string name) =>
             Path.Combine(Root, projectFolder, "bin", Configuration, "net48", name);
 
-        private static Process Start(string file, string arguments, Action<string> output)
+        protected static Process Start(string file, string arguments, Action<string> output)
         {
             var process = Process.Start(new ProcessStartInfo(file, arguments)
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
@@ -143,7 +143,7 @@ namespace PrisaLor.Tests
             return process;
         }
 
-        private static void Stop(Process process)
+        protected static void Stop(Process process)
         {
             if (process == null || process.HasExited) return;
             process.Kill();
@@ -180,7 +180,7 @@ namespace PrisaLor.Tests
             }
         }
 
-        private static int FreePort()
+        protected static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
