@@ -26,24 +26,15 @@ namespace ExpressKasseHandelNet.Tests
         public SalesPageTests(Till till)
         {
             _till = till;
+            _till.CloseDialogs();
             if (_till.Page == null || !_till.On(() => _till.Page.Visible))
                 LogIn(Till.Pin);
             _till.On(() => Program.DataService.Orders.Clear());
         }
 
-        private void LogIn(string pin)
-        {
-            _till.On(() => Till.Control<TextBox>(_till.Login, "PinText").Text = pin);
-            _till.Click(_till.Login, "LoginButton");
-        }
+        private void LogIn(string pin) => _till.LogIn(pin);
 
-        private void Sell(string product)
-        {
-            _till.Click(_till.Page, "buttonToCategories");
-            _till.Click(_till.Page, "buttonCategory1");
-            var button = _till.On(() => _till.Page.Controls.Find("TableLayoutProducts", true)[0].Controls.Cast<Control>().First(c => c.Visible && c.Text == product).Name);
-            _till.Click(_till.Page, button);
-        }
+        private void Sell(string product) => _till.Sell(product);
 
         private long Count(string table, string where = "1") => Convert.ToInt64(_till.Sql($"SELECT COUNT(*) FROM {table} WHERE {where}"));
 
@@ -96,7 +87,7 @@ namespace ExpressKasseHandelNet.Tests
             Assert.IsType<VariablePriceSelect>(dialog);
             _till.On(() => Till.Control<TextBox>(dialog, "PriceText").Text = "4" + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + "20");
             _till.On(() => Till.Control<Button>(dialog, "Accept").PerformClick());
-            for (var i = 0; i < 100 && _till.Cart().Count == 0; i++) Thread.Sleep(50);
+            _till.WaitClosed(dialog);
 
             Assert.Equal(new[] { "1 Freipreis 4.20" }, _till.Cart().Select(Invariant));
         }

@@ -27,6 +27,7 @@ namespace ExpressKasseHandelNet.Tests
         private readonly string _bin = Path.Combine(Path.GetTempPath(), "kasse-till-" + Guid.NewGuid().ToString("N"));
         private Process _display;
         private Process _listener;
+        private Process _terminal;
         private readonly Thread _ui;
         private readonly ManualResetEventSlim _ready = new ManualResetEventSlim();
 
@@ -54,20 +55,22 @@ namespace ExpressKasseHandelNet.Tests
                 SetTextAlignCommand = new byte[] { 27, 97 }, SetPrintModeCommand = new byte[] { 27, 33 }, SetCharsetCommand = new byte[] { 27, 116 },
                 SetLineSpacingCommand = new byte[] { 27, 51 }, SetDefaultLineSpacingCommand = new byte[] { 27, 50 }, AlignLeft = 48, AlignCenter = 49, AlignRight = 50
             }).Wait();
-            SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("DEFAULT_PRINTER_ID",
-                PrinterDriversModule.GetPrinterDriverByName("Bon").Result.Id.ToString())).Wait();
+            var printer = PrinterDriversModule.GetPrinterDriverByName("Bon").Result.Id.ToString();
+            SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("DEFAULT_PRINTER_ID", printer)).Wait();
+            SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("SECONDARY_PRINTER_ID", printer)).Wait();
+            var terminalPort = FreePort();
+            _terminal = Start("mono", Exe(Path.Combine("stubs", "ZvtTerminal"), "ZvtTerminal.exe") + " --port " + terminalPort + " --tls --max-amount 5000", null);
+            Sql("INSERT INTO settings.tbl_config (Setting, Value) VALUES ('ZVT_EMBEDDED_TERMINAL', 'True'), ('NETWORK_ZVT', 'True'), " +
+                $"('ZVT_IP_ADDRESS', '127.0.0.1'), ('ZVT_NETWORK_PORT', '{terminalPort}')");
             // the server reads master data and settings at its start
             StopServer();
             StartServer();
             StartListener();
-            var session = Post("/LoginPlebUser", "{\"PotzWord\":\"" + Pin + "\"}").Body.Trim('"');
-            Directory.CreateDirectory(Path.Combine(_bin, "tse"));
-            Post("/FirstRunTse?me=" + session, "{\"AdminPin\":\"MTIzNDU=\",\"AdminPuk\":\"MTIzNDU2\",\"TimeAdminPin\":\"MTExMTE=\"," +
-                                               "\"TimeAdminPuk\":\"MTExMTEx\",\"DevicePath\":\"" + Path.Combine(_bin, "tse") + "\",\"ClientId\":\"REG1\"}");
-
             StartDisplay();
             _ui = new Thread(() =>
             {
+                Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+                Application.ThreadException += (s, e) => { lock (UiErrors) UiErrors.Add(e.Exception); };
                 Program.Start();
                 Login = new Login();
                 Login.Shown += (s, e) => _ready.Set();
@@ -77,6 +80,61 @@ namespace ExpressKasseHandelNet.Tests
             _ui.IsBackground = true;
             _ui.Start();
             if (!_ready.Wait(TimeSpan.FromSeconds(60))) throw new InvalidOperationException("Login form not shown");
+            LogIn(Pin);
+            InitialiseTse();
+        }
+
+        public List<string> TseMessages { get; } = new List<string>();
+
+        /// <summary>Exceptions that a handler let through to the message loop.</summary>
+        public List<Exception> UiErrors { get; } = new List<Exception>();
+
+        public string TsePath { get; private set; }
+
+        /// <summary>
+        /// The TSE set up as the office does it: Office, TSE, the path of the mounted TSE, the register's name, the four
+        /// PINs/PUKs in their popups, Initialise (once before the PINs are given, which the form refuses).
+        /// </summary>
+        private void InitialiseTse()
+        {
+            var office = ClickToDialog(Page, "Office");
+            var tse = ClickToDialog(office, "OpenTseSettings");
+            On(() =>
+            {
+                // the form offers the mounted drives; under Mono on Linux that is "/" (the TSE stand-in keeps its files there)
+                var drives = Control<ComboBox>(tse, "DriveLetterBox");
+                drives.SelectedIndex = 0;
+                TsePath = drives.Text;
+                Control<TextBox>(tse, "ClientIdText").Text = "KASSE1";
+            });
+            foreach (var file in new[] { "tse.state", "tse.log" }) File.Delete(Path.Combine(TsePath, file));
+            var refusal = ClickToDialog(tse, "InitButton");
+            TseMessages.Add(MessageText(refusal));
+            Answer(refusal, DialogResult.OK);
+            foreach (var (button, pin) in new[] { ("AdminPinButton", "12345"), ("AdminPukButton", "123456"), ("TimeAdminPinButton", "11111"), ("TimeAdminPukButton", "111111") })
+            {
+                var popup = ClickToDialog(tse, button);
+                On(() => Control<TextBox>(popup, "PinText").Text = pin);
+                On(() => Control<Button>(popup, "Accept").PerformClick());
+            }
+            Click(tse, "InitButton");
+            TseMessages.Add(On(() => Control<RichTextBox>(tse, "RichStatusBox").Text));
+            Answer(tse, DialogResult.Cancel);
+            Answer(office, DialogResult.Cancel);
+        }
+
+        public void LogIn(string pin)
+        {
+            On(() => Control<TextBox>(Login, "PinText").Text = pin);
+            Click(Login, "LoginButton");
+        }
+
+        /// <summary>Sells an article by its tile in the first category.</summary>
+        public void Sell(string product)
+        {
+            Click(Page, "buttonToCategories");
+            Click(Page, "buttonCategory1");
+            Click(Page, On(() => Page.Controls.Find("TableLayoutProducts", true)[0].Controls.Cast<Control>().First(c => c.Visible && c.Text == product).Name));
         }
 
         private void StartDisplay()
@@ -84,7 +142,9 @@ namespace ExpressKasseHandelNet.Tests
             for (var number = 90 + Process.GetCurrentProcess().Id % 50; ; number++)
             {
                 if (File.Exists("/tmp/.X11-unix/X" + number) || File.Exists("/tmp/.X" + number + "-lock")) continue;
-                _display = Process.Start(new ProcessStartInfo("Xvfb", $":{number} -screen 0 1920x1080x24 -nolisten tcp") { UseShellExecute = false });
+                // Xvfb ends after the test process: stopped earlier, Mono's open X connection would end the process
+                _display = Process.Start(new ProcessStartInfo("sh", $"-c \"Xvfb :{number} -screen 0 1920x1080x24 -nolisten tcp & x=$!; " +
+                    $"while kill -0 {Process.GetCurrentProcess().Id} 2>/dev/null; do sleep 1; done; kill $x\"") { UseShellExecute = false });
                 WaitFor(() => { if (!File.Exists("/tmp/.X11-unix/X" + number)) throw new IOException(); },
                     () => _display.HasExited ? "Xvfb ended" : null);
                 Environment.SetEnvironmentVariable("DISPLAY", ":" + number);
@@ -117,10 +177,18 @@ namespace ExpressKasseHandelNet.Tests
         {
             try { On(() => Application.ExitThread()); } catch (Exception) { }
             _ui?.Join(5000);
-            if (_display != null && !_display.HasExited) _display.Kill();
             Stop(_listener);
+            Stop(_terminal);
+            foreach (var file in new[] { "tse.state", "tse.log" }) File.Delete(Path.Combine(TsePath ?? _bin, file));
             base.Dispose();
             try { Directory.Delete(_bin, true); } catch (Exception) { }
+        }
+
+        /// <summary>Closes the dialogs a failed test left open, so that the next test starts on the sales page.</summary>
+        public void CloseDialogs()
+        {
+            foreach (var dialog in On(() => Application.OpenForms.Cast<Form>().Where(f => f.Modal).Reverse().ToList()))
+                Answer(dialog, DialogResult.Cancel);
         }
 
         /// <summary>Runs on the UI thread and waits for it.</summary>
@@ -138,11 +206,28 @@ namespace ExpressKasseHandelNet.Tests
         public void Click(Form form, string button) => On(() => Control<Button>(form, button).PerformClick());
 
         /// <summary>Clicks a button whose handler opens a modal dialog; returns the dialog while the handler waits for it.</summary>
-        public Form ClickToDialog(Form form, string button)
+        public Form ClickToDialog(Form form, string button) => ToDialog(() => Control<Button>(form, button).PerformClick());
+
+        private readonly Dictionary<Form, ManualResetEventSlim> _handlers = new Dictionary<Form, ManualResetEventSlim>();
+
+        /// <summary>Starts work on the UI thread that opens a modal dialog; returns the dialog.</summary>
+        private Form ToDialog(Action work)
         {
             var before = On(() => Application.OpenForms.Cast<Form>().ToList());
-            Login.BeginInvoke(new Action(() => Control<Button>(form, button).PerformClick()));
-            return WaitForDialog(before);
+            var done = new ManualResetEventSlim();
+            Login.BeginInvoke(new Action(() => { try { work(); } finally { done.Set(); } }));
+            var dialog = WaitForDialog(before);
+            lock (_handlers) _handlers[dialog] = done;
+            return dialog;
+        }
+
+        /// <summary>Waits until the dialog is closed and the handler that opened it has returned.</summary>
+        public void WaitClosed(Form dialog)
+        {
+            for (var i = 0; i < 200 && On(() => Application.OpenForms.Cast<Form>().Contains(dialog)); i++) Thread.Sleep(50);
+            ManualResetEventSlim done;
+            lock (_handlers) _handlers.TryGetValue(dialog, out done);
+            done?.Wait(TimeSpan.FromSeconds(30));
         }
 
         public Form WaitForDialog(List<Form> before)
@@ -151,9 +236,10 @@ namespace ExpressKasseHandelNet.Tests
             {
                 var dialog = On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => !before.Contains(f) && f.Visible));
                 if (dialog != null) return dialog;
+                lock (UiErrors) if (UiErrors.Count > 0) throw new InvalidOperationException("the handler failed", UiErrors.Last());
                 Thread.Sleep(100);
             }
-            throw new TimeoutException("no dialog opened");
+            throw new TimeoutException("no dialog opened; open: " + On(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Name + (f.Visible ? "" : " (hidden)")))));
         }
 
         /// <summary>The text of a MessageBox (Mono's MessageBoxForm keeps it in msgbox_text).</summary>
@@ -169,7 +255,7 @@ namespace ExpressKasseHandelNet.Tests
                 if (button != null) button.PerformClick();
                 else dialog.DialogResult = result;
             });
-            for (var i = 0; i < 100 && On(() => Application.OpenForms.Cast<Form>().Contains(dialog)); i++) Thread.Sleep(50);
+            WaitClosed(dialog);
         }
 
         private static readonly MethodInfo OnPreviewKeyDown = typeof(Control).GetMethod("OnPreviewKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -189,10 +275,8 @@ namespace ExpressKasseHandelNet.Tests
         public Form ScanToDialog(string keys)
         {
             Scan(keys.Substring(0, keys.Length - 1));
-            var before = On(() => Application.OpenForms.Cast<Form>().ToList());
             var grid = On(() => Control<DataGridView>(Page, "ShoppingCartDisplay"));
-            Login.BeginInvoke(new Action(() => OnPreviewKeyDown.Invoke(grid, new object[] { new PreviewKeyDownEventArgs(System.Windows.Forms.Keys.Return) })));
-            return WaitForDialog(before);
+            return ToDialog(() => OnPreviewKeyDown.Invoke(grid, new object[] { new PreviewKeyDownEventArgs(System.Windows.Forms.Keys.Return) }));
         }
 
         /// <summary>Types on the till's number keys (Num0..Num9 and the decimal key).</summary>

@@ -71,6 +71,8 @@ namespace LorsaLio.Module
             config.ProductTaxIdDefaultValue = GetIntValue("PRODUCT_TAX_ID_DEFAULT_VALUE");
             config.ProductTaxDefaultValue = GetFloatValue("PRODUCT_TAX_DEFAULT_VALUE");
             config.DefaultPrinterId = GetIntValue("DEFAULT_PRINTER_ID");
+            config.SecondaryPrinterId = GetIntValue("SECONDARY_PRINTER_ID");
+            config.ZvtEmbeddedTerminal = GetBooleanValue("ZVT_EMBEDDED_TERMINAL");
             config.DefaultPrintServerPort = GetIntValue("DEFAULT_PRINTER_ID");
             config.DefaultPrintServerIp = GetStringValue("DEFAULT_PRINT_SERVER_IP");
             config.UseFtpServerBackup = GetBooleanValue("USE_FTP_SERVER_BACKUP");

@@ -45,10 +45,15 @@ namespace ExpressKasseHandelNet
         {
             if (_request?.Payload == null) return;
 
-            if (!RestCommunication.PostToListener(_request, "print").ToLower().Contains("true"))
-                MessageBox.Show(@"Drucken fehlgeschlagen");
-            else
+            try
+            {
+                RestCommunication.PostToListener(_request, "print");
                 Close();
+            }
+            catch (Exception)
+            {
+                MessageBox.Show(@"Drucken fehlgeschlagen");
+            }
         }
     }
 }
