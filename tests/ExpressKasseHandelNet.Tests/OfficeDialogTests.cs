@@ -50,25 +50,32 @@ namespace ExpressKasseHandelNet.Tests
         }
 
         [Fact]
-        public void Billing_Card_PaysOnTheTerminalThroughTheListener_AboveTheLimitIsRefused()
+        public void Billing_Card_PaysOnTheTerminal_RefusedByTheTerminalOrAboveFiveEurosWithoutLicence()
         {
-            _till.Sell("Cola");
+            _till.Sell("Wasser");
             var billing = _till.ClickToDialog(_till.Page, "Billing");
             _till.Click(billing, "CardButton");
             WaitClosed(billing);
-
             Assert.Empty(_till.Cart());
             Assert.Equal("EC CARD", LastReceipt("paymentMode"));
             Assert.True(Count("storage.ecrpayments") > 0);
 
-            _till.NumKeys("30");
-            _till.Sell("Wasser");
+            // the terminal stand-in approves up to 2 EUR
+            _till.Sell("Cola");
             billing = _till.ClickToDialog(_till.Page, "Billing");
             var refusal = _till.ClickToDialog(billing, "CardButton");
             Assert.Equal("Kartenzahlung fehlgeschlagen", _till.MessageText(refusal));
             _till.Answer(refusal, DialogResult.OK);
             _till.Answer(billing, DialogResult.Cancel);
-            Assert.Single(_till.Cart());
+
+            _till.NumKeys("3");
+            _till.Sell("Cola");
+            billing = _till.ClickToDialog(_till.Page, "Billing");
+            refusal = _till.ClickToDialog(billing, "CardButton");
+            Assert.Equal("Kartenzahlung über 5 € nur mit freigeschalteter ZVT-Terminalanbindung", _till.MessageText(refusal));
+            _till.Answer(refusal, DialogResult.OK);
+            _till.Answer(billing, DialogResult.Cancel);
+            Assert.Equal(2, _till.Cart().Count);
         }
 
         [Fact]

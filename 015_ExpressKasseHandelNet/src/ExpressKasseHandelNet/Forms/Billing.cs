@@ -67,6 +67,14 @@ namespace ExpressKasseHandelNet
 
         private void CardButton_Click(object sender, EventArgs e)
         {
+            // wie die Kasse (BillingViewModel): über 5 € nur mit freigeschalteter ZVT-Terminalanbindung
+            if (Sum > 5f && !(Program.DataService.GetKeyWrappers() ?? new List<KeyWrapper>())
+                    .Any(x => x.Key == "AKTIV" && x.Moniker == "ZVT - Terminalanbindung"))
+            {
+                MessageBox.Show(@"Kartenzahlung über 5 € nur mit freigeschalteter ZVT-Terminalanbindung");
+                return;
+            }
+
             var config = Program.DataService.CurrentConfig;
             var request = new EcContainer
             {
