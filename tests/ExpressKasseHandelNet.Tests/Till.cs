@@ -37,51 +37,59 @@ namespace ExpressKasseHandelNet.Tests
 
         public Till()
         {
-            TaxesModule.SaveTax(new Tax { Name = "MwSt", Description = "19 %", TaxValue = 19 }).Wait();
-            CategoriesModule.SaveCategory(new Category { Name = "Getränke", Color = "#88CCFF", Mode = Category.CategoryDrinksMode }).Wait();
-            ProductsModule.SaveProduct(new Product { Plu = "100", Name = "Cola", Price = 2.5f, TaxId = 1, Tax = 19, CategoryId = 1 }).Wait();
-            ProductsModule.SaveProduct(new Product { Plu = "101", Name = "Wasser", Price = 1.8f, TaxId = 1, Tax = 19, CategoryId = 1 }).Wait();
-            ProductsModule.SaveProduct(new Product { Plu = "102", Name = "Freipreis", TaxId = 1, Tax = 19, CategoryId = 1, HasVariablePrice = true }).Wait();
-            UsersModule.SaveUser(new User { Name = "Anna", Login = "anna", Password = Pin,
-                Settings = Enumerable.Repeat(true, Constants.UserSettingsArrayLength).ToList() }).Wait();
-            Sql($"INSERT INTO settings.tbl_barcode_to_product (Barcode, ProductId) VALUES ('{ColaEan}', 1), ('{WaterEan}', 2)");
-            Sql("INSERT INTO settings.tbl_barcodeformat (BarcodeFormatName, BarcodeFormatPrefix, BarcodeFormatLength, BarcodeFormatTaxID, BarcodeFormatTax) VALUES ('Waage', '22', 13, 1, 19)");
-            Sql("INSERT INTO settings.tbl_barcodeformatfields (BarcodeFormatID, BarcodeFormatFieldTyp, BarcodeFormatFieldStart, BarcodeFormatFieldStop) VALUES (1, 1, 9, 12)");
-            Sql("INSERT INTO settings.tbl_config (Setting, Value) VALUES ('CUSTOMER_DISPLAY_HANDLE', 'Nicht vorhanden'), ('CASH_DRAWER_PORT', 'An Rechnungsdrucker angeschlossen')");
-            PrinterDriversModule.SavePrinterDriver(new PrinterDriver
+            try
             {
-                Name = "Bon", WinHandle = "kasse_bon", LineCharCount = 42, InitPrinterCommand = new byte[] { 27, 64 },
-                CutPaperCommand = new byte[] { 27, 105 }, LineFeedCommand = new byte[] { 10 }, OpenCashDrawerCommand = new byte[] { 27, 112, 0, 120, 120 },
-                SetTextAlignCommand = new byte[] { 27, 97 }, SetPrintModeCommand = new byte[] { 27, 33 }, SetCharsetCommand = new byte[] { 27, 116 },
-                SetLineSpacingCommand = new byte[] { 27, 51 }, SetDefaultLineSpacingCommand = new byte[] { 27, 50 }, AlignLeft = 48, AlignCenter = 49, AlignRight = 50
-            }).Wait();
-            var printer = PrinterDriversModule.GetPrinterDriverByName("Bon").Result.Id.ToString();
-            SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("DEFAULT_PRINTER_ID", printer)).Wait();
-            SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("SECONDARY_PRINTER_ID", printer)).Wait();
-            var terminalPort = FreePort();
-            _terminal = Start("mono", Exe(Path.Combine("stubs", "ZvtTerminal"), "ZvtTerminal.exe") + " --port " + terminalPort + " --tls --max-amount 200", null);
-            Sql("INSERT INTO settings.tbl_config (Setting, Value) VALUES ('ZVT_EMBEDDED_TERMINAL', 'True'), ('NETWORK_ZVT', 'True'), " +
-                $"('ZVT_IP_ADDRESS', '127.0.0.1'), ('ZVT_NETWORK_PORT', '{terminalPort}')");
-            // the server reads master data and settings at its start
-            StopServer();
-            StartServer();
-            StartListener();
-            StartDisplay();
-            _ui = new Thread(() =>
+                TaxesModule.SaveTax(new Tax { Name = "MwSt", Description = "19 %", TaxValue = 19 }).Wait();
+                CategoriesModule.SaveCategory(new Category { Name = "Getränke", Color = "#88CCFF", Mode = Category.CategoryDrinksMode }).Wait();
+                ProductsModule.SaveProduct(new Product { Plu = "100", Name = "Cola", Price = 2.5f, TaxId = 1, Tax = 19, CategoryId = 1 }).Wait();
+                ProductsModule.SaveProduct(new Product { Plu = "101", Name = "Wasser", Price = 1.8f, TaxId = 1, Tax = 19, CategoryId = 1 }).Wait();
+                ProductsModule.SaveProduct(new Product { Plu = "102", Name = "Freipreis", TaxId = 1, Tax = 19, CategoryId = 1, HasVariablePrice = true }).Wait();
+                UsersModule.SaveUser(new User { Name = "Anna", Login = "anna", Password = Pin,
+                    Settings = Enumerable.Repeat(true, Constants.UserSettingsArrayLength).ToList() }).Wait();
+                Sql($"INSERT INTO settings.tbl_barcode_to_product (Barcode, ProductId) VALUES ('{ColaEan}', 1), ('{WaterEan}', 2)");
+                Sql("INSERT INTO settings.tbl_barcodeformat (BarcodeFormatName, BarcodeFormatPrefix, BarcodeFormatLength, BarcodeFormatTaxID, BarcodeFormatTax) VALUES ('Waage', '22', 13, 1, 19)");
+                Sql("INSERT INTO settings.tbl_barcodeformatfields (BarcodeFormatID, BarcodeFormatFieldTyp, BarcodeFormatFieldStart, BarcodeFormatFieldStop) VALUES (1, 1, 9, 12)");
+                Sql("INSERT INTO settings.tbl_config (Setting, Value) VALUES ('CUSTOMER_DISPLAY_HANDLE', 'Nicht vorhanden'), ('CASH_DRAWER_PORT', 'An Rechnungsdrucker angeschlossen')");
+                PrinterDriversModule.SavePrinterDriver(new PrinterDriver
+                {
+                    Name = "Bon", WinHandle = "kasse_bon", LineCharCount = 42, InitPrinterCommand = new byte[] { 27, 64 },
+                    CutPaperCommand = new byte[] { 27, 105 }, LineFeedCommand = new byte[] { 10 }, OpenCashDrawerCommand = new byte[] { 27, 112, 0, 120, 120 },
+                    SetTextAlignCommand = new byte[] { 27, 97 }, SetPrintModeCommand = new byte[] { 27, 33 }, SetCharsetCommand = new byte[] { 27, 116 },
+                    SetLineSpacingCommand = new byte[] { 27, 51 }, SetDefaultLineSpacingCommand = new byte[] { 27, 50 }, AlignLeft = 48, AlignCenter = 49, AlignRight = 50
+                }).Wait();
+                var printer = PrinterDriversModule.GetPrinterDriverByName("Bon").Result.Id.ToString();
+                SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("DEFAULT_PRINTER_ID", printer)).Wait();
+                SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("SECONDARY_PRINTER_ID", printer)).Wait();
+                var terminalPort = FreePort();
+                _terminal = Start("mono", Exe(Path.Combine("stubs", "ZvtTerminal"), "ZvtTerminal.exe") + " --port " + terminalPort + " --tls --max-amount 200", null);
+                Sql("INSERT INTO settings.tbl_config (Setting, Value) VALUES ('ZVT_EMBEDDED_TERMINAL', 'True'), ('NETWORK_ZVT', 'True'), " +
+                    $"('ZVT_IP_ADDRESS', '127.0.0.1'), ('ZVT_NETWORK_PORT', '{terminalPort}')");
+                // the server reads master data and settings at its start
+                StopServer();
+                StartServer();
+                StartListener();
+                StartDisplay();
+                _ui = new Thread(() =>
+                {
+                    Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+                    Application.ThreadException += (s, e) => { lock (UiErrors) UiErrors.Add(e.Exception); };
+                    Program.Start();
+                    Login = new Login();
+                    Login.Shown += (s, e) => _ready.Set();
+                    Application.Run(Login);
+                });
+                _ui.SetApartmentState(ApartmentState.STA);
+                _ui.IsBackground = true;
+                _ui.Start();
+                if (!_ready.Wait(TimeSpan.FromSeconds(60))) throw new InvalidOperationException("Login form not shown");
+                LogIn(Pin);
+                InitialiseTse();
+            }
+            catch (Exception)
             {
-                Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
-                Application.ThreadException += (s, e) => { lock (UiErrors) UiErrors.Add(e.Exception); };
-                Program.Start();
-                Login = new Login();
-                Login.Shown += (s, e) => _ready.Set();
-                Application.Run(Login);
-            });
-            _ui.SetApartmentState(ApartmentState.STA);
-            _ui.IsBackground = true;
-            _ui.Start();
-            if (!_ready.Wait(TimeSpan.FromSeconds(60))) throw new InvalidOperationException("Login form not shown");
-            LogIn(Pin);
-            InitialiseTse();
+                Dispose();
+                throw;
+            }
         }
 
         public List<string> TseMessages { get; } = new List<string>();
