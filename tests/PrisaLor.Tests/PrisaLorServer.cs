@@ -28,7 +28,7 @@ namespace PrisaLor.Tests
         private readonly StringBuilder _serverOutput = new StringBuilder();
 
         public string Connection { get; private set; }
-        public int Port { get; } = FreePort();
+        public virtual int Port { get; } = FreePort();
         public List<string> LicenseServerRequests { get; } = new List<string>();
 
         public string Output { get { lock (_serverOutput) return _serverOutput.ToString(); } }
