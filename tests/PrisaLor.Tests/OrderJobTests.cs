@@ -76,6 +76,7 @@ namespace PrisaLor.Tests
                     var script = Path.Combine(Path.GetDirectoryName(Exe(Path.Combine("stubs", "ReceiptPrinter"), "x")), "..", "..", "..", "cups-queue.sh");
                     using (var queue = Process.Start(new ProcessStartInfo("sh", script + " " + Queue + " " + port) { UseShellExecute = false }))
                         queue.WaitForExit(60000);
+                    Process.Start("lpadmin", "-d " + Queue).WaitForExit(10000);
                     _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
                     WaitFor(() => new System.Net.Sockets.TcpClient("127.0.0.1", 8005).Dispose(), () => null);
                 }
@@ -159,6 +160,36 @@ namespace PrisaLor.Tests
                 Assert.DoesNotContain(_server.Json("/GetCompositeOrderItems?me=" + session), item => (string)item["ProductName"] == "Salat");
                 Assert.Equal("falsch bestellt", _server.Sql("SELECT tpReversalComment FROM storage.tbl_returned_order_items"));
             }
+        }
+
+        [Fact]
+        public void Terminal_OrderChangedAndConfirmedIsPrinted_AnotherOrderCleared()
+        {
+            var products = ProductsModule.GetAllProducts().Result;
+            var session = (string)_server.Json("/LoginTerminal", "");
+            var schnitzel = _server.Json($"/selectProductWebOrder?me={session}&qnt=2", products[0])[0];
+            var salat = _server.Json($"/selectProductWebOrder?me={session}&qnt=1", products[1])[0];
+            schnitzel["ProductCount"] = 3;
+            Assert.True((bool)_server.Json("/changeWebOrder?me=" + session, schnitzel.ToString()));
+            Assert.True((bool)_server.Json("/deleteWebOrder?me=" + session, salat.ToString()));
+
+            string next;
+            using (var devices = _server.StartDevices())
+            {
+                next = _server.Post("/confirmWebOrder?me=" + session, "").Body;
+                var printed = devices.Printed("SUMME");
+                Assert.Contains("BESTELLUNG\n" + session, printed);
+                Assert.Contains("3 x Schnitzel", printed);
+                Assert.DoesNotContain("Salat", printed);
+            }
+            Assert.NotEqual(session, next);
+            var confirmed = _server.Json("/GetAllCompositeOrders").Where(item => (string)item["TableName"] == "TS" + session).ToList();
+            Assert.Equal(3, (int)confirmed.Single()["ProductCount"]);
+
+            var other = (string)_server.Json("/LoginTerminal", "");
+            _server.Json($"/selectProductWebOrder?me={other}&qnt=1", products[1]);
+            Assert.True((bool)_server.Json("/clearWebOrders?me=" + other, ""));
+            Assert.DoesNotContain(_server.Json("/GetAllCompositeOrders"), item => (string)item["TableName"] == "TS" + other);
         }
     }
 }

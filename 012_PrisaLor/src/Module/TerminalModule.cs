@@ -342,6 +342,7 @@ namespace PrisaLor.Module
                 await CompositeOrderItemModule.SaveCompositeOrderItem(element);
 
                 var toRemove = session.ShoppingCart.FirstOrDefault(x => x.Id == element.Id);
+                session.ShoppingCart[session.ShoppingCart.IndexOf(toRemove)] = element;
 
                 return true;
             });

@@ -156,6 +156,7 @@ namespace PrisaLor.Module
                     LevelId = -5000,
                     Description = "Terminal"
                 };
+                session.ActiveUser = session.SessionUser;
                 SessionDispatcher.Sessions.Add(session);
                 LogModule.SaveLog(new LogEntry
                 {

@@ -1,7 +1,8 @@
 namespace IxnoNo
 {
     /// <summary>
-    /// A printer with its ESC/POS commands (settings.tbl_printers)
+    /// A printer with its ESC/POS commands (settings.tbl_printers); without own commands (tpUseESCPOS, the default)
+    /// it keeps the standard ESC/POS commands below, the column defaults of settings.tbl_printers
     /// </summary>
     public class PrinterDriver
     {
@@ -13,23 +14,23 @@ namespace IxnoNo
         public int LineCharCount { get; set; }
         public int LineSpacing { get; set; }
         public bool UseStandartCommands { get; set; }
-        public byte AlignLeft { get; set; }
-        public byte AlignCenter { get; set; }
-        public byte AlignRight { get; set; }
-        public byte PrintImageNormal { get; set; }
-        public byte PrintImageDoubleWidth { get; set; }
-        public byte PrintImageDoubleHeight { get; set; }
-        public byte PrintImageQuadruple { get; set; }
-        public byte[] InitPrinterCommand { get; set; }
-        public byte[] CutPaperCommand { get; set; }
-        public byte[] LineFeedCommand { get; set; }
-        public byte[] OpenCashDrawerCommand { get; set; }
-        public byte[] SetCharsetCommand { get; set; }
-        public byte[] SetPrintModeCommand { get; set; }
-        public byte[] SetTextAlignCommand { get; set; }
-        public byte[] SetLineSpacingCommand { get; set; }
-        public byte[] SetDefaultLineSpacingCommand { get; set; }
-        public byte[] PrintNvImageCommand { get; set; }
+        public byte AlignLeft { get; set; } = 48;
+        public byte AlignCenter { get; set; } = 49;
+        public byte AlignRight { get; set; } = 50;
+        public byte PrintImageNormal { get; set; } = 48;
+        public byte PrintImageDoubleWidth { get; set; } = 49;
+        public byte PrintImageDoubleHeight { get; set; } = 50;
+        public byte PrintImageQuadruple { get; set; } = 51;
+        public byte[] InitPrinterCommand { get; set; } = { 27, 64 };
+        public byte[] CutPaperCommand { get; set; } = { 27, 105 };
+        public byte[] LineFeedCommand { get; set; } = { 10 };
+        public byte[] OpenCashDrawerCommand { get; set; } = { 27, 112, 0, 120, 120 };
+        public byte[] SetCharsetCommand { get; set; } = { 27, 116 };
+        public byte[] SetPrintModeCommand { get; set; } = { 27, 33 };
+        public byte[] SetTextAlignCommand { get; set; } = { 27, 97 };
+        public byte[] SetLineSpacingCommand { get; set; } = { 27, 51 };
+        public byte[] SetDefaultLineSpacingCommand { get; set; } = { 27, 50 };
+        public byte[] PrintNvImageCommand { get; set; } = { 28, 112, 1 };
         public byte[] PrintNvnImageCommandStart { get; set; }
     }
 }
