@@ -43,8 +43,8 @@ namespace PrisaLor.Tests
                 PrintersInCategoryModule.SavePrintersInCategory(new PrintersInCategory { CategoryId = category,
                     PrinterId = PrinterDriversModule.GetAllPrinterDrivers().Result.Single().Id }).Wait();
                 LevelsModule.InsertLevel(new Level { Name = "Terrasse", Color = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
-                LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = "Tisch 1", LevelId = 1, ColorString = "#fff",
-                    Users = new[] { 1, 2, 3 } }).Wait();
+                foreach (var table in new[] { "Tisch 1", "Tisch 2" })
+                    LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = table, LevelId = 1, ColorString = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
             }
 
             private static PrinterDriver KitchenPrinter() => new PrinterDriver
@@ -106,13 +106,13 @@ namespace PrisaLor.Tests
                 return JToken.Parse(answer.Body);
             }
 
-            /// <summary>A waiter's session at the table "Tisch 1".</summary>
-            public string WaiterAtTable()
+            /// <summary>A waiter's session at the table "Tisch 1" (or "Tisch 2").</summary>
+            public string WaiterAtTable(int table = 0)
             {
                 var session = Post("/LoginPlebUser", "{\"PotzWord\":\"2222\"}").Body.Trim('"');
                 var level = Json("/GetLevelsAndDetails")[0];
                 Assert.Equal("true", Post("/SelectLevel?me=" + session, level.ToString()).Body);
-                Assert.Equal("true", Post("/SelectLevelDetail?me=" + session, level["LevelDetails"][0].ToString()).Body);
+                Assert.Equal("true", Post("/SelectLevelDetail?me=" + session, level["LevelDetails"][table].ToString()).Body);
                 return session;
             }
 
@@ -190,6 +190,121 @@ namespace PrisaLor.Tests
             _server.Json($"/selectProductWebOrder?me={other}&qnt=1", products[1]);
             Assert.True((bool)_server.Json("/clearWebOrders?me=" + other, ""));
             Assert.DoesNotContain(_server.Json("/GetAllCompositeOrders"), item => (string)item["TableName"] == "TS" + other);
+        }
+
+        [Fact]
+        public void NewOrderAndBroadcast_ReachTheConnectedLevelDetailsDisplay()
+        {
+            var session = _server.WaiterAtTable(1);
+            _server.Select(session, "Salat");
+            var request = (HttpWebRequest)WebRequest.Create($"http://127.0.0.1:{_server.Port}/signalr/events?hub=LevelDetail");
+            request.ReadWriteTimeout = 20000;
+            using (var response = request.GetResponse())
+            using (var display = new StreamReader(response.GetResponseStream()))
+            {
+                var seen = new StringBuilder();
+                string Next()
+                {
+                    for (var i = 0; i < 20; i++)
+                    {
+                        var line = display.ReadLine();
+                        seen.AppendLine(line);
+                        if (line != null && line.StartsWith("data:")) return line;
+                    }
+                    throw new InvalidOperationException("no call: " + seen);
+                }
+                Assert.Equal(": verbunden", display.ReadLine());
+
+                Assert.Equal("true", _server.Post("/NewOrder?me=" + session, "{\"ProductName\":\"Schnitzel\",\"TableName\":\"Tisch 1\"}").Body);
+                var added = JObject.Parse(Next().Substring(5));
+                Assert.Equal("AddOrder", (string)added["method"]);
+                Assert.Equal("Schnitzel", (string)added["args"][0]["ProductName"]);
+
+                _server.Get("/BroadcastOrdersChanged");
+                var refresh = JObject.Parse(Next().Substring(5));
+                Assert.Equal("Refresh", (string)refresh["method"]);
+                Assert.Contains(refresh["args"][0], table => (string)table["Name"] == "Tisch 2" && (float)table["UnpaidDetail"] > 0);
+            }
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/NewOrder?me=unbekannt", "{}").Status);
+        }
+    }
+
+    /// <summary>
+    /// The rules under the order jobs, on a server of the edition GastroS with a happy hour today and 26 tables.
+    /// </summary>
+    [Collection("PrisaLor server")]
+    public class OrderRuleTests : IClassFixture<OrderRuleTests.RuleServer>
+    {
+        public class RuleServer : OrderJobTests.Server
+        {
+            public RuleServer()
+            {
+                StopServer();
+                Constants.MySqlConnection = Connection;
+                SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("SOFTWARE_EDITION", "GastroS")).Wait();
+                SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("USE_HAPPY_HOUR", "true")).Wait();
+                var today = (int)DateTime.Now.DayOfWeek == 0 ? 7 : (int)DateTime.Now.DayOfWeek;
+                HappyHoursModule.SaveHappyHour(new HappyHour { CategoryId = 1, WeekDayNumber = today, EndHour = 23, EndMinute = 59, Discount = 20 }).Wait();
+                LevelsModule.InsertLevel(new Level { Name = "Saal", Color = "#fff", Users = new[] { 1 } }).Wait();
+                for (var i = 3; i <= 26; i++)
+                    LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = "Saal " + i, LevelId = 2, ColorString = "#fff", Users = new[] { 1 } }).Wait();
+                StartServer();
+            }
+        }
+
+        private readonly RuleServer _server;
+
+        public OrderRuleTests(RuleServer server)
+        {
+            _server = server;
+            Constants.MySqlConnection = server.Connection;
+        }
+
+        [Fact]
+        public void SaveLevelDetail_GastroS_RefusesLevelOneAndTablesPastTwentySix()
+        {
+            string Table(int level, string name) => JsonConvert.SerializeObject(new LevelDetail { Name = name, LevelId = level, ColorString = "#fff", Users = new[] { 1 } });
+
+            Assert.Equal(26, _server.Json("/SaveLevelDetail", Table(1, "Terrasse 2")).Count());
+            Assert.Equal(27, _server.Json("/SaveLevelDetail", Table(2, "Saal 27")).Count());
+            Assert.Equal(27, _server.Json("/SaveLevelDetail", Table(2, "Saal 28")).Count());
+            Assert.Equal(27L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM settings.tbl_level_details")));
+        }
+
+        [Fact]
+        public void SelectProduct_InHappyHour_TakesTheHigherOfHappyHourPriceAndDiscount()
+        {
+            var item = _server.Select(_server.WaiterAtTable(), "Schnitzel");
+
+            Assert.True((bool)item["IsHappyHour"]);
+            Assert.Equal(11.5f, (float)item["ProductPrice"]);
+            Assert.Equal(0f, (float)item["MaxProductDiscount"]);
+        }
+
+        [Fact]
+        public void FlattenOrdersQuantity_SplitsALineIntoSingleLines()
+        {
+            var session = _server.WaiterAtTable();
+            var salat = _server.Select(session, "Salat", 3);
+
+            Assert.Equal("true", _server.Post("/FlattenOrdersQuantity?me=" + session, "[" + salat + "]").Body);
+
+            var lines = _server.Json("/GetCompositeOrderItems?me=" + session).Where(item => (string)item["ProductName"] == "Salat").ToList();
+            Assert.Equal(3, lines.Count);
+            Assert.All(lines, line => Assert.Equal(1, (int)line["ProductCount"]));
+        }
+
+        [Fact]
+        public void BulkInsertCancellations_ClearsTheTableAndKeepsTheReturns()
+        {
+            var session = _server.WaiterAtTable(1);
+            var lines = new[] { _server.Select(session, "Salat"), _server.Select(session, "Schnitzel") };
+
+            Assert.Equal("true", _server.Post("/BulkInsertCancellations?me=" + session, JsonConvert.SerializeObject(lines.Select(line =>
+                new ReturnedOrderItem { ItemIdName = (string)line["ItemIdName"], ProductName = (string)line["ProductName"], IsInstantReversal = true }))).Body);
+
+            Assert.Empty(_server.Json("/GetCompositeOrderItems?me=" + session));
+            Assert.True(Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM storage.tbl_returned_order_items WHERE tpIsInstantReversal = 1")) >= 2);
         }
     }
 }

@@ -191,7 +191,7 @@ namespace LorsaLio.Module
 
             if (compositeOrderItemsList == null || compositeOrderItemsList.Count == 0)
             {
-                return null;
+                return new List<CompositeOrderItem>();
             }
 
             return compositeOrderItemsList.Where(item => item != null).Where(item => !item.IsSaldo).ToList();
