@@ -155,7 +155,7 @@ namespace PrisaLor.Module
                 foreach (KeyValuePair<string, byte[]> printJob in accumulator)
                 {
                     // set local or network printing
-                    string printerHost = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint ? "localhost" : Request.UserHostAddress.Replace("::1", "localhost");
+                    string printerHost = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint ? Program.Settings.DeviceListenerHost : Request.UserHostAddress.Replace("::1", "localhost");
 
                     // print async
                     HttpPrint.PrintToHttp(new PrintRequest { Payload = printJob.Value, PrinterName = printJob.Key }, printerHost);

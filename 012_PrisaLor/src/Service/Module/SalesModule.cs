@@ -210,7 +210,7 @@ namespace PrisaLor.Module
                 {
                     foreach (var print in accumulator)
                     {
-                        string printServerAddress = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint ? "localhost" : Request.UserHostAddress.Replace("::1", "localhost");
+                        string printServerAddress = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint ? Program.Settings.DeviceListenerHost : Request.UserHostAddress.Replace("::1", "localhost");
                         HttpPrint.PrintToHttp(new PrintRequest
                         {
                             Payload = print.Value,
@@ -347,7 +347,7 @@ namespace PrisaLor.Module
                 {
                     foreach (var print in accumulator)
                     {
-                        string printServerAddress = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint ? "localhost" : Request.UserHostAddress.Replace("::1", "localhost");
+                        string printServerAddress = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint ? Program.Settings.DeviceListenerHost : Request.UserHostAddress.Replace("::1", "localhost");
                         HttpPrint.PrintToHttp(new PrintRequest
                         {
                             Payload = print.Value,
