@@ -42,7 +42,7 @@ namespace PrisaLor
             Console.WriteLine("Konfiguration geladen, Edition: '" + SessionDispatcher.SharedSession.CurrentConfig.SoftwareEdition + "'");
             // Stammdaten einmal laden: die Office-Module ergänzen diese Listen danach nur noch um das Gespeicherte
             var shared = SessionDispatcher.SharedSession;
-            GC.KeepAlive(new object[] { shared.Categories, shared.Products, shared.Additions, shared.Supplements, shared.Discounts, shared.TaxRates, shared.Areas });
+            GC.KeepAlive(new object[] { shared.Categories, shared.Products, shared.Additions, shared.Supplements, shared.Discounts, shared.TaxRates, shared.Areas, shared.Levels, shared.LevelDetails });
 
             // Start() erzeugt jedes Modul einmal: der Konstruktor des LicenseModule wertet Lizenz und Demo aus
             using (var host = Startup.Start(Settings.Port))

@@ -45,6 +45,8 @@ namespace PrisaLor.Tests
                 LevelsModule.InsertLevel(new Level { Name = "Terrasse", Color = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
                 foreach (var table in new[] { "Tisch 1", "Tisch 2" })
                     LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = table, LevelId = 1, ColorString = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
+                StopServer();
+                StartServer();
             }
 
             private static PrinterDriver KitchenPrinter() => new PrinterDriver
