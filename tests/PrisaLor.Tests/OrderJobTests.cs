@@ -45,8 +45,21 @@ namespace PrisaLor.Tests
                 LevelsModule.InsertLevel(new Level { Name = "Terrasse", Color = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
                 foreach (var table in new[] { "Tisch 1", "Tisch 2" })
                     LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = table, LevelId = 1, ColorString = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
+                var terminalPort = FreePort();
+                _terminal = Start("mono", Exe(Path.Combine("stubs", "ZvtTerminal"), "ZvtTerminal.exe") + $" --port {terminalPort} --tls --max-amount 5000", null);
+                foreach (var (name, value) in new[] { ("DEFAULT_PRINTER_ID", "1"), ("ZVT_EMBEDDED_TERMINAL", "True"), ("ZVT_IP_ADDRESS", "127.0.0.1"), ("ZVT_NETWORK_PORT", terminalPort.ToString()) })
+                    SettingsParameterModule.SaveSettingsParameter(new SettingsParameter(name, value)).Wait();
                 StopServer();
                 StartServer();
+            }
+
+            /// <summary>The ZVT card-terminal stand-in (TLS, payments up to 50,00 EUR).</summary>
+            private readonly Process _terminal;
+
+            public override void Dispose()
+            {
+                Stop(_terminal);
+                base.Dispose();
             }
 
             private static PrinterDriver KitchenPrinter() => new PrinterDriver
@@ -192,6 +205,27 @@ namespace PrisaLor.Tests
             _server.Json($"/selectProductWebOrder?me={other}&qnt=1", products[1]);
             Assert.True((bool)_server.Json("/clearWebOrders?me=" + other, ""));
             Assert.DoesNotContain(_server.Json("/GetAllCompositeOrders"), item => (string)item["TableName"] == "TS" + other);
+        }
+
+        [Fact]
+        public void Terminal_EcPaymentThroughListener_StoresReceiptOrRefusesAboveTerminalLimit()
+        {
+            var schnitzel = ProductsModule.GetAllProducts().Result[0];
+            var paid = (string)_server.Json("/LoginTerminal", "");
+            _server.Json($"/selectProductWebOrder?me={paid}&qnt=1", schnitzel);
+            var refused = (string)_server.Json("/LoginTerminal", "");
+            _server.Json($"/selectProductWebOrder?me={refused}&qnt=5", schnitzel);
+
+            using (var devices = _server.StartDevices())
+            {
+                var answer = _server.Post("/confirmWebEcPayment?me=" + paid, "");
+                Assert.True(answer.Status == HttpStatusCode.OK, answer.Body);
+                Assert.NotEqual(paid, answer.Body);
+                Assert.Contains("Zahlung erfolgt", devices.Printed("Zahlung erfolgt"));
+                Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/confirmWebEcPayment?me=" + refused, "").Status);
+            }
+            Assert.Equal(1L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM storage.tbl_paymentreceipts")));
+            Assert.Equal("EC CARD", _server.Sql("SELECT PaymentMode FROM storage.tbl_paymentreceipts"));
         }
 
         [Fact]

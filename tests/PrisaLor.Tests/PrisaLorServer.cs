@@ -123,7 +123,7 @@ namespace PrisaLor.Tests
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Stop(_server);
             Stop(_licenseServer);

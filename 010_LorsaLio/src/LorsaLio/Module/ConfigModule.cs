@@ -19,6 +19,7 @@ namespace LorsaLio.Module
             config.NetworkZvt = GetBooleanValue("NETWORK_ZVT");
             config.ZvtIpAddress = GetStringValue("ZVT_IP_ADDRESS");
             config.ZvtNetworkPort = GetIntValue("ZVT_NETWORK_PORT");
+            config.ZvtEmbeddedTerminal = GetBooleanValue("ZVT_EMBEDDED_TERMINAL");
             config.SalesPageLayout = GetIntValue("SALES_PAGE_LAYOUT");
             config.KdsLimit = GetIntValue("KDS_LIMIT");
             config.FormalLogoName = GetStringValue("FORMAL_INVOICE_LOGO");
