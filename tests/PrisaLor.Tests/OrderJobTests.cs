@@ -62,16 +62,8 @@ namespace PrisaLor.Tests
                 base.Dispose();
             }
 
-            private static PrinterDriver KitchenPrinter() => new PrinterDriver
-            {
-                Name = "Küchendrucker", WinHandle = Queue, LineCharCount = 42, AlignCenter = 1, AlignRight = 2,
-                InitPrinterCommand = new byte[] { 27, 64 }, CutPaperCommand = new byte[] { 29, 86, 0 },
-                LineFeedCommand = new byte[] { 10 }, OpenCashDrawerCommand = new byte[] { 27, 112, 0, 25, 250 },
-                SetCharsetCommand = new byte[] { 27, 116, 16 }, SetPrintModeCommand = new byte[] { 27, 33 },
-                SetTextAlignCommand = new byte[] { 27, 97 }, SetLineSpacingCommand = new byte[] { 27, 51 },
-                SetDefaultLineSpacingCommand = new byte[] { 27, 50 }, PrintNvImageCommand = new byte[] { 28, 112 },
-                PrintNvnImageCommandStart = new byte[] { 28, 112 }
-            };
+            /// <summary>The kitchen printer: the CUPS queue, with the standard ESC/POS commands.</summary>
+            private static PrinterDriver KitchenPrinter() => new PrinterDriver { Name = "Küchendrucker", WinHandle = Queue, LineCharCount = 42 };
 
             /// <summary>
             /// The receipt-printer stand-in behind the CUPS queue and the device listener on :8005; disposing stops them.
