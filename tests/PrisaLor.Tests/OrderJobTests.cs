@@ -43,20 +43,27 @@ namespace PrisaLor.Tests
                 PrintersInCategoryModule.SavePrintersInCategory(new PrintersInCategory { CategoryId = category,
                     PrinterId = PrinterDriversModule.GetAllPrinterDrivers().Result.Single().Id }).Wait();
                 LevelsModule.InsertLevel(new Level { Name = "Terrasse", Color = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
-                LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = "Tisch 1", LevelId = 1, ColorString = "#fff",
-                    Users = new[] { 1, 2, 3 } }).Wait();
+                foreach (var table in new[] { "Tisch 1", "Tisch 2" })
+                    LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = table, LevelId = 1, ColorString = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
+                var terminalPort = FreePort();
+                _terminal = Start("mono", Exe(Path.Combine("stubs", "ZvtTerminal"), "ZvtTerminal.exe") + $" --port {terminalPort} --tls --max-amount 5000", null);
+                foreach (var (name, value) in new[] { ("DEFAULT_PRINTER_ID", "1"), ("ZVT_EMBEDDED_TERMINAL", "True"), ("ZVT_IP_ADDRESS", "127.0.0.1"), ("ZVT_NETWORK_PORT", terminalPort.ToString()) })
+                    SettingsParameterModule.SaveSettingsParameter(new SettingsParameter(name, value)).Wait();
+                StopServer();
+                StartServer();
             }
 
-            private static PrinterDriver KitchenPrinter() => new PrinterDriver
+            /// <summary>The ZVT card-terminal stand-in (TLS, payments up to 50,00 EUR).</summary>
+            private readonly Process _terminal;
+
+            public override void Dispose()
             {
-                Name = "Küchendrucker", WinHandle = Queue, LineCharCount = 42, AlignCenter = 1, AlignRight = 2,
-                InitPrinterCommand = new byte[] { 27, 64 }, CutPaperCommand = new byte[] { 29, 86, 0 },
-                LineFeedCommand = new byte[] { 10 }, OpenCashDrawerCommand = new byte[] { 27, 112, 0, 25, 250 },
-                SetCharsetCommand = new byte[] { 27, 116, 16 }, SetPrintModeCommand = new byte[] { 27, 33 },
-                SetTextAlignCommand = new byte[] { 27, 97 }, SetLineSpacingCommand = new byte[] { 27, 51 },
-                SetDefaultLineSpacingCommand = new byte[] { 27, 50 }, PrintNvImageCommand = new byte[] { 28, 112 },
-                PrintNvnImageCommandStart = new byte[] { 28, 112 }
-            };
+                Stop(_terminal);
+                base.Dispose();
+            }
+
+            /// <summary>The kitchen printer: the CUPS queue, with the standard ESC/POS commands.</summary>
+            private static PrinterDriver KitchenPrinter() => new PrinterDriver { Name = "Küchendrucker", WinHandle = Queue, LineCharCount = 42 };
 
             /// <summary>
             /// The receipt-printer stand-in behind the CUPS queue and the device listener on :8005; disposing stops them.
@@ -76,6 +83,7 @@ namespace PrisaLor.Tests
                     var script = Path.Combine(Path.GetDirectoryName(Exe(Path.Combine("stubs", "ReceiptPrinter"), "x")), "..", "..", "..", "cups-queue.sh");
                     using (var queue = Process.Start(new ProcessStartInfo("sh", script + " " + Queue + " " + port) { UseShellExecute = false }))
                         queue.WaitForExit(60000);
+                    Process.Start("lpadmin", "-d " + Queue).WaitForExit(10000);
                     _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
                     WaitFor(() => new System.Net.Sockets.TcpClient("127.0.0.1", 8005).Dispose(), () => null);
                 }
@@ -105,13 +113,13 @@ namespace PrisaLor.Tests
                 return JToken.Parse(answer.Body);
             }
 
-            /// <summary>A waiter's session at the table "Tisch 1".</summary>
-            public string WaiterAtTable()
+            /// <summary>A waiter's session at the table "Tisch 1" (or "Tisch 2").</summary>
+            public string WaiterAtTable(int table = 0)
             {
                 var session = Post("/LoginPlebUser", "{\"PotzWord\":\"2222\"}").Body.Trim('"');
                 var level = Json("/GetLevelsAndDetails")[0];
                 Assert.Equal("true", Post("/SelectLevel?me=" + session, level.ToString()).Body);
-                Assert.Equal("true", Post("/SelectLevelDetail?me=" + session, level["LevelDetails"][0].ToString()).Body);
+                Assert.Equal("true", Post("/SelectLevelDetail?me=" + session, level["LevelDetails"][table].ToString()).Body);
                 return session;
             }
 
@@ -159,6 +167,172 @@ namespace PrisaLor.Tests
                 Assert.DoesNotContain(_server.Json("/GetCompositeOrderItems?me=" + session), item => (string)item["ProductName"] == "Salat");
                 Assert.Equal("falsch bestellt", _server.Sql("SELECT tpReversalComment FROM storage.tbl_returned_order_items"));
             }
+        }
+
+        [Fact]
+        public void Terminal_OrderChangedAndConfirmedIsPrinted_AnotherOrderCleared()
+        {
+            var products = ProductsModule.GetAllProducts().Result;
+            var session = (string)_server.Json("/LoginTerminal", "");
+            var schnitzel = _server.Json($"/selectProductWebOrder?me={session}&qnt=2", products[0])[0];
+            var salat = _server.Json($"/selectProductWebOrder?me={session}&qnt=1", products[1])[0];
+            schnitzel["ProductCount"] = 3;
+            Assert.True((bool)_server.Json("/changeWebOrder?me=" + session, schnitzel.ToString()));
+            Assert.True((bool)_server.Json("/deleteWebOrder?me=" + session, salat.ToString()));
+
+            string next;
+            using (var devices = _server.StartDevices())
+            {
+                next = _server.Post("/confirmWebOrder?me=" + session, "").Body;
+                var printed = devices.Printed("SUMME");
+                Assert.Contains("BESTELLUNG\n" + session, printed);
+                Assert.Contains("3 x Schnitzel", printed);
+                Assert.DoesNotContain("Salat", printed);
+            }
+            Assert.NotEqual(session, next);
+            var confirmed = _server.Json("/GetAllCompositeOrders").Where(item => (string)item["TableName"] == "TS" + session).ToList();
+            Assert.Equal(3, (int)confirmed.Single()["ProductCount"]);
+
+            var other = (string)_server.Json("/LoginTerminal", "");
+            _server.Json($"/selectProductWebOrder?me={other}&qnt=1", products[1]);
+            Assert.True((bool)_server.Json("/clearWebOrders?me=" + other, ""));
+            Assert.DoesNotContain(_server.Json("/GetAllCompositeOrders"), item => (string)item["TableName"] == "TS" + other);
+        }
+
+        [Fact]
+        public void Terminal_EcPaymentThroughListener_StoresReceiptOrRefusesAboveTerminalLimit()
+        {
+            var schnitzel = ProductsModule.GetAllProducts().Result[0];
+            var paid = (string)_server.Json("/LoginTerminal", "");
+            _server.Json($"/selectProductWebOrder?me={paid}&qnt=1", schnitzel);
+            var refused = (string)_server.Json("/LoginTerminal", "");
+            _server.Json($"/selectProductWebOrder?me={refused}&qnt=5", schnitzel);
+
+            using (var devices = _server.StartDevices())
+            {
+                var answer = _server.Post("/confirmWebEcPayment?me=" + paid, "");
+                Assert.True(answer.Status == HttpStatusCode.OK, answer.Body);
+                Assert.NotEqual(paid, answer.Body);
+                Assert.Contains("Zahlung erfolgt", devices.Printed("Zahlung erfolgt"));
+                Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/confirmWebEcPayment?me=" + refused, "").Status);
+            }
+            Assert.Equal(1L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM storage.tbl_paymentreceipts")));
+            Assert.Equal("EC CARD", _server.Sql("SELECT PaymentMode FROM storage.tbl_paymentreceipts"));
+        }
+
+        [Fact]
+        public void NewOrderAndBroadcast_ReachTheConnectedLevelDetailsDisplay()
+        {
+            var session = _server.WaiterAtTable(1);
+            _server.Select(session, "Salat");
+            var request = (HttpWebRequest)WebRequest.Create($"http://127.0.0.1:{_server.Port}/signalr/events?hub=LevelDetail");
+            request.ReadWriteTimeout = 20000;
+            using (var response = request.GetResponse())
+            using (var display = new StreamReader(response.GetResponseStream()))
+            {
+                var seen = new StringBuilder();
+                string Next()
+                {
+                    for (var i = 0; i < 20; i++)
+                    {
+                        var line = display.ReadLine();
+                        seen.AppendLine(line);
+                        if (line != null && line.StartsWith("data:")) return line;
+                    }
+                    throw new InvalidOperationException("no call: " + seen);
+                }
+                Assert.Equal(": verbunden", display.ReadLine());
+
+                Assert.Equal("true", _server.Post("/NewOrder?me=" + session, "{\"ProductName\":\"Schnitzel\",\"TableName\":\"Tisch 1\"}").Body);
+                var added = JObject.Parse(Next().Substring(5));
+                Assert.Equal("AddOrder", (string)added["method"]);
+                Assert.Equal("Schnitzel", (string)added["args"][0]["ProductName"]);
+
+                _server.Get("/BroadcastOrdersChanged");
+                var refresh = JObject.Parse(Next().Substring(5));
+                Assert.Equal("Refresh", (string)refresh["method"]);
+                Assert.Contains(refresh["args"][0], table => (string)table["Name"] == "Tisch 2" && (float)table["UnpaidDetail"] > 0);
+            }
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/NewOrder?me=unbekannt", "{}").Status);
+        }
+    }
+
+    /// <summary>
+    /// The rules under the order jobs, on a server of the edition GastroS with a happy hour today and 26 tables.
+    /// </summary>
+    [Collection("PrisaLor server")]
+    public class OrderRuleTests : IClassFixture<OrderRuleTests.RuleServer>
+    {
+        public class RuleServer : OrderJobTests.Server
+        {
+            public RuleServer()
+            {
+                StopServer();
+                Constants.MySqlConnection = Connection;
+                SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("SOFTWARE_EDITION", "GastroS")).Wait();
+                SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("USE_HAPPY_HOUR", "true")).Wait();
+                var today = (int)DateTime.Now.DayOfWeek == 0 ? 7 : (int)DateTime.Now.DayOfWeek;
+                HappyHoursModule.SaveHappyHour(new HappyHour { CategoryId = 1, WeekDayNumber = today, EndHour = 23, EndMinute = 59, Discount = 20 }).Wait();
+                LevelsModule.InsertLevel(new Level { Name = "Saal", Color = "#fff", Users = new[] { 1 } }).Wait();
+                for (var i = 3; i <= 26; i++)
+                    LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = "Saal " + i, LevelId = 2, ColorString = "#fff", Users = new[] { 1 } }).Wait();
+                StartServer();
+            }
+        }
+
+        private readonly RuleServer _server;
+
+        public OrderRuleTests(RuleServer server)
+        {
+            _server = server;
+            Constants.MySqlConnection = server.Connection;
+        }
+
+        [Fact]
+        public void SaveLevelDetail_GastroS_RefusesLevelOneAndTablesPastTwentySix()
+        {
+            string Table(int level, string name) => JsonConvert.SerializeObject(new LevelDetail { Name = name, LevelId = level, ColorString = "#fff", Users = new[] { 1 } });
+
+            Assert.Equal(26, _server.Json("/SaveLevelDetail", Table(1, "Terrasse 2")).Count());
+            Assert.Equal(27, _server.Json("/SaveLevelDetail", Table(2, "Saal 27")).Count());
+            Assert.Equal(27, _server.Json("/SaveLevelDetail", Table(2, "Saal 28")).Count());
+            Assert.Equal(27L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM settings.tbl_level_details")));
+        }
+
+        [Fact]
+        public void SelectProduct_InHappyHour_TakesTheHigherOfHappyHourPriceAndDiscount()
+        {
+            var item = _server.Select(_server.WaiterAtTable(), "Schnitzel");
+
+            Assert.True((bool)item["IsHappyHour"]);
+            Assert.Equal(11.5f, (float)item["ProductPrice"]);
+            Assert.Equal(0f, (float)item["MaxProductDiscount"]);
+        }
+
+        [Fact]
+        public void FlattenOrdersQuantity_SplitsALineIntoSingleLines()
+        {
+            var session = _server.WaiterAtTable();
+            var salat = _server.Select(session, "Salat", 3);
+
+            Assert.Equal("true", _server.Post("/FlattenOrdersQuantity?me=" + session, "[" + salat + "]").Body);
+
+            var lines = _server.Json("/GetCompositeOrderItems?me=" + session).Where(item => (string)item["ProductName"] == "Salat").ToList();
+            Assert.Equal(3, lines.Count);
+            Assert.All(lines, line => Assert.Equal(1, (int)line["ProductCount"]));
+        }
+
+        [Fact]
+        public void BulkInsertCancellations_ClearsTheTableAndKeepsTheReturns()
+        {
+            var session = _server.WaiterAtTable(1);
+            var lines = new[] { _server.Select(session, "Salat"), _server.Select(session, "Schnitzel") };
+
+            Assert.Equal("true", _server.Post("/BulkInsertCancellations?me=" + session, JsonConvert.SerializeObject(lines.Select(line =>
+                new ReturnedOrderItem { ItemIdName = (string)line["ItemIdName"], ProductName = (string)line["ProductName"], IsInstantReversal = true }))).Body);
+
+            Assert.Empty(_server.Json("/GetCompositeOrderItems?me=" + session));
+            Assert.True(Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM storage.tbl_returned_order_items WHERE tpIsInstantReversal = 1")) >= 2);
         }
     }
 }
