@@ -179,7 +179,7 @@ namespace CyriLix.ViewModel
                 float totalOrderPrice = 0.0F;
                 foreach (var o in _parent.BillingItems)
                 {
-                    totalOrderPrice += o.Price + o.AdditionsPrice;
+                    totalOrderPrice += (o.Price + o.AdditionsPrice) * o.Count;
                 }
 
                 if ((totalOrderPrice - chosenDiscount.DiscountValue < totalOrderPrice * (1 - ActiveUser.Discount))
