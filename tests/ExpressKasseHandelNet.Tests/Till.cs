@@ -61,7 +61,7 @@ namespace ExpressKasseHandelNet.Tests
                 SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("DEFAULT_PRINTER_ID", printer)).Wait();
                 SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("SECONDARY_PRINTER_ID", printer)).Wait();
                 var terminalPort = FreePort();
-                _terminal = Start("mono", Exe(Path.Combine("stubs", "ZvtTerminal"), "ZvtTerminal.exe") + " --port " + terminalPort + " --tls --max-amount 200", null);
+                _terminal = StartTerminal(terminalPort, 200);
                 Sql("INSERT INTO settings.tbl_config (Setting, Value) VALUES ('ZVT_EMBEDDED_TERMINAL', 'True'), ('NETWORK_ZVT', 'True'), " +
                     $"('ZVT_IP_ADDRESS', '127.0.0.1'), ('ZVT_NETWORK_PORT', '{terminalPort}')");
                 // the server reads master data and settings at its start

@@ -46,7 +46,7 @@ namespace PrisaLor.Tests
                 foreach (var table in new[] { "Tisch 1", "Tisch 2" })
                     LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = table, LevelId = 1, ColorString = "#fff", Users = new[] { 1, 2, 3 } }).Wait();
                 var terminalPort = FreePort();
-                _terminal = Start("mono", Exe(Path.Combine("stubs", "ZvtTerminal"), "ZvtTerminal.exe") + $" --port {terminalPort} --tls --max-amount 5000", null);
+                _terminal = StartTerminal(terminalPort, 5000);
                 foreach (var (name, value) in new[] { ("DEFAULT_PRINTER_ID", "1"), ("ZVT_EMBEDDED_TERMINAL", "True"), ("ZVT_IP_ADDRESS", "127.0.0.1"), ("ZVT_NETWORK_PORT", terminalPort.ToString()) })
                     SettingsParameterModule.SaveSettingsParameter(new SettingsParameter(name, value)).Wait();
                 StopServer();

@@ -145,6 +145,16 @@ namespace PrisaLor.Tests
             return process;
         }
 
+        /// <summary>The ZVT card-terminal stand-in over TLS on the port, once it listens (its key is made at its start).</summary>
+        protected static Process StartTerminal(int port, int maxAmount)
+        {
+            var listening = new ManualResetEventSlim();
+            var terminal = Start("mono", Exe(Path.Combine("stubs", "ZvtTerminal"), "ZvtTerminal.exe") + $" --port {port} --tls --max-amount {maxAmount}",
+                line => { if (line.StartsWith("ZvtTerminal listening")) listening.Set(); });
+            if (!listening.Wait(60000)) throw new InvalidOperationException("ZvtTerminal did not start");
+            return terminal;
+        }
+
         protected static void Stop(Process process)
         {
             if (process == null || process.HasExited) return;
