@@ -46,7 +46,7 @@ namespace ExpressKasseHandelNet.Tests
 
             Assert.Empty(_till.Cart());
             Assert.Equal("Cash", LastReceipt("paymentMode"));
-            Assert.Contains("Cola", _till.Printed());
+            Assert.Contains("Cola", _till.Printed("Cola"));
         }
 
         [Fact]
@@ -140,7 +140,7 @@ namespace ExpressKasseHandelNet.Tests
             _till.Click(journal, "Reprint");
             _till.Answer(journal, DialogResult.Cancel);
 
-            Assert.Contains("Wasser", _till.Printed().Substring(printed));
+            Assert.Contains("Wasser", _till.Printed("Wasser", printed));
         }
 
         [Fact]
@@ -159,7 +159,7 @@ namespace ExpressKasseHandelNet.Tests
             var printed = _till.Printed().Length;
             _till.Click(preview, "PrintDocument");
             WaitClosed(preview);
-            Assert.Contains("Z-BERICHT", _till.Printed().Substring(printed));
+            Assert.Contains("Z-BERICHT", _till.Printed("Z-BERICHT", printed));
         }
 
         [Fact]

@@ -169,7 +169,7 @@ namespace ExpressKasseHandelNet.Tests
             Assert.Equal(receipts + 1, Count("storage.tbl_paymentreceipts"));
             Assert.Equal(1L, Count("storage.tbl_paymentreceipts", "id = (SELECT MAX(id) FROM storage.tbl_paymentreceipts) AND paymentMode = 'Cash' " +
                                                                   "AND receiptSignature LIKE '%^4.30_0.00_0.00_0.00_0.00^4.30:Bar;%'"));
-            Assert.Contains("Cola", _till.Printed().Substring(printed));
+            Assert.Contains("Cola", _till.Printed("Cola", printed));
         }
 
         [Fact]
@@ -181,7 +181,7 @@ namespace ExpressKasseHandelNet.Tests
 
             _till.Click(_till.Page, "ReprintReceipt");
 
-            Assert.Contains("Wasser", _till.Printed().Substring(printed));
+            Assert.Contains("Wasser", _till.Printed("Wasser", printed));
         }
 
         [Fact]
@@ -189,7 +189,7 @@ namespace ExpressKasseHandelNet.Tests
         {
             var printed = _till.Printed().Length;
             _till.Click(_till.Page, "UserReport");
-            Assert.Contains("Anna", _till.Printed().Substring(printed));
+            Assert.Contains("Anna", _till.Printed("Anna", printed));
         }
 
         [Fact]
@@ -197,7 +197,7 @@ namespace ExpressKasseHandelNet.Tests
         {
             var printed = _till.Printed().Length;
             _till.Click(_till.Page, "OpenCashDrawer");
-            Assert.EndsWith("\u001bp\0xx", _till.Printed().Substring(printed));
+            Assert.EndsWith("\u001bp\0xx", _till.Printed("\u001bp\0xx", printed));
         }
 
         private static string Invariant(string line) => line.Replace(",", ".");

@@ -173,12 +173,20 @@ namespace ExpressKasseHandelNet.Tests
             WaitFor(() => new System.Net.Sockets.TcpClient().Connect("127.0.0.1", 8005), () => _listener.HasExited ? "listener ended" : null);
         }
 
-        /// <summary>What the receipt printer got so far (the print jobs are sent in the background).</summary>
-        public string Printed()
+        /// <summary>
+        /// What the receipt printer got from the character <paramref name="from"/> on (the print jobs are sent in the background),
+        /// waiting up to 20 s until it holds the text.
+        /// </summary>
+        public string Printed(string text = null, int from = 0)
         {
-            Thread.Sleep(500);
             var file = Path.Combine(_bin, "printed");
-            return File.Exists(file) ? File.ReadAllText(file, System.Text.Encoding.GetEncoding("ISO-8859-1")) : string.Empty;
+            var printed = string.Empty;
+            for (var i = 0; i < 100 && (i == 0 || text != null && !printed.Contains(text)); i++)
+            {
+                Thread.Sleep(text == null ? 500 : 200);
+                printed = File.Exists(file) ? File.ReadAllText(file, System.Text.Encoding.GetEncoding("ISO-8859-1")).Substring(from) : string.Empty;
+            }
+            return printed;
         }
 
         public override void Dispose()

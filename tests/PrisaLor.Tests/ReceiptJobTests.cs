@@ -101,10 +101,16 @@ namespace PrisaLor.Tests
 
             public void StopListener() => Stop(_listener);
 
-            public string Printed()
+            /// <summary>What "lp" got from the character <paramref name="from"/> on, waiting up to 20 s until it holds the text.</summary>
+            public string Printed(string text = null, int from = 0)
             {
-                Thread.Sleep(300);
-                return File.Exists(PrintFile) ? File.ReadAllText(PrintFile, System.Text.Encoding.GetEncoding("ISO-8859-1")) : string.Empty;
+                var printed = string.Empty;
+                for (var i = 0; i < 100 && (i == 0 || text != null && !printed.Contains(text)); i++)
+                {
+                    Thread.Sleep(text == null ? 300 : 200);
+                    printed = File.Exists(PrintFile) ? File.ReadAllText(PrintFile, System.Text.Encoding.GetEncoding("ISO-8859-1")).Substring(from) : string.Empty;
+                }
+                return printed;
             }
 
             public override void Dispose()
@@ -172,7 +178,7 @@ namespace PrisaLor.Tests
             Assert.Equal(2, full.ReceiptItems.Count);
             Assert.Equal(7.0f, full.TaxProducts.Single(t => t.TaxValue == 19f).TotalBrutto, 2);
             Assert.Equal(5.2f, full.TaxProducts.Single(t => t.TaxValue == 7f).TotalBrutto, 2);
-            Assert.Contains(number, _server.Printed());
+            Assert.Contains(number, _server.Printed(number));
         }
 
         [Fact]
@@ -217,7 +223,7 @@ namespace PrisaLor.Tests
             Assert.Equal(12.2f, stored.Summ, 2);
             Assert.Equal("REG1", stored.SecureElementClient);
             Assert.False(string.IsNullOrEmpty(stored.ReceiptsSignature));
-            Assert.Contains(stored.ReceiptNumber, _server.Printed().Substring(printedBefore));
+            Assert.Contains(stored.ReceiptNumber, _server.Printed(stored.ReceiptNumber, printedBefore));
 
             _server.StopListener();
             try
@@ -245,7 +251,7 @@ namespace PrisaLor.Tests
 
             var printedBefore = _server.Printed().Length;
             Assert.Equal("true", _server.Post("/reprintReceipt", number).Body);
-            Assert.Contains(number, _server.Printed().Substring(printedBefore));
+            Assert.Contains(number, _server.Printed(number, printedBefore));
         }
 
         [Fact]
@@ -309,7 +315,7 @@ namespace PrisaLor.Tests
 
             Assert.Equal("false", _server.Post("/PrintTempReceipt?me=" + _server.Session, JsonConvert.SerializeObject(wrapper)).Body);
 
-            Assert.Contains("ZWISCHENRECHNUNG", _server.Printed().Substring(printedBefore));
+            Assert.Contains("ZWISCHENRECHNUNG", _server.Printed("ZWISCHENRECHNUNG", printedBefore));
             Assert.Equal(before, PaymentModule.GetPaidOrdersCount().Result);
         }
 
