@@ -12,29 +12,34 @@ namespace PrisaLor.Utility
         /// Schickt einen Druckauftrag an den Geräte-Listener (POST http://host:8005/print).
         /// Liefert false, wenn der Listener nicht erreichbar ist oder den Auftrag ablehnt.
         /// </summary>
-        public static bool PrintToHttp(this PrintRequest request, string host)
+        public static bool PrintToHttp(this PrintRequest request, string host) => PostToListener(request, host, "print", "Druck") != null;
+
+        /// <summary>
+        /// Schickt ein Objekt als JSON an eine Route des Geräte-Listeners (POST http://host:8005/route) und liefert die
+        /// Antwort; null (und die Logzeile "what an host fehlgeschlagen"), wenn der Listener nicht erreichbar ist
+        /// oder den Auftrag ablehnt.
+        /// </summary>
+        internal static string PostToListener(object toSend, string host, string route, string what)
         {
             try
             {
-                var httpWebRequest = (HttpWebRequest)WebRequest.Create($"http://{host.Replace("::1", "localhost")}:8005/print");
+                var httpWebRequest = (HttpWebRequest)WebRequest.Create($"http://{host.Replace("::1", "localhost")}:8005/{route}");
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "POST";
                 using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
                 {
-                    streamWriter.Write(JsonConvert.SerializeObject(request));
+                    streamWriter.Write(JsonConvert.SerializeObject(toSend));
                 }
 
-                using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
-                using (var streamReader = new StreamReader(response.GetResponseStream() ?? throw new InvalidOperationException()))
+                using (var streamReader = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream() ?? throw new InvalidOperationException()))
                 {
-                    streamReader.ReadToEnd();
-                    return response.StatusCode == HttpStatusCode.OK;
+                    return streamReader.ReadToEnd();
                 }
             }
             catch (WebException ex)
             {
-                Console.WriteLine("Druck an " + host + " fehlgeschlagen: " + ex.Message);
-                return false;
+                Console.WriteLine(what + " an " + host + " fehlgeschlagen: " + ex.Message);
+                return null;
             }
         }
     }

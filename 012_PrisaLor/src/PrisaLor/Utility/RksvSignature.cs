@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
 using IxnoNo;
 using IxnoNo.Wrappers;
 using Newtonsoft.Json;
@@ -17,7 +14,7 @@ namespace PrisaLor.Utility
         /// </summary>
         public static RksvSignatureResponse RksvFromHttp(KeyValuePair<int, long[]> signatureCreationData, Config config, string host)
         {
-            var response = HttpSend(new RksvWrapper { ServerConfig = config, SignatureCreationData = signatureCreationData }, host, "rksv");
+            var response = HttpPrint.PostToListener(new RksvWrapper { ServerConfig = config, SignatureCreationData = signatureCreationData }, host, "rksv", "RKSV");
             return JsonConvert.DeserializeObject<RksvSignatureResponse>(response ?? "") ?? new RksvSignatureResponse();
         }
 
@@ -26,32 +23,8 @@ namespace PrisaLor.Utility
         /// </summary>
         public static RksvInfoWrapper RksvInfoFromHttp(ActivateRksvWrapper activation, string host)
         {
-            var response = HttpSend(activation, host, "ActivateRksv");
+            var response = HttpPrint.PostToListener(activation, host, "ActivateRksv", "RKSV");
             return JsonConvert.DeserializeObject<RksvInfoWrapper>(response ?? "") ?? new RksvInfoWrapper();
-        }
-
-        static string HttpSend(object toSend, string host, string route)
-        {
-            try
-            {
-                var request = (HttpWebRequest)WebRequest.Create($"http://{host.Replace("::1", "localhost")}:8005/{route}");
-                request.ContentType = "application/json";
-                request.Method = "POST";
-                using (var streamWriter = new StreamWriter(request.GetRequestStream()))
-                {
-                    streamWriter.Write(JsonConvert.SerializeObject(toSend));
-                }
-
-                using (var streamReader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream() ?? throw new InvalidOperationException()))
-                {
-                    return streamReader.ReadToEnd();
-                }
-            }
-            catch (WebException ex)
-            {
-                Console.WriteLine("RKSV an " + host + " fehlgeschlagen: " + ex.Message);
-                return null;
-            }
         }
     }
 }
