@@ -24,9 +24,7 @@ namespace ExpressKasseHandelNet.Tests
         public const string ColaEan = "4001234567890";
         public const string WaterEan = "4001234567906";
 
-        private readonly string _bin = Path.Combine(Path.GetTempPath(), "kasse-till-" + Guid.NewGuid().ToString("N"));
         private Process _display;
-        private Process _listener;
         private Process _terminal;
         private readonly Thread _ui;
         private readonly ManualResetEventSlim _ready = new ManualResetEventSlim();
@@ -160,44 +158,13 @@ namespace ExpressKasseHandelNet.Tests
             }
         }
 
-        /// <summary>The device listener on :8005, with an "lp" on its PATH that appends each print job to Printed.</summary>
-        private void StartListener()
-        {
-            Directory.CreateDirectory(_bin);
-            File.WriteAllText(Path.Combine(_bin, "lp"), "#!/bin/sh\ncat >> \"" + Path.Combine(_bin, "printed") + "\"\n");
-            Start("chmod", "+x " + Path.Combine(_bin, "lp"), null).WaitForExit();
-            var path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", _bin + ":" + path);
-            _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
-            Environment.SetEnvironmentVariable("PATH", path);
-            WaitFor(() => new System.Net.Sockets.TcpClient().Connect("127.0.0.1", 8005), () => _listener.HasExited ? "listener ended" : null);
-        }
-
-        /// <summary>
-        /// What the receipt printer got from the character <paramref name="from"/> on (the print jobs are sent in the background),
-        /// waiting up to 20 s until it holds the text.
-        /// </summary>
-        public string Printed(string text = null, int from = 0)
-        {
-            var file = Path.Combine(_bin, "printed");
-            var printed = string.Empty;
-            for (var i = 0; i < 100 && (i == 0 || text != null && !printed.Contains(text)); i++)
-            {
-                Thread.Sleep(text == null ? 500 : 200);
-                printed = File.Exists(file) ? File.ReadAllText(file, System.Text.Encoding.GetEncoding("ISO-8859-1")).Substring(from) : string.Empty;
-            }
-            return printed;
-        }
-
         public override void Dispose()
         {
             try { On(() => Application.ExitThread()); } catch (Exception) { }
             _ui?.Join(5000);
-            Stop(_listener);
             Stop(_terminal);
-            foreach (var file in new[] { "tse.state", "tse.log" }) File.Delete(Path.Combine(TsePath ?? _bin, file));
+            foreach (var file in new[] { "tse.state", "tse.log" }) File.Delete(Path.Combine(TsePath ?? Bin, file));
             base.Dispose();
-            try { Directory.Delete(_bin, true); } catch (Exception) { }
         }
 
         /// <summary>Closes the dialogs a failed test left open, so that the next test starts on the sales page.</summary>

@@ -1,9 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using IxnoNo;
 using LorsaLio.Data.DbAdapter;
 using LorsaLio.Utility;
@@ -20,31 +16,14 @@ namespace LorsaLio.Tests
     /// </summary>
     public sealed class MariaDbFixture : IDisposable
     {
-        private readonly Process _server;
-        private readonly string _directory;
+        private readonly string _directory = Path.Combine(Path.GetTempPath(), "lorsalio-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly MariaDb _server;
 
         public MariaDbFixture()
         {
-            var connection = Environment.GetEnvironmentVariable("KASSE_DB");
-            if (string.IsNullOrWhiteSpace(connection))
-            {
-                _directory = Path.Combine(Path.GetTempPath(), "lorsalio-tests-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(_directory);
-                var port = FreePort();
-                Run("mariadb-install-db", $"--no-defaults --datadir={_directory}/data --user={Environment.UserName} " +
-                                          "--auth-root-authentication-method=normal --skip-test-db");
-                _server = Process.Start(new ProcessStartInfo("mariadbd",
-                    $"--no-defaults --datadir={_directory}/data --user={Environment.UserName} --port={port} --bind-address=127.0.0.1 " +
-                    $"--socket={_directory}/mysqld.sock --pid-file={_directory}/mysqld.pid --skip-log-bin")
-                {
-                    UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true
-                });
-                _server.ErrorDataReceived += (s, e) => { };
-                _server.BeginErrorReadLine();
-                _server.BeginOutputReadLine();
-                connection = $"Server=127.0.0.1;Port={port};Uid=root;Pwd=;SslMode=None;CharSet=utf8mb4";
-                WaitForServer(connection);
-            }
+            Directory.CreateDirectory(_directory);
+            _server = new MariaDb(_directory);
+            var connection = _server.Connection;
 
             Constants.MySqlConnection = connection;
             foreach (var database in new[] { "settings", "storage", "temp", "log" })
@@ -57,58 +36,14 @@ namespace LorsaLio.Tests
 
         public void Dispose()
         {
-            if (_server == null)
-                return;
+            _server.Dispose();
             try
             {
-                if (!_server.HasExited)
-                {
-                    _server.Kill();
-                    _server.WaitForExit(10000);
-                }
                 Directory.Delete(_directory, true);
             }
             catch (Exception)
             {
                 // the temp directory is left behind
-            }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static void Run(string file, string arguments)
-        {
-            using (var process = Process.Start(new ProcessStartInfo(file, arguments)
-                   { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
-            {
-                process.StandardOutput.ReadToEnd();
-                var error = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                if (process.ExitCode != 0)
-                    throw new InvalidOperationException(file + " failed: " + error);
-            }
-        }
-
-        private static void WaitForServer(string connection)
-        {
-            for (var i = 0; ; i++)
-            {
-                try
-                {
-                    new BaseDbAdapter(connection, string.Empty).ExecuteRawAsync("SELECT 1").Wait();
-                    return;
-                }
-                catch (Exception) when (i < 100)
-                {
-                    Thread.Sleep(200);
-                }
             }
         }
     }

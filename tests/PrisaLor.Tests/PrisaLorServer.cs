@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using IxnoNo;
+using LorsaLio.Tests;
 using MySql.Data.MySqlClient;
 
 namespace PrisaLor.Tests
@@ -22,9 +23,10 @@ namespace PrisaLor.Tests
         private static readonly string Configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
 
         private readonly string _directory = Path.Combine(Path.GetTempPath(), "prisalor-tests-" + Guid.NewGuid().ToString("N"));
-        private Process _database;
+        private MariaDb _database;
         private Process _licenseServer;
         private Process _server;
+        private Process _listener;
         private readonly StringBuilder _serverOutput = new StringBuilder();
 
         public string Connection { get; private set; }
@@ -32,6 +34,9 @@ namespace PrisaLor.Tests
         public List<string> LicenseServerRequests { get; } = new List<string>();
 
         public string Output { get { lock (_serverOutput) return _serverOutput.ToString(); } }
+
+        /// <summary>The folder of the device listener's "lp", which appends each print job to the file "printed" there.</summary>
+        protected string Bin => Path.Combine(_directory, "bin");
 
         public PrisaLorServer()
         {
@@ -49,17 +54,8 @@ namespace PrisaLor.Tests
         private void Open()
         {
             Directory.CreateDirectory(_directory);
-            Connection = Environment.GetEnvironmentVariable("KASSE_DB");
-            if (string.IsNullOrWhiteSpace(Connection))
-            {
-                var dbPort = FreePort();
-                Run("mariadb-install-db", $"--no-defaults --datadir={_directory}/data --user={Environment.UserName} " +
-                                          "--auth-root-authentication-method=normal --skip-test-db");
-                _database = Start("mariadbd", $"--no-defaults --datadir={_directory}/data --user={Environment.UserName} --port={dbPort} " +
-                                              $"--bind-address=127.0.0.1 --socket={_directory}/mysqld.sock --pid-file={_directory}/mysqld.pid --skip-log-bin", null);
-                Connection = $"Server=127.0.0.1;Port={dbPort};Uid=root;Pwd=;SslMode=None;CharSet=utf8mb4";
-            }
-            WaitFor(() => Sql("SELECT 1"), () => null);
+            _database = new MariaDb(_directory);
+            Connection = _database.Connection;
             foreach (var database in new[] { "settings", "storage", "temp", "log" })
                 Sql($"DROP DATABASE IF EXISTS `{database}`");
             Constants.MySqlConnection = Connection;
@@ -82,6 +78,37 @@ namespace PrisaLor.Tests
         public void StopServer()
         {
             Stop(_server);
+        }
+
+        /// <summary>The device listener on :8005, with an "lp" on its PATH that appends each print job to Printed.</summary>
+        public void StartListener()
+        {
+            Directory.CreateDirectory(Bin);
+            File.WriteAllText(Path.Combine(Bin, "lp"), "#!/bin/sh\ncat >> \"" + Path.Combine(Bin, "printed") + "\"\n");
+            Start("chmod", "+x " + Path.Combine(Bin, "lp"), null).WaitForExit();
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Bin + ":" + path);
+            _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
+            Environment.SetEnvironmentVariable("PATH", path);
+            WaitFor(() => new TcpClient().Connect("127.0.0.1", 8005), () => _listener.HasExited ? "listener ended" : null);
+        }
+
+        public void StopListener() => Stop(_listener);
+
+        /// <summary>
+        /// What "lp" got from the character <paramref name="from"/> on (the print jobs are sent in the background),
+        /// waiting up to 20 s until it holds the text.
+        /// </summary>
+        public string Printed(string text = null, int from = 0)
+        {
+            var file = Path.Combine(Bin, "printed");
+            var printed = string.Empty;
+            for (var i = 0; i < 100 && (i == 0 || text != null && !printed.Contains(text)); i++)
+            {
+                Thread.Sleep(text == null ? 500 : 200);
+                printed = File.Exists(file) ? File.ReadAllText(file, Encoding.GetEncoding("ISO-8859-1")).Substring(from) : string.Empty;
+            }
+            return printed;
         }
 
         public (HttpStatusCode Status, string Body) Get(string path) => Send("GET", path, null);
@@ -125,9 +152,10 @@ namespace PrisaLor.Tests
 
         public virtual void Dispose()
         {
+            Stop(_listener);
             Stop(_server);
             Stop(_licenseServer);
-            Stop(_database);
+            _database?.Dispose();
             try { Directory.Delete(_directory, true); } catch (Exception) { }
         }
 
@@ -160,18 +188,6 @@ namespace PrisaLor.Tests
             if (process == null || process.HasExited) return;
             process.Kill();
             process.WaitForExit(10000);
-        }
-
-        private static void Run(string file, string arguments)
-        {
-            using (var process = Process.Start(new ProcessStartInfo(file, arguments)
-                       { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
-            {
-                process.StandardOutput.ReadToEnd();
-                var error = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                if (process.ExitCode != 0) throw new InvalidOperationException(file + " failed: " + error);
-            }
         }
 
         public static void WaitFor(Action probe, Func<string> failure)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using IxnoNo;
 using LorsaLio.Module;
@@ -30,11 +29,8 @@ namespace PrisaLor.Tests
         /// </summary>
         public class Server : PrisaLorServer
         {
-            private readonly string _bin = Path.Combine(Path.GetTempPath(), "prisalor-lp-" + Guid.NewGuid().ToString("N"));
-            private System.Diagnostics.Process _listener;
 
             public string Session { get; }
-            public string PrintFile => Path.Combine(_bin, "printed");
             public Product Cola { get; }
             public Product Soup { get; }
 
@@ -70,7 +66,7 @@ namespace PrisaLor.Tests
                     Session = Post("/LoginPlebUser", "{\"PotzWord\":\"4711\"}").Body.Trim('"');
                     Post("/SelectLevel?me=" + Session, "{\"Id\":1,\"Name\":\"Saal\"}");
                     Post("/SelectLevelDetail?me=" + Session, "{\"Id\":3,\"LevelId\":1,\"Name\":\"Tisch 3\"}");
-                    var tse = Path.Combine(_bin, "tse");
+                    var tse = Path.Combine(Bin, "tse");
                     Directory.CreateDirectory(tse);
                     var firstRun = Post("/FirstRunTse?me=" + Session, JsonConvert.SerializeObject(new
                     {
@@ -84,40 +80,6 @@ namespace PrisaLor.Tests
                     Dispose();
                     throw;
                 }
-            }
-
-            /// <summary>The device listener on :8005, with an "lp" on its PATH that appends each print job to PrintFile.</summary>
-            public void StartListener()
-            {
-                Directory.CreateDirectory(_bin);
-                File.WriteAllText(Path.Combine(_bin, "lp"), "#!/bin/sh\ncat >> \"" + PrintFile + "\"\n");
-                Start("chmod", "+x " + Path.Combine(_bin, "lp"), null).WaitForExit();
-                var path = Environment.GetEnvironmentVariable("PATH");
-                Environment.SetEnvironmentVariable("PATH", _bin + ":" + path);
-                _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
-                Environment.SetEnvironmentVariable("PATH", path);
-                WaitFor(() => new TcpClient().Connect("127.0.0.1", 8005), () => _listener.HasExited ? "listener ended" : null);
-            }
-
-            public void StopListener() => Stop(_listener);
-
-            /// <summary>What "lp" got from the character <paramref name="from"/> on, waiting up to 20 s until it holds the text.</summary>
-            public string Printed(string text = null, int from = 0)
-            {
-                var printed = string.Empty;
-                for (var i = 0; i < 100 && (i == 0 || text != null && !printed.Contains(text)); i++)
-                {
-                    Thread.Sleep(text == null ? 300 : 200);
-                    printed = File.Exists(PrintFile) ? File.ReadAllText(PrintFile, System.Text.Encoding.GetEncoding("ISO-8859-1")).Substring(from) : string.Empty;
-                }
-                return printed;
-            }
-
-            public override void Dispose()
-            {
-                Stop(_listener);
-                base.Dispose();
-                try { Directory.Delete(_bin, true); } catch (Exception) { }
             }
         }
 
