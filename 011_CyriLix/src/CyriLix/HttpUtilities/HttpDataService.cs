@@ -166,7 +166,21 @@ namespace CyriLix.HttpUtilities
 		public async Task<List<CompositeOrderItem>> AddOrders(ProductOrderWrapper toAdd) =>
 			new List<CompositeOrderItem> { await AddOrder(toAdd) };
 
-		Task<bool> IHttpDataService.SendReceipt(ReceiptWrapper toSend) => SendReceiptAsync(toSend);
+		/// <summary>
+		/// true, wenn der Server den Beleg gespeichert hat: er antwortet mit dem Beleg und seiner Nummer (ohne Nummer, wenn
+		/// die TSE nicht erreichbar oder die Rechnung leer war; ohne Inhalt oder mit einem Fehlertext bei einem Fehlerstatus).
+		/// </summary>
+		async Task<bool> IHttpDataService.SendReceipt(ReceiptWrapper toSend)
+		{
+			try
+			{
+				return !string.IsNullOrEmpty((await Task.Run(() => SendReceipt(toSend)))?.ReceiptNumber);
+			}
+			catch (JsonException)
+			{
+				return false;
+			}
+		}
 
 		Task<bool> IHttpDataService.AcceptReturn(int receiptNumber) => AcceptReturnAsync(receiptNumber);
 

@@ -18,7 +18,8 @@ namespace IxnoNo
         /// <summary>Sum of the open orders of the table</summary>
         public float UnpaidDetail { get; set; }
 
-        public string Caption { get; set; }
+        /// <summary>Caption of the table's tile and of its order: the table's name</summary>
+        public string Caption => Name;
         public string Num_caption { get; set; }
         public string AlertMessage { get; set; }
 

@@ -198,7 +198,7 @@ namespace CyriLix.ViewModel
             {
                 _activeCategory = value;
                 RaisePropertyChanged("ActiveCategory");
-                ProductsView.Refresh();
+                ProductsView?.Refresh();
             }
         }
 
@@ -2246,6 +2246,7 @@ namespace CyriLix.ViewModel
 
         public void RefreshOrderItemsAsync()
         {
+            OrderCaption = _httpDataService.ActiveLevelDetail.Caption;
             try
             {
                 Area area = _httpDataService.Areas.FirstOrDefault(x => x.AreaMode == _httpDataService.ActiveLevel.ModeId) ?? _httpDataService.Areas[0];
