@@ -41,12 +41,16 @@ namespace ExpressKasseHandelNet.Tests
             _till.On(() => Till.Control<TextBox>(billing, "GivenText").Text = Money("10.00"));
             Assert.Equal("Rückgeld: " + 7.5f.ToString("N2"), _till.On(() => Till.Control<Label>(billing, "ChangeLabel").Text));
 
+            var printed = _till.Printed().Length;
             _till.Click(billing, "CashButton");
             WaitClosed(billing);
 
             Assert.Empty(_till.Cart());
             Assert.Equal("Cash", LastReceipt("paymentMode"));
             Assert.Contains("Cola", _till.Printed("Cola"));
+            Assert.Equal(7.5f.ToString(), LastReceipt("backMoney"));
+            // the printer gets code page 437: "ü" is 0x81
+            Assert.Matches("R\u0081ckgeld +7\\.50", _till.Printed("R\u0081ckgeld", printed));
         }
 
         [Fact]

@@ -108,7 +108,8 @@ namespace ExpressKasseHandelNet
                     OrderMode = Program.DataService.ExpressSettings.SellInHouse ? 1 : 2,
                     PaymentMode = paymentMode,
                     Summ = Sum,
-                    MoneyGiven = Given
+                    MoneyGiven = Given,
+                    ReturnMoney = Given > Sum ? Given - Sum : 0f
                 }
             };
 
