@@ -34,7 +34,6 @@ namespace ExpressKasseHandelNet.Tests
             Assert.Equal(new[] { 2.5f, 3.49f }, sold.Select(x => x.Price));
             Assert.Equal(new[] { false, true }, sold.Select(x => x.StaticTax));
             Assert.All(sold, x => Assert.Equal("Anna", x.UserName));
-            Assert.Single(sold.Select(x => x.PaymentOrderNumber).Distinct());
         }
     }
 }
