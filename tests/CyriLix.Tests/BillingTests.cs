@@ -79,6 +79,7 @@ namespace CyriLix.Tests
             await discount.ExecuteChosenDiscount(new Discount { DiscountName = "Stammgast", DiscountValue = 5 });
             Assert.Equal(15f, billing.Total, 3);
             Assert.Equal(3, billing.BillingItems.Count);
+            Assert.Equal("Stammgast 5", billing.BillingItems[2].Name);
 
             await discount.ExecuteChosenDiscount(new Discount { DiscountValue = 50 });
             Assert.Equal(15f, billing.Total, 3);
@@ -96,7 +97,7 @@ namespace CyriLix.Tests
             split.TransferSplit.Execute(soup);
             split.TransferSplit.Execute(new CompositeOrderItem { Id = 3, ProductName = "", ProductPrice = 9, ProductCount = 1 });
             split.TransferSplit.Execute("Bier");
-            Assert.Equal(11f, split.SplitSum);
+            Assert.Equal(13f, split.SplitSum);
             Assert.Empty(split.RemainingItemsView);
 
             split.TransferBack.Execute(beer);

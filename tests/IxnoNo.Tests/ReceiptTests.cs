@@ -78,7 +78,27 @@ namespace IxnoNo.Tests
         }
 
         [Fact]
-        public void FullPriceOfAnOrderLineCountsAdditionsAndDiscount()
+        public void ALineCountsItsAdditionsAndTheReceiptTakesOffTheCustomersDiscount()
+        {
+            var receipt = new Receipt
+            {
+                OrderMode = Receipt.OrderModeTakeAway,
+                CustomerDiscount = 10f,
+                ReceiptItems = new List<SoldProduct> { new SoldProduct { Name = "Pizza", Price = 8f, AdditionsPrice = 1f, Count = 2, Tax = 7f } }
+            };
+
+            receipt.CalculateReceipt(false, 19f);
+
+            Assert.Equal(16.2f, receipt.Summ, 3);
+            Assert.Equal(16.2f, receipt.TaxProducts[0].TotalBrutto, 3);
+            // the additions go into the price, as the receipt is stored; calculated again, the sum stays
+            Assert.Equal(9f, receipt.ReceiptItems[0].Price);
+            receipt.CalculateReceipt(false, 19f);
+            Assert.Equal(16.2f, receipt.Summ, 3);
+        }
+
+        [Fact]
+        public void FullPriceOfAnOrderLineCountsAdditionsButNotTheDiscountTakenOffThePrice()
         {
             var item = new CompositeOrderItem
             {
@@ -91,7 +111,7 @@ namespace IxnoNo.Tests
             };
 
             Assert.Equal(0.5f, item.ProductAdditionsPrice);
-            Assert.Equal(22.5f, item.FullPrice);
+            Assert.Equal(25.5f, item.FullPrice);
         }
     }
 }

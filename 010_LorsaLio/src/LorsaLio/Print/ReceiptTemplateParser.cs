@@ -453,7 +453,7 @@ namespace LorsaLio.Print
             var letters = TaxLetters(receipt);
             foreach (var group in items.GroupBy(i => i.Tax).OrderByDescending(g => g.Key))
             {
-                var brutto = group.Sum(i => i.Price * i.Count);
+                var brutto = group.Sum(i => i.Price * i.Count) * (1f - receipt.CustomerDiscount / 100f);
                 var netto = brutto / (100f + group.Key) * 100f;
                 lines.Add($"{letters[group.Key]} {group.Key,5:0.0}% {netto,10:0.00}{brutto - netto,10:0.00}{brutto,11:0.00}" + Br);
             }

@@ -596,6 +596,7 @@ namespace CyriLix.ViewModel
 		    
 			Order.MoneyGiven = float.Parse(MoneyGiven);
 		    Order.Paid = true;
+		    Order.ReturnMoney = Change;
 		    if (float.Parse(MoneyGiven) < Total) { Order.MoneyGiven = Total; }
 
 		    if (string.IsNullOrWhiteSpace(Order.PaymentMode))
@@ -759,7 +760,6 @@ namespace CyriLix.ViewModel
 			    {
 				    lc1 = lc1 + ((i.Price + i.AdditionsPrice) * i.Count);
 				    i.Discount = Order.CustomerDiscount;
-				    i.Price = i.Price * (1f - Order.CustomerDiscount / 100);
 			    }
 		    }
 		    Order.Summ = Total;

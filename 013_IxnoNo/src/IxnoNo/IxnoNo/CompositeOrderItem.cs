@@ -39,9 +39,10 @@ namespace IxnoNo
             ProductAdditionsList?.Where(a => a != null && !a.Without).Sum(a => a.Price) ?? 0f;
 
         /// <summary>
-        /// Price of the whole line: (price + additions - discount) times count
+        /// Price of the whole line: (price + additions) times count; a discount is already taken off the price
+        /// (ProductDiscount only records the amount)
         /// </summary>
-        public float FullPrice => (ProductPrice + ProductAdditionsPrice - ProductDiscount) * ProductCount;
+        public float FullPrice => (ProductPrice + ProductAdditionsPrice) * ProductCount;
 
         public string ToCsv()
         {

@@ -11,5 +11,10 @@ namespace IxnoNo
         public float DiscountValue { get; set; }
         public bool IsPercentualDiscount { get; set; }
         public bool OverrideMinimalPrice { get; set; }
+
+        public override string ToString()
+        {
+            return DiscountName;
+        }
     }
 }

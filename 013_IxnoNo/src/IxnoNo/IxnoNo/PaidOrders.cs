@@ -23,7 +23,8 @@ namespace IxnoNo
         public float DiscountSum { get; set; }
         public float InputMoney { get; set; }
         public float OutputMoney { get; set; }
-        public string PaymentMode { get; set; }
+        /// <summary>Cash, until the bill is paid otherwise</summary>
+        public string PaymentMode { get; set; } = PaymentModeCasch;
         public int OrderMode { get; set; }
         public bool Paid { get; set; }
         public bool IsReversal { get; set; }

@@ -33,13 +33,16 @@ namespace IxnoNo
         }
 
         /// <summary>
-        /// Books every item on its tax rate and sums the receipt.
+        /// Books every item on its tax rate and sums the receipt, each line as the tills count it: price with its
+        /// additions times count, less the customer's discount (percent) of the order. The additions go into the
+        /// item's price, as the receipt's products are stored (productPrice = price + additions).
         /// An in-house order (not instant sale, not take-away) books the items without static tax
         /// on the in-house tax rate; all others keep the product's own rate.
         /// </summary>
         public void CalculateReceipt(bool isInstantSale, float defaultTaxValue)
         {
             var inHouse = !isInstantSale && OrderMode != OrderModeTakeAway;
+            var customerFactor = 1f - CustomerDiscount / 100f;
             float summ = 0f;
             int count = 0;
 
@@ -56,7 +59,9 @@ namespace IxnoNo
                 if (inHouse && !item.StaticTax && defaultTaxValue > 0f)
                     item.Tax = defaultTaxValue;
 
-                var brutto = item.Price * item.Count;
+                item.Price += item.AdditionsPrice;
+                item.AdditionsPrice = 0f;
+                var brutto = item.Price * item.Count * customerFactor;
                 var tax = brutto / (100f + item.Tax) * item.Tax;
 
                 var taxProduct = TaxProducts.FirstOrDefault(t => t.TaxValue == item.Tax);

@@ -31,7 +31,8 @@ namespace ExpressKasseHandelNet
             SumLabel.Text = Sum.ToString("N2");
         }
 
-        private float Sum => _items.Sum(x => x.FullPrice);
+        // abzüglich des Rabatts des gewählten Kunden, wie der Beleg ihn bucht
+        private float Sum => _items.Sum(x => x.FullPrice) * (1f - (Program.DataService.ActiveCustomer?.CustomerDiscount ?? 0f) / 100f);
 
         private void InitializeComponent()
         {
