@@ -22,7 +22,14 @@ namespace CyriLix.Tests
     /// </summary>
     public class TableJobTests : IClassFixture<TableJobTests.Server>
     {
-        /// <summary>Ein Kellner (PIN 4711), ein Raum "Saal" mit "Tisch 3", eine Warengruppe mit Cola; der Server neu gestartet.</summary>
+        private readonly Server _server;
+
+        public TableJobTests(Server server)
+        {
+            _server = server;
+        }
+
+        /// <summary>Ein Kellner (PIN 4711), ein Raum "Saal" mit "Tisch 3", eine Warengruppe mit Cola, ein Extra "Eis"; der Server neu gestartet.</summary>
         public class Server : PrisaLorServer
         {
             public override int Port => 8001;
@@ -38,6 +45,7 @@ namespace CyriLix.Tests
                         Settings = Enumerable.Repeat(true, Constants.UserSettingsArrayLength).ToList() }).Wait();
                     LevelsModule.InsertLevel(new Level { Name = "Saal", Color = "#fff", Users = new[] { 1 } }).Wait();
                     LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = "Tisch 3", LevelId = 1, ColorString = "#fff", Users = new[] { 1 } }).Wait();
+                    ProductAdditionModule.SaveProductAddition(new ProductAddition { Name = "Eis", KitchenName = "Eis", Mode = 1, Price1 = 0.5f }).Wait();
                     StopServer();
                     StartServer();
                     RestCommunication.ServerUrl = "127.0.0.1";
@@ -59,29 +67,51 @@ namespace CyriLix.Tests
             {
                 Order = order,
                 OrderProducts = items.Select(x => new SoldProduct { ProductId = x.ProductId, Name = x.ProductName, Plu = x.Plu, Count = x.ProductCount,
-                    Price = x.ProductPrice, Tax = x.ProductTax, CategoryId = x.CategoryId, CategoryName = "Getränke", Additions = string.Empty,
+                    Price = x.ProductPrice, AdditionsPrice = x.ProductAdditionsPrice, Tax = x.ProductTax, CategoryId = x.CategoryId, CategoryName = "Getränke", Additions = string.Empty,
                     PaymentOrderNumber = order.PaymentOrdersNumber }).ToList(),
                 OrderPrecursors = items.ToList(),
                 NoPrint = true
             };
         }
 
-        [Fact]
-        public async Task AWaiterPaysTheTablesOrderInCashAndTheTableIsCleared()
+        /// <summary>Mit der PIN angemeldet, der Raum und sein Tisch gewählt, zwei Cola am Tisch.</summary>
+        private static async Task<(IHttpDataService till, LevelDetail table, CompositeOrderItem item)> TwoColasAtTheTable()
         {
             IHttpDataService till = new HttpDataService();
             await till.LoginSessionAsync("4711");
             var level = (await till.GetLevelsAndDetailsAsync()).Single();
             var table = level.LevelDetails.Single();
-            Assert.Equal("Tisch 3", table.Caption);
-
             Assert.True(await till.SelectLevelAsync(level));
             Assert.True(await till.SelectLevelDetailAsync(table));
-            var item = await till.AddOrderAsync(new ProductOrderWrapper { Payload = (await till.GetProductsAsync()).Single(), Count = 2 });
+            return (till, table, await till.AddOrderAsync(new ProductOrderWrapper { Payload = (await till.GetProductsAsync()).Single(), Count = 2 }));
+        }
+
+        [Fact]
+        public async Task AWaiterPaysTheTablesOrderInCashAndTheTableIsCleared()
+        {
+            var (till, table, item) = await TwoColasAtTheTable();
+            Assert.Equal("Tisch 3", table.Caption);
             Assert.Equal(table.Id, item.TableId);
 
             Assert.True(await till.SendReceipt(Bill(new PaidOrders { PaymentMode = PaidOrders.PaymentModeCasch, Paid = true, Summ = 5, MoneyGiven = 10 }, item)));
             Assert.DoesNotContain(await till.GetCompositeOrderItems(), x => x.TableId == table.Id);
+        }
+
+        [Fact]
+        public async Task AnExtraChosenForAnItemComesBackWithTheTablesOrderAndIsPaid()
+        {
+            var (till, table, item) = await TwoColasAtTheTable();
+
+            // wie AdditionViewModel.SelectAddition: das Extra "mit" zu seinem ersten Preis an die Position, die gespeichert wird
+            var extra = (await till.GetProductAdditions()).Single();
+            item.ProductAdditionsList.Add(new ProductAddition { Id = extra.Id, Name = extra.Name, Price = extra.Price1, With = true });
+            await till.SaveChangesToCompositeOrder(item);
+
+            var stored = (await till.GetCompositeOrderItems()).Single(x => x.TableId == table.Id);
+            Assert.Equal("Eis", stored.ProductAdditionsList.Single().Name);
+            Assert.Equal(6f, stored.FullPrice);
+            Assert.True(await till.SendReceipt(Bill(new PaidOrders { Paid = true, Summ = 6, MoneyGiven = 6 }, stored)));
+            Assert.Equal(6d, Convert.ToDouble(_server.Sql("SELECT summ FROM storage.tbl_paymentreceipts ORDER BY id DESC LIMIT 1")), 3);
         }
 
         [Fact]

@@ -11,6 +11,11 @@ namespace Fenviza.View {
             InitializeComponent();
         }
 
+        // die Liste, wie sie jetzt ist (auch mit einem eben angelegten Kunden)
+        private void Page_Loaded(object sender, RoutedEventArgs e) {
+            ((CyriLix.ViewModel.CustomerSelectViewModel)DataContext).RefreshCustomers();
+        }
+
         private void BackButton_Click(object sender, RoutedEventArgs e) {
             if (ScrollViewer.HorizontalOffset > 0) {
                 ScrollViewer.ScrollToHorizontalOffset(ScrollViewer.HorizontalOffset - 100);

@@ -22,5 +22,10 @@ namespace IxnoNo
         public bool With { get; set; }
         public bool Without { get; set; }
         public bool IsSelected { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 }

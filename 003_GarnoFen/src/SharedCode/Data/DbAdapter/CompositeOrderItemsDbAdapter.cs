@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.Common;
+using System.Linq;
 using System.Threading.Tasks;
 using LorsaLio.Utility;
 using MySql.Data.MySqlClient;
@@ -398,7 +399,7 @@ namespace LorsaLio.Data.DbAdapter
             cv.Put("tpKundenNr", compositeOrderItem.CustomerNumber);
             cv.Put("tpBestellTalonPrint", compositeOrderItem.OrderTalonPrint);
             cv.Put("tpKundenRabatt", compositeOrderItem.CustomerDiscount);
-            cv.Put("tpZutaten", compositeOrderItem.ProductAdditionsString);
+            cv.Put("tpZutaten", ProductOrderItemConverter.ConvertProductAdditionsVectorToCsv(compositeOrderItem.ProductAdditionsList?.ToList()));
             string supplementName = compositeOrderItem.ProductSupplementName;
             cv.Put("tpBeilage", supplementName);
             cv.Put("tpComment", compositeOrderItem.Comment);
