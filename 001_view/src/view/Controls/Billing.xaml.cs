@@ -1,7 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
+using CyriLix.Interfaces;
 using CyriLix.Utility;
+using CyriLix.ViewModel;
 using IxnoNo;
+using Microsoft.Practices.ServiceLocation;
 
 namespace Fenviza.View.Controls;
 
@@ -23,6 +26,13 @@ public partial class Billing
        
 
         DeliveryAdressPopup.HorizontalOffset = splitDistanceWidth;
+
+        // wieder gezeigt mit einem anderen Kunden (im offenen Beleg gewählt oder angelegt): neu rechnen, damit die Summe die gebuchte ist
+        IsVisibleChanged += (sender, e) =>
+        {
+            if (IsVisible && DataContext is BillingViewModel billing && billing.ActiveCustomer != ServiceLocator.Current.GetInstance<IHttpDataService>().ActiveCustomer)
+                billing.SetSoldProducts(billing.BillingItems, billing.Precursors);
+        };
     }
 
     private void EcPayment_Click(object sender, RoutedEventArgs e)

@@ -456,6 +456,7 @@ namespace CyriLix.ViewModel
 	    {
 
 			BillingItems = param;
+		    ActiveCustomer = _httpDataService.ActiveCustomer;
 
 		    Total = 0;
 		    foreach (SoldProduct i in BillingItems)
@@ -479,6 +480,7 @@ namespace CyriLix.ViewModel
 		    Change = 0;
 			Order.OrderMode = 1;
 			TakeAwayMark = "";
+			EcPaymentMark = "";
 
 			string line1 = "Zu zahlen: " + Total.ToString("F2");
 			try

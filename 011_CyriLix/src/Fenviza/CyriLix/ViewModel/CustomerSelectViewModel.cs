@@ -91,13 +91,6 @@ namespace CyriLix.ViewModel
                         }
 
                         _httpDataDataService.ActiveCustomer = SelectedCustomer;
-
-                        // eine offene Rechnung zeigt wieder, was gebucht wird: mit dem Rabatt des Kunden
-                        if (SimpleIoc.Default.GetInstance<SalesPageViewModel>().ShowBilling || SimpleIoc.Default.GetInstance<SplitPaymentViewModel>().ShowBilling)
-                        {
-                            var billing = SimpleIoc.Default.GetInstance<BillingViewModel>();
-                            billing.SetSoldProducts(billing.BillingItems, billing.Precursors);
-                        }
                         
                         _navigationService.GoBack();
                     });
