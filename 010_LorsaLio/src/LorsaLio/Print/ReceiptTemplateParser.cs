@@ -437,7 +437,6 @@ namespace LorsaLio.Print
 
         private static IEnumerable<string> TotalLines(Receipt receipt)
         {
-            var items = receipt.ReceiptItems ?? new List<SoldProduct>();
             var lines = new List<string>();
             if (Math.Abs(receipt.DiscountSum) > 0.001f)
                 lines.Add(Row("Rabatt", Money(-receipt.DiscountSum)) + Br);
@@ -451,12 +450,9 @@ namespace LorsaLio.Print
             lines.Add(Line + Br);
             lines.Add("   MwSt%      Netto      MwSt     Brutto" + Br);
             var letters = TaxLetters(receipt);
-            foreach (var group in items.GroupBy(i => i.Tax).OrderByDescending(g => g.Key))
-            {
-                var brutto = group.Sum(i => i.Price * i.Count) * (1f - receipt.CustomerDiscount / 100f);
-                var netto = brutto / (100f + group.Key) * 100f;
-                lines.Add($"{letters[group.Key]} {group.Key,5:0.0}% {netto,10:0.00}{brutto - netto,10:0.00}{brutto,11:0.00}" + Br);
-            }
+            // die Steuersummen, wie CalculateReceipt sie gebucht hat
+            foreach (var tax in receipt.TaxProducts.Where(t => letters.ContainsKey(t.TaxValue)).OrderByDescending(t => t.TaxValue))
+                lines.Add($"{letters[tax.TaxValue]} {tax.TaxValue,5:0.0}% {tax.TotalNetto,10:0.00}{tax.TotalAbsoluteTax,10:0.00}{tax.TotalBrutto,11:0.00}" + Br);
             lines.Add(Line + Br);
             if (!string.IsNullOrWhiteSpace(receipt.Comment))
                 lines.Add(receipt.Comment + Br);
