@@ -203,8 +203,9 @@ namespace PrisaLor.Tests
         public void Terminal_EcPaymentThroughListener_StoresReceiptOrRefusesAboveTerminalLimit()
         {
             var schnitzel = ProductsModule.GetAllProducts().Result[0];
+            var sahne = _server.Json("/SaveAddition", new { Name = "Sahne", Price1 = 0.5 }).Single(x => (string)x["Name"] == "Sahne");
             var paid = (string)_server.Json("/LoginTerminal", "");
-            _server.Json($"/selectProductWebOrder?me={paid}&qnt=1", schnitzel);
+            _server.Json($"/selectProductWebOrder?me={paid}&qnt=1&add={sahne["Id"]};", schnitzel);
             var refused = (string)_server.Json("/LoginTerminal", "");
             _server.Json($"/selectProductWebOrder?me={refused}&qnt=5", schnitzel);
 
@@ -214,10 +215,12 @@ namespace PrisaLor.Tests
                 Assert.True(answer.Status == HttpStatusCode.OK, answer.Body);
                 Assert.NotEqual(paid, answer.Body);
                 Assert.Contains("Zahlung erfolgt", devices.Printed("Zahlung erfolgt"));
+                Assert.Contains("Sahne;", devices.Printed("Sahne;"));
                 Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/confirmWebEcPayment?me=" + refused, "").Status);
             }
             Assert.Equal(1L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM storage.tbl_paymentreceipts")));
             Assert.Equal("EC CARD", _server.Sql("SELECT PaymentMode FROM storage.tbl_paymentreceipts"));
+            Assert.Equal("Sahne;", _server.Sql("SELECT productAdditions FROM storage.tbl_paymentproducts"));
         }
 
         [Fact]

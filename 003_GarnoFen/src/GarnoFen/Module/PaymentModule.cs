@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using LorsaLio.Data.DbAdapter;
 using LorsaLio.Utility;
@@ -573,7 +574,7 @@ namespace LorsaLio.Module
         {
             return new SoldProduct
                    {
-                       Additions = item.ProductAdditionsString,
+                       Additions = string.Concat(item.ProductAdditionsList.Select(addition => addition + ";")),
                        CategoryId = item.CategoryId,
                        CategoryName = catName,
                        Count = item.ProductCount,

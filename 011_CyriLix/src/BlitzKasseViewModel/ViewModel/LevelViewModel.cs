@@ -687,6 +687,8 @@ object parameter)
                     x.UserId != _httpDataService.ActiveUser.Id)) return;
             }
 
+            await _httpDataService.SelectLevelAsync(ActiveLevel);
+
             bool success = await _httpDataService.SelectLevelDetailAsync((LevelDetail) parameter);
 
             if (success)
