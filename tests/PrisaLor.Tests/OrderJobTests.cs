@@ -274,8 +274,9 @@ namespace PrisaLor.Tests
                 Constants.MySqlConnection = Connection;
                 SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("SOFTWARE_EDITION", "GastroS")).Wait();
                 SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("USE_HAPPY_HOUR", "true")).Wait();
-                var today = (int)DateTime.Now.DayOfWeek == 0 ? 7 : (int)DateTime.Now.DayOfWeek;
-                HappyHoursModule.SaveHappyHour(new HappyHour { CategoryId = 1, WeekDayNumber = today, EndHour = 23, EndMinute = 59, Discount = 20 }).Wait();
+                // IsNowProductHappyHour excludes both bounds: -0:01 to 24:00 on every weekday holds at any time of the run
+                for (var weekDay = 1; weekDay <= 7; weekDay++)
+                    HappyHoursModule.SaveHappyHour(new HappyHour { CategoryId = 1, WeekDayNumber = weekDay, StartMinute = -1, EndHour = 24, Discount = 20 }).Wait();
                 LevelsModule.InsertLevel(new Level { Name = "Saal", Color = "#fff", Users = new[] { 1 } }).Wait();
                 for (var i = 3; i <= 26; i++)
                     LevelsDetailModule.SaveLevelDetail(new LevelDetail { Name = "Saal " + i, LevelId = 2, ColorString = "#fff", Users = new[] { 1 } }).Wait();
