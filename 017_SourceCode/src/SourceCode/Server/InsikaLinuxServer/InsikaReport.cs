@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using PCSC.Iso7816;
 
@@ -349,6 +350,7 @@ namespace DalraFen
             string stime = DateTime.Now.ToString("HHmm");
             reportTime = stime;
             Byte[] time = GetBCDSequence(Convert.ToInt32(stime), false);
+            time = new Byte[2 - time.Length].Concat(time).ToArray(); // 0:00 bis 0:59 hat die BCD-Folge weniger als 2 Byte
             for (int i = 0; i < 2; i++)
                 apdu1[i + 13] = time[i];
 
@@ -443,6 +445,7 @@ namespace DalraFen
             string stime = DateTime.Now.ToString("HHmm");
             reportTime = stime;
             Byte[] time = GetBCDSequence(Convert.ToInt32(stime), false);
+            time = new Byte[2 - time.Length].Concat(time).ToArray(); // 0:00 bis 0:59 hat die BCD-Folge weniger als 2 Byte
             for (int i = 0; i < 2; i++)
                 apdu1[i + 13] = time[i];
 
@@ -511,6 +514,7 @@ namespace DalraFen
             string stime = DateTime.Now.ToString("HHmm");
             reportTime = stime;
             Byte[] time = GetBCDSequence(Convert.ToInt32(stime), false);
+            time = new Byte[2 - time.Length].Concat(time).ToArray(); // 0:00 bis 0:59 hat die BCD-Folge weniger als 2 Byte
             for (int i = 0; i < 2; i++)
                 apdu1[i + 13] = time[i];
 
