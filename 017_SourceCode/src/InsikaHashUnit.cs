@@ -242,6 +242,12 @@ namespace DalraFen
             }
             return result;
         }
+        // Uhrzeit HHmm in BCD, immer 2 Byte: von 0:00 bis 0:59 hat die Zahl weniger Stellen, davor kommen Null-Bytes
+        protected byte[] GetTimeBCDSequence(int time)
+        {
+            byte[] bcd = GetBCDSequence(time, false);
+            return new byte[2 - bcd.Length].Concat(bcd).ToArray();
+        }
         protected byte[] GetHashCodeSHA1()
         {
             if (!SetHashBuff())

@@ -196,9 +196,7 @@ namespace DalraFen
             TransactionBuffer.Add(0x02);
             TransactionTime = DateTime.Now.ToString("HHmm");
             var time = Convert.ToInt32(TransactionTime);
-            for (int i = GetBCDSequence(time, false).Length; i < 2; i++)
-                TransactionBuffer.Add(0x00); // 0:00 bis 0:59 hat die BCD-Folge weniger als 2 Byte
-            TransactionBuffer.AddRange(GetBCDSequence(time, false));
+            TransactionBuffer.AddRange(GetTimeBCDSequence(time));
 
             TransactionBuffer.Add(0xc6); // Bediener
             TransactionBuffer.Add((byte)CharacterSubstitution(InsikaOperator).Length); // Länge der ersetzten Zeichenfolge, wie sie gesendet wird

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Runtime.InteropServices;
 using PCSC.Iso7816;
 
@@ -349,8 +348,7 @@ namespace DalraFen
 
             string stime = DateTime.Now.ToString("HHmm");
             reportTime = stime;
-            Byte[] time = GetBCDSequence(Convert.ToInt32(stime), false);
-            time = new Byte[2 - time.Length].Concat(time).ToArray(); // 0:00 bis 0:59 hat die BCD-Folge weniger als 2 Byte
+            Byte[] time = GetTimeBCDSequence(Convert.ToInt32(stime));
             for (int i = 0; i < 2; i++)
                 apdu1[i + 13] = time[i];
 
@@ -444,8 +442,7 @@ namespace DalraFen
 
             string stime = DateTime.Now.ToString("HHmm");
             reportTime = stime;
-            Byte[] time = GetBCDSequence(Convert.ToInt32(stime), false);
-            time = new Byte[2 - time.Length].Concat(time).ToArray(); // 0:00 bis 0:59 hat die BCD-Folge weniger als 2 Byte
+            Byte[] time = GetTimeBCDSequence(Convert.ToInt32(stime));
             for (int i = 0; i < 2; i++)
                 apdu1[i + 13] = time[i];
 
@@ -513,8 +510,7 @@ namespace DalraFen
 
             string stime = DateTime.Now.ToString("HHmm");
             reportTime = stime;
-            Byte[] time = GetBCDSequence(Convert.ToInt32(stime), false);
-            time = new Byte[2 - time.Length].Concat(time).ToArray(); // 0:00 bis 0:59 hat die BCD-Folge weniger als 2 Byte
+            Byte[] time = GetTimeBCDSequence(Convert.ToInt32(stime));
             for (int i = 0; i < 2; i++)
                 apdu1[i + 13] = time[i];
 
