@@ -29,6 +29,14 @@ namespace Fenviza
         private DateTime _lastKeystroke;
         #endregion
 
+        private static char KeyToChar(Key key)
+        {
+            if (key >= Key.D0 && key <= Key.D9) return (char)('0' + (key - Key.D0));
+            if (key >= Key.NumPad0 && key <= Key.NumPad9) return (char)('0' + (key - Key.NumPad0));
+            var name = key.ToString();
+            return name.Length > 1 ? name[1] : name[0];
+        }
+
         public MainWindow()
         {
             InitializeComponent();
@@ -168,6 +176,7 @@ namespace Fenviza
                         http.Orders.Add(addedOrder);
                         vmHook.SalesPage.UpdateOrders();
                         vmHook.SalesPage.QuantityVm.Quantity = 0;
+                        vmHook.SalesPage.PrintToCustomerDisplay(toAdd);
                     }
                     else
                     {
@@ -212,7 +221,8 @@ namespace Fenviza
 
                     if(!vmHook.SalesPage.ShoppingCartView.Any())
                         vmHook.SalesPage.UpdateOrders();
-                    vmHook.SalesPage.PrintToCustomerDisplay(http.Products.FirstOrDefault(x => x.Id == res[0]));
+                    if (res != null && res.Count > 0)
+                        vmHook.SalesPage.PrintToCustomerDisplay(http.Products.FirstOrDefault(x => x.Id == res[0]));
 
                 }
                 catch (Exception e)
@@ -237,7 +247,7 @@ namespace Fenviza
                 if ((DateTime.Now - _lastKeystroke).TotalMilliseconds > 100)
                     _barcode.Clear();
 
-                _barcode.Add(e.Key.ToString()[1]);
+                _barcode.Add(KeyToChar(e.Key));
 
                 _lastKeystroke = DateTime.Now;
 
@@ -337,6 +347,7 @@ namespace Fenviza
                         http.Orders.Add(addedOrder);
                         vmHook.SalesPage.UpdateOrders();
                         vmHook.SalesPage.QuantityVm.Quantity = 0;
+                        vmHook.SalesPage.PrintToCustomerDisplay(toAdd);
                     }
                     else
                     {
@@ -382,7 +393,8 @@ namespace Fenviza
                     if (!vmHook.SalesPage.ShoppingCartView.Any())
                         vmHook.SalesPage.UpdateOrders();
 
-                    vmHook.SalesPage.PrintToCustomerDisplay(http.Products.FirstOrDefault(x => x.Id == res[0]));
+                    if (res != null && res.Count > 0)
+                        vmHook.SalesPage.PrintToCustomerDisplay(http.Products.FirstOrDefault(x => x.Id == res[0]));
                 }
                 catch (Exception ex)
                 {

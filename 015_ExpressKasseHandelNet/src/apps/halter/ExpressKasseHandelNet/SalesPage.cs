@@ -188,7 +188,7 @@ namespace ExpressKasseHandelNet
                     _barcode.Clear();
                 }
 
-                _barcode.Add((char)e.KeyCode);
+                _barcode.Add(e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9 ? (char)('0' + (e.KeyCode - Keys.NumPad0)) : (char)e.KeyCode);
                 _lastKeystroke = DateTime.Now;
                 if (e.KeyCode != Keys.Return || _barcode.Count <= 0) return;
 
