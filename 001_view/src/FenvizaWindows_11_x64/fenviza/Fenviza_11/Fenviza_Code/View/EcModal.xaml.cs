@@ -67,11 +67,11 @@ namespace Fenviza.View
 		{
 			if (_paymentMessage.RegistrationRequired)
 			{
-				if (result != null && (!result.Success))
+				if (result == null || !result.Success)
 				{
 					Ecok.IsEnabled = true;
 					EcCaption.Dispatcher.Invoke(new UpdateTextCallback(UpdateText), new object[] { "Fehlgeschalgen" });
-					EcCaption.Dispatcher.Invoke(new UpdateTextCallback(UpdateText), new object[] { result.ProtocolSpecificErrorDescription });
+					EcCaption.Dispatcher.Invoke(new UpdateTextCallback(UpdateText), new object[] { result?.ProtocolSpecificErrorDescription ?? "Porteinstellungen Falsch/Unerreichbar" });
 					return;
 				}
 				
@@ -193,7 +193,7 @@ namespace Fenviza.View
             else
             {
                 _communication = new ZvtCommunication(new ZvtSerialPortSettings(_paymentMessage.EcPort, int.Parse(_paymentMessage.BaudRate), Parity.None,
-                    StopBits.Two), _writer, LogLevel.MaxLevel);
+                    sb), _writer, LogLevel.MaxLevel);
             } 
 
             if (_paymentMessage.RegistrationRequired)
