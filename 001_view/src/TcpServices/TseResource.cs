@@ -112,8 +112,8 @@ namespace Fenviza.TcpServices.TcpCommunication
         {
             var requestPayload = context.Request.Payload;
             var unblockUser = JsonConvert.DeserializeObject<UnlockUser>(requestPayload);
-            TseClient = new TseNativeApi(new byte[0], new byte[0], new byte[0], new byte[0], unblockUser.DevicePath);
-            TseClient.OpenDirect();
+            var unblockClient = new TseNativeApi(new byte[0], new byte[0], new byte[0], new byte[0], unblockUser.DevicePath);
+            unblockClient.OpenDirect();
             int tseResult = -1;
             try
             {
@@ -163,7 +163,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         [RestRoute(HttpMethod = HttpMethod.GET, PathInfo = "^/tseStatus")]
         public Grapevine.Interfaces.Server.IHttpContext HandleTseStatus(Grapevine.Interfaces.Server.IHttpContext context)
         {
-            if (TseClient.Initialized == false)
+            if (TseClient == null || TseClient.Initialized == false)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TseStatus { Exception = "Not Initialized" }));
                 return context;
@@ -190,7 +190,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         [RestRoute(HttpMethod = HttpMethod.GET, PathInfo = "^/swissBitStatus")]
         public Grapevine.Interfaces.Server.IHttpContext HandleSwissBitStatus(Grapevine.Interfaces.Server.IHttpContext context)
         {
-            var tseStatusJson = JsonConvert.SerializeObject(SwissBit.Status);
+            var tseStatusJson = JsonConvert.SerializeObject(SwissBit?.Status);
             context.Response.SendResponse(tseStatusJson);
             return context;
         }
@@ -244,7 +244,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         [RestRoute(HttpMethod = HttpMethod.POST, PathInfo = "^/tseSetTime")]
         public Grapevine.Interfaces.Server.IHttpContext HandleSetTime(Grapevine.Interfaces.Server.IHttpContext context)
         {
-            if (TseClient.Initialized == false)
+            if (TseClient == null || TseClient.Initialized == false)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TseStatus { Exception = "Not Initialized" }));
                 return context;
@@ -277,7 +277,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         {
             var requestPayload = context.Request.Payload;
             var requestData = JsonConvert.DeserializeObject<TseTransactionRequest>(requestPayload);
-            if (TseClient.Initialized == false)
+            if (TseClient == null || TseClient.Initialized == false)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult{Result = -1}));
                 return context;
@@ -307,7 +307,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         {
             var requestPayload = context.Request.Payload;
             var requestData = JsonConvert.DeserializeObject<TseTransactionRequest>(requestPayload);
-            if (SwissBit.Status.IsInitialized == false)
+            if (SwissBit == null || SwissBit.Status.IsInitialized == false)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult { Result = -1 }));
                 return context;
@@ -331,7 +331,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         {
             var requestPayload = context.Request.Payload;
             var requestData = JsonConvert.DeserializeObject<TseTransactionRequest>(requestPayload);
-            if (TseClient.Initialized == false)
+            if (TseClient == null || TseClient.Initialized == false)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult{Result = -1}));
                 return context;
@@ -361,7 +361,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         {
             var requestPayload = context.Request.Payload;
             var requestData = JsonConvert.DeserializeObject<TseTransactionRequest>(requestPayload);
-            if (TseClient.Initialized == false)
+            if (TseClient == null || TseClient.Initialized == false)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult{Result = -1}));
                 return context;
@@ -396,7 +396,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         {
             string requestPayload = context.Request.Payload;
             var requestData = JsonConvert.DeserializeObject<TseTransactionRequest>(requestPayload);
-            if (TseClient.Initialized == false)
+            if (TseClient == null || TseClient.Initialized == false)
             {
                 context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult{Result = -1}));
                 return context;
@@ -431,7 +431,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         {
             var requestPayload = context.Request.Payload;
             var exportRequest = JsonConvert.DeserializeObject<TseExportRequest>(requestPayload);
-            if (TseClient.Initialized == false)
+            if (TseClient == null || TseClient.Initialized == false)
             {
                 context.Response.SendResponse(HttpStatusCode.BadRequest);
                 return context;
@@ -464,7 +464,7 @@ namespace Fenviza.TcpServices.TcpCommunication
         [RestRoute(HttpMethod = HttpMethod.GET, PathInfo = "^/tseGetCertificates")]
         public Grapevine.Interfaces.Server.IHttpContext HandleCertificateExports(Grapevine.Interfaces.Server.IHttpContext context)
         {
-            if (TseClient.Initialized == false)
+            if (TseClient == null || TseClient.Initialized == false)
             {
                 context.Response.SendResponse(HttpStatusCode.BadRequest);
                 return context;
