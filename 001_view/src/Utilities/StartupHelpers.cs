@@ -23,18 +23,18 @@ public static class StartupHelpers
                 {
                     App.NetworkConfig =
                         JsonConvert.DeserializeObject<NetworkSetup>(
-                            File.ReadAllText("connection.json"));
+                            File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "connection.json"));
                 }
                 catch (Exception ex)
                 {
                     App.NetworkConfig = new NetworkSetup();
-                    File.WriteAllText("connection.json", JsonConvert.SerializeObject(App.NetworkConfig));
+                    File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "connection.json", JsonConvert.SerializeObject(App.NetworkConfig));
                 }
             }
             else
             {
                 App.NetworkConfig = new NetworkSetup();
-                File.WriteAllText("connection.json", JsonConvert.SerializeObject(App.NetworkConfig));
+                File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "connection.json", JsonConvert.SerializeObject(App.NetworkConfig));
             }
 
             if (App.NetworkConfig.ClientMode)
