@@ -21,6 +21,7 @@ namespace Fenviza.TcpServices.TcpCommunication
     [RestResource]
     public class EcPaymentResponse
     {
+        [ThreadStatic]
         private static ZvtCommunication _communication;
         private static TextWriter _writer;
         private ZvtPaymentResult result;
@@ -106,7 +107,7 @@ namespace Fenviza.TcpServices.TcpCommunication
             var ecContainer = JsonConvert.DeserializeObject<EcContainer>(contents);
 
             _writer = Console.Out;
-            _communication = new ZvtCommunication(new ZvtSerialPortSettings(ecContainer.Port, ecContainer.BaudRate, Parity.None, StopBits.Two), _writer, LogLevel.Full);
+            _communication = ecContainer.NetworkZvt ? new ZvtCommunication(new ZvtNetworkSettings(ecContainer.ZvtIpAddress, ecContainer.ZvtNetworkPort), _writer, LogLevel.Full) : new ZvtCommunication(new ZvtSerialPortSettings(ecContainer.Port, ecContainer.BaudRate, Parity.None, StopBits.Two), _writer, LogLevel.Full);
 
             Register();
             var result = _communication.Refund((uint) ecContainer.PaymentSum);
@@ -122,7 +123,7 @@ namespace Fenviza.TcpServices.TcpCommunication
             var ecContainer = JsonConvert.DeserializeObject<EcContainer>(contents);
 
             _writer = Console.Out;
-            _communication = new ZvtCommunication(new ZvtSerialPortSettings(ecContainer.Port, ecContainer.BaudRate, Parity.None, StopBits.Two), _writer, LogLevel.Full);
+            _communication = ecContainer.NetworkZvt ? new ZvtCommunication(new ZvtNetworkSettings(ecContainer.ZvtIpAddress, ecContainer.ZvtNetworkPort), _writer, LogLevel.Full) : new ZvtCommunication(new ZvtSerialPortSettings(ecContainer.Port, ecContainer.BaudRate, Parity.None, StopBits.Two), _writer, LogLevel.Full);
 
             Register();
             var result = _communication.EndOfDay();
