@@ -102,10 +102,10 @@ namespace DalraFen
                         }
                         break;
                     case 0xd5:
-                        CurrencyCode = 0;
+                        CountryCode = 0;
                         for (int m = i + 2; m < i + 2 + length; m++)
                         {
-                            CurrencyCode = (CurrencyCode << 8) | receiveBuffer[m];
+                            CountryCode = (CountryCode << 8) | receiveBuffer[m];
                         }
                         break;
                     case 0x02:
