@@ -56,6 +56,22 @@ namespace DalraFen.Tests
         }
 
         [Fact]
+        public void TransactionBuffer_VatAddon_SendsNetPlusVatPerRate()
+        {
+            var probe = new Probe { TimVersion = "T.1.1.0", CurrencyCode = 978, InsikaOperator = "Kasse 1", ValueAddedTaxNotIncluded = true };
+            probe.HashItems = new[]
+            {
+                new InsikaHashItem { CommercialDesignation = "wein", Prices = new long[] { 1000, 0, 500, 0, 0, 0 } },
+            };
+
+            Assert.True(probe.SetTransactionBuffer(), probe.ExceptionMessage);
+
+            // 10,00 netto zu 19 % -> 11,90 Umsatz (Satz 1900); 5,00 zu 0 % bleibt 5,00
+            Assert.Equal(new byte[] { 0xE1, 9, 0xD8, 3, 0x01, 0x19, 0x0C, 0xDB, 2, 0x19, 0x00, 0xE3, 4, 0xD8, 2, 0x50, 0x0C },
+                probe.Request.Skip(46));
+        }
+
+        [Fact]
         public void HashInput_EncodesItemsAndSkipsZeroPriced()
         {
             var probe = new Probe { TimVersion = "T.1.1.0" };

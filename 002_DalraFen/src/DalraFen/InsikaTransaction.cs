@@ -149,10 +149,10 @@ namespace DalraFen
 
                     if (ValueAddedTaxNotIncluded == true)
                     {
-                        double TurnoverReceipt = ((double)TransactionContainers[i].Turnover * 10000) / TransactionContainers[i].ValueAddedTaxRate;
+                        double TurnoverReceipt = ((double)TransactionContainers[i].Turnover * (10000 + (double)TransactionContainers[i].ValueAddedTaxRate)) / 10000;
                         TransactionContainers[i].Turnover = CLICommonTools.CommercialRounding(TurnoverReceipt);
 
-                        TurnoverReceipt = ((double)TransactionContainers[i].NegativeTurnover * 10000) / TransactionContainers[i].ValueAddedTaxRate;
+                        TurnoverReceipt = ((double)TransactionContainers[i].NegativeTurnover * (10000 + (double)TransactionContainers[i].ValueAddedTaxRate)) / 10000;
                         TransactionContainers[i].NegativeTurnover = CLICommonTools.CommercialRounding(TurnoverReceipt);
                     }
                     else
