@@ -228,7 +228,7 @@ namespace GarnoFen.Data.DbAdapter
         /// </summary>
         public async Task<bool> CheckTableStructurFromLevels()
         {
-            const string testRawStatement = " SELECT LevelName, LevelColor, SortID, LevelMode, TaxMode , LevelText, LevelPersonal, LevelImage, LevelImageMode, DeviceID  FROM settings.tbl_levels order by ID asc";
+            const string testRawStatement = " SELECT LevelName, LevelColor, SortID, LevelMode, LevelTaxMode , LevelText, LevelPersonal, LevelImage, LevelImageMode, DeviceID  FROM settings.tbl_levels order by ID asc";
             try
             {
                 await this.ExecuteRawAsync(testRawStatement);
