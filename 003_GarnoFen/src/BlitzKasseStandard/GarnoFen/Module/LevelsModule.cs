@@ -137,6 +137,8 @@ namespace GarnoFen.Module
         public static async Task<Level>  GetLevelByName(string levelName)
         {
             var level = await new LevelDbAdapter(Constants.MySqlConnection).GetLevelByName(levelName).ConfigureAwait(false);
+            if (level == null)
+                return null;
             level.LevelDetails = await new LevelDetailDbAdapter(Constants.MySqlConnection).GetLevelDetailsByLevelId(level.Id).ConfigureAwait(false);
             return level;
         }
