@@ -66,7 +66,9 @@ namespace GarnoFen.Module
             {
                 if (activeSession.AllCategories == null)
                     return null;
-                newOrderItem.CategoryMode = (await CategoriesModule.GetAllCategories()).FirstOrDefault(x => x.Id == product.CategoryId).Mode;
+                var category = (await CategoriesModule.GetAllCategories()).FirstOrDefault(x => x.Id == product.CategoryId);
+                if (category != null)
+                    newOrderItem.CategoryMode = category.Mode;
             }
             newOrderItem.ProductCount = count;
             newOrderItem.CategoryId = newProduct.CategoryId;
@@ -80,6 +82,7 @@ namespace GarnoFen.Module
         public static async Task<CompositeOrderItem> AddOrderToListAsync(Product product, ActiveSessionModel activeSession, string supplement = "",
             int count = 1, bool saldo = false)
         {
+            product = product?.ShallowClone();
             if (product == null)
                 return null;
 
@@ -101,7 +104,9 @@ namespace GarnoFen.Module
             {
                 if (activeSession.AllCategories == null)
                     return null;
-                newOrderItem.CategoryMode = (await CategoriesModule.GetAllCategories()).FirstOrDefault(x => x.Id == product.CategoryId).Mode;
+                var category = (await CategoriesModule.GetAllCategories()).FirstOrDefault(x => x.Id == product.CategoryId);
+                if (category != null)
+                    newOrderItem.CategoryMode = category.Mode;
             }
             newOrderItem.ProductCount = count;
             newOrderItem.CategoryId = product.CategoryId;
@@ -212,7 +217,7 @@ namespace GarnoFen.Module
         {
             try
             {
-                RemoveOrderItem(transferOrderItem, activeSession, true);
+                await RemoveOrderItem(transferOrderItem, activeSession, true).ConfigureAwait(false);
                 await SaveOrderItem(transferOrderItem, activeSession, transferDetail).ConfigureAwait(false);
                 return transferOrderItem;
             }
@@ -284,7 +289,7 @@ namespace GarnoFen.Module
                 if (item != null)
                     await CompositeOrderItemModule.DeleteCompositeOrderItem(item).ConfigureAwait(false);
             }
-            activeSession.ShoppingCart.Clear();
+            activeSession.ShoppingCart?.Clear();
             return true;
         }
 
@@ -325,7 +330,7 @@ namespace GarnoFen.Module
                 tableId = detail.Id;
             if (tableId == 0)
                 return;
-            CompositeOrderItemModule.SetCustomersInfoToCompositeOrderItemsByTableId(tableId, customer).RunSynchronously();
+            Task.Run(() => CompositeOrderItemModule.SetCustomersInfoToCompositeOrderItemsByTableId(tableId, customer)).Wait();
         }
     }
 }
