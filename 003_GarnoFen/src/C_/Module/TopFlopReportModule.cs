@@ -34,13 +34,16 @@ namespace LorsaLio.Module
                 soldProductsList = await PaymentModule.GetAllSoldProductsFromDates(startDate, endDate);
             }
 
-            model.EndDate = $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.Last().Date)}";
-            model.StartDate =
-                $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.First().Date)}";
-            model.ReturnStartDate =
-                $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.First().Date):s}";
-            model.ReturnEndDate =
-                $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.Last().Date):s}";
+            if (soldProductsList.Count > 0)
+            {
+                model.EndDate = $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.Last().Date)}";
+                model.StartDate =
+                    $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.First().Date)}";
+                model.ReturnStartDate =
+                    $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.First().Date):s}";
+                model.ReturnEndDate =
+                    $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.Last().Date):s}";
+            }
 
             var query = from item in soldProductsList
                         group item by new
@@ -94,13 +97,16 @@ namespace LorsaLio.Module
                 soldProductsList = await PaymentModule.GetAllSoldProductsFromDates(startDate, endDate);
             }
 
-            model.EndDate = $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.Last().Date)}";
-            model.StartDate =
-                $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.First().Date)}";
-            model.ReturnStartDate =
-                $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.First().Date):s}";
-            model.ReturnEndDate =
-                $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.Last().Date):s}";
+            if (soldProductsList.Count > 0)
+            {
+                model.EndDate = $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.Last().Date)}";
+                model.StartDate =
+                    $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.First().Date)}";
+                model.ReturnStartDate =
+                    $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.First().Date):s}";
+                model.ReturnEndDate =
+                    $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProductsList.Last().Date):s}";
+            }
 
             var query = from item in soldProductsList
                         group item by new
