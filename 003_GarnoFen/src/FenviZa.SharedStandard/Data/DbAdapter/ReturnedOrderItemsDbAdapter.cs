@@ -249,7 +249,7 @@ namespace LorsaLio.Data.DbAdapter
             {
                 await
                     ExecuteRawAsync(
-                        $" SELECT ID,tpOrderItemIdName,tpTableID,tpTableName,tpProdID,tpPLU,  tpKellnerID,tpKellnerName,tpStornoKellnerID,tpStornoKellnerName,tpProdName,  tpProdPrice,tpProdDiscount,tpProdTax,tpProdVol,tpDate,tpStornoDate,tpCatID,  tpRabatt,tpHappyHour,tpZutaten,tpBeilage,tpSitzplatz,tpComment,tpStornoComment,tpGang  FROM {DbTableName} order by ID asc", null);
+                        $" SELECT ID,tpOrderItemIdName,tpLevelDetailId,tpLevelDetailName,tpProdId,tpPlu,  tpUserId,tpUserName,tpReversalUserId,tpReversalUserName,tpProdName,tpProdCount,  tpProdPrice,tpProdDiscount,tpProdTax,tpDate,tpReversalDate,tpCatId,  tpIsDiscounted,tpIsHappyHour,tpAdditions,tpSupplement,tpComment,tpReversalComment,tpSeating,tpCourse,tpIsInstantReversal  FROM {DbTableName} order by ID asc", null);
             }
             catch (Exception)
             {
