@@ -60,7 +60,7 @@ namespace GarnoFen.Data.DbAdapter
             {
                 if (Connection.State == ConnectionState.Closed)
                     Connection.Open();
-                using (var command = RawQueryCommand("SELECT * FROM tbl_barcode_to_product WHERE ProductId=?",
+                using (var command = RawQueryCommand("SELECT * FROM settings.tbl_barcode_to_product WHERE ProductId=?",
                     new[] {productId + ""}))
                 {
                     var reader = await command.ExecuteReaderAsync();
