@@ -112,7 +112,7 @@ namespace GarnoFen.Converter
     {
       return product == null ? null : new OrderItem
       {
-        Id = product.Id,
+        ProductId = product.Id,
         Plu = product.Plu ?? "",
         ProductName = product.Name,
         ProductPrice = product.Price,

@@ -124,7 +124,7 @@ namespace LorsaLio.Converter
 
 			return new OrderItem
 			{
-				Id = product.Id,
+				ProductId = product.Id,
 				Plu = product.Plu ?? "",
 				ProductName = product.Name,
 				ProductPrice = product.Price,
