@@ -481,6 +481,7 @@ namespace GarnoFen.Data.DbAdapter
                 IsReversal = !reader.GetString(reader.GetOrdinal("Storno")).Equals("0"),
                 MoneyGiven = reader.GetFloat(reader.GetOrdinal("GivenMoney")),
                 ReturnMoney = reader.GetFloat(reader.GetOrdinal("BackMoney")),
+                TippingMoney = reader.GetFloat(reader.GetOrdinal("drinkMoney")),
                 PaymentMode = reader.GetString(reader.GetOrdinal("PaymentMode")),
                 OrderMode = reader.GetInt32(reader.GetOrdinal("OrderMode")),
                 ShippingAdress = reader.GetString(reader.GetOrdinal("customerShippingAdress")),
