@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Threading.Tasks;
 using IxnoNo;
 using MySql.Data.MySqlClient;
@@ -98,7 +99,7 @@ namespace GarnoFen.Data.DbAdapter {
         }
         
         using (var command =
-          RawQueryCommand(productByCriteriaQuery, new[] {toSelect.Plu, toSelect.Name, toSelect.CategoryId.ToString(), toSelect.Price.ToString()})) {
+          RawQueryCommand(productByCriteriaQuery, new[] {toSelect.Plu, toSelect.Name, toSelect.CategoryId.ToString(), toSelect.Price.ToString(CultureInfo.InvariantCulture)})) {
           var resultSetCursor = await command.ExecuteReaderAsync();
 
           if (resultSetCursor == null || !await resultSetCursor.ReadAsync()) {
