@@ -56,6 +56,7 @@ namespace GarnoFen.Data.DbAdapter
       try
       {
         var contentValues = GetContentValuesFromUser(toUpdate);
+        contentValues.GetContentValues().Remove("aktiv");
 
         return await UpdateAsync(DbTableName, contentValues, "PersonalID=?", new[] { toUpdate.Id.ToString() });
       }
@@ -89,6 +90,7 @@ namespace GarnoFen.Data.DbAdapter
       }
       catch (Exception)
       {
+        throw;
       }
 
       return contentValues;
