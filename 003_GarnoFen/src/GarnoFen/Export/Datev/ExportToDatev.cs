@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -66,12 +67,12 @@ namespace LorsaLio.Export.Datev
             {
                 var invoiceItemList = (XmlElement)invoice.AppendChild(xmlDoc.CreateElement("invoice_item_list"));
                 invoiceItemList.SetAttribute("description_short", receiptItem.Name);
-                invoiceItemList.SetAttribute("quantity", receiptItem.Count.ToString("N2"));
+                invoiceItemList.SetAttribute("quantity", receiptItem.Count.ToString("0.00", CultureInfo.InvariantCulture));
                 var priceLineAmount = (XmlElement)invoiceItemList.AppendChild(xmlDoc.CreateElement("price_line_amount"));
-                priceLineAmount.SetAttribute("tax", receiptItem.Tax.ToString("N2"));
-                priceLineAmount.SetAttribute("tax_amount",receiptItem.Price.CalculatePercentage(receiptItem.Tax).ToString("N2"));
-                priceLineAmount.SetAttribute("gross_price_line_amount",receiptItem.Price.ToString("N2"));
-                priceLineAmount.SetAttribute("net_price_line_amount",receiptItem.Price.CalculateNetSum(receiptItem.Tax).ToString("N2"));
+                priceLineAmount.SetAttribute("tax", receiptItem.Tax.ToString("0.00", CultureInfo.InvariantCulture));
+                priceLineAmount.SetAttribute("tax_amount",receiptItem.Price.CalculatePercentage(receiptItem.Tax).ToString("0.00", CultureInfo.InvariantCulture));
+                priceLineAmount.SetAttribute("gross_price_line_amount",receiptItem.Price.ToString("0.00", CultureInfo.InvariantCulture));
+                priceLineAmount.SetAttribute("net_price_line_amount",receiptItem.Price.CalculateNetSum(receiptItem.Tax).ToString("0.00", CultureInfo.InvariantCulture));
                 priceLineAmount.SetAttribute("currency", _context.CurrencyName);
                 var accountingInfoItem = (XmlElement)invoiceItemList.AppendChild(xmlDoc.CreateElement("accounting_info"));
                 accountingInfoItem.SetAttribute("account_no", taxes.FirstOrDefault(x => x.TaxValue == receiptItem.Tax)?.Description ?? "missing");
@@ -83,15 +84,16 @@ namespace LorsaLio.Export.Datev
             foreach (var tax in taxes)
             {
                 var taxLine = (XmlElement)totalAmmount.AppendChild(xmlDoc.CreateElement("tax_line"));
-                taxLine.SetAttribute("tax", tax.TaxValue.ToString("N2"));
-                taxLine.SetAttribute("net_price_lineamount",receipt.ReceiptItems.Where(x =>x.Tax == tax.TaxValue).Sum(y => y.Price.CalculateNetSum(y.Tax)).ToString("N2"));
-                taxLine.SetAttribute("gross_price_line_amount", receipt.ReceiptItems.Where(x => x.Tax == tax.TaxValue).Sum(y => y.Price).ToString("N2"));
-                taxLine.SetAttribute("tax_amount", receipt.ReceiptItems.Where(x => x.Tax == tax.TaxValue).Sum(y => y.Price.CalculatePercentage(y.Tax)).ToString("N2"));
+                taxLine.SetAttribute("tax", tax.TaxValue.ToString("0.00", CultureInfo.InvariantCulture));
+                taxLine.SetAttribute("net_price_lineamount",receipt.ReceiptItems.Where(x =>x.Tax == tax.TaxValue).Sum(y => y.Price.CalculateNetSum(y.Tax)).ToString("0.00", CultureInfo.InvariantCulture));
+                taxLine.SetAttribute("gross_price_line_amount", receipt.ReceiptItems.Where(x => x.Tax == tax.TaxValue).Sum(y => y.Price).ToString("0.00", CultureInfo.InvariantCulture));
+                taxLine.SetAttribute("tax_amount", receipt.ReceiptItems.Where(x => x.Tax == tax.TaxValue).Sum(y => y.Price.CalculatePercentage(y.Tax)).ToString("0.00", CultureInfo.InvariantCulture));
                 taxLine.SetAttribute("currency", _context.CurrencyName);
             }
 
             var exportFilename = "Datev Export Beleg No" + receipt.ReceiptNumber + ".xml";
             var path = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "BlitzKasseDownloads" + Path.DirectorySeparatorChar + exportFilename ;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             xmlDoc.Save(path);
             return path;
         }
@@ -151,14 +153,14 @@ namespace LorsaLio.Export.Datev
                 {
                     var invoiceItemList = (XmlElement) invoice.AppendChild(xmlDoc.CreateElement("invoice_item_list"));
                     invoiceItemList.SetAttribute("description_short", receiptItem.Name);
-                    invoiceItemList.SetAttribute("quantity", receiptItem.Count.ToString("N2"));
+                    invoiceItemList.SetAttribute("quantity", receiptItem.Count.ToString("0.00", CultureInfo.InvariantCulture));
                     var priceLineAmount = (XmlElement) invoiceItemList.AppendChild(xmlDoc.CreateElement("price_line_amount"));
-                    priceLineAmount.SetAttribute("tax", receiptItem.Tax.ToString("N2"));
+                    priceLineAmount.SetAttribute("tax", receiptItem.Tax.ToString("0.00", CultureInfo.InvariantCulture));
                     priceLineAmount.SetAttribute("tax_amount",
-                        receiptItem.Price.CalculatePercentage(receiptItem.Tax).ToString("N2"));
-                    priceLineAmount.SetAttribute("gross_price_line_amount", receiptItem.Price.ToString("N2"));
+                        receiptItem.Price.CalculatePercentage(receiptItem.Tax).ToString("0.00", CultureInfo.InvariantCulture));
+                    priceLineAmount.SetAttribute("gross_price_line_amount", receiptItem.Price.ToString("0.00", CultureInfo.InvariantCulture));
                     priceLineAmount.SetAttribute("net_price_line_amount",
-                        receiptItem.Price.CalculateNetSum(receiptItem.Tax).ToString("N2"));
+                        receiptItem.Price.CalculateNetSum(receiptItem.Tax).ToString("0.00", CultureInfo.InvariantCulture));
                     priceLineAmount.SetAttribute("currency", _context.CurrencyName);
                     var accountingInfoItem =
                         (XmlElement) invoiceItemList.AppendChild(xmlDoc.CreateElement("accounting_info"));
@@ -173,17 +175,17 @@ namespace LorsaLio.Export.Datev
                 foreach (var tax in taxes)
                 {
                     var taxLine = (XmlElement) totalAmmount.AppendChild(xmlDoc.CreateElement("tax_line"));
-                    taxLine.SetAttribute("tax", tax.TaxValue.ToString("N2"));
+                    taxLine.SetAttribute("tax", tax.TaxValue.ToString("0.00", CultureInfo.InvariantCulture));
                     taxLine.SetAttribute("net_price_lineamount",
                         receipt.ReceiptItems.Where(x => x.Tax == tax.TaxValue)
                             .Sum(y => y.Price.CalculateNetSum(y.Tax))
-                            .ToString("N2"));
+                            .ToString("0.00", CultureInfo.InvariantCulture));
                     taxLine.SetAttribute("gross_price_line_amount",
-                        receipt.ReceiptItems.Where(x => x.Tax == tax.TaxValue).Sum(y => y.Price).ToString("N2"));
+                        receipt.ReceiptItems.Where(x => x.Tax == tax.TaxValue).Sum(y => y.Price).ToString("0.00", CultureInfo.InvariantCulture));
                     taxLine.SetAttribute("tax_amount",
                         receipt.ReceiptItems.Where(x => x.Tax == tax.TaxValue)
                             .Sum(y => y.Price.CalculatePercentage(y.Tax))
-                            .ToString("N2"));
+                            .ToString("0.00", CultureInfo.InvariantCulture));
                     taxLine.SetAttribute("currency", _context.CurrencyName);
                 }
 
@@ -218,7 +220,7 @@ namespace LorsaLio.Export.Datev
             var count = 1;
             foreach (var receipt in list)
             {
-                var cashLedgerDataFile = CreateCashLedger(receipt, receiptTotal, count,reportNo);
+                var cashLedgerDataFile = CreateCashLedger(receipt, receipt.Summ, count,reportNo);
 
                 count++;
                 var document = (XmlElement) content.AppendChild(xmlDocument.CreateElement("document"));
@@ -249,7 +251,7 @@ namespace LorsaLio.Export.Datev
 
 
             var consolidate = (XmlElement)ledgerImport.AppendChild(xmlDocument.CreateElement("consolidate"));
-            consolidate.SetAttribute("consolidateAmount", consolidated.ToString("N2"));
+            consolidate.SetAttribute("consolidateAmount", consolidated.ToString("0.00", CultureInfo.InvariantCulture));
             consolidate.SetAttribute("consolidatedDate", toExport.StringDate);
             consolidate.SetAttribute("consolidatedCurrencyCode", "EUR");
 
@@ -261,8 +263,8 @@ namespace LorsaLio.Export.Datev
                 var cashLedger = (XmlElement) consolidate.AppendChild(xmlDocument.CreateElement("cashLedger"));
                 cashLedger.AppendChild(xmlDocument.CreateElement("date")).InnerText =
                     DateUtility.FromMillisecondEpoch(new DateTime(), receiptItem.Date).ToString("yyyy-MM-dd");
-                cashLedger.AppendChild(xmlDocument.CreateElement("ammount")).InnerText = receiptItem.Price.ToString("N2");
-                cashLedger.AppendChild(xmlDocument.CreateElement("tax")).InnerText = receiptItem.Tax.ToString("N2");
+                cashLedger.AppendChild(xmlDocument.CreateElement("ammount")).InnerText = receiptItem.Price.ToString("0.00", CultureInfo.InvariantCulture);
+                cashLedger.AppendChild(xmlDocument.CreateElement("tax")).InnerText = receiptItem.Tax.ToString("0.00", CultureInfo.InvariantCulture);
                 cashLedger.AppendChild(xmlDocument.CreateElement("information")).InnerText = receiptItem.Name;
                 cashLedger.AppendChild(xmlDocument.CreateElement("currencyCode")).InnerText = "EUR";
                 cashLedger.AppendChild(xmlDocument.CreateElement("invoiceId")).InnerText = receiptItem.OrderIdName;
