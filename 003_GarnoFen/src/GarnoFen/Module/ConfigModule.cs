@@ -50,14 +50,14 @@ namespace GarnoFen.Module
             config.ProductTaxIdDefaultValue = GetIntValue("PRODUCT_TAX_ID_DEFAULT_VALUE");
             config.ProductTaxDefaultValue = GetFloatValue("PRODUCT_TAX_DEFAULT_VALUE");
             config.DefaultPrinterId = GetIntValue("DEFAULT_PRINTER_ID");
-            config.DefaultPrintServerPort = GetIntValue("DEFAULT_PRINTER_ID");
+            config.DefaultPrintServerPort = GetIntValue("DEFAULT_PRINT_SERVER_PORT");
             config.DefaultPrintServerIp = GetStringValue("DEFAULT_PRINT_SERVER_IP");
             config.UseFtpServerBackup = GetBooleanValue("USE_FTP_SERVER_BACKUP");
             config.FtpServerIp = GetStringValue("FTP_SERVER_IP");
             config.FtpServerPort = GetIntValue("FTP_SERVER_PORT");
             config.FtpServerDir = GetStringValue("FTP_SERVER_DIR");
             config.FtpServerUsername = GetStringValue("FTP_SERVER_USERNAME");
-            config.FtpServerUserpassword = GetStringValue("FTP_SERVER_USERPASSWOfromDb.RD");
+            config.FtpServerUserpassword = GetStringValue("FTP_SERVER_USERPASSWORD");
             config.CustomerDisplayServerIp = GetStringValue("CUSTOMER_DISPLAY_SERVER_IP");
             config.CustomerDisplayServerPort = GetIntValue("CUSTOMER_DISPLAY_SERVER_PORT");
             config.CustomerDisplayCharsProLine = GetIntValue("CUSTOMER_DISPLAY_CHARS_PRO_LINE");
