@@ -17,18 +17,18 @@ namespace LorsaLio.Module
 
         public static async Task<bool> SaveRelationAsync(CustomerToImage toSave)
         {
-          return  await new CustomersToImagesDbAdapter(Constants.MySqlConnection).InsertRelationAsync(toSave)> 1;
+          return  await new CustomersToImagesDbAdapter(Constants.MySqlConnection).InsertRelationAsync(toSave)> 0;
                 
            
         }
 
         public static async Task<bool> DeleteRelationAsync(CustomerToImage toDelete)
         {
-            return await new CustomersToImagesDbAdapter(Constants.MySqlConnection).DeleteRelationAsync(toDelete) > 1;
+            return await new CustomersToImagesDbAdapter(Constants.MySqlConnection).DeleteRelationAsync(toDelete) > 0;
         }
         public static async Task<bool> DeleteRelationRangeAsync(int customerId)
         {
-            return await new CustomersToImagesDbAdapter(Constants.MySqlConnection).DeleteRelationRangeAsync(customerId) > 1;
+            return await new CustomersToImagesDbAdapter(Constants.MySqlConnection).DeleteRelationRangeAsync(customerId) > 0;
         }
 
     }
