@@ -16,7 +16,9 @@ namespace GarnoFen.Module
         public FiscalReportModule(string toDirectory = @"Content\Temp\Fiscal\", string pwd = "")
         {
             double timeStampCreated = DateUtility.ConvertToUnixTimestamp(Date);
-            CreateDirectory(ref toDirectory, timeStampCreated);
+            toDirectory = @"\" + toDirectory;
+            string fullDirectory = AssemblyDirectory + toDirectory;
+            CreateDirectory(ref fullDirectory, timeStampCreated);
             string exportDir =
                 new Uri(Assembly.GetExecutingAssembly().CodeBase).AbsolutePath.Replace("/", "\\").Replace("\\GarnoFen.DLL", "");
             DataTableDbAdapter dbAdapter = new DataTableDbAdapter(Constants.MySqlConnection);
@@ -91,8 +93,8 @@ namespace GarnoFen.Module
             //Zip-Dateien
             try
             {
-                CompressionUtility.CreateSample(exportDir + toDirectory + "GOBD.zip", String.IsNullOrWhiteSpace(pwd) ? null : pwd,
-                    exportDir + toDirectory + @"\GDBdU-Export\");
+                CompressionUtility.CreateSample(toDirectory + "GOBD.zip", String.IsNullOrWhiteSpace(pwd) ? null : pwd,
+                    toDirectory + @"\GDBdU-Export\");
             }
             catch (Exception)
             {
@@ -136,8 +138,8 @@ namespace GarnoFen.Module
             if (string.IsNullOrWhiteSpace(dir))
             {
                 dir = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-                Directory.CreateDirectory(dir + @"\GDBdU-Export\");
                 dir = dir + @"\GDBdU-Export - " + timestamp + @"\";
+                Directory.CreateDirectory(dir + @"\GDBdU-Export\");
                 return true;
             }
             try
