@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using LorsaLio.Data.DbAdapter;
@@ -33,7 +34,7 @@ namespace LorsaLio.Module
         {
             return
                 ParserUtility.GetIntFromString(
-                    (DateTime.Now + userId.ToString()).Substring(5));
+                    (DateTime.Now.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + userId.ToString(CultureInfo.InvariantCulture)).Substring(5));
         }
 
         public static string GetCsvFromPaidOrdersList(List<PaidOrders> paidOrdersList)
