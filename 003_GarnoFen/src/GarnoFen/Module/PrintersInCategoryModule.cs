@@ -55,21 +55,21 @@ namespace LorsaLio.Module
         public static async Task<List<PrintersInCategory>> GetAllPrintersInCategories()
         {
             var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetAllPrinterInCategories();
-            return SetCategoryAndPrinterDriver(result);
+            return await SetCategoryAndPrinterDriverListAsync(result);
         }
 
         //##########################################################################################################################################
         public static async Task<List<PrintersInCategory>> GetAllPrintersInCategoriesByCategoryId(int categoryId)
         {
             var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetAllPrinterInCategoriesByCategoryId(categoryId);
-            return SetCategoryAndPrinterDriver(result);
+            return await SetCategoryAndPrinterDriverListAsync(result);
         }
 
         //##########################################################################################################################################
         public static async Task<List<PrintersInCategory>> GetAllPrintersInCategoriesByPrintersId(int printersId)
         {
             var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetAllPrinterInCategoriesByPrinterId(printersId);
-            return SetCategoryAndPrinterDriver(result);
+            return await SetCategoryAndPrinterDriverListAsync(result);
         }
 
         //##########################################################################################################################################
@@ -83,7 +83,18 @@ namespace LorsaLio.Module
         public static List<PrintersInCategory> SetCategoryAndPrinterDriver(List<PrintersInCategory> printersInCategoryList)
         {
             return printersInCategoryList?.Where(x => x != null).
-                         Select(y => SetCategoryAndPrinterDriver(y).Result).ToList();
+                         Select(y => Task.Run(() => SetCategoryAndPrinterDriver(y)).Result).ToList();
+        }
+
+        private static async Task<List<PrintersInCategory>> SetCategoryAndPrinterDriverListAsync(List<PrintersInCategory> printersInCategoryList)
+        {
+            if (printersInCategoryList == null) { return null; }
+            var list = new List<PrintersInCategory>();
+            foreach (var item in printersInCategoryList.Where(x => x != null))
+            {
+                list.Add(await SetCategoryAndPrinterDriver(item));
+            }
+            return list;
         }
 
         //##########################################################################################################################################
