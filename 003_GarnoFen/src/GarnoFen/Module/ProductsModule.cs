@@ -125,13 +125,13 @@ namespace LorsaLio.Module
 
 			if (happyHour == null) return price;
 
-			if (happyHour.EndHour * 60 + happyHour.EndMinute < DateTime.Now.Hour * 60 + DateTime.Now.Minute)
+			if (happyHour.EndHour * 60 + happyHour.EndMinute < DateTime.Now.Hour * 60 + DateTime.Now.Minute || happyHour.StartHour * 60 + happyHour.StartMinute > DateTime.Now.Hour * 60 + DateTime.Now.Minute)
 			{
 				return price;
 			}
 
 			var rabato = product.Price / 100f * (100 - happyHour.Discount);
-			var manuel = (product.HappyHourPrice >= 0) ? product.HappyHourPrice : product.Price;
+			var manuel = (product.HappyHourPrice >= 0) ? product.HappyHourPrice : rabato;
 			price = (manuel > rabato) ? manuel : rabato;
 
 			return price;
