@@ -99,12 +99,12 @@ namespace GarnoFen.Module
                     0.ToString(),
                     newPull[0].ElectronicCashSum.ToString(),
                     0.ToString(),
-                    newPull[0].CashSum.ToString(),
+                    newPull[0].CanceledSum.ToString(),
                     0.ToString(),
                     0.ToString(),
                     newPull[0].ReceiptsCount.ToString(),
                     newPull[0].ProductsCount.ToString(),
-                    0.ToString(),
+                    newPull[0].CashInDrawer.ToString(),
                     0.ToString(),
                     newPull[0].StartReceiptNumber.ToString(),
                     newPull[0].EndReceiptNumber.ToString()
@@ -246,7 +246,7 @@ namespace GarnoFen.Module
             {
                 model.ReportNumber = endReceiptNumber == 0 ? pulls.Last().DrawerPullNumber : pulls.First(x => x.EndReceiptNumber == endReceiptNumber).DrawerPullNumber;
             }
-            catch (Exception) { model.ReceiptNumber = 1; }
+            catch (Exception) { model.ReportNumber = 1; }
 
             model.CashSum = paidOrderses.Where(x => x.PaymentMode.Contains("Cash") && x.Summ > 0).Sum(x => x.Summ);
             model.ElectronicCashSum = paidOrderses.Where(x => !x.PaymentMode.Contains("Cash") && x.Summ > 0).Sum(x => x.Summ);
@@ -394,17 +394,17 @@ namespace GarnoFen.Module
             model.TaxSum = taxes.Sum(x => x.TaxTotal);
 
             model.ProductsCount = enceries.Count();
-            model.InputCount = enceries.Count(x => x.CategoryId == -20 && x.Price < 0);
-            model.OutputCount = enceries.Count(x => x.CategoryId == -20 && x.Price > 0);
-            model.InputSum = enceries.Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
-            model.OutputSum = enceries.Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
+            model.InputCount = enceries.Count(x => x.CategoryId == -20 && x.Price > 0);
+            model.OutputCount = enceries.Count(x => x.CategoryId == -20 && x.Price < 0);
+            model.InputSum = enceries.Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
+            model.OutputSum = enceries.Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
 
             List<PaidOrders> paidOrderses = (await PaymentModule.GetAllPaidOrders()).Where(a => int.Parse(a.ReceiptNumber) >= startReceiptNumber && int.Parse(a.ReceiptNumber) <= endReceiptNumber && a.PersonnelId == userId).ToList();
             try
             {
                 model.ReportNumber = endReceiptNumber == 0 ? pulls.Last().DrawerPullNumber : pulls.First(x => x.EndReceiptNumber == endReceiptNumber).DrawerPullNumber;
             }
-            catch (Exception) { model.ReceiptNumber = 1; }
+            catch (Exception) { model.ReportNumber = 1; }
 
             model.CashSum = paidOrderses.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
             model.ElectronicCashSum = paidOrderses.Where(x => !x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
