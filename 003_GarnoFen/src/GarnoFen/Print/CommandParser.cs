@@ -661,7 +661,7 @@ namespace LorsaLio.Print
                         result[index] = 238; //0xEE
                     }
                 if (!converted)
-                    if (subStr.Equals(Environment.NewLine))
+                    if (subStr.Equals("\n"))
                     {
                         converted = true;
                         result[index] = 0x0A;
