@@ -54,7 +54,7 @@ namespace LorsaLio.Module
 
                 foreach (LogEntry item in data)
                 {
-                    sw.WriteLine($"{item.Id};{item.EntryType};{DateUtility.ConvertFromUnixTimestamp(item.TimeStamp).ToString(CultureInfo.InvariantCulture)};{item.Comment};{item.UserId};{item.UserName};{item.OriginalValue};{item.ChangedValue}");
+                    sw.WriteLine($"{item.Id};{item.EntryType};{DateUtility.ConvertFromUnixTimestamp(item.TimeStamp).ToString(CultureInfo.InvariantCulture)};{CsvUtility.QuoteValue(item.Comment ?? "", ';')};{item.UserId};{CsvUtility.QuoteValue(item.UserName ?? "", ';')};{CsvUtility.QuoteValue(item.OriginalValue ?? "", ';')};{CsvUtility.QuoteValue(item.ChangedValue ?? "", ';')}");
                 }
             }
 

@@ -25,7 +25,7 @@ namespace LorsaLio.Utility
                     sb.Append(Environment.NewLine);
                     for (int i = 0; i < dt.Columns.Count; i++)
                     {
-                        sb.Append(row[i].ToString() + delimiter);
+                        sb.Append(QuoteValue(row[i].ToString(), delimiter) + delimiter);
                     }
                 }
 
@@ -40,6 +40,13 @@ namespace LorsaLio.Utility
                 error = true;
             }
             return error;
+        }
+
+        internal static string QuoteValue(string value, char delimiter)
+        {
+            if (value.IndexOf(delimiter) >= 0 || value.IndexOf('"') >= 0 || value.IndexOf('\r') >= 0 || value.IndexOf('\n') >= 0)
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
+            return value;
         }
     }
 }
