@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace LorsaLio.Utility
 {
@@ -12,7 +13,7 @@ namespace LorsaLio.Utility
             {
                 if (stringValue.Contains(".") || stringValue.Contains(","))
                 {
-                    if (stringValue.Contains("."))
+                    if (stringValue.LastIndexOf('.') > stringValue.LastIndexOf(','))
                     {
                         string[] splittedString = stringValue.Split('.');
                         if (splittedString[1].Length == 1)
@@ -24,7 +25,7 @@ namespace LorsaLio.Utility
                             stringValue = splittedString[0] + splittedString[1].Substring(0, 2);
                         }
                     }
-                    if (stringValue.Contains(","))
+                    else if (stringValue.Contains(","))
                     {
                         string[] splittedString = stringValue.Split(',');
                         if (splittedString[1].Length == 1)
@@ -60,6 +61,7 @@ namespace LorsaLio.Utility
                 if (stringValue.Length > 1)
                     StringUtility.ReplaceFirst(stringValue, "0*", "");
 
+                float.Parse(stringValue, NumberStyles.Float, CultureInfo.InvariantCulture);
                 result = true;
             }
             catch (Exception)
@@ -128,6 +130,7 @@ namespace LorsaLio.Utility
                 if (stringValue.Length > 1)
                     StringUtility.ReplaceFirst(stringValue, "0*", "");
 
+                int.Parse(stringValue);
                 result = true;
             }
             catch (Exception)
