@@ -63,7 +63,7 @@ namespace LorsaLio.Module
         public static async Task<bool> DeleteCompositeOrderItemsByTableId(int tableId)
         {
             long returnVal = await new CompositeOrderItemsDbAdapter(Constants.MySqlConnection).DeleteCompositeOrderItemsByTableId(tableId);
-            return returnVal > 1;
+            return returnVal > 0;
         }
 
 
