@@ -134,7 +134,7 @@ namespace LorsaLio.Module
         {
             CategoryDbAdapter dba = new CategoryDbAdapter(Constants.MySqlConnection);
             long deleteCount = await dba.DeleteAllCategories();
-            return 0 >= deleteCount;
+            return deleteCount > 0;
         }
 
         public static string GetCsvFromCategoriesList(List<Category> categoriesList)
