@@ -57,25 +57,25 @@ namespace LorsaLio.Module
         public static async Task<bool> SaveChainedProduct(ChainedProduct toSave)
         {
             ChainProductsDbAdapter dba = new ChainProductsDbAdapter(Constants.MySqlConnection);
-            return await dba.InsertChainLink(toSave) > 1;
+            return await dba.InsertChainLink(toSave) > 0;
         }
 
         public static async Task<bool> DeleteChainsFromProduct(Product toClean)
         {
             ChainProductsDbAdapter dba = new ChainProductsDbAdapter(Constants.MySqlConnection);
-            return await dba.DeleteChainLinks(toClean) > 1;
+            return await dba.DeleteChainLinks(toClean) > 0;
         }
 
         public static async Task<bool> DeleteChainsFromProduct(int toClean)
         {
             ChainProductsDbAdapter dba = new ChainProductsDbAdapter(Constants.MySqlConnection);
-            return await dba.DeleteChainLinks(toClean) > 1;
+            return await dba.DeleteChainLinks(toClean) > 0;
         }
 
 		public static async Task<bool> DeleteLinkFromChain(int chainId)
 		{
 			ChainProductsDbAdapter dba = new ChainProductsDbAdapter(Constants.MySqlConnection);
-			return await dba.DeleteSingleLink(chainId) > 1;
+			return await dba.DeleteSingleLink(chainId) > 0;
 		}
 
         public static List<ChainedProduct> SaveChain(List<int> chainLinks, int masterId)
