@@ -212,10 +212,12 @@ namespace GarnoFen.Data.DbAdapter
             cv.Put("EndDate", long2);
             int int1 = zReport.UserId;
 
-            cv.Put("PersonalID", int1);
+            cv.Put("userid", int1);
             string st1 = zReport.UserName;
 
-            cv.Put("PersonalName", st1);
+            cv.Put("username", st1);
+            cv.Put("StartBonNumber", zReport.StartBonNumber);
+            cv.Put("EndBonNumber", zReport.EndBonNumber);
 
             return cv;
         }
