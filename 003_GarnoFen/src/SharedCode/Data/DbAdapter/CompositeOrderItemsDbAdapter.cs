@@ -453,7 +453,9 @@ namespace LorsaLio.Data.DbAdapter
                     "tpGang, " +
                     "tpStatus, " +
                     "tpLastUpdate, " +
-                    "tpServerReadSuccesfull " +
+                    "tpServerReadSuccesfull, " +
+                    "IsProcessed, " +
+                    "StaticTax " +
                     " FROM temp.tbl_temp order by ID asc", null);
             }
             catch (Exception)
