@@ -157,6 +157,14 @@ namespace LorsaLio.Tests
         }
 
         [Fact]
+        public async Task ASoldProductIsStoredWithItsNameAsGiven()
+        {
+            Assert.True(await ReceiptModule.InsertReceipt(TestData.Order("2011", 3f), new List<SoldProduct> { TestData.Sold("2011", "Brot, hell", 1, 3f, 7f) }));
+
+            Assert.Equal("Brot, hell", Assert.Single(await PaymentModule.GetSoldProductsByBonNumber("2011")).Name);
+        }
+
+        [Fact]
         public async Task ReturnedItemsAreFoundByTheirOrderLine()
         {
             Assert.True(await ReturnedOrderItemsModule.InsertReturnedOrderItem(new ReturnedOrderItem

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -29,8 +30,8 @@ namespace LorsaLio.Data.DbAdapter
 
         public void Dispose()
         {
-            Connection.Close();
-            Connection.Dispose();
+            Connection?.Close();
+            Connection?.Dispose();
         }
 
         public virtual async Task<int> GetRowCount()
@@ -130,7 +131,6 @@ namespace LorsaLio.Data.DbAdapter
                 CommandType = CommandType.Text, CommandText = query
             };
 
-            using (command)
             {
                 if (parameters != null && parameters.Length > 0)
                 {
@@ -142,6 +142,18 @@ namespace LorsaLio.Data.DbAdapter
 
                 command.Connection = Connection;
                 return command;
+            }
+        }
+
+        private static string ToParameterString(object value)
+        {
+            switch (value)
+            {
+                case bool b: return b ? "1" : "0";
+                case double d: return d.ToString(CultureInfo.InvariantCulture);
+                case float f: return f.ToString(CultureInfo.InvariantCulture);
+                case decimal m: return m.ToString(CultureInfo.InvariantCulture);
+                default: return value.ToString();
             }
         }
 
@@ -257,14 +269,10 @@ namespace LorsaLio.Data.DbAdapter
                 Hashtable contentValuesHash = value.GetContentValues();
 
                 valuesString = value.KeySet().Cast<string>()
-                    .Select(key => contentValuesHash[key].ToString())
+                    .Select(key => ToParameterString(contentValuesHash[key]))
                     .Aggregate(valuesString, (current, valueField) =>
                     {
-                        parameterValues.Add(valueField.Replace(",", ".")
-                            .Replace("True", "1")
-                            .Replace("true", "1")
-                            .Replace("False", "0")
-                            .Replace("false", "0"));
+                        parameterValues.Add(valueField);
                         return current + " ?,";
                     });
 
@@ -325,14 +333,10 @@ namespace LorsaLio.Data.DbAdapter
                 Hashtable contentValuesHash = value.GetContentValues();
 
                 valuesString = value.KeySet().Cast<string>()
-                    .Select(key => contentValuesHash[key].ToString())
+                    .Select(key => ToParameterString(contentValuesHash[key]))
                     .Aggregate(valuesString, (current, fieldValue) =>
                     {
-                        parameterValues.Add(fieldValue.Replace(",", ".")
-                            .Replace("True", "1")
-                            .Replace("true", "1")
-                            .Replace("False", "0")
-                            .Replace("false", "0"));
+                        parameterValues.Add(fieldValue);
                         return current + " ?,";
                     });
 
