@@ -43,7 +43,7 @@ namespace LorsaLio.Data.DbAdapter
             {
                 string sqlstmt = "SELECT COUNT(*) AS COUNT FROM " + DbTableName;
 
-                using (Connection = new MySqlConnection(Constants.MySqlConnection))
+                using (Connection = new MySqlConnection(ConnectionString))
                 {
                     if (Connection.State == ConnectionState.Closed)
                     {

@@ -13,14 +13,17 @@ namespace LorsaLio.Data.DbAdapter
     {
         private const string DbTableName = "settings.tbl_categories";
 
+        private readonly string _connectionString;
+
         public CategoryDbAdapter(string connectionString) : base(
             connectionString, DbTableName)
         {
+            _connectionString = connectionString;
         }
 
         public async Task<Category> GetLastCreated()
         {
-            using (Connection = new MySqlConnection(Constants.MySqlConnection))
+            using (Connection = new MySqlConnection(_connectionString))
             {
                 if (Connection.State == ConnectionState.Closed)
                 {
@@ -45,7 +48,7 @@ namespace LorsaLio.Data.DbAdapter
 
         public async Task<Category> GetCategoryById(int categoryId)
         {
-            using (Connection = new MySqlConnection(Constants.MySqlConnection))
+            using (Connection = new MySqlConnection(_connectionString))
             {
                 if (Connection.State == ConnectionState.Closed)
                 {
@@ -72,7 +75,7 @@ namespace LorsaLio.Data.DbAdapter
         public async Task<Category> GetCategoryByName(string categoryName)
         {
             string sqlstmt = "SELECT * FROM settings.tbl_categories where Catname=?";
-            using (Connection = new MySqlConnection(Constants.MySqlConnection))
+            using (Connection = new MySqlConnection(_connectionString))
             {
                 if (Connection.State == ConnectionState.Closed)
                 {
@@ -98,7 +101,7 @@ namespace LorsaLio.Data.DbAdapter
         {
             List<Category> categoryList = new List<Category>();
 
-            using (Connection = new MySqlConnection(Constants.MySqlConnection))
+            using (Connection = new MySqlConnection(_connectionString))
             {
                 if (Connection.State == ConnectionState.Closed)
                 {
@@ -132,7 +135,7 @@ namespace LorsaLio.Data.DbAdapter
         {
             List<Category> categoryList = new List<Category>();
 
-            using (Connection = new MySqlConnection(Constants.MySqlConnection))
+            using (Connection = new MySqlConnection(_connectionString))
             {
                 if (Connection.State == ConnectionState.Closed)
                 {
