@@ -324,7 +324,9 @@ namespace CyriLix.ViewModel
                 ButtonHeight = _uiValues.DefaultLevelButtonHeight;
                 ButtonWidth = _uiValues.DefaultLevelButtonWidth;
                 IsBackgroundImage = _uiValues.IsLevelBackgroundImage;
-                LevelBackground = _uiValues.LevelBackground;
+                LevelBackground = _uiValues.IsLevelBackgroundImage
+                                      ? _uiValues.LevelBackground
+                                      : ColorConverter.ConvertFromString(_uiValues.LevelBackground);
                 QuickSettingsVisiblity = Visibility.Collapsed;
             });
 
@@ -420,8 +422,8 @@ namespace CyriLix.ViewModel
                     }
                 }
 
-                await _httpDataService.SelectLevelDetailAsync(send[0]);
-                MessengerInstance.Send(send[0]);
+                if (await _httpDataService.SelectLevelDetailAsync(send[0]))
+                    MessengerInstance.Send(send[0]);
             }
             else
             {
@@ -437,7 +439,8 @@ namespace CyriLix.ViewModel
             var list = await _httpDataService.GetLevelsAndDetailsAsync();
             if (list.Count == 1)
             {
-                ExecuteSelectLevelDetail(list[0]);
+                ButtonList = new ObservableCollection<Level>(list);
+                ExecuteSelectLevelDetail(list[0].LevelDetails);
                 return;
             }
             if (SoftwareEdition.ToLower().Contains("handel"))
@@ -494,7 +497,7 @@ namespace CyriLix.ViewModel
             }
             catch (Exception)
             {
-                LevelBackground = (SolidColorBrush)new BrushConverter().ConvertFrom("White");
+                LevelBackground = Colors.White;
             }
 
             Serializer.ToXml(
