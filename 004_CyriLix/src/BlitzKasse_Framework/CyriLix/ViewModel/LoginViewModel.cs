@@ -414,7 +414,7 @@ namespace CyriLix.ViewModel
             }
             catch (Exception)
             {
-                LoginBackColor = (SolidColorBrush)new BrushConverter().ConvertFrom("Charcoal");
+                LoginBackColor = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF36454F");
             }
 
             ShowPasswordHint = _uiVals.ShowDefaultPasswordHint;
