@@ -1738,6 +1738,7 @@ namespace CyriLix.ViewModel
                                     {
                                         _httpDataService.Orders.Remove(removed);
                                     }
+                                    CalcSum();
                                 }
                             }
                             catch (Exception ex)
