@@ -96,6 +96,9 @@ namespace CyriLix.ViewModel
         {
             var result = await _httpDataDataService.GetCustomersAsync();
             Customers = new ObservableCollection<Customer>(result);
+            CustomersView = CollectionViewSource.GetDefaultView(Customers);
+            CustomersView.Filter = CustomersFilter;
+            RaisePropertyChanged(nameof(CustomersView));
             CustomersView.Refresh();
         }
         public CustomerSelectViewModel(IFrameNavigationService navigationService, IHttpDataService httpDataDataService)
