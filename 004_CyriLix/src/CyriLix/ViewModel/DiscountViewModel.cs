@@ -84,8 +84,11 @@ namespace CyriLix.ViewModel
                                 product.Price = happyHourPrice;
                                 product.Name = product.Name + " -Maximal rabattiert";
                             }
-                            product.Price = product.Price * discountMultiplier;
-                            product.Name = product.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+                            else
+                            {
+                                product.Price = product.Price * discountMultiplier;
+                                product.Name = product.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+                            }
                         }
                         else
                         {
@@ -107,8 +110,8 @@ namespace CyriLix.ViewModel
                     amount += soldProduct.Price + soldProduct.AdditionsPrice;
                 }
 
-                if (!((amount - chosenDiscount.DiscountValue) < amount * (1 - ActiveUser.Discount)) ||
-                    !(amount - chosenDiscount.DiscountValue >= 0))
+                if (!((amount - chosenDiscount.DiscountValue) < amount * (1 - ActiveUser.Discount)) &&
+                    (amount - chosenDiscount.DiscountValue >= 0))
                 {
                     var onePercent = amount / 100; //1%
                     var percentOfDiscount = chosenDiscount.DiscountValue / onePercent;
