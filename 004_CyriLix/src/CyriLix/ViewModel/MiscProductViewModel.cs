@@ -211,7 +211,7 @@ namespace CyriLix.ViewModel
                                      {
                                          Id = -1,
                                          CategoryId = cataMaran.Id,
-                                         PrinterId = SelectedPrinterId,
+                                         PrinterId = Printers[SelectedPrinterId].Id,
                                          AssignedCategory = cataMaran,
                                          AssignedPrinterDriver = Printers[SelectedPrinterId]
                                      };
@@ -341,7 +341,10 @@ namespace CyriLix.ViewModel
                                      Supplement = string.Empty
 
                                  });
-                             textList.Add(order);
+                             if (order != null)
+                             {
+                                 textList.Add(order);
+                             }
                          }));
             }
         }
