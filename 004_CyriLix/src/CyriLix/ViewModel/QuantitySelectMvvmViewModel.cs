@@ -159,6 +159,10 @@ namespace CyriLix.ViewModel
             {
                 return _plus ?? (_plus = new RelayCommand(() =>
                         {
+                            if (_sales.ActiveOrderItem == null)
+                            {
+                                return;
+                            }
                             _sales.ActiveOrderItem.ProductCount++;
                             _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                             _sales.ShoppingCartView.Refresh();
@@ -192,7 +196,11 @@ namespace CyriLix.ViewModel
                         {
                             try
                             {
-                                _sales.ActiveOrderItem.ProductCount = Quantity;
+                                if (Quantity > 0)
+                                {
+                                    _sales.ActiveOrderItem.ProductCount = Quantity;
+                                    _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                                }
                                 _sales.ShoppingCartView.Refresh();
                                 QuantityIsOpen = false;
                             }
