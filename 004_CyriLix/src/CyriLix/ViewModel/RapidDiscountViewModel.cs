@@ -98,7 +98,7 @@ namespace CyriLix.ViewModel
         public RelayCommand<object> AcceptDiscount => _acceptDiscount ?? (_acceptDiscount = new RelayCommand<object>(
             async param =>
             {
-                if (Sales.ActiveOrderItem == new OrderItem()) return;
+                if (!DiscountEntireReceipt && Sales.ActiveOrderItem.Id == 0) return;
                 var chosenDiscount = (Discount)param;
 
                 if (chosenDiscount.IsPercentualDiscount) // Wenn Rabatt-Typ Prozent

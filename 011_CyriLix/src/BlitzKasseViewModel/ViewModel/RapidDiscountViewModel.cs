@@ -57,7 +57,7 @@ namespace CyriLix.ViewModel
         public RelayCommand<object> AcceptDiscount => _acceptDiscount ?? (_acceptDiscount = new RelayCommand<object>(
                                                           async param =>
                                                           {
-                                                              if (Sales.ActiveOrderItem == new OrderItem())
+                                                              if (!DiscountEntireReceipt && Sales.ActiveOrderItem.Id == 0)
                                                                   return;
 
                                                               if (Sales.ActiveOrderItem.IsDiscounted)
