@@ -72,7 +72,7 @@ namespace QUALARA.Configuration.App.Sections
             SaveReceipts = copy.SaveReceipts;
             CurrentTotlas = copy.CurrentTotlas;
 
-            PaymentTransactions?.Clear();
+            PaymentTransactions = copy.PaymentTransactions?.ToList() ?? new List<PaymentTransaction>();
 
             MailAgentConfiguration.Set(copy.MailAgentConfiguration);
         }
