@@ -9,7 +9,7 @@ namespace QUALARA.Error
         }
 
         public MDBError(AppError baseError, string msg, ushort errorCode)
-            : this(null, msg)
+            : this(baseError, msg)
         {
             ErrorCode = errorCode;
             Msg += " (Code " + errorCode.ToString("X4") + ")";
