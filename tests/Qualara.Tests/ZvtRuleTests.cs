@@ -133,7 +133,7 @@ namespace Qualara.Tests
             Assert.Same(OPIError.OPI_NO_ERROR, OPIError.ResolveError("Success"));
             Assert.Same(OPIError.OPI_ABORTED, OPIError.ResolveError("Aborted"));
             Assert.Same(OPIError.OPI_NOT_LOGGED_IN, OPIError.ResolveError("Logout"));
-            Assert.Same(OPIError.OPI_NO_ERROR, OPIError.ResolveError("PrintLastTransaction"));  // unbekannt: kein Fehler
+            Assert.Same(OPIError.OPI_FAILURE, OPIError.ResolveError("PrintLastTransaction"));  // unbekannt: Fehler
             Assert.Same(AppError.OPI_ERROR, OPIError.OPI_ABORTED.BaseError);
         }
     }

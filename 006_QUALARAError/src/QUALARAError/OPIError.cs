@@ -35,7 +35,7 @@ namespace QUALARA.Error
             OPIError err = _opiErrorsList.Find(opi => opi.OverallResult == overallResult);
             if (err == null)
             {
-                return OPI_NO_ERROR;
+                return OPI_FAILURE;
             }
 
             return err;
