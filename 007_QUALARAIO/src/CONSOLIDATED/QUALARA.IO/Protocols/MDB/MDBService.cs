@@ -302,8 +302,11 @@ namespace QUALARA.IO.Protocols.MDB
                   Action<string> eventHandler = this.DisplayEvent;
                   if (eventHandler != null)
                     eventHandler("\nCurrency\nmismatch!");
-                  Task.Delay(2000).Wait();
-                  Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                  Task.Run<AppError>((Func<AppError>) (() =>
+                  {
+                    Task.Delay(2000).Wait();
+                    return this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+                  }));
                   continue;
                 }
                 if (this._mdbConfig.VendMode == VendModeType.Extended)
@@ -430,6 +433,7 @@ namespace QUALARA.IO.Protocols.MDB
                       else
                       {
                         this._xFtl.receiveActive = true;
+                        this._xFtl.RecDataBuf.Clear();
                         this._xFtl.NextExpectedBlockId = (byte) 0;
                         this._xFtl.Dest = sendRequest.DestinationAddress;
                         this._xFtl.Src = sendRequest.SourceAddress;
@@ -511,9 +515,9 @@ namespace QUALARA.IO.Protocols.MDB
               }
               this._xFtl.receiveActive = false;
             }
-            if (!(response is MDBFtlSendBlockResponse) && !(request is MDBFtlOkToSendCommand))
-              Task.Delay(this._mdbConfig.PollIntervalMs).Wait();
           }
+          if (!(response is MDBFtlSendBlockResponse) && !(request is MDBFtlOkToSendCommand))
+            Task.Delay(this._mdbConfig.PollIntervalMs).Wait();
         }
       }
     }
