@@ -71,6 +71,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands
         _scaleFactor = 1;
 
       _itemPrice = (uint)(_itemPrice / _scaleFactor);
+      _scaleFactor = 1;
 
       _trace.Append("Cashless Address: " + _cashlessAddr.ToString("X2") + "\n");
       payload.Add((byte)(_cashlessAddr | GetTag() ));
