@@ -63,6 +63,7 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
             dataFields.AddRange(GetTag());
 
             var tlvList = new TLVList();
+            var originalContainer = tlvConatainer;
 
             if (_preselectedAID != null)
                 tlvList.Add(new TLVTag(new byte[] { 0x43 }, _preselectedAID));
@@ -99,6 +100,7 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
             }
 
             dataFields.AddRange(base.ToByteArray());
+            tlvConatainer = originalContainer;
 
             AddZVTLength(dataFields);
 
@@ -117,7 +119,7 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
         {
             get
             {
-                if (amount == null || amount.Length == 0)
+                if (_tipAmount == null || _tipAmount.Length == 0)
                     return "0.00";
 
                 var temp = _tipAmount.ConvertToHexString();
