@@ -20,7 +20,8 @@ namespace QUALARA.IO.Protocols.ZVT
         private object _writeLocker;
         private object _readLocker;
 
-        private int _checksum;
+        [ThreadStatic]
+        private static int _checksum;
 
         int _timeoutT1;
         int _timeoutT2;
@@ -548,7 +549,7 @@ namespace QUALARA.IO.Protocols.ZVT
 
                 while (count-- != 0)
                 {
-                    error = SendUsefulData(data);
+                    error = SendUsefulData(data.Skip(offset).Take(length).ToArray());
 
                     if (error != AppError.APP_OK)
                     {
