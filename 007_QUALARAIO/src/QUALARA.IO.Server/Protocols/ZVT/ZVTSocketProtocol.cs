@@ -118,7 +118,7 @@ namespace QUALARA.IO.Protocols.ZVT
             messageStr.Append("\n\nReceive (").Append(
                 DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff")).Append("):\n");
 
-            for (int i = offset; i < length; i++)
+            for (int i = offset; i < offset + length; i++)
             {
                 messageStr.Append(data[i].ToString("X2"));
             }
@@ -179,14 +179,14 @@ namespace QUALARA.IO.Protocols.ZVT
         {
             string tipInfo = "ZVTSocketProtocol::ReadTransparent ";
 
-            var error = _iDataStream.Send(data, 0, length);
+            var error = _iDataStream.Send(data, offset, length);
 
             System.Text.StringBuilder messageStr = new System.Text.StringBuilder();
 
             messageStr.Append("\n\nSend (").Append(
                 DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff")).Append("):\n");
 
-            for (int i = offset; i < length; i++)
+            for (int i = offset; i < offset + length; i++)
             {
                 messageStr.Append(data[i].ToString("X2"));
             }
