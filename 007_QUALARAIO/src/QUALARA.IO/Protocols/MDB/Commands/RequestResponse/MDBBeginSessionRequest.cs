@@ -17,10 +17,10 @@ namespace QUALARA.IO.Protocols.MDB.Commands.RequestResponse {
             _trace.Append(GetTag().ToString("X2")).Append(" BEGIN SESSION\n");
 
             if (response.Length == 3) {
-                FundsAvailable = (short)((response[1] << 8) + response[2]);
+                FundsAvailable = response[1] == 0xFF && response[2] == 0xFF ? -1 : (response[1] << 8) + response[2];
                 _trace.Append("Funds Available: ").Append(FundsAvailable.ToString("X4")).Append("\n");
             } else if (response.Length == 10) {
-                FundsAvailable = (short)((response[1] << 8) + response[2]);
+                FundsAvailable = response[1] == 0xFF && response[2] == 0xFF ? -1 : (response[1] << 8) + response[2];
                 PaymentMediaID = (((uint)response[3]) << 24) + (((uint)response[4]) << 16) + (((uint)response[5]) << 8) + response[6];
                 PaymentType = response[7];
                 PaymentData = (ushort)((response[8] << 8) + response[9]);
