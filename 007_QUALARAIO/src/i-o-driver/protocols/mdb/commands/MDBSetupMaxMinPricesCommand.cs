@@ -70,19 +70,20 @@ namespace QUALARA.IO.Protocols.MDB.Commands
 
             maxValue = _maxValue;
             minValue = _minValue;
+            int decimalPlaces = _decimalPlaces;
 
             //deciaml point correction
-            while (_decimalPlaces < 0)
+            while (decimalPlaces < 0)
             {
                 maxValue = maxValue / 10;
                 minValue = minValue / 10;
-                ++_decimalPlaces;
+                ++decimalPlaces;
             }
-            while (_decimalPlaces > 0)
+            while (decimalPlaces > 0)
             {
                 maxValue = maxValue * 10;
                 minValue = minValue * 10;
-                --_decimalPlaces;
+                --decimalPlaces;
             }
 
             if (_scaleFactor == 0)
