@@ -82,6 +82,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands
                 _scaleFactor = 1;
             }
             _itemPrice = _itemPrice / _scaleFactor;
+            _scaleFactor = 1;
 
             _trace.Append("Cashless Address: " + _cashlessAddr.ToString("X2") + "\n");
             retval.Add((byte) (_cashlessAddr | GetTag()));
