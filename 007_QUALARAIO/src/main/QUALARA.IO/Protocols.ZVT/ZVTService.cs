@@ -284,6 +284,11 @@ namespace QUALARA.IO.Protocols.ZVT
                         {
                             receivedCommand = ZVTHangUpCommand.ParseStatic(logBuffer);
                         }
+                        if (receivedCommand == null)
+                        {
+                            _isTransparentMode = false;
+                            return AppError.ZVT_WRONG_ANSWER.Log(0, traceHead);
+                        }
                         if (receivedCommand != null)
                         {
                             TraceEvent?.Invoke(receivedCommand.GetTrace());
@@ -513,7 +518,7 @@ namespace QUALARA.IO.Protocols.ZVT
         private int GetPatternIndexInArray(byte[] array, byte[] pattern)
         {
             int fidx = 0;
-            int idx = Array.FindIndex(array, 0, array.Length, b => (fidx = (b == pattern[fidx]) ? fidx + 1 : 0) == pattern.Length);
+            int idx = Array.FindIndex(array, 0, array.Length, b => (fidx = (b == pattern[fidx]) ? fidx + 1 : (b == pattern[0] ? 1 : 0)) == pattern.Length);
             return idx >= pattern.Length - 1 ? idx - (pattern.Length - 1) : -1;
         }
 
