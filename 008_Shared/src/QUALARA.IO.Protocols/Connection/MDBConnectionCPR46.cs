@@ -135,6 +135,10 @@ namespace QUALARA.IO.Connections
                 return er;
             }
             int nb = (response[1] << 8) + response[2] - 3;
+            if (nb < 0)
+            {
+                return AppError.MDB_FORMAT_ERROR;
+            }
             response = new byte[nb];
             nRead = nb;
             er = _serialConnection.Receive(response, 0, ref nRead, 200);
@@ -157,7 +161,7 @@ namespace QUALARA.IO.Connections
                 receiveData = new byte[recdata.Length - 1];
                 Array.Copy(recdata, 0, receiveData, 0, receiveData.Length);
             }
-            return AppError.APP_OK;
+            return err;
         }
         public string InterfaceName { get { return "CPR46"; } }
 
@@ -200,6 +204,10 @@ namespace QUALARA.IO.Connections
             _checksum = 65535;
             CheckSumUpdate(rcv);
             int nb = (rcv[1] << 8) + rcv[2] - 3;
+            if (nb < 2)
+            {
+                return AppError.MDB_FORMAT_ERROR.Log(0, method);
+            }
             rcv = new byte[nb];
             nRead = nb;
             err = _serialConnection.Receive(rcv, 0, ref nRead, 200);
