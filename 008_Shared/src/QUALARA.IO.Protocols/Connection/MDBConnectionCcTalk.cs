@@ -89,6 +89,10 @@ namespace QUALARA.IO.Connections
             // Release cashless object if connection fails
             if (err2 != whCcTalkErrors.ccTalkNoError)
             {
+                if (err == whCcTalkErrors.ccTalkNoError)
+                {
+                    _currPeripheral.CloseComm();
+                }
                 _currPeripheral = null;
                 _currCashless = null;
             }
