@@ -1,6 +1,7 @@
 using QUALARA.IO.Crypto;
 using QUALARA.Log;
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
@@ -178,10 +179,10 @@ namespace QUALARA.Shared.Crypto
                     return false;
                 }
 
-                if (_chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Equals(X509TestCA) ||
-                    _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Equals(X509TestCA2) ||
-                    _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Equals(X509ProdCA) ||
-                    _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Equals(X509ProdCA2))
+                if (_chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.RawData.SequenceEqual(X509TestCA.RawData) ||
+                    _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.RawData.SequenceEqual(X509TestCA2.RawData) ||
+                    _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.RawData.SequenceEqual(X509ProdCA.RawData) ||
+                    _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.RawData.SequenceEqual(X509ProdCA2.RawData))
                 {
                     AppLog.Debug(LogCategory.Security, method, "Root CA successfully verified: " + _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Subject);
                     return true;
@@ -213,10 +214,10 @@ namespace QUALARA.Shared.Crypto
                 return false;
             }
 
-            if (_chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Equals(X509TestCA) ||
-                _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Equals(X509TestCA2) ||
-                _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Equals(X509ProdCA) ||
-                _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Equals(X509ProdCA2))
+            if (_chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.RawData.SequenceEqual(X509TestCA.RawData) ||
+                _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.RawData.SequenceEqual(X509TestCA2.RawData) ||
+                _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.RawData.SequenceEqual(X509ProdCA.RawData) ||
+                _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.RawData.SequenceEqual(X509ProdCA2.RawData))
             {
                 AppLog.Debug(LogCategory.Security, method, "Root CA successfully verified: " + _chain.ChainElements[_chain.ChainElements.Count - 1].Certificate.Subject);
                 return true;
