@@ -330,7 +330,7 @@ namespace LorsaLio.Export.Dsfinvk
                     AppendToFile(allocationGroupFilePath, text);
                 }
                 
-                var datapaymentFilePath = target + Path.DirectorySeparatorChar + "DSFINVK-Export" + Path.DirectorySeparatorChar + "datapyment.csv";
+                var datapaymentFilePath = target + Path.DirectorySeparatorChar + "DSFINVK-Export" + Path.DirectorySeparatorChar + "datapayment.csv";
                 PrepareFile(datapaymentFilePath);
                 foreach (var text in receiptHeaderPaymentTypes.Select(t => t.ToCsv() + newLine))
                 {
@@ -368,6 +368,7 @@ namespace LorsaLio.Export.Dsfinvk
             catch (Exception e)
             {
                 Console.WriteLine(e);  
+                throw;
             }
 
             string archiveFilePath = target + Path.DirectorySeparatorChar + "DSFINVK.zip";
@@ -379,7 +380,7 @@ namespace LorsaLio.Export.Dsfinvk
             }
             catch (Exception)
             {
-                // ignored
+                throw;
             }
             return archiveFilePath;
         }
