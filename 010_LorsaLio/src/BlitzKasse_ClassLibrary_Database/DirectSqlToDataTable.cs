@@ -16,6 +16,11 @@ namespace LorsaLio.Data.DbAdapter
             try
             {
                 var gDataAdapter = new MySqlDataAdapter(query, ConnectionString);
+                if (parameters != null)
+                    foreach (var i in parameters)
+                    {
+                        gDataAdapter.SelectCommand.Parameters.AddWithValue("", i);
+                    }
 
                 using (new MySqlCommandBuilder(gDataAdapter))
                 {
