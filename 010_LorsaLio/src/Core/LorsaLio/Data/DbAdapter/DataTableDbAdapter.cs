@@ -27,7 +27,7 @@ namespace LorsaLio.Data.DbAdapter
             }
             catch (Exception e)
             {
-                // ignored
+                throw;
             }
             return gdt;
         }
@@ -44,7 +44,7 @@ namespace LorsaLio.Data.DbAdapter
             }
             catch (Exception e)
             {
-                // ignored
+                throw;
             }
 
             return gdt;
