@@ -51,6 +51,7 @@ namespace LorsaLio.Data.DbAdapter
             try
             {
                 var values = GetContentValuesFromUser(toUpdate);
+                values.GetContentValues().Remove("aktiv");
                 const string whereClause = "PersonalID=?";
                 var whereArgs = new[] { toUpdate.Id.ToString() };
 
