@@ -242,7 +242,7 @@ namespace LorsaLio.Data.DbAdapter
             try
             {
                 var sql =
-                    " SELECT LevelName, LevelColor, SortID, LevelMode, TaxMode , LevelText, LevelPersonal, LevelImage, LevelImageMode, DeviceID " +
+                    " SELECT LevelName, LevelColor, SortID, LevelMode, LevelTaxMode , LevelText, LevelPersonal, LevelImage, LevelImageMode, DeviceID " +
                     " FROM settings.tbl_levels order by ID asc";
                 await ExecuteRawAsync(sql, null);
             }
