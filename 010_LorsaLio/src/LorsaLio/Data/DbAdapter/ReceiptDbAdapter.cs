@@ -26,7 +26,7 @@ namespace LorsaLio.Data.DbAdapter
         /// <param name="soldProductsList">Die sollen in den Datenbank angelegt werden</param>
         public async Task<bool> InsertBon(PaidOrders paidOrders, List<SoldProduct> soldProductsList)
         {
-            if (null == paidOrders)
+            if (null == paidOrders || null == soldProductsList)
             {
                 return false;
             }
@@ -69,7 +69,7 @@ namespace LorsaLio.Data.DbAdapter
         public async Task<bool> InsertReceipt(PaidOrders order, List<SoldProduct> positions)
         {
             //Test, ob die Daten null sind
-            if (null == order)
+            if (null == order || null == positions)
             {
                 return false;
             }
