@@ -12,16 +12,18 @@ namespace LorsaLio.Data.DbAdapter
         #endregion
 
         #region CONSTRUCTORS
+        private readonly string _connectionString;
+
         public SettingsParameterDbAdapter(string connectionString) : base(connectionString, DbTableName)
         {
-           
+            _connectionString = connectionString;
         }
         #endregion
 
         #region PUBLIC METHODS
         public async Task<SettingsParameter> GetSettingsParameterByName(string settingName)
         {
-            using (Connection = new MySqlConnection(Constants.MySqlConnection))
+            using (Connection = new MySqlConnection(_connectionString))
             {
                 if (Connection.State == System.Data.ConnectionState.Closed)
                 {
@@ -48,7 +50,7 @@ namespace LorsaLio.Data.DbAdapter
         public async Task<List<SettingsParameter>> GetAllSettingsParameters()
         {
             var result = new List<SettingsParameter>();
-            using (Connection = new MySqlConnection(Constants.MySqlConnection))
+            using (Connection = new MySqlConnection(_connectionString))
             {
                 if (Connection.State == System.Data.ConnectionState.Closed)
                 {
