@@ -148,6 +148,9 @@ namespace LorsaLio.Tests
             var marker = (await DrawerPullModule.GetAllPullMarkers()).Last();
             Assert.Equal(pull.EndReceiptNumber, marker.EndReceiptNumber);
             Assert.Equal(2201, marker.EndReceiptNumber);
+            var row = LorsaLio.Data.DbAdapter.DirectSqlToDataTable.ReturnTable("SELECT TotalPriceStorno, CashInCashBox FROM storage.tbl_zpayment WHERE ReportNumber=" + marker.DrawerPullNumber).Rows[0];
+            Assert.Equal(pull.CanceledSum, Convert.ToSingle(row["TotalPriceStorno"]), 2);
+            Assert.Equal(pull.CashInDrawer, Convert.ToSingle(row["CashInCashBox"]), 2);
 
             var bytes = await DrawerPullModule.PrintDrawerPullReceipt(marker.DrawerPullNumber.ToString());
             var text = new string(bytes.Select(b => (char)b).ToArray());

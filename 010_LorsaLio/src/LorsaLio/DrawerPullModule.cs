@@ -173,12 +173,12 @@ namespace LorsaLio.Module
                 0.ToString(),
                 newPull[0].ElectronicCashSum.ToString(),
                 0.ToString(),
-                    newPull[0].CashSum.ToString(),
+                    newPull[0].CanceledSum.ToString(),
                 0.ToString(),
                 0.ToString(),
                 newPull[0].ReceiptsCount.ToString(),
                 newPull[0].ProductsCount.ToString(),
-                0.ToString(),
+                newPull[0].CashInDrawer.ToString(),
                 0.ToString(),
                     newPull[0].StartReceiptNumber.ToString(),
                newPull[0].EndReceiptNumber.ToString()
@@ -304,7 +304,7 @@ namespace LorsaLio.Module
             }
             catch (Exception)
             {
-                model.ReceiptNumber = 1;
+                model.ReportNumber = 1;
             }
 
             foreach (var paidOrders in buf.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeEcCard) && !y.LevelDetailText.Equals("Input//Output")))
@@ -448,10 +448,10 @@ namespace LorsaLio.Module
             model.SumWithoutTax = drawerTaxes.Sum(x => x.WithoutTax);
             model.TaxSum = drawerTaxes.Sum(x => x.TaxTotal);
             model.ProductsCount = sales.Count;
-            model.InputCount = sales.Count(x => x.CategoryId == -20 && x.Price < 0);
-            model.OutputCount = sales.Count(x => x.CategoryId == -20 && x.Price > 0);
-            model.InputSum = sales.Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
-            model.OutputSum = sales.Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
+            model.InputCount = sales.Count(x => x.CategoryId == -20 && x.Price > 0);
+            model.OutputCount = sales.Count(x => x.CategoryId == -20 && x.Price < 0);
+            model.InputSum = sales.Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
+            model.OutputSum = sales.Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
 
             var buf =
                 (await PaymentModule.GetAllPaidOrders()).Where(
@@ -466,7 +466,7 @@ namespace LorsaLio.Module
             }
             catch (Exception)
             {
-                model.ReceiptNumber = 1;
+                model.ReportNumber = 1;
             }
 
             foreach (var paidOrders in buf.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeEcCard) && !y.LevelDetailText.Equals("Input//Output")))
