@@ -204,9 +204,11 @@ namespace LorsaLio.Data.DbAdapter
             var endDate = zReport.EndDate;
             cv.Put("EndDate", endDate);
             var personalId = zReport.UserId;
-            cv.Put("PersonalID", personalId);
+            cv.Put("userid", personalId);
             var personalName = zReport.UserName;
-            cv.Put("PersonalName", personalName);
+            cv.Put("username", personalName);
+            cv.Put("StartBonNumber", zReport.StartBonNumber);
+            cv.Put("EndBonNumber", zReport.EndBonNumber);
 
             return cv;
         }
