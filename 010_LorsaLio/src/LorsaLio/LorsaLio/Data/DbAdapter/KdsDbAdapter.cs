@@ -179,7 +179,7 @@ namespace LorsaLio.Data.DbAdapter
             processedOrder.Supplement = reader.GetString(reader.GetOrdinal("Supplement"));
             processedOrder.Additions = reader
                 .GetString(reader.GetOrdinal("Additions"))
-                .Split(';')
+                .Split(new[] { " ; " }, StringSplitOptions.None)
                 .ToList()
                 .Where(s => !string.IsNullOrWhiteSpace(s))
                 .ToArray();
