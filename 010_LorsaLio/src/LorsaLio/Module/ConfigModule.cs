@@ -74,7 +74,7 @@ namespace LorsaLio.Module
             config.DefaultPrinterId = GetIntValue("DEFAULT_PRINTER_ID");
             config.SecondaryPrinterId = GetIntValue("SECONDARY_PRINTER_ID");
             config.ZvtEmbeddedTerminal = GetBooleanValue("ZVT_EMBEDDED_TERMINAL");
-            config.DefaultPrintServerPort = GetIntValue("DEFAULT_PRINTER_ID");
+            config.DefaultPrintServerPort = GetIntValue("DEFAULT_PRINT_SERVER_PORT");
             config.DefaultPrintServerIp = GetStringValue("DEFAULT_PRINT_SERVER_IP");
             config.UseFtpServerBackup = GetBooleanValue("USE_FTP_SERVER_BACKUP");
             config.FtpServerIp = GetStringValue("FTP_SERVER_IP");
