@@ -63,7 +63,7 @@ namespace LorsaLio.Module
             }
             catch (Exception)
             {
-                // ignored
+                throw;
             }
 
             return resultFile;
