@@ -134,6 +134,10 @@ namespace LorsaLio.Module
         public static async Task<Level> GetLevelByName(string levelName)
         {
             Level level = await new LevelDbAdapter(Constants.MySqlConnection).GetLevelByName(levelName).ConfigureAwait(true);
+            if (level == null)
+            {
+                return null;
+            }
             level.LevelDetails = await new LevelDetailDbAdapter(Constants.MySqlConnection).GetLevelDetailsByLevelId(level.Id).ConfigureAwait(true);
             return level;
         }
