@@ -77,7 +77,7 @@ namespace LorsaLio.Module
                 {
                     return null;
                 }
-                newOrderItem.CategoryMode = (await CategoriesModule.GetAllCategories().ConfigureAwait(true)).FirstOrDefault(x => x.Id == product.CategoryId).Mode;
+                newOrderItem.CategoryMode = (await CategoriesModule.GetAllCategories().ConfigureAwait(true)).FirstOrDefault(x => x.Id == product.CategoryId)?.Mode ?? newOrderItem.CategoryMode;
             }
             newOrderItem.ProductCount = count;
             newOrderItem.CategoryId = product.CategoryId;
@@ -193,7 +193,7 @@ namespace LorsaLio.Module
             try
             {
                 // remove fake the element and replace it with a real one
-                RemoveOrderItem(transferOrderItem, activeSession, true);
+                await RemoveOrderItem(transferOrderItem, activeSession, true).ConfigureAwait(true);
                 await SaveOrderItem(transferOrderItem, activeSession, transferDetail).ConfigureAwait(true);
                 return transferOrderItem;
             }
@@ -337,7 +337,7 @@ namespace LorsaLio.Module
                 return;
 
             // make the change
-            CompositeOrderItemModule.SetCustomersInfoToCompositeOrderItemsByTableId(tableId, customerInfoLocal).RunSynchronously();
+            Task.Run(() => CompositeOrderItemModule.SetCustomersInfoToCompositeOrderItemsByTableId(tableId, customerInfoLocal)).Wait();
         }
     }
 }
