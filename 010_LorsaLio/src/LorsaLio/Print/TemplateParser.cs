@@ -59,9 +59,9 @@ namespace LorsaLio.Print
                         totalTax += relation.TaxValue - relation.TaxValue / (100 + relation.TaxName) * 100;
                     }
 
-                    if (totalTax < totalPrice - totalPrice / (100 + productGroup.First().TaxValue) * 100 && productGroup.Count() == 1)
+                    if (productGroup.Count() == 1 && totalTax < totalPrice - totalPrice / (100 + productGroup.First().TaxName) * 100)
                     {
-                        totalTax = totalPrice - totalPrice / (100 + productGroup.First().TaxValue) * 100;
+                        totalTax = totalPrice - totalPrice / (100 + productGroup.First().TaxName) * 100;
                     }
                     readyTemplate.Add(tammm.Replace("[TOTALTAX]",
                         $"{model.Entries.Sum(x => x.TaxTotal), 12:########0.00}"));
@@ -245,9 +245,9 @@ namespace LorsaLio.Print
                         totalTax += relation.TaxValue - relation.TaxValue / (100 + relation.TaxName) * 100;
                     }
 
-                    if (totalTax < totalPrice - totalPrice / (100 + productGroup.First().TaxValue) * 100 && productGroup.Count() == 1)
+                    if (productGroup.Count() == 1 && totalTax < totalPrice - totalPrice / (100 + productGroup.First().TaxName) * 100)
                     {
-                        totalTax = totalPrice - totalPrice / (100 + productGroup.First().TaxValue) * 100;
+                        totalTax = totalPrice - totalPrice / (100 + productGroup.First().TaxName) * 100;
                     }
                     readyTemplate.Add(csv.Replace("[TOTALTAX]",
                         $"{model.Entries.Sum(x => x.TaxTotal), 12:########0.00}"));
@@ -1359,7 +1359,7 @@ namespace LorsaLio.Print
             {
                 if (Utility.StaticHelpers.StaticConfig.DefaultPrinterId == 0)
                 {
-                    var printer = await PrinterDriversModule.GetPrinterDriverById(Utility.StaticHelpers.StaticConfig.DefaultPrinterId);
+                    var printer = (await PrinterDriversModule.GetAllPrinterDrivers()).First();
                     return GetRawPrint(template,printer);
                 }
                 var printerDriver = await PrinterDriversModule.GetPrinterDriverById(Utility.StaticHelpers.StaticConfig.DefaultPrinterId);
