@@ -138,7 +138,7 @@ namespace LorsaLio.Data.DbAdapter
                     toSelect.Plu,
                     toSelect.Name, 
                     toSelect.CategoryId.ToString(),
-                    toSelect.Price.ToString()
+                    toSelect.Price.ToString(CultureInfo.InvariantCulture)
                 };
                 using (var myCommand =
                     RawQueryCommand("SELECT * FROM settings.tbl_products WHERE PLU = ? AND ProdName = ? AND CatID = ? AND Price = ?", selectionArgs) as
