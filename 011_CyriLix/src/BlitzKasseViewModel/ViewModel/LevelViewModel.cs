@@ -596,7 +596,9 @@ namespace CyriLix.ViewModel
                         ButtonHeight = _uiValues.DefaultLevelButtonHeight;
                         ButtonWidth = _uiValues.DefaultLevelButtonWidth;
                         IsBackgroundImage = _uiValues.IsLevelBackgroundImage;
-                        LevelBackground = _uiValues.LevelBackground;
+                        LevelBackground = _uiValues.IsLevelBackgroundImage
+                            ? (object)_uiValues.LevelBackground
+                            : ColorConverter.ConvertFromString(_uiValues.LevelBackground);
 
                         QuickSettingsVisiblity = Visibility.Collapsed;
                     }
@@ -816,9 +818,10 @@ object parameter)
                     }
                 }
 
-                await _httpDataService.SelectLevelDetailAsync(send[0]);
+                bool selected = await _httpDataService.SelectLevelDetailAsync(send[0]);
 
-                MessengerInstance.Send(send[0]);
+                if (selected)
+                    MessengerInstance.Send(send[0]);
 
                 return;
             }
@@ -851,6 +854,7 @@ object parameter)
 
             if (btns.Count == 1)
             {
+                ButtonList = new ObservableCollection<Level>(btns);
                 ExecuteSelectLevelDetail(btns[0].LevelDetails);
                 return;
             }
@@ -917,7 +921,7 @@ object parameter)
             }
             catch (Exception)
             {
-                LevelBackground = (SolidColorBrush)new BrushConverter().ConvertFrom(("White"));
+                LevelBackground = Colors.White;
             }
             Serializer.ToXml(_uiValues,
                 Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\BlitzKasseSettings\\" +
