@@ -57,7 +57,7 @@ namespace CyriLix.Utility
 
 		public static object GenericListFormXml(string path, Type toType, string rootElementName)
 		{
-			List<object> toDeSerialize = null;
+			object toDeSerialize = null;
 			using(var stream = new FileStream(path, FileMode.Open, FileAccess.Read))
 			{
 				try
@@ -67,7 +67,7 @@ namespace CyriLix.Utility
 						ElementName = rootElementName
 					});
 
-					toDeSerialize = (List<object>)serializer.Deserialize(stream);
+					toDeSerialize = serializer.Deserialize(stream);
 				}
 				catch(Exception)
 				{
