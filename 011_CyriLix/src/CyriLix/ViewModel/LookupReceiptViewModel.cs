@@ -322,8 +322,14 @@ namespace CyriLix.ViewModel
                         // ignored
                     }
 
-                    await RefreshReceipts();
-                    Busy = false;
+                    try
+                    {
+                        await RefreshReceipts();
+                    }
+                    finally
+                    {
+                        Busy = false;
+                    }
                 }));
             }
         }
