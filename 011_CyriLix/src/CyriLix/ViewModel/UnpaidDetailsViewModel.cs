@@ -22,9 +22,9 @@ namespace CyriLix.ViewModel
         public bool UnpaidFilters(object item)
         {
             var itemLevelDetail = (LevelDetail)item;
-            var hasDetail = Orders.Any(x => x.TableId == itemLevelDetail.Id || x.TableName == itemLevelDetail.Name);
+            var hasDetail = Orders.Any(x => itemLevelDetail.Id == -5000 ? x.TableId == -5000 && x.TableName == itemLevelDetail.Name : (x.TableId == itemLevelDetail.Id || x.TableName == itemLevelDetail.Name));
 
-            itemLevelDetail.UnpaidDetail = hasDetail ? Orders.Where(x => x.TableId == itemLevelDetail.Id || x.TableName == itemLevelDetail.Name).Sum(y => y.FullPrice) : 0;
+            itemLevelDetail.UnpaidDetail = hasDetail ? Orders.Where(x => itemLevelDetail.Id == -5000 ? x.TableId == -5000 && x.TableName == itemLevelDetail.Name : (x.TableId == itemLevelDetail.Id || x.TableName == itemLevelDetail.Name)).Sum(y => y.FullPrice) : 0;
 
             return hasDetail;
         }
