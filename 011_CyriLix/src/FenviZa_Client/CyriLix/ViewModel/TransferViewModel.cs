@@ -75,7 +75,20 @@ namespace CyriLix.ViewModel
             }
         }
 
-        public ObservableCollection<LevelDetail> TransferDetails { get; set; }
+        private ObservableCollection<LevelDetail> _transferDetails;
+
+        public ObservableCollection<LevelDetail> TransferDetails
+        {
+            get
+            {
+                return _transferDetails;
+            }
+            set
+            {
+                _transferDetails = value;
+                RaisePropertyChanged(nameof(TransferDetails));
+            }
+        }
 
         public RelayCommand<object> TransferOrderItem
         {
