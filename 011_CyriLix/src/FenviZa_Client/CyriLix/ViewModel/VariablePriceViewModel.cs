@@ -143,7 +143,10 @@ namespace CyriLix.ViewModel
                     ?? (_editQunatity = new RelayCommand<object>(delegate (object param)
                     {
                         if (param.Equals("00") && !Price.Contains(".") && !Price.Equals(""))
+                        {
                             Price += ".00";
+                            return;
+                        }
 
                         if (param.Equals("-"))
                         {
