@@ -16,7 +16,17 @@ namespace CyriLix.ViewModel
     public class CustomerSelectViewModel : ViewModelBase
     {
         private readonly IFrameNavigationService _navigationService;
-        public double ScrollOffset { get; set; }
+        private double _scrollOffset;
+
+        public double ScrollOffset
+        {
+            get { return _scrollOffset; }
+            set
+            {
+                _scrollOffset = value;
+                RaisePropertyChanged("ScrollOffset");
+            }
+        }
         private ObservableCollection<Customer> _customers;
 
         public ObservableCollection<Customer> Customers
