@@ -69,6 +69,24 @@ namespace CyriLix.Tests
             Assert.Equal("Suppe -10% rabatt", billing.BillingItems[1].Name);
         }
 
+        private class MinimalPrice : HttpDataService, IHttpDataService
+        {
+            Task<Product> IHttpDataService.GetProductById(int id) => Task.FromResult(new Product { Id = id, HappyHourPrice = 3.5f });
+        }
+
+        [Fact]
+        public async Task APercentualDiscountLowersNoPriceBelowTheMinimalPrice()
+        {
+            var dataService = new MinimalPrice { CurrentConfig = new Config(), ActiveUser = new User { Discount = 20 }, Discounts = new System.Collections.ObjectModel.ObservableCollection<Discount>() };
+            var billing = Billing(dataService);
+            var discount = new DiscountViewModel(billing, new FrameNavigationService(), dataService);
+
+            await discount.ExecuteChosenDiscount(new Discount { IsPercentualDiscount = true, DiscountValue = 20 });
+            Assert.Equal(3.5f, billing.BillingItems[0].Price);
+            Assert.Equal(8f, billing.BillingItems[1].Price, 3);
+            Assert.Equal(17f, billing.Total, 3);
+        }
+
         [Fact]
         public async Task AFlatDiscountLowersTheBillByItsValue()
         {

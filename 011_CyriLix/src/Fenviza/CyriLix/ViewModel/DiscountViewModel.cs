@@ -96,9 +96,16 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return new RelayCommand<object>(o =>
+                return new RelayCommand<object>(async o =>
                 {
-                    ExecuteChosenDiscount(o);
+                    try
+                    {
+                        await ExecuteChosenDiscount(o);
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Windows.MessageBox.Show(ex.Message);
+                    }
                 });
             }
         }
@@ -148,8 +155,10 @@ namespace CyriLix.ViewModel
                                 o.Price = minPrice;
                                 o.Name = (o.Name + " -Maximal rabattiert");
                             }
-
-                            o.Price = o.Price * discountMultiplier;
+                            else
+                            {
+                                o.Price = o.Price * discountMultiplier;
+                            }
                             o.Name = o.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
 
                         }
