@@ -167,7 +167,7 @@ namespace CyriLix.ViewModel
                 {
                     Id = -1,
                     CategoryId = tempCategory.Id,
-                    PrinterId = SelectedPrinterId,
+                    PrinterId = Printers[SelectedPrinterId].Id,
                     AssignedCategory = tempCategory,
                     AssignedPrinterDriver = Printers[SelectedPrinterId]
                 });
@@ -269,13 +269,17 @@ namespace CyriLix.ViewModel
                                                                   Plu = mp.Plu
                                                               };
 
-                                                              _httpDataDataService.Orders.Add(await _httpDataDataService.AddOrderAsync(new
+                                                              var order = await _httpDataDataService.AddOrderAsync(new
                                                                   ProductOrderWrapper
                                                               {
                                                                   Payload = selectedProduct,
                                                                   Count = Count,
                                                                   Supplement = string.Empty
-                                                              }));
+                                                              });
+                                                              if (order != null)
+                                                              {
+                                                                  _httpDataDataService.Orders.Add(order);
+                                                              }
                                                           }));
 
         public MiscProductViewModel(IHttpDataService httpDataDataService, IDeviceService deviceService)
