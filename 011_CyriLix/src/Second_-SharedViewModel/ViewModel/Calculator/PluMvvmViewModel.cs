@@ -144,7 +144,7 @@ namespace CyriLix.ViewModel
                             if (products.Count == 1)
                             {
                                 ProductOrderWrapper productOrderWrapper = _sales.ExecuteSelectProduct(products[0]);
-                                var newOrderItem = await _httpDataService.AddOrderAsync(productOrderWrapper);
+                                var newOrderItem = productOrderWrapper == null ? null : await _httpDataService.AddOrderAsync(productOrderWrapper);
                                 if (newOrderItem == null)
                                 {
                                     return;
@@ -164,7 +164,7 @@ namespace CyriLix.ViewModel
                                     Product selectProduct = _sales.MultipleSelectProduct;
 
                                     ProductOrderWrapper productOrderWrapper = _sales.ExecuteSelectProduct(selectProduct);
-                                    var newOrderItem = await _httpDataService.AddOrderAsync(productOrderWrapper);
+                                    var newOrderItem = productOrderWrapper == null ? null : await _httpDataService.AddOrderAsync(productOrderWrapper);
                                     if (newOrderItem == null)
                                     {
                                         return;
@@ -187,8 +187,12 @@ namespace CyriLix.ViewModel
                                 _sales.ShoppingCartView.Refresh();
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            Plu = string.Empty;
+                            Quantity = 1;
+                            _editQuantity = false;
+                            System.Windows.MessageBox.Show(ex.Message);
                         }
                     }));
             }
