@@ -42,12 +42,12 @@ namespace PrisaLor.ApplicationModule.Fiscalisation
 
                 if(SessionDispatcher.SharedSession.CurrentConfig.SwissbitTse)
                 { 
-                    var myInit = TseModule.InitSwissStatus("127.0.0.1");
+                    var myInit = TseModule.InitSwissStatus(!string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress) ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress : hostAddress);
                     wrapper.Order.SecureElementPublicKey = myInit.PublicKey;
                 }
                 else 
                 {
-                    TseStatus myInit = TseModule.InitTseStatus("127.0.0.1");
+                    TseStatus myInit = TseModule.InitTseStatus(!string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress) ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress : hostAddress);
                     wrapper.Order.SecureElementPublicKey = myInit.PublicKey;
                     wrapper.Order.SecureElementAlgorithm = myInit.SignatureAlgorithm;
                 }
