@@ -388,7 +388,7 @@ namespace PrisaLor.Model
                         LevelName = levels.FirstOrDefault((Level x) => x.Id == levelDetails.FirstOrDefault((LevelDetail y) => y.Id == group2.LevelDetailId).LevelId).Name ?? string.Empty,
                         LevelDetailText = levels.FirstOrDefault((Level x) => x.Id == levelDetails.FirstOrDefault((LevelDetail y) => y.Id == group2.LevelDetailId).LevelId).Description ?? string.Empty,
                         Orders = orders.Where((KdsOrder x) => x.LevelDetailId == group2.LevelDetailId && x.ReceiptId == group2.ReceiptNumber).ToArray(),
-                        LastOrderDate = DateUtility.FromMillisecondEpoch(default(DateTime), orders.OrderByDescending((KdsOrder x) => x.Date).First().Date).ToShortTimeString(),
+                        LastOrderDate = DateUtility.FromMillisecondEpoch(default(DateTime), orders.Where((KdsOrder x) => x.LevelDetailId == group2.LevelDetailId && x.ReceiptId == group2.ReceiptNumber).OrderByDescending((KdsOrder x) => x.Date).First().Date).ToShortTimeString(),
                         LevelDetailId = group2.LevelDetailId,
                         ReceiptId = group2.ReceiptNumber
                     });
@@ -409,7 +409,7 @@ namespace PrisaLor.Model
 
             List<KdsOrder> orders = (await GetCurrentOrders(areaMode)).ToList();
 
-            foreach (var group in items.GroupBy(o => o.TableId, o => o.TableName, (key, o) => new { TableName = o, TableId = key })
+            foreach (var group in items.Where(i => orders.Any(o => o.OrderId == i.Id)).GroupBy(o => o.TableId, o => o.TableName, (key, o) => new { TableName = o, TableId = key })
                 .ToList())
             {
                 try
@@ -419,7 +419,7 @@ namespace PrisaLor.Model
                         LevelDetailName = group.TableName.First(),
                         LevelName = levels.First(x => x.Id == levelDetailsNorm.First(y => y.Id == group.TableId).LevelId).Name,
                         LevelDetailId = group.TableId,
-                        LastOrderDate = DateUtility.FromMillisecondEpoch(default(DateTime), items.OrderByDescending(x => x.Date).First().Date).ToShortTimeString(),
+                        LastOrderDate = DateUtility.FromMillisecondEpoch(default(DateTime), items.Where(x => x.TableId == group.TableId).OrderByDescending(x => x.Date).First().Date).ToShortTimeString(),
                         Orders = orders.Where(x => x.LevelDetailId == group.TableId).ToArray()
                     });
                 }
