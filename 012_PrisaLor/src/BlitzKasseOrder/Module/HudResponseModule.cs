@@ -6,12 +6,12 @@ namespace PrisaLor.Module
     {
         public HudResponseModule()
         {
-            Get("/blitzkasse_restaur/?huajax=1", _ =>
+            Get("/blitzkasse_restaur/", _ =>
             {
                 return true;
             });
             
-            Post("/blitzkasse_restaur/?huajax=1", _ =>
+            Post("/blitzkasse_restaur/", _ =>
             {
                 return true;
             });
