@@ -348,6 +348,30 @@ namespace PrisaLor.Tests
         }
 
         [Fact]
+        public void ImportParsing_PriceWithPointOrComma_IsReadAsDecimalUnderAGermanCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var rows = ParseImport.CreateRowCollection(new[] { "Tee;2.20", "Kaffee;1,80" }, ';');
+                foreach (var row in rows)
+                {
+                    row.Data[0].Name = "Name";
+                    row.Data[1].Name = "Price";
+                }
+                var faults = new System.Collections.Generic.List<PrisaLor.Containers.ImportRow>();
+
+                Assert.Equal(new[] { 2.2f, 1.8f }, rows.ToObject<WrappedProduct>(ref faults).Select(x => x.Price));
+                Assert.Empty(faults);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void PressProduct_SavedFormat_MatchesScannedCodeByPrefixAndLength_PriceFromDigitsNineToTwelve()
         {
             _server.Post("/SavePressProduct", JsonConvert.SerializeObject(new BarcodeFormat

@@ -34,7 +34,7 @@ namespace PrisaLor.ApplicationModule.Import
                             .First(propertyInfo => propertyInfo.Name.Equals(dataObject.Name)));
                         if (propertyInfo.PropertyType == typeof(float) || propertyInfo.PropertyType == typeof(double))
                         {
-                            propertyInfo.SetValue(singleObject,float.Parse(dataObject.Data.Replace("'", ".")),null);
+                            propertyInfo.SetValue(singleObject,float.Parse(dataObject.Data.Replace("'", ".").Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture),null);
                         }
                         else if (propertyInfo.PropertyType == typeof(int) || propertyInfo.PropertyType == typeof(long))
                         {
@@ -82,7 +82,7 @@ namespace PrisaLor.ApplicationModule.Import
                         {
                             property.SetValue(singleObject, 
                                 float.Parse(rowObject.Data.First(dataObject => 
-                                    dataObject.Name.Equals(property.Name)).Data.Replace("'", ".")), null);
+                                    dataObject.Name.Equals(property.Name)).Data.Replace("'", ".").Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture), null);
                         }
                         else if (property.PropertyType == typeof(int) || property.PropertyType == typeof(long))
                         {
