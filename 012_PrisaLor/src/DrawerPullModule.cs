@@ -245,7 +245,7 @@ namespace PrisaLor.Module
                 {
                     var exporter = new ExportToDatev(SessionDispatcher.SharedSession.CurrentConfig);
                     var downloadedFile = "ZBerichtNo" + fromJson.ReportNumber;
-                    var path = exporter.CreateLedgerExport(receipts, reportClosingDate: DateTime.Now.ToString("yyyy-MM-ddThh:mm:ss"), reportNo: downloadedFile);
+                    var path = exporter.CreateLedgerExport(receipts, reportClosingDate: DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"), reportNo: downloadedFile);
                     CompressionUtility.CreateSample(path + ".zip", null, path);
                     return "user/downloads/" + downloadedFile + ".zip";
                 }

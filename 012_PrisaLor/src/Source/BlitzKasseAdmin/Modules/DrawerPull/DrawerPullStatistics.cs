@@ -133,7 +133,7 @@ namespace PrisaLor.Module
                 {
                     var export = new ExportToDatev(SessionDispatcher.SharedSession.CurrentConfig);
                     string filename = "StatistikBelegDaten" + DateTime.Now.ToString("yyyy-MM-ddThhmmss");
-                    string path = export.CreateLedgerExport(receipts, DateTime.Now.ToString("yyyy-MM-ddThh:mm:ss"), filename);
+                    string path = export.CreateLedgerExport(receipts, DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"), filename);
                     CompressionUtility.CreateSample(path + ".zip", null, path);
                     return "user/downloads/" + filename + ".zip";
                 }
