@@ -115,6 +115,7 @@ namespace PrisaLor.Tests
             Assert.Equal(10.0, Math.Round(pull.CashSum, 2));
             Assert.Equal(9.5, Math.Round(pull.ElectronicCashSum, 2));
             Assert.Equal(-5.0, Math.Round(pull.CanceledSum, 2));
+            Assert.Equal(-5.0, Math.Round(Convert.ToDouble(_server.Sql("SELECT TotalPriceStorno FROM storage.tbl_zpayment WHERE ReportNumber = 1")), 2));
             Assert.Equal(3, pull.ReceiptsCount);
 
             Server.Receipt("4", 3f, true, 30, Server.Sold("Tee", 1, 3f, 19f, "Getränke"));

@@ -86,12 +86,12 @@ namespace PrisaLor.Model
                 0.ToString(),
                 queryResult.ElectronicCashSum.ToString(CultureInfo.InvariantCulture),
                 0.ToString(),
-                queryResult.CashSum.ToString(CultureInfo.InvariantCulture),
+                queryResult.CanceledSum.ToString(CultureInfo.InvariantCulture),
                 0.ToString(),
                 0.ToString(),
                 queryResult.ReceiptsCount.ToString(),
                 queryResult.ProductsCount.ToString(),
-                0.ToString(),
+                queryResult.CashInDrawer.ToString(CultureInfo.InvariantCulture),
                 0.ToString(),
                 queryResult.StartReceiptNumber.ToString(),
                 queryResult.EndReceiptNumber.ToString(),
@@ -327,7 +327,7 @@ namespace PrisaLor.Model
                         : dbResult.First(x => x.EndReceiptNumber == endReceiptNumber).DrawerPullNumber;
                 }catch(Exception)
                 {
-                    pullModel.ReceiptNumber = 1;                    
+                    pullModel.ReportNumber = dbResult.Any() ? dbResult.Last().DrawerPullNumber + 1 : 1;
                 }
                 foreach (var paidOrders1 in paidOrders.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeCasch) && (!y.LevelDetailText.Equals("Input//Output"))))
                     pullModel.CashTax += listProducts.Where(y => y.PaymentOrderNumber.Equals(paidOrders1.PaymentOrdersNumber))
