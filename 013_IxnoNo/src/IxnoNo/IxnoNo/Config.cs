@@ -163,13 +163,17 @@ namespace IxnoNo
         public string TcpCameraControllerHost { get; set; } // TCP_CAMERA_CONTROLLER_HOST
         public string TcpCustomerDisplayHost { get; set; } // TCP_CUSTOMER_DISPLAY_HOST
         public string TcpOrderStatusDisplayHost { get; set; } // TCP_ORDER_STATUS_DISPLAY_HOST
+        [Newtonsoft.Json.JsonIgnore]
         public string TseAdminPin { get; set; } // TSE_ADMIN_PIN
+        [Newtonsoft.Json.JsonIgnore]
         public string TseAdminPuk { get; set; } // TSE_ADMIN_PUK
         public string TseClientId { get; set; } // TSE_CLIENT_ID
         public string TseIpAddress { get; set; } // TSE_IP_ADDRESS
         public string TseLicenseKey { get; set; } // TSE_LICENSE_KEY
         public string TsePath { get; set; } // TSE_PATH
+        [Newtonsoft.Json.JsonIgnore]
         public string TseTimeAdminPin { get; set; } // TSE_TIME_ADMIN_PIN
+        [Newtonsoft.Json.JsonIgnore]
         public string TseTimeAdminPuk { get; set; } // TSE_TIME_ADMIN_PUK
         public string Uid { get; set; } // RKSV_UID
         public string ZvtBaud { get; set; } // ZVT_BAUD

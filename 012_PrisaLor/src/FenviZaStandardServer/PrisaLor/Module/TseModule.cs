@@ -119,6 +119,14 @@ namespace PrisaLor.Module
 
             Get<Response>("/TseVm", param =>
             {
+                var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+                var session = SessionDispatcher.Sessions.Any()
+                    ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
+                    : null;
+                if (session == null || !session.SessionUser.Settings[7])
+                {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest };
+                }
                 var wrapper = new InitTseWrapper
                 {
                     AllowChanges = !SessionDispatcher.SharedSession.CurrentConfig.TseInitialized,
@@ -135,6 +143,14 @@ namespace PrisaLor.Module
 
             Get<Response>("/TseVmDummy", async param =>
             {
+                var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+                var session = SessionDispatcher.Sessions.Any()
+                    ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
+                    : null;
+                if (session == null || !session.SessionUser.Settings[7])
+                {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest };
+                }
                 var activationDate = "Eintrag nicht gefunden";
                 var attempts = await LogModule.GetTseInitAttempts();
                 if (attempts.Count > 0)
