@@ -162,11 +162,11 @@ namespace PrisaLor.Module
                 }).ToList();
             pressReportModel.SingleEntries = products.OrderBy(x => x.Barcode).ThenByDescending(y => y.Sum).ToArray();
             var taxEntries = soldProducts
-                .GroupBy(item => (item.Tax, item.Price))
+                .GroupBy(item => item.Tax)
                 .Select(relation => new
                     {
-                        ProductSum = relation.Sum(a => a.Count) * relation.Key.Price,
-                        ProductTax = relation.Key.Tax
+                        ProductSum = relation.Sum(a => a.Count * a.Price),
+                        ProductTax = relation.Key
                     })
                 .Select(product => new
                 {
