@@ -140,7 +140,7 @@ namespace PrisaLor.Module
 
                     try
                     {
-                        receiptId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+                        receiptId = WebUtility.HtmlEncode(((string)Request.Query.me.Value).Replace("\"", "").Replace("/", ""));
 
                         string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal)
                                       + Path.DirectorySeparatorChar + "FenviZaSettings" + Path.DirectorySeparatorChar + "Views"
@@ -191,7 +191,7 @@ namespace PrisaLor.Module
 
                     try
                     {
-                        receiptId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+                        receiptId = WebUtility.HtmlEncode(((string)Request.Query.me.Value).Replace("\"", "").Replace("/", ""));
                     }
                     catch (Exception)
                     {
