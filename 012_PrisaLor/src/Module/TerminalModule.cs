@@ -69,8 +69,9 @@ namespace PrisaLor.Module
                             // add new item, for each product count once
                             for (int i = 0; i < count; i++)
                             {
-                                item.ProductCount = 1;
-                                redunderList2.Add(item);
+                                var single = JsonConvert.DeserializeObject<CompositeOrderItem>(JsonConvert.SerializeObject(item));
+                                single.ProductCount = 1;
+                                redunderList2.Add(single);
                             }
                         }
                         else
@@ -197,7 +198,11 @@ namespace PrisaLor.Module
                     return new Response().StatusCode = HttpStatusCode.BadRequest;
                 }
 
-                Product productToSend = (await ProductsModule.GetProductsByBarcode(barcode))[0];
+                Product productToSend = (await ProductsModule.GetProductsByBarcode(barcode)).FirstOrDefault();
+                if (productToSend == null)
+                {
+                    return new Response().StatusCode = HttpStatusCode.BadRequest;
+                }
 
                 session.ActiveCategory = await LorsaLio.Module.CategoriesModule.GetCategoryById(productToSend.CategoryId);
 
@@ -388,6 +393,7 @@ namespace PrisaLor.Module
                 }
 
                 // initialize new session
+                session.ShoppingCart.Clear();
                 session.SessionId = Guid.NewGuid().ToString();
 
                 return session.SessionId;
