@@ -42,7 +42,11 @@ namespace PrisaLor.Module
 
             Post<string>("/UploadReceiptImage", async _ =>
             {
+                if (!HasDeviceManagerRights(Request))
+                    return null;
                 var file = Request.Files.Single();
+                if (!new[] { "png", "jpg", "jpeg", "gif", "bmp" }.Contains(file.Name.Split('.').Last().ToLowerInvariant()))
+                    return null;
                 var fileName = $"{DateUtility.ToMillisecondEpoch(DateTime.Now)}.{file.Name.Split('.').Last()}";
                 using (var fileSteam = System.IO.File.OpenWrite(
                     $"{Environment.GetFolderPath(Environment.SpecialFolder.Personal)}{System.IO.Path.DirectorySeparatorChar}FenviZaImages{System.IO.Path.DirectorySeparatorChar}{fileName}"))
@@ -274,7 +278,7 @@ namespace PrisaLor.Module
                 settingsValues += $" {fromJson.CustomerDisplayName}";
                 SessionDispatcher.SharedSession.CurrentConfig.CustomerDisplayHandle = fromJson.CustomerDisplayName;
                 
-                await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("CUSTOMER_DISPLAY_CHARS_PRO_LINE", fromJson.CustomerDisplayLineSize.ToString()));
+                await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("CUSTOMER_DISPLAY_CHARS_PRO_LINE", fromJson.CustomerDisplayLineSize?.ToString()));
                 settingsValues += $" {fromJson.CustomerDisplayLineSize}";
                 SessionDispatcher.SharedSession.CurrentConfig.CustomerDisplayCharsProLine = string.IsNullOrWhiteSpace(fromJson.CustomerDisplayLineSize) ? 0 : int.Parse(fromJson.CustomerDisplayLineSize);
 
@@ -298,7 +302,7 @@ namespace PrisaLor.Module
                 settingsValues += $" {fromJson.TcpCustomerDisplayHost}";
                 SessionDispatcher.SharedSession.CurrentConfig.TcpCustomerDisplayHost = fromJson.TcpCustomerDisplayHost;
                 
-                await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("TCP_CUSTOMER_DISPLAY_PORT", fromJson.TcpCustomerDisplayPort.ToString()));
+                await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("TCP_CUSTOMER_DISPLAY_PORT", fromJson.TcpCustomerDisplayPort?.ToString()));
                 settingsValues += $" {fromJson.TcpCustomerDisplayPort}";
                 SessionDispatcher.SharedSession.CurrentConfig.TcpCustomerDisplayPort = string.IsNullOrEmpty(fromJson.TcpCustomerDisplayPort)? 0 : int.Parse(fromJson.TcpCustomerDisplayPort);
                 
@@ -310,7 +314,7 @@ namespace PrisaLor.Module
                 settingsValues += $" {fromJson.TcpCameraControllerHost}";
                 SessionDispatcher.SharedSession.CurrentConfig.TcpCameraControllerHost = fromJson.TcpCameraControllerHost;
                 
-                await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("TCP_CAMERA_CONTROLLER_PORT", fromJson.TcpCameraControllerPort.ToString()));
+                await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("TCP_CAMERA_CONTROLLER_PORT", fromJson.TcpCameraControllerPort?.ToString()));
                 settingsValues += $" {fromJson.TcpCameraControllerPort}";
                 SessionDispatcher.SharedSession.CurrentConfig.TcpCameraControllerPort = string.IsNullOrWhiteSpace(fromJson.TcpCameraControllerPort) ? 0 : int.Parse(fromJson.TcpCameraControllerPort);
  
@@ -322,7 +326,7 @@ namespace PrisaLor.Module
                 settingsValues += $" {fromJson.TcpOrderStatusDisplayHost}";
                 SessionDispatcher.SharedSession.CurrentConfig.TcpOrderStatusDisplayHost = fromJson.TcpOrderStatusDisplayHost;
                 
-                await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("TCP_ORDER_STATUS_DISPLAY_PORT", fromJson.TcpOrderStatusDisplayPort.ToString()));
+                await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("TCP_ORDER_STATUS_DISPLAY_PORT", fromJson.TcpOrderStatusDisplayPort?.ToString()));
                 settingsValues += $" {fromJson.TcpOrderStatusDisplayPort}";
                 SessionDispatcher.SharedSession.CurrentConfig.TcpOrderStatusDisplayPort = string.IsNullOrWhiteSpace(fromJson.TcpOrderStatusDisplayPort) ? 0 : int.Parse(fromJson.TcpOrderStatusDisplayPort);
                 
@@ -375,6 +379,13 @@ namespace PrisaLor.Module
                     return null;
                 }
             });
+        }
+
+        private static bool HasDeviceManagerRights(Nancy.Request request)
+        {
+            string sessionId = ((string)request.Query["me"].Value)?.Replace("\"","").Replace("/","");
+            var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
+            return session != null && session.SessionUser.Settings[7];
         }
     }
 }
