@@ -183,9 +183,9 @@ namespace PrisaLor.Model
 
             try
             {
-                model.EndDate = DateUtility.FromMillisecondEpoch(new DateTime(), returns.First().ReversalDate).ToString(CultureInfo.CurrentCulture);
+                model.EndDate = DateUtility.FromMillisecondEpoch(new DateTime(), returns.Last().ReversalDate).ToString(CultureInfo.CurrentCulture);
 
-                model.StartDate = DateUtility.FromMillisecondEpoch(new DateTime(), returns.Last().ReversalDate).ToString(CultureInfo.CurrentCulture);
+                model.StartDate = DateUtility.FromMillisecondEpoch(new DateTime(), returns.First().ReversalDate).ToString(CultureInfo.CurrentCulture);
 
                 model.ReturnEndDate = $"{DateUtility.FromMillisecondEpoch(new DateTime(), returns.Last().ReversalDate):s}";
                 model.ReturnStartDate = $"{DateUtility.FromMillisecondEpoch(new DateTime(), returns.First().ReversalDate):s}";
@@ -244,14 +244,14 @@ namespace PrisaLor.Model
 
         public static CompositeSession GetSession(this NancyModule module)
         {
-            string sessionId = ((string)module.Request.Query["me"].Value).Replace("\"", "").Replace("/", "");
+            string sessionId = ((string)module.Request.Query["me"].Value)?.Replace("\"", "").Replace("/", "");
 
             if (!Sessions.Any())
             {
                 return null;
             }
 
-            return Sessions.First(x => x.SessionId.Equals(sessionId));
+            return Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId));
         }
     }
 

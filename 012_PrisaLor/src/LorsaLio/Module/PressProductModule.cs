@@ -131,8 +131,8 @@ namespace PrisaLor.Module
             
             if (soldProducts.Count != 0)
             {
-                pressReportModel.EndDate = DateUtility.FromMillisecondEpoch(new DateTime(), soldProducts.First().Date).ToString(CultureInfo.InvariantCulture);
-                pressReportModel.StartDate = DateUtility.FromMillisecondEpoch(new DateTime(), soldProducts.Last().Date).ToString(CultureInfo.InvariantCulture);
+                pressReportModel.EndDate = DateUtility.FromMillisecondEpoch(new DateTime(), soldProducts.Last().Date).ToString(CultureInfo.InvariantCulture);
+                pressReportModel.StartDate = DateUtility.FromMillisecondEpoch(new DateTime(), soldProducts.First().Date).ToString(CultureInfo.InvariantCulture);
                 pressReportModel.ReturnEndDate = $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProducts.Last().Date):s}";
                 pressReportModel.ReturnStartDate = $"{DateUtility.FromMillisecondEpoch(new DateTime(), soldProducts.First().Date):s}";
             }
