@@ -248,6 +248,10 @@ namespace PrisaLor.Module
                 }
 
                 Product fromJson = this.Bind<Product>();
+                var storedProduct = (await LorsaLio.Module.ProductsModule.GetAllProducts()).First(prod => prod.Id == fromJson.Id);
+                if (!storedProduct.HasVariablePrice) fromJson.Price = storedProduct.Price;
+                fromJson.TaxId = storedProduct.TaxId;
+                fromJson.Tax = storedProduct.Tax;
 
                 session.ActiveCategory = await LorsaLio.Module.CategoriesModule.GetCategoryById(fromJson.CategoryId);
 

@@ -76,6 +76,7 @@ namespace PrisaLor.Module
                 WebOrderModel model = new WebOrderModel();
 
                 WrappedProduct fromJsonProto = this.Bind<WrappedProduct>();
+                var storedProduct = (await LorsaLio.Module.ProductsModule.GetAllProducts()).First(prod => prod.Id == fromJsonProto.ProductId);
                 Product fromJson = new Product()
                 {
                     Name = fromJsonProto.ProductName,
@@ -85,14 +86,14 @@ namespace PrisaLor.Module
                     Id = fromJsonProto.ProductId,
                     KitchenName = "",
                     MaxDiscount = fromJsonProto.ProductHappyHourPrice,
-                    Price = fromJsonProto.ProductPrice,
+                    Price = storedProduct.HasVariablePrice ? fromJsonProto.ProductPrice : storedProduct.Price,
                     Plu = fromJsonProto.ProductPlu,
                     ProductConsisted = fromJsonProto.ProductInventoryCount,
                     SortId = fromJsonProto.ProductSortId,
                     StaticTax = fromJsonProto.StaticTax,
                     WithSupplement = fromJsonProto.WithSupplement,
-                    TaxId = fromJsonProto.ProductTaxId,
-                    Tax = (await LorsaLio.Module.TaxesModule.GetTaxById(fromJsonProto.ProductTaxId)).TaxValue,
+                    TaxId = storedProduct.TaxId,
+                    Tax = (await LorsaLio.Module.TaxesModule.GetTaxById(storedProduct.TaxId)).TaxValue,
                     IsHoldingSet = fromJsonProto.IsHoldingSet,
                     HasVariablePrice = fromJsonProto.HasVariablePrice
                 };
@@ -135,17 +136,18 @@ namespace PrisaLor.Module
                         SortId = sup.SortId
                     }).ToArray();
                 var cartCount = (await LorsaLio.Module.CompositeOrderItemModule.GetAllCompositeOrderItems()).Count(x => x.TableId == detailId);
-                if (fromJson.IsHoldingSet)
+                if (fromJson.IsHoldingSet && chainedList.Count(product => product.MasterId == fromJson.Id) != 0)
                 {
-                    if (chainedList.Count(product => product.MasterId == fromJson.Id) != 0)
-                    {
                         var productList = new List<Product>() { fromJson };
-                        productList.AddRange(chainedList.Where(product => product.MasterId == fromJson.Id).Select(chainLink => products.First(product => product.Id == chainLink.ChainId)));
+                        productList.AddRange(chainedList.Where(product => product.MasterId == fromJson.Id).Select(chainLink => products.FirstOrDefault(product => product.Id == chainLink.ChainId)).Where(product => product != null));
                         foreach (var product in productList)
                         {
                             ExecuteSelectProduct(product, detailId, cartCount);
                         }
-                    }
+                }
+                else
+                {
+                    ExecuteSelectProduct(fromJson, detailId, cartCount);
                 }
 
 
