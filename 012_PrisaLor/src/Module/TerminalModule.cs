@@ -455,7 +455,7 @@ namespace PrisaLor.Module
                 using (StreamWriter streamWriter = new StreamWriter(httpWebRequest2.GetRequestStream()))
                 {
                     streamWriter.Write(JsonConvert.SerializeObject(new EcContainer { 
-                        PaymentSum = int.Parse(session.ShoppingCart.Sum(x => x.FullPrice).ToString("N2").Replace(".", "").Replace(",", "")),
+                        PaymentSum = int.Parse(session.ShoppingCart.Sum(x => x.FullPrice).ToString("N2", System.Globalization.CultureInfo.InvariantCulture).Replace(".", "").Replace(",", "")),
                         Port = SessionDispatcher.SharedSession.CurrentConfig.EcTerminalPort,
                         NetworkZvt = SessionDispatcher.SharedSession.CurrentConfig.NetworkZvt,
                         ZvtIpAddress = SessionDispatcher.SharedSession.CurrentConfig.ZvtIpAddress,

@@ -253,11 +253,11 @@ namespace PrisaLor.ApplicationModule.Fiscalisation
 
             long[] turnovers =
             {
-                long.Parse(sumTaxRate20.ToString("N2").Replace(",", "").Replace(".", "")),
-                long.Parse(sumTaxRate10.ToString("N2").Replace(",", "").Replace(".", "")),
-                long.Parse(sumTaxRate13.ToString("N2").Replace(",", "").Replace(".", "")),
-                long.Parse(sumTaxRate0.ToString("N2").Replace(",", "").Replace(".", "")),
-                long.Parse(sumTaxRate19.ToString("N2").Replace(",", "").Replace(".", ""))
+                long.Parse(sumTaxRate20.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace(".", "")),
+                long.Parse(sumTaxRate10.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace(".", "")),
+                long.Parse(sumTaxRate13.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace(".", "")),
+                long.Parse(sumTaxRate0.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace(".", "")),
+                long.Parse(sumTaxRate19.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace(".", ""))
             };
 
             //check if we're ok and tax-compliant
@@ -312,10 +312,10 @@ namespace PrisaLor.ApplicationModule.Fiscalisation
                 }
                 else
                 {
+                    SessionDispatcher.SharedSession.CurrentConfig.LastDamagedRecieptSignature = signature.ReceiptSignature;
                     await
                         SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("RKSV_LAST_DAMAGED_RECEIPT",
                             SessionDispatcher.SharedSession.CurrentConfig.LastDamagedRecieptSignature));
-                    SessionDispatcher.SharedSession.CurrentConfig.LastDamagedRecieptSignature = signature.ReceiptSignature;
                 }
             }
 
@@ -350,10 +350,10 @@ namespace PrisaLor.ApplicationModule.Fiscalisation
                 }
                 else
                 {
+                    SessionDispatcher.SharedSession.CurrentConfig.LastDamagedRecieptSignature = signature.ReceiptSignature;
                     await
                         SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("RKSV_LAST_DAMAGED_RECEIPT",
                             SessionDispatcher.SharedSession.CurrentConfig.LastDamagedRecieptSignature));
-                    SessionDispatcher.SharedSession.CurrentConfig.LastDamagedRecieptSignature = signature.ReceiptSignature;
                 }
             }
 
