@@ -600,8 +600,13 @@ namespace PrisaLor.Module
         {
             try
             {
-                return await new BaseDbAdapter(connectionString, string.Empty)
-                    .ExecuteRawAsync("GRANT ALL ON *.* TO 'blitzclient'@'%' IDENTIFIED BY 'YOUR_DB_PASSWORD';");
+                var result = 0;
+                foreach (var dbName in _dbNames)
+                {
+                    result += await new BaseDbAdapter(connectionString, string.Empty)
+                        .ExecuteRawAsync($"GRANT ALL ON `{dbName}`.* TO 'blitzclient'@'%' IDENTIFIED BY 'YOUR_DB_PASSWORD';");
+                }
+                return result;
             }
             catch (Exception)
             {
