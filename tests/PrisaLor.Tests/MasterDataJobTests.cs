@@ -294,14 +294,14 @@ namespace PrisaLor.Tests
         [Fact]
         public void Discount_CreateChangeDelete()
         {
-            var discount = _server.Post<Discount[]>("/SaveDiscount", new { DiscountName = "Stammgast", DiscountValue = 10, IsPercentualDiscount = true })
+            var discount = _server.Post<Discount[]>("/SaveDiscount?me=" + _server.Session, new { DiscountName = "Stammgast", DiscountValue = 10, IsPercentualDiscount = true })
                 .Single(x => x.DiscountName == "Stammgast");
 
-            var changed = _server.Post<Discount[]>("/SaveDiscount", new { discount.DiscountId, DiscountName = "Stammgast", DiscountValue = 15, IsPercentualDiscount = true });
+            var changed = _server.Post<Discount[]>("/SaveDiscount?me=" + _server.Session, new { discount.DiscountId, DiscountName = "Stammgast", DiscountValue = 15, IsPercentualDiscount = true });
             Assert.Equal(15f, changed.Single(x => x.DiscountId == discount.DiscountId).DiscountValue);
             Assert.Equal(15f, _server.Get<Discount[]>("/GetDiscounts").Single(x => x.DiscountId == discount.DiscountId).DiscountValue);
 
-            Assert.DoesNotContain(_server.Post<Discount[]>("/DeleteDiscount", new { discount.DiscountId }), x => x.DiscountId == discount.DiscountId);
+            Assert.DoesNotContain(_server.Post<Discount[]>("/DeleteDiscount?me=" + _server.Session, new { discount.DiscountId }), x => x.DiscountId == discount.DiscountId);
         }
 
         [Fact]

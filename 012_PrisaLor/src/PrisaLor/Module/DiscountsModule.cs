@@ -26,6 +26,11 @@ namespace PrisaLor.Module
 
             Post<Response>("/SaveDiscount", async _ =>
             {
+                var sessionId = ((string) Request.Query.me.Value ?? "").Replace("\"", "").Replace("/", "");
+                var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
+
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs]) return HttpStatusCode.BadRequest;
+
                 var discount = this.Bind<Discount>();
                 
                 if (discount.DiscountId == 0)
@@ -62,6 +67,11 @@ namespace PrisaLor.Module
 
             Post<Response>("/DeleteDiscount", async _ =>
             {
+                var sessionId = ((string) Request.Query.me.Value ?? "").Replace("\"", "").Replace("/", "");
+                var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
+
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs]) return HttpStatusCode.BadRequest;
+
                 var discount = this.Bind<Discount>();
 
                 if (!await DiscountModule.DeleteDiscount(discount)) return Response.AsJson(SessionDispatcher.SharedSession.Discounts.ToArray());
