@@ -58,6 +58,10 @@ namespace PrisaLor.Module
             Post<HttpStatusCode>("/UploadKitchenImage", async _ =>
             {
                 var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+                if (!int.TryParse(sessionId, out int _))
+                {
+                    return HttpStatusCode.BadRequest;
+                }
                 var forUpload = Request.Files.Single();
                 var imageName = "KitchenImage" +sessionId+".bmp";
                 var testing = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar
@@ -72,6 +76,10 @@ namespace PrisaLor.Module
             Post<HttpStatusCode>("/DeleteKitchenImage", async _ =>
             {
                 var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+                if (!int.TryParse(sessionId, out int _))
+                {
+                    return HttpStatusCode.BadRequest;
+                }
             
                 var imageName = "KitchenImage" + sessionId + ".bmp";
                 var testing = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar
