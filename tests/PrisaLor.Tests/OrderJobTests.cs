@@ -296,10 +296,11 @@ namespace PrisaLor.Tests
         public void SaveLevelDetail_GastroS_RefusesLevelOneAndTablesPastTwentySix()
         {
             string Table(int level, string name) => JsonConvert.SerializeObject(new LevelDetail { Name = name, LevelId = level, ColorString = "#fff", Users = new[] { 1 } });
+            var save = "/SaveLevelDetail?me=" + _server.Post("/LoginPlebUser", "{\"PotzWord\":\"2222\"}").Body.Trim('"');
 
-            Assert.Equal(26, _server.Json("/SaveLevelDetail", Table(1, "Terrasse 2")).Count());
-            Assert.Equal(27, _server.Json("/SaveLevelDetail", Table(2, "Saal 27")).Count());
-            Assert.Equal(27, _server.Json("/SaveLevelDetail", Table(2, "Saal 28")).Count());
+            Assert.Equal(26, _server.Json(save, Table(1, "Terrasse 2")).Count());
+            Assert.Equal(27, _server.Json(save, Table(2, "Saal 27")).Count());
+            Assert.Equal(27, _server.Json(save, Table(2, "Saal 28")).Count());
             Assert.Equal(27L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM settings.tbl_level_details")));
         }
 

@@ -34,6 +34,11 @@ namespace PrisaLor.Module
 
             Post("/SaveLevelDetail", async _ =>
             {
+                if (!HasLevelDetailRights())
+                {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest };
+                }
+
                 var levelDetail = this.Bind<LevelDetail>();
 
                 //Prevent null users in the Table!
@@ -125,6 +130,11 @@ namespace PrisaLor.Module
 
             Post("/DeleteLevelDetail", async _ =>
             {
+                if (!HasLevelDetailRights())
+                {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest };
+                }
+
                 var levelDetail = this.Bind<LevelDetail>();
 
                 if (await LevelsDetailModule.DeleteLevelDetail(levelDetail))
@@ -157,6 +167,17 @@ namespace PrisaLor.Module
 
                 return Response.AsJson(true);
             });
+        }
+
+        private bool HasLevelDetailRights()
+        {
+            var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+
+            var session = SessionDispatcher.Sessions.Any()
+                ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
+                : null;
+
+            return session != null && session.SessionUser.Settings[7];
         }
     }
 }
