@@ -45,6 +45,15 @@ namespace PrisaLor.Module
 
             Post<Response>("/SaveLevel", async _ =>
             {
+                var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+
+                CompositeSession compositeSession = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
+
+                if (!(compositeSession != null && compositeSession.SessionUser.Settings[7]))
+                {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest };
+                }
+
                 Level level = this.Bind<Level>();
                 long result = await LorsaLio.Module.LevelsModule.UpdateLevel(level);
 
