@@ -1,5 +1,6 @@
 // Gemeinsame Hilfen der Berichtsseiten (Views): Aufruf der JSON-Routen, Darstellung der Berichte als Tabellen
 function call(method, url, body) {
+    if (!/[?&]me=/.test(url)) url += (url.indexOf('?') < 0 ? '?' : '&') + 'me=' + encodeURIComponent(me);
     return fetch(url, { method: method, headers: { 'Content-Type': 'application/json' }, body: body === undefined ? undefined : JSON.stringify(body) })
         .then(function (r) { return r.text(); }).then(function (t) { try { return JSON.parse(t); } catch (e) { return t; } });
 }

@@ -49,7 +49,20 @@ namespace PrisaLor.Module
             });
 
             Get<ReceiptReportModel[]>("/ReceiptReportVm",
-                _ => { return ReceiptHelpers.ReceiptDataCreator(0, 0); });
+                async _ =>
+                {
+                    var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+                    var session = SessionDispatcher.Sessions.Any()
+                        ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
+                        : null;
+
+                    if (session == null)
+                    {
+                        return new ReceiptReportModel[0];
+                    }
+
+                    return await ReceiptHelpers.ReceiptDataCreator(0, 0);
+                });
 
             Post<bool>("/ReceiptDateLookup", async _ =>
             {
