@@ -121,9 +121,9 @@ namespace PrisaLor.Tests
             Assert.Equal(3, _server.Post<ProductSupplement[]>("/SaveSupplement", supplement).Single(x => x.Id == supplement.Id).SortId);
             Assert.DoesNotContain(_server.Post<ProductSupplement[]>("/DeleteSupplement", supplement), x => x.Id == supplement.Id);
 
-            var redirect = _server.Post<Redirect[]>("/SaveRedirect", new { Name = "Shop", Url = "http://127.0.0.1/shop" }).Single(x => x.Name == "Shop");
+            var redirect = _server.Post<Redirect[]>("/SaveRedirect?me=" + _server.Session, new { Name = "Shop", Url = "http://127.0.0.1/shop" }).Single(x => x.Name == "Shop");
             Assert.Equal(HttpStatusCode.OK, _server.Get("/ElecticEye?me=" + _server.Session).Status);
-            Assert.DoesNotContain(_server.Post<Redirect[]>("/DeleteRedirect", redirect), x => x.Id == redirect.Id);
+            Assert.DoesNotContain(_server.Post<Redirect[]>("/DeleteRedirect?me=" + _server.Session, redirect), x => x.Id == redirect.Id);
         }
 
         [Fact]

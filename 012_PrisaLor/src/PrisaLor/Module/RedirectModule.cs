@@ -31,6 +31,14 @@ namespace PrisaLor.Module
             Get<List<Redirect>>("/ElecticEyes", async _ => { return await LorsaLio.Module.RedirectModule.GetAllRedirects(); });
             Post<Response>("/SaveRedirect", async _ =>
             {
+                if (!HasRedirectRights())
+                {
+                    return new Response
+                    {
+                        StatusCode = HttpStatusCode.BadRequest
+                    };
+                }
+
                 await LorsaLio.Module.RedirectModule.SaveRedirect(this.Bind<Redirect>());
                 var response = await LorsaLio.Module.RedirectModule.GetAllRedirects();
                 return Response.AsJson(response,
@@ -39,11 +47,28 @@ namespace PrisaLor.Module
 
             Post<Response>("/DeleteRedirect", async _ =>
             {
+                if (!HasRedirectRights())
+                {
+                    return new Response
+                    {
+                        StatusCode = HttpStatusCode.BadRequest
+                    };
+                }
+
                 await LorsaLio.Module.RedirectModule.DeleteRedirect(this.Bind<Redirect>());
                 var response = await LorsaLio.Module.RedirectModule.GetAllRedirects();
                 return Response.AsJson(response,
                     HttpStatusCode.OK);
             });
+        }
+
+        private bool HasRedirectRights()
+        {
+            var sessionId = ((string) Request.Query.me.Value)?.Replace("\"", "").Replace("/", "");
+            var session = sessionId != null && SessionDispatcher.Sessions.Any()
+                ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
+                : null;
+            return session != null && session.SessionUser.Settings[7];
         }
     }
 }
