@@ -495,7 +495,9 @@ namespace PrisaLor.Tests
             _server.Post("/SaveSupplement", "{\"Name\":\"groß\",\"CategoryId\":1}");
             _server.Post("/SaveCustomerSingle", "{\"CustomerName\":\"Meier\"}");
 
-            _server.Post("/ResetInventory", "{}");
+            _server.Post("/SaveUser", "{\"Name\":\"Chef\",\"Password\":\"8888\",\"Settings\":" +
+                                      JsonConvert.SerializeObject(Enumerable.Repeat(true, Constants.UserSettingsArrayLength)) + "}");
+            _server.Post("/ResetInventory?me=" + JsonConvert.DeserializeObject<string>(_server.Post("/LoginUser", "{\"PotzWord\":\"8888\"}").Body), "{}");
 
             foreach (var table in new[] { "tbl_additions", "tbl_supplements", "tbl_customers" })
                 Assert.Equal(0L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM settings." + table)));

@@ -175,6 +175,16 @@ namespace PrisaLor.Module
 
             Post("/ResetInventory", _ =>
             {
+                var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
+
+                var currentSession = SessionDispatcher.Sessions.Any()
+                    ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
+                    : null;
+
+                if (currentSession == null || !currentSession.SessionUser.Settings[7]) {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest }; // 400
+                }
+
                 ResetModule.ClearMobileDatabase("settings.tbl_additions");
                 ResetModule.ClearMobileDatabase("settings.tbl_categories");
                 ResetModule.ClearMobileDatabase("settings.tbl_customers");
@@ -296,6 +306,8 @@ namespace PrisaLor.Module
 
                 await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("PRODUCT_TAX_ID_DEFAULT_VALUE", model.DefaultTaxID.ToString()));
                 await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter("PRODUCT_TAX_DEFAULT_VALUE", (await TaxesModule.GetTaxById(model.DefaultTaxID)).TaxValue.ToString()));
+                SessionDispatcher.SharedSession.CurrentConfig.ProductTaxIdDefaultValue = model.DefaultTaxID;
+                SessionDispatcher.SharedSession.CurrentConfig.ProductTaxDefaultValue = (await TaxesModule.GetTaxById(model.DefaultTaxID)).TaxValue;
 
                 foreach (var tax in SessionDispatcher.SharedSession.TaxRates) {
                     await ProductsModule.UpdateTaxRates(tax.Id, tax.TaxValue);
@@ -447,6 +459,7 @@ namespace PrisaLor.Module
 
                 await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter(
                     "INSTANT_SALE", model.InstantSale.ToString()));
+                SessionDispatcher.SharedSession.CurrentConfig.InstantSale = model.InstantSale;
                 await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter(
                     "DISABLE_LOOKUP_RECEIPT", model.DisableLookupReceipt.ToString()));
                 SessionDispatcher.SharedSession.CurrentConfig.DisableLookupReceipt = model.DisableLookupReceipt;
@@ -517,6 +530,7 @@ namespace PrisaLor.Module
                 await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter(
                     "RECEIPT_TO_DATEV_EXPORT",
                     model.ReceiptToDatevExport.ToString()));
+                SessionDispatcher.SharedSession.CurrentConfig.ReceiptToDatevExport = model.ReceiptToDatevExport;
 
                 var backupPathPath =
                     Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar +
