@@ -162,8 +162,8 @@ namespace PrisaLor.Tests
         {
             const string filter = "{\"ReturnStartDate\":\"2026-03-02T00:00:00\",\"ReturnEndDate\":\"2026-03-02T23:59:59\",\"Count\":2}";
 
-            var top = JsonConvert.DeserializeObject<TopReportModel[]>(_server.Post("/FilterTop", filter).Body).Single();
-            var flop = JsonConvert.DeserializeObject<TopReportModel[]>(_server.Post("/FilterFlop", filter).Body).Single();
+            var top = JsonConvert.DeserializeObject<TopReportModel[]>(_server.Post("/FilterTop?me=" + _server.Session, filter).Body).Single();
+            var flop = JsonConvert.DeserializeObject<TopReportModel[]>(_server.Post("/FilterFlop?me=" + _server.Session, filter).Body).Single();
 
             Assert.Equal(2, top.ReportBodyRows.Length);
             Assert.Equal("Kaffee", top.ReportBodyRows[0].ProductName);

@@ -36,22 +36,32 @@ namespace PrisaLor.Module
 
             });
 
-            Get("/TopReportVm", async _ => Response.AsJson(await TopFlopReportModule.GetTopModel(0,0,0)));
-            Get("/FlopReportVm", async _ => Response.AsJson(await TopFlopReportModule.GetFlopModel(0,0,0)));
+            Get("/TopReportVm", async _ => HasSession() ? Response.AsJson(await TopFlopReportModule.GetTopModel(0,0,0)) : new Response { StatusCode = HttpStatusCode.BadRequest });
+            Get("/FlopReportVm", async _ => HasSession() ? Response.AsJson(await TopFlopReportModule.GetFlopModel(0,0,0)) : new Response { StatusCode = HttpStatusCode.BadRequest });
 
             Post("/FilterTop",async _=>
             {
+                if (!HasSession()) return new Response { StatusCode = HttpStatusCode.BadRequest };
                 var filDate = this.Bind<TopReportModel>();
                 return Response.AsJson(await TopFlopReportModule.GetTopModel(DateTime.Parse(filDate.ReturnStartDate).ToMillisecondEpoch(),DateTime.Parse(filDate.ReturnEndDate).ToMillisecondEpoch(),filDate.Count));
 
             });
             Post("/FilterFlop", async _ =>
             {
+                if (!HasSession()) return new Response { StatusCode = HttpStatusCode.BadRequest };
                 var filDate = this.Bind<TopReportModel>();
                 return Response.AsJson(await TopFlopReportModule.GetFlopModel(DateTime.Parse(filDate.ReturnStartDate).ToMillisecondEpoch(), DateTime.Parse(filDate.ReturnEndDate).ToMillisecondEpoch(), filDate.Count));
 
             });
 
+        }
+
+        private bool HasSession()
+        {
+            var raw = (string)Request.Query.me.Value;
+            if (raw == null) return false;
+            var sessionId = raw.Replace("\"", "").Replace("/", "");
+            return SessionDispatcher.Sessions.Any(x => x.SessionId.Equals(sessionId));
         }
         #endregion Routine
     }
