@@ -12,7 +12,7 @@ namespace PrisaLor.Module
             Post("/UploadImage", parameter =>
             {
                 var file = Request.Files.Single();
-                var fileName = file.Name;
+                var fileName = Path.GetFileName(file.Name);
 
                 using (var destination =
                     File.Open(
