@@ -49,7 +49,7 @@ namespace PrisaLor.Module
                             "SELECT sum(summ) as summe FROM storage.tbl_paymentreceipts where bonnumber>=" +
                             dasher.Rows[i]["StartBonNumber"] + " and bonnumber<=" + dasher.Rows[i]["EndBonNumber"]);
 
-                    drawerPullValues.Add(float.Parse(dataTable.Rows[0]["summe"].ToString()));
+                    drawerPullValues.Add(dataTable.Rows[0]["summe"] == DBNull.Value ? 0f : float.Parse(dataTable.Rows[0]["summe"].ToString()));
                 }
 
                 model.SumLabels = drawerPullLabels.ToArray();
