@@ -790,7 +790,7 @@ namespace PrisaLor.Module
                     }
                     catch (Exception)
                     {
-                        obj.Order.ReceiptsSignature = "TSE ConnectionFailed";
+                        newBon.ReceiptsSignature = "TSE ConnectionFailed";
 
                         if (SessionDispatcher.SharedSession.CurrentConfig.TseInitialized)
                         {
