@@ -52,7 +52,8 @@ namespace PrisaLor.Module
             Post("/sendOrderItem", async (a) =>
             {
                 string sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
-                if (SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) == null)
+                var session = SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId));
+                if (session == null)
                     return new Response().StatusCode = HttpStatusCode.BadRequest;
 
                 var fromJson = this.Bind<CompositeOrderItem>();
@@ -65,7 +66,7 @@ namespace PrisaLor.Module
                     ChangedValue = fromJson.ToString()
                 });
 
-                return (await CompositeOrderItemModule.GetAllCompositeOrderItemsByTableId(1)).ToArray();
+                return (await CompositeOrderItemModule.GetAllCompositeOrderItemsByTableId(session.ActiveLevelDetail.Id)).ToArray();
             });
 
             this.Post<Response>("/PrintOrderSnippets", async (_) =>
@@ -124,7 +125,8 @@ namespace PrisaLor.Module
                         return Response.AsJson(false);
 
                     foreach (var order in SessionDispatcher.SharedSession.Orders.Where(x =>
-                                 x.TableId == session.ActiveLevelDetail.Id))
+                                 x.TableId == session.ActiveLevelDetail.Id &&
+                                 (session.ActiveLevelDetail.Id != -5000 || x.TableName.Equals(session.ActiveLevelDetail.Name))))
                         order.IsSaldo = true;
 
                     var CatList = (await LorsaLio.Module.CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
@@ -147,8 +149,9 @@ namespace PrisaLor.Module
                                 var iterations = order.ProductCount;
                                 for (int i = 0; i < iterations; i++)
                                 {
-                                    order.ProductCount = 1;
-                                    singleBalanceList.Add(order);
+                                    var single = JsonConvert.DeserializeObject<CompositeOrderItem>(JsonConvert.SerializeObject(order));
+                                    single.ProductCount = 1;
+                                    singleBalanceList.Add(single);
                                 }
                             }
                             else
@@ -194,9 +197,9 @@ namespace PrisaLor.Module
                                 session.SessionUser.Name,
                                 await PrintersInCategoryModule.GetAllPrintersInCategories(), toPrint, false);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.ToString();
+                            throw;
                         }
                     }
 
@@ -204,6 +207,7 @@ namespace PrisaLor.Module
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex);
+                    return Response.AsJson(false);
                 }
 
                 AsyncHelpers.RunBgLong(async () =>
@@ -284,8 +288,9 @@ namespace PrisaLor.Module
                                 var iterations = order.ProductCount;
                                 for (int i = 0; i < iterations; i++)
                                 {
-                                    order.ProductCount = 1;
-                                    singleBalanceList.Add(order);
+                                    var single = JsonConvert.DeserializeObject<CompositeOrderItem>(JsonConvert.SerializeObject(order));
+                                    single.ProductCount = 1;
+                                    singleBalanceList.Add(single);
                                 }
                             }
                             else
@@ -332,15 +337,16 @@ namespace PrisaLor.Module
                                 "Online Shop",
                                 await PrintersInCategoryModule.GetAllPrintersInCategories(), toPrint, false);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.ToString();
+                            throw;
                         }
                     }
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex);
+                    return Response.AsJson(false);
                 }
 
                 AsyncHelpers.RunBgLong(async () =>
