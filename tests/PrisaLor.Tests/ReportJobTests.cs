@@ -124,7 +124,7 @@ namespace PrisaLor.Tests
             Assert.Equal((2, 4, 4), (second.ReportNumber, second.StartReceiptNumber, second.EndReceiptNumber));
             Assert.Equal(3.0, Math.Round(second.SumTaxed, 2));
             // the statistics of the day end at midnight: the next day's receipt stays out
-            var day = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/dynamicLookup", DayRange).Body).Single();
+            var day = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/dynamicLookup?me=" + _server.Session, DayRange).Body).Single();
             Assert.Equal(3, day.EndReceiptNumber);
             // the first pull is looked up again by its receipts, and listed among the express pulls
             var lookup = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/PullLookup",
@@ -139,7 +139,7 @@ namespace PrisaLor.Tests
         [Fact]
         public void DynamicLookup_GivesTheStatisticsOfTheDay()
         {
-            var day = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/dynamicLookup", DayRange).Body).Single();
+            var day = JsonConvert.DeserializeObject<DrawerPullModel[]>(_server.Post("/dynamicLookup?me=" + _server.Session, DayRange).Body).Single();
 
             Assert.Equal((1, 3, 3), (day.StartReceiptNumber, day.EndReceiptNumber, day.ReceiptsCount));
             Assert.Equal(14.5, Math.Round(day.SumTaxed, 2));

@@ -42,6 +42,10 @@ namespace PrisaLor.Module
             
             Post<DrawerPullModel[]>("/staticLookup", _ =>
             {
+                if (!HasSession())
+                {
+                    return Task.FromResult<DrawerPullModel[]>(null);
+                }
                 var i = this.Bind<int>();
                 try
                 {
@@ -87,6 +91,10 @@ namespace PrisaLor.Module
             
             Post<DrawerPullModel[]>("/dynamicLookup", async _ =>
             {
+                if (!HasSession())
+                {
+                    return null;
+                }
                 var i = this.Bind<string[]>();
                 return await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(i[0]).ToMillisecondEpoch(),
                     DateTime.Parse(i[1]).ToMillisecondEpoch());
@@ -118,6 +126,10 @@ namespace PrisaLor.Module
 
             Post("/ExportStatisticsLedger", async _ =>
             {
+                if (!HasSession())
+                {
+                    return HttpStatusCode.BadRequest;
+                }
                 string[] gettedDates = this.Bind();
                 if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                 {
@@ -146,6 +158,10 @@ namespace PrisaLor.Module
             
              Post("/ExportStatisticsInvoices", async _ =>
              {
+                 if (!HasSession())
+                 {
+                     return HttpStatusCode.BadRequest;
+                 }
                  string[] gettedDates = this.Bind();
                  if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                  {
@@ -174,6 +190,10 @@ namespace PrisaLor.Module
 
             Post<string>("ExportCsvStatisticsLedger", async _ =>
             {
+                if (!HasSession())
+                {
+                    return null;
+                }
                 var gettedDates = this.Bind<string[]>();
                 if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                 {
@@ -208,6 +228,10 @@ namespace PrisaLor.Module
 
             Post<string>("ExportCsvReceiptStatisticsLedger", async _ =>
             {
+                if (!HasSession())
+                {
+                    return null;
+                }
                 var gettedDates = this.Bind<string[]>();
                 if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                 {
@@ -248,6 +272,10 @@ namespace PrisaLor.Module
 
             Post<string>("ExportCsvReportStatisticsLedger", async _ =>
             {
+                if (!HasSession())
+                {
+                    return null;
+                }
                 
                 var gettedDates = this.Bind<string[]>();
                 if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
@@ -294,6 +322,12 @@ namespace PrisaLor.Module
            
         }
         
+        private bool HasSession()
+        {
+            var sessionId = ((string)Request.Query.me.Value)?.Replace("\"", "").Replace("/", "");
+            return sessionId != null && SessionDispatcher.Sessions.Any(x => x.SessionId.Equals(sessionId));
+        }
+
         public async Task<DrawerPull> PrepareZPaymentForReceiptPrint(long start, long end, string userName) =>
             new DrawerPull
             {
