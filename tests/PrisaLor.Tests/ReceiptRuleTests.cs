@@ -25,6 +25,7 @@ namespace PrisaLor.Tests
 
             Assert.Equal("Beleg^4.00_4.20_3.00_2.25_9.00^Cash", TseHelpers.GenerateTransactionData(items, PaidOrders.PaymentModeCasch));
             Assert.Equal("Beleg^0.00_0.00_0.00_0.00_0.00^EC CARD", TseHelpers.GenerateTransactionData(new List<SoldProduct>(), PaidOrders.PaymentModeEcCard));
+            Assert.Equal("Beleg^0.00_0.00_0.00_0.00_1500.00^Cash", TseHelpers.GenerateTransactionData(new List<SoldProduct> { Sold(0f, 1, 1500f) }, PaidOrders.PaymentModeCasch));
         }
 
         [Fact]
@@ -50,6 +51,9 @@ namespace PrisaLor.Tests
 
             receipt.PaymentMode = PaidOrders.PaymentModeCasch;
             Assert.Contains("^12.20:Bar;", result.GetSignatureString(receipt));
+
+            receipt.TaxProducts = new List<ReceiptTaxProducts> { new ReceiptTaxProducts { TaxValue = 19f, TotalBrutto = 1234.5f } };
+            Assert.Contains(";Kassenbeleg-V1;Beleg^1234.50_0.00_0.00_0.00_0.00^1234.50:Bar;", result.GetSignatureString(receipt));
         }
     }
 }

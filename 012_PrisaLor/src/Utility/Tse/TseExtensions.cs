@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using PrisaLor.Containers;
 using LorsaLio.Print;
@@ -22,10 +23,10 @@ public static class TseExtensions
         var paymentMode = receipt.PaymentMode.Equals("Cash") ? "Bar" : "Unbar";
         var brutto = receipt.TaxProducts.Where(x => x.TaxValue == 19).Sum(y => y.TotalBrutto)
                      + receipt.TaxProducts.Where(x => x.TaxValue == 7).Sum(y => y.TotalBrutto);
-        var tax = "Beleg^" + receipt.TaxProducts.Where(x => x.TaxValue == 19).Sum(y => y.TotalBrutto).ToString("N2")
-                  + "_" + receipt.TaxProducts.Where(x => x.TaxValue == 7).Sum(y => y.TotalBrutto).ToString("N2") + "_0.00_0.00_0.00";
+        var tax = "Beleg^" + receipt.TaxProducts.Where(x => x.TaxValue == 19).Sum(y => y.TotalBrutto).ToString("F2", CultureInfo.InvariantCulture)
+                  + "_" + receipt.TaxProducts.Where(x => x.TaxValue == 7).Sum(y => y.TotalBrutto).ToString("F2", CultureInfo.InvariantCulture) + "_0.00_0.00_0.00";
         var data = "V0;" +
-                   receipt.SecureElementClient + ";" + "Kassenbeleg-V1;" + tax + "^" + brutto.ToString("N2") + ":" + paymentMode + ";"
+                   receipt.SecureElementClient + ";" + "Kassenbeleg-V1;" + tax + "^" + brutto.ToString("F2", CultureInfo.InvariantCulture) + ":" + paymentMode + ";"
                    + receipt.SecureElementSequence + ";"
                    + receipt.SecureElementCounter + ";"
                    + DateUtility.FromMillisecondEpoch(default(DateTime), receipt.SecureElementStartTime).ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + ";"
@@ -42,10 +43,10 @@ public static class TseExtensions
         var paymentMode = receipt.PaymentMode.Equals("Cash") ? "Bar" : "Unbar";
         var brutto = receipt.TaxProducts.Where(x => x.TaxValue == 19).Sum(y => y.TotalBrutto)
                      + receipt.TaxProducts.Where(x => x.TaxValue == 7).Sum(y => y.TotalBrutto);
-        var tax = "Beleg^" + receipt.TaxProducts.Where(x => x.TaxValue == 19).Sum(y => y.TotalBrutto).ToString("N2")
-                  + "_" + receipt.TaxProducts.Where(x => x.TaxValue == 7).Sum(y => y.TotalBrutto).ToString("N2") + "_0.00_0.00_0.00";
+        var tax = "Beleg^" + receipt.TaxProducts.Where(x => x.TaxValue == 19).Sum(y => y.TotalBrutto).ToString("F2", CultureInfo.InvariantCulture)
+                  + "_" + receipt.TaxProducts.Where(x => x.TaxValue == 7).Sum(y => y.TotalBrutto).ToString("F2", CultureInfo.InvariantCulture) + "_0.00_0.00_0.00";
         var data = "V0;" +
-                   receipt.SecureElementClient + ";" + "Kassenbeleg-V1;" + tax + "^" + brutto.ToString("N2") + ":" + paymentMode + ";"
+                   receipt.SecureElementClient + ";" + "Kassenbeleg-V1;" + tax + "^" + brutto.ToString("F2", CultureInfo.InvariantCulture) + ":" + paymentMode + ";"
                    + receipt.SecureElementSequence + ";"
                    + receipt.SecureElementCounter + ";"
                    + DateUtility.FromMillisecondEpoch(default(DateTime), receipt.SecureElementStartTime).ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + ";"

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using IxnoNo;
@@ -21,15 +22,15 @@ namespace PrisaLor.ApplicationModule.Fiscalisation.Tse
             var transactionData = new StringBuilder();
 
             transactionData.Append("Beleg" + TseSeparator);
-            transactionData.Append(billingItems.Where(product => product.Tax == 16f).Sum(product => product.Count * product.Price).ToString("N2")
+            transactionData.Append(billingItems.Where(product => product.Tax == 16f).Sum(product => product.Count * product.Price).ToString("F2", CultureInfo.InvariantCulture)
                                     + TseTaxSeparator);
-            transactionData.Append(billingItems.Where(product => product.Tax == 5.0f).Sum(product => product.Count * product.Price).ToString("N2")
+            transactionData.Append(billingItems.Where(product => product.Tax == 5.0f).Sum(product => product.Count * product.Price).ToString("F2", CultureInfo.InvariantCulture)
                                     + TseTaxSeparator);
-            transactionData.Append(billingItems.Where(product => product.Tax == 10.7f).Sum(product => product.Count * product.Price).ToString("N2")
+            transactionData.Append(billingItems.Where(product => product.Tax == 10.7f).Sum(product => product.Count * product.Price).ToString("F2", CultureInfo.InvariantCulture)
                                     + TseTaxSeparator);
-            transactionData.Append(billingItems.Where(product => product.Tax == 5.5f).Sum(product => product.Count * product.Price).ToString("N2")
+            transactionData.Append(billingItems.Where(product => product.Tax == 5.5f).Sum(product => product.Count * product.Price).ToString("F2", CultureInfo.InvariantCulture)
                                    + TseTaxSeparator);
-            transactionData.Append(billingItems.Where(product => product.Tax == 0f).Sum(product => product.Count * product.Price).ToString("N2")
+            transactionData.Append(billingItems.Where(product => product.Tax == 0f).Sum(product => product.Count * product.Price).ToString("F2", CultureInfo.InvariantCulture)
                                    + TseSeparator);
             transactionData.Append(paymentType);
 
