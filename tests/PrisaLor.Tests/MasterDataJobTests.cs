@@ -232,7 +232,7 @@ namespace PrisaLor.Tests
         public void User_SavedWithoutRights_LogsInByPinAndMagneticKey_ThenRenamedNewPinAndDeleted()
         {
             // the till sends a user without its rights list: status, aktiv and the magnetic key must still be written
-            var users = _server.Post<User[]>("/SaveUser", new { Name = "Kellner", Login = "kellner", Password = "4242", MagneticKey = "MK-4242" });
+            var users = _server.Post<User[]>("/SaveUser?me=" + _server.Session, new { Name = "Kellner", Login = "kellner", Password = "4242", MagneticKey = "MK-4242" });
             var waiter = users.Single(x => x.Login == "kellner");
             Assert.Equal("", waiter.Password);
             Assert.Equal("MK-4242", waiter.MagneticKey);

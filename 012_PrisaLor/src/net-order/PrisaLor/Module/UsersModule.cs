@@ -19,9 +19,13 @@ namespace PrisaLor.Module
             User[] users = (await LorsaLio.Module.UsersModule.GetAllUsers()
                 .ConfigureAwait(true))
                 .ToArray();
+            string sessionId = ((string)Request.Query.me.Value)?.Replace("\"", "").Replace("/", "");
+            var withKeys = SessionDispatcher.Sessions.Any(x => x.SessionId.Equals(sessionId));
             foreach (User user in users)
             {
                 user.Password = string.Empty;
+                if (!withKeys)
+                    user.MagneticKey = string.Empty;
             }
 
             return users;
