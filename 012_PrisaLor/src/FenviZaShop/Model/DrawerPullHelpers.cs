@@ -379,12 +379,15 @@ namespace PrisaLor.Model
                 var listProducts =(await PaymentModule
                     .GetAllSoldProducts()).Where(x => x.Date >= startDate && x.Date <= endDate).OrderBy(x => x.Date).ToList();
 
-                result.StartReceiptNumber = int.Parse(listProducts.First().ReceiptNumber);
-                result.EndReceiptNumber = int.Parse(listProducts.Last().ReceiptNumber);
-                result.EndDate = DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.Last().Date).ToString();
-                result.StartDate = DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.First().Date).ToString();
-                result.ReturnEndDate = string.Format("{0:s}", DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.Last().Date));
-                result.ReturnStartDate = string.Format("{0:s}", DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.First().Date));
+                if (listProducts.Count > 0)
+                {
+                    result.StartReceiptNumber = int.Parse(listProducts.First().ReceiptNumber);
+                    result.EndReceiptNumber = int.Parse(listProducts.Last().ReceiptNumber);
+                    result.EndDate = DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.Last().Date).ToString();
+                    result.StartDate = DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.First().Date).ToString();
+                    result.ReturnEndDate = string.Format("{0:s}", DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.Last().Date));
+                    result.ReturnStartDate = string.Format("{0:s}", DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.First().Date));
+                }
 
 
                 var paidOrders = (await PaymentModule.GetAllPaidOrdersFromDates(startDate, endDate)).ToList();
@@ -474,12 +477,15 @@ namespace PrisaLor.Model
             var listProducts = (await PaymentModule
                 .GetAllSoldProducts()).Where(x => x.Date >= startDate && x.Date <= endDate).OrderBy(x => x.Date).ToList();
 
-            pullModel.StartReceiptNumber = int.Parse(listProducts.First().ReceiptNumber);
-            pullModel.EndReceiptNumber = int.Parse(listProducts.Last().ReceiptNumber);
-            pullModel.EndDate = DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.Last().Date).ToString();
-            pullModel.StartDate = DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.First().Date).ToString();
-            pullModel.ReturnEndDate = string.Format("{0:s}", DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.Last().Date));
-            pullModel.ReturnStartDate = string.Format("{0:s}", DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.First().Date));
+            if (listProducts.Count > 0)
+            {
+                pullModel.StartReceiptNumber = int.Parse(listProducts.First().ReceiptNumber);
+                pullModel.EndReceiptNumber = int.Parse(listProducts.Last().ReceiptNumber);
+                pullModel.EndDate = DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.Last().Date).ToString();
+                pullModel.StartDate = DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.First().Date).ToString();
+                pullModel.ReturnEndDate = string.Format("{0:s}", DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.Last().Date));
+                pullModel.ReturnStartDate = string.Format("{0:s}", DateUtility.FromMillisecondEpoch(new DateTime(), listProducts.First().Date));
+            }
             var drawerTaxes = listProducts.Where(y => y.CategoryId != -20)
                 .GroupBy(item => new { x = item.Tax })
                 .Select(relation => new { product = relation.Key.x, summ = relation.Sum(x => x.Price * x.Count) })

@@ -54,10 +54,13 @@ namespace PrisaLor.Model
                 soldProducts = await LorsaLio.Module.PaymentModule.GetAllSoldProducts();
             }
 
-            model.EndDate = LorsaLio.Utility.DateUtility.FromMillisecondEpoch(default(DateTime), soldProducts.First().Date).ToString();
-            model.StartDate = LorsaLio.Utility.DateUtility.FromMillisecondEpoch(default(DateTime), soldProducts.Last().Date).ToString();
+            if (soldProducts.Count > 0)
+            {
+            model.EndDate = LorsaLio.Utility.DateUtility.FromMillisecondEpoch(default(DateTime), soldProducts.Last().Date).ToString();
+            model.StartDate = LorsaLio.Utility.DateUtility.FromMillisecondEpoch(default(DateTime), soldProducts.First().Date).ToString();
             model.ReturnEndDate = $"{LorsaLio.Utility.DateUtility.FromMillisecondEpoch(default(DateTime), soldProducts.Last().Date):s}";
             model.ReturnStartDate = $"{LorsaLio.Utility.DateUtility.FromMillisecondEpoch(default(DateTime), soldProducts.First().Date):s}";
+            }
             #region Generate Receipts Report
 
 
