@@ -94,7 +94,7 @@ namespace IxnoNo
 					float priceTotal = r.Price * r.Count;
 					TotalSoldProductsCount += r.Count;
 
-					var taxrelation = _taxProducts.First(p => p.TaxValue == r.Tax);
+					var taxrelation = BonTaxProductsList.FirstOrDefault(p => p.TaxValue == r.Tax);
 
 					//r.tax calculate
 
@@ -121,13 +121,13 @@ namespace IxnoNo
 					TotalPriceWithoutTax += taxedPrice2;
 					TotalTax += taxedPrice1;
 
-					if (order.PaymentMode.Equals(PaidOrders.PaymentModeCasch))
+					if (Equals(order.PaymentMode, PaidOrders.PaymentModeCasch))
 					{
 						TotalPriceCashPayment += priceTotal;
 						TotalTaxCashPayment += taxedPrice1;
 					}
 
-					if (order.PaymentMode.Equals(PaidOrders.PaymentModeEcCard))
+					if (Equals(order.PaymentMode, PaidOrders.PaymentModeEcCard))
 					{
 						TotalPriceEcPayment += priceTotal;
 						TotalTaxEcPayment += taxedPrice1;
@@ -193,7 +193,6 @@ namespace IxnoNo
 					   + TotalTaxEcPayment + separator + TotalPriceStorno + separator + TotalTaxPriceStorno + separator
 					   + TotalStornoProductsCount + separator + TotalInvoicesCount + separator + TotalSoldProductsCount
 					   + separator + TotalInputMoney + separator + TotalInputMoneyCount + separator + TotalOutputMoney + separator
-					   + TotalOutputMoney + separator + TotalOutputMoneyCount + separator + TotalOutputMoney + separator
 					   + TotalOutputMoneyCount + separator + StartCashInCashBox + separator + CashInCashBox + separator;
 
 			var categories = TotalCategoriesStatictic;
