@@ -15,6 +15,7 @@ namespace IxnoNo.Wrappers.Export.Datev
         public InvoiceParty ClientData { get; set; }
         [XmlElement("supplier_party")]
         public SupplierParty SupplierData { get; set; }
+        [XmlElement("invoice_item_list")]
         public List<InvoiceItemList> InvoiceItems { get; set; }
         [XmlElement("total_amount")]
         public TotalAmount Total { get; set; }
