@@ -8,8 +8,14 @@ public static class ExportExtensions
     public static string ToCsv(this IExportable toConvert)
     {
         string s = string.Empty;
-        s = toConvert.GetType().GetProperties().Aggregate(s, (current, propertyInfo) => current + (propertyInfo.GetValue(toConvert)?.ToString() + ";"));
+        s = toConvert.GetType().GetProperties().Aggregate(s, (current, propertyInfo) => current + (EscapeCsvValue(propertyInfo.GetValue(toConvert)?.ToString()) + ";"));
         return s.Substring(0, s.Length - 1);
+    }
+    private static string EscapeCsvValue(string value)
+    {
+        if (value == null || value.IndexOfAny(new[] { ';', '"', '\r', '\n' }) < 0)
+            return value;
+        return "\"" + value.Replace("\"", "\"\"") + "\"";
     }
     public static string ToCsv(this ReceiptPosition toConvert)
     {
@@ -20,7 +26,7 @@ public static class ExportExtensions
         s += toConvert.ReceiptId + ";";
         s += toConvert.PositionId + ";";
         s += toConvert.VoucherNumber + ";";
-        s += toConvert.ProductName + ";";
+        s += EscapeCsvValue(toConvert.ProductName) + ";";
         s += toConvert.TerminalId + ";";
         s += toConvert.TransactionType + ";";
         s += toConvert.TransactionTypeName + ";";
@@ -30,7 +36,7 @@ public static class ExportExtensions
         s += toConvert.ProductNumber + ";";
         s += toConvert.GtIn + ";";
         s += toConvert.CategoryId + ";";
-        s += toConvert.CategoryName + ";";
+        s += EscapeCsvValue(toConvert.CategoryName) + ";";
         s += toConvert.Count + ";";
         s += toConvert.Factor + ";";
         s += toConvert.Unit + ";";
@@ -76,9 +82,9 @@ public static class ExportExtensions
         s += toConvert.PositionId + ";";
         s += toConvert.ProductId + ";";
         s += toConvert.GtIn + ";";
-        s += toConvert.ProductName + ";";
+        s += EscapeCsvValue(toConvert.ProductName) + ";";
         s += toConvert.CategoryId + ";";
-        s += toConvert.CategoryName + ";";
+        s += EscapeCsvValue(toConvert.CategoryName) + ";";
         s += toConvert.Count + ";";
         s += toConvert.Factor + ";";
         s += toConvert.Unit + ";";
@@ -103,17 +109,17 @@ public static class ExportExtensions
         s += toConvert.ReceiptStartDateString + ";";
         s += toConvert.ReceiptEndDateString + ";";
         s += toConvert.UserId + ";";
-        s += toConvert.UserName + ";";
+        s += EscapeCsvValue(toConvert.UserName) + ";";
         s += toConvert.GrossSum + ";";
-        s += toConvert.CustomerName + ";";
+        s += EscapeCsvValue(toConvert.CustomerName) + ";";
         s += toConvert.CustomerId + ";";
         s += toConvert.CustomerType + ";";
-        s += toConvert.CustomerAddress + ";";
+        s += EscapeCsvValue(toConvert.CustomerAddress) + ";";
         s += toConvert.CustomerZipCode + ";";
-        s += toConvert.CustomerCity + ";";
+        s += EscapeCsvValue(toConvert.CustomerCity) + ";";
         s += toConvert.CustomerCountry + ";";
         s += toConvert.CustomerTurnoverTaxId + ";";
-        s += toConvert.ReceiptComment;
+        s += EscapeCsvValue(toConvert.ReceiptComment);
         return s;
     }
     public static string ToCsv(this ReceiptHeaderTax toConvert)
@@ -136,7 +142,7 @@ public static class ExportExtensions
         s += toConvert.CreationDateString + ";";
         s += toConvert.DrawerPullNumber + ";";
         s += toConvert.ReceiptId + ";";
-        s += toConvert.ReceiptLevel;
+        s += EscapeCsvValue(toConvert.ReceiptLevel);
         return s;
     }
     public static string ToCsv(this ReceiptPaymentTypes toConvert)
