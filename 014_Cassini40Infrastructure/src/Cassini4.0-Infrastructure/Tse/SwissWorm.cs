@@ -81,6 +81,8 @@ namespace PosDeviceListener.Tse
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                if (worm == null)
+                    throw;
             }
 
             UpdateState();
