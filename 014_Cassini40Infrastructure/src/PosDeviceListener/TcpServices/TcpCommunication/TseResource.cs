@@ -185,9 +185,9 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             var userData = JsonConvert.DeserializeObject<UnblockUser>(context.Request.Payload);
 
-            TseClient = new TseNativeApi(userData.NewPin, userData.Puk, new byte[0], new byte[0], userData.DevicePath);
+            var unblockClient = new TseNativeApi(userData.NewPin, userData.Puk, new byte[0], new byte[0], userData.DevicePath);
 
-            TseClient.OpenDirect();
+            unblockClient.OpenDirect();
 
             var result = -1;
             try
@@ -495,7 +495,8 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             if (SwissBit == null)
             {
                 Console.WriteLine("HandleNull");
-                HandleSwissbitInit(context);
+                context.Response.SendResponse(JsonConvert.SerializeObject(new TransactionResult {Result = -5}));
+                return context;
             }
 
             if (SwissBit == null || !SwissBit.Status.IsInitialized)
