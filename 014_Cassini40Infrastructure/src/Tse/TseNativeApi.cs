@@ -127,7 +127,7 @@ namespace PosDeviceListener.Tse
         [DllImport("se-api-c.dll", EntryPoint = "se_getUniqueId", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
         private static extern int GetUniqueId(ref uint id);
 
-        [DllImport("se-api-c.dll", EntryPoint = "se_getUniqueId", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
+        [DllImport("se-api-c.dll", EntryPoint = "se_getCertificationId", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
         private static extern int GetCertificationId(ref IntPtr certificate, ref uint certificateLength);
 
         private static byte[] AdminPin { get; set; }
@@ -215,7 +215,7 @@ namespace PosDeviceListener.Tse
                 UpdateVariants = GetSupportedUpdateVariants(),
                 SyncVariants = GetSyncVariants(),
                 SyncInterval = syncInterval,
-                SyncExpirationDate = LastSync + (syncInterval * 1000),
+                SyncExpirationDate = (LastSync + syncInterval) * 1000,
                 WearIndicator = GetWearIndicator(),
                 ExpiryDate = GetCertificateExpirationDate(SerialNumbers) * 1000,
                 PublicKey = GetPublicKey(SerialNumbers).ToHexString(),
@@ -410,7 +410,7 @@ namespace PosDeviceListener.Tse
 
             var result = FinishTransaction(clientId, Convert.ToUInt32(start.TransactionId), receiptData, "FinishReceipt");
             result.TransactionId = start.TransactionId;
-            result.SyncExpirationDate = LastSync + (GetSyncInterval() * 1000);
+            result.SyncExpirationDate = (LastSync + GetSyncInterval()) * 1000;
             return result;
         }
 
