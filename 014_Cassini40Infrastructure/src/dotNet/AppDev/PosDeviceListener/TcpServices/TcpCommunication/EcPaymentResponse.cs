@@ -49,6 +49,7 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
     [RestResource]
     public class EcPaymentResponse
     {
+        [ThreadStatic]
         private static ZvtCommunication _communication;
         private static TextWriter _writer;
         
@@ -127,7 +128,9 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             _writer = Console.Out;
             IoHelper.StopBitSetting(container);
 
-            _communication = new ZvtCommunication(new ZvtSerialPortSettings(container.Port, container.BaudRate, System.IO.Ports.Parity.None, System.IO.Ports.StopBits.Two), _writer, Wiffzack.Diagnostic.Log.LogLevel.All);
+            _communication = container.NetworkZvt
+                ? new ZvtCommunication(new ZvtNetworkSettings(container.ZvtIpAddress, container.ZvtNetworkPort), _writer, Wiffzack.Diagnostic.Log.LogLevel.All)
+                : new ZvtCommunication(new ZvtSerialPortSettings(container.Port, container.BaudRate, System.IO.Ports.Parity.None, System.IO.Ports.StopBits.Two), _writer, Wiffzack.Diagnostic.Log.LogLevel.All);
             
             Register();
             
@@ -146,7 +149,9 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             _writer = Console.Out;
             IoHelper.StopBitSetting(container);
 
-            _communication = new ZvtCommunication(new ZvtSerialPortSettings(container.Port, container.BaudRate, System.IO.Ports.Parity.None, System.IO.Ports.StopBits.Two), _writer, Wiffzack.Diagnostic.Log.LogLevel.All);
+            _communication = container.NetworkZvt
+                ? new ZvtCommunication(new ZvtNetworkSettings(container.ZvtIpAddress, container.ZvtNetworkPort), _writer, Wiffzack.Diagnostic.Log.LogLevel.All)
+                : new ZvtCommunication(new ZvtSerialPortSettings(container.Port, container.BaudRate, System.IO.Ports.Parity.None, System.IO.Ports.StopBits.Two), _writer, Wiffzack.Diagnostic.Log.LogLevel.All);
             
             Register();
 
