@@ -42,7 +42,7 @@ namespace PrisaLor.Module
 
             Post<string>("/UploadReceiptImage", async _ =>
             {
-                if (!HasDeviceManagerRights(Request))
+                if (!HasDeviceManagerRights())
                     return null;
                 var file = Request.Files.Single();
                 if (!new[] { "png", "jpg", "jpeg", "gif", "bmp" }.Contains(file.Name.Split('.').Last().ToLowerInvariant()))
@@ -381,10 +381,9 @@ namespace PrisaLor.Module
             });
         }
 
-        private static bool HasDeviceManagerRights(Nancy.Request request)
+        private bool HasDeviceManagerRights()
         {
-            string sessionId = ((string)request.Query["me"].Value)?.Replace("\"","").Replace("/","");
-            var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
+            var session = SessionDispatcher.GetSession(this);
             return session != null && session.SessionUser.Settings[7];
         }
     }

@@ -171,12 +171,7 @@ namespace PrisaLor.Module
 
         private bool HasLevelDetailRights()
         {
-            var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
-
-            var session = SessionDispatcher.Sessions.Any()
-                ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
-                : null;
-
+            var session = SessionDispatcher.GetSession(this);
             return session != null && session.SessionUser.Settings[7];
         }
     }

@@ -64,10 +64,7 @@ namespace PrisaLor.Module
 
         private bool HasRedirectRights()
         {
-            var sessionId = ((string) Request.Query.me.Value)?.Replace("\"", "").Replace("/", "");
-            var session = sessionId != null && SessionDispatcher.Sessions.Any()
-                ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
-                : null;
+            var session = SessionDispatcher.GetSession(this);
             return session != null && session.SessionUser.Settings[7];
         }
     }

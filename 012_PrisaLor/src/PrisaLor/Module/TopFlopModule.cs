@@ -58,10 +58,7 @@ namespace PrisaLor.Module
 
         private bool HasSession()
         {
-            var raw = (string)Request.Query.me.Value;
-            if (raw == null) return false;
-            var sessionId = raw.Replace("\"", "").Replace("/", "");
-            return SessionDispatcher.Sessions.Any(x => x.SessionId.Equals(sessionId));
+            return SessionDispatcher.GetSession(this) != null;
         }
         #endregion Routine
     }

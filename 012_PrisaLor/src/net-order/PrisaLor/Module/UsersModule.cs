@@ -19,8 +19,7 @@ namespace PrisaLor.Module
             User[] users = (await LorsaLio.Module.UsersModule.GetAllUsers()
                 .ConfigureAwait(true))
                 .ToArray();
-            string sessionId = ((string)Request.Query.me.Value)?.Replace("\"", "").Replace("/", "");
-            var withKeys = SessionDispatcher.Sessions.Any(x => x.SessionId.Equals(sessionId));
+            var withKeys = SessionDispatcher.GetSession(this) != null;
             foreach (User user in users)
             {
                 user.Password = string.Empty;

@@ -324,8 +324,7 @@ namespace PrisaLor.Module
         
         private bool HasSession()
         {
-            var sessionId = ((string)Request.Query.me.Value)?.Replace("\"", "").Replace("/", "");
-            return sessionId != null && SessionDispatcher.Sessions.Any(x => x.SessionId.Equals(sessionId));
+            return SessionDispatcher.GetSession(this) != null;
         }
 
         public async Task<DrawerPull> PrepareZPaymentForReceiptPrint(long start, long end, string userName) =>
