@@ -180,6 +180,25 @@ namespace ExpressKasseHandelNet.Tests
         }
 
         [Fact]
+        public void DeviceManager_OpensWhenTheConfiguredPrinterIsNotInstalled()
+        {
+            var printer = _till.On(() => Program.DataService.CurrentConfig.DefaultPrinterId);
+            _till.On(() => Program.DataService.CurrentConfig.DefaultPrinterId = printer + 100);
+            try
+            {
+                var office = _till.ClickToDialog(_till.Page, "Office");
+                var devices = _till.ClickToDialog(office, "OpenDeviceManager");
+                Assert.IsType<DeviceManager>(devices);
+                _till.Answer(devices, DialogResult.Cancel);
+                _till.Answer(office, DialogResult.Cancel);
+            }
+            finally
+            {
+                _till.On(() => Program.DataService.CurrentConfig.DefaultPrinterId = printer);
+            }
+        }
+
+        [Fact]
         public void TseSettings_InitialiseWithThePinsOfThePopups_RefusedWithoutThem()
         {
             Assert.Equal("Pins und/oder Puks nicht vergeben", _till.TseMessages[0]);

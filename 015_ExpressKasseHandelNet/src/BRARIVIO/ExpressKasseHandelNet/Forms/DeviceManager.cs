@@ -68,11 +68,11 @@ namespace ExpressKasseHandelNet
         {
             MainPrinter.DataSource = Model.AvailablePrinters;
             MainPrinter.DisplayMember = "PrinterName";
-            MainPrinter.Text = Model.InstalledPrinters.First(x => x.PrinterId == Program.DataService.CurrentConfig.DefaultPrinterId).PrinterHandle;
+            MainPrinter.Text = Model.InstalledPrinters.FirstOrDefault(x => x.PrinterId == Program.DataService.CurrentConfig.DefaultPrinterId)?.PrinterHandle;
 
             SecondPrinter.DataSource = new List<WrapedPrinterName>(Model.AvailablePrinters);
             SecondPrinter.DisplayMember = "PrinterName";
-            SecondPrinter.Text = Model.InstalledPrinters.First(x => x.PrinterId == Program.DataService.CurrentConfig.SecondaryPrinterId).PrinterHandle;
+            SecondPrinter.Text = Model.InstalledPrinters.FirstOrDefault(x => x.PrinterId == Program.DataService.CurrentConfig.SecondaryPrinterId)?.PrinterHandle;
             
             CustomerDisplay.DataSource = Model.CustomerDisplays;
             CustomerDisplay.DisplayMember = "PrinterName";
