@@ -43,7 +43,7 @@ namespace ExpressKasseHandelNet
         {
             try
             {
-                Process.Start("http://" + RestCommunication.ServerUrl + ":8001/RemoteLogin?me=" + Program.DataService.SessionId);
+                Process.Start(new ProcessStartInfo("http://" + RestCommunication.ServerUrl + ":8001/RemoteLogin?me=" + Program.DataService.SessionId) { UseShellExecute = true });
             }
             catch (Exception)
             {
