@@ -962,6 +962,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                return false;
             }
             // Read back the file and persist it locally
             return RestCommunication.DownloadFile("user/downloads/DSFINVK.zip", savePath);
