@@ -173,6 +173,19 @@ namespace ExpressKasseHandelNet.Tests
         }
 
         [Fact]
+        public void InstantPayment_ForACustomerWithDiscount_StoresTheDiscountedSum()
+        {
+            Sell("Cola");
+            Sell("Wasser");
+            _till.On(() => Program.DataService.ActiveCustomer = new IxnoNo.Customer { CustomerName = "Meier", CustomerComment = string.Empty, CustomerDiscount = 10 });
+            _till.Click(_till.Page, "InstantPayment");
+
+            // 4.30 less 10 %
+            Assert.Equal(1L, Count("storage.tbl_paymentreceipts", "id = (SELECT MAX(id) FROM storage.tbl_paymentreceipts) " +
+                                                                  "AND ABS(summ - 3.87) < 0.001 AND ABS(totalDiscount - 0.43) < 0.001"));
+        }
+
+        [Fact]
         public void ReprintLastReceipt_PrintsItAgain()
         {
             Sell("Wasser");

@@ -65,14 +65,14 @@ namespace ExpressKasseHandelNet
             {
                 try
                 {
-                    toSend.Order.DiscountSum = (sumWithoutDiscount - toSend.Order.Summ);
+                    toSend.Order.DiscountSum = sumWithoutDiscount * toSend.Order.CustomerDiscount / 100f;
                 }
                 catch (System.Exception) { }
             }
 
 
             // recalc summ
-            toSend.Order.Summ = toSend.OrderProducts.Sum(product => product.Count * product.Price);
+            toSend.Order.Summ = (float)(toSend.OrderProducts.Sum(product => product.Count * (product.Price + product.AdditionsPrice)) - toSend.Order.DiscountSum);
 
             toSend.Order.ProductCount = countProducts;
 
