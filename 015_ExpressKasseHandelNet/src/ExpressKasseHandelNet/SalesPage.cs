@@ -90,7 +90,7 @@ namespace ExpressKasseHandelNet
                         if (!Program.DataService.InsertCancellation(cancellation))
                             return;
                     }
-                    catch (Exception) { }
+                    catch (Exception) { return; }
 
                     Program.DataService.Orders.Remove(item);
 					ShoppingCartDisplay.Focus();
@@ -145,7 +145,7 @@ namespace ExpressKasseHandelNet
                         if (!Program.DataService.InsertCancellation(cancellation))
                             return;
                     }
-                    catch (Exception) { }
+                    catch (Exception) { return; }
                 }
 				
 				Program.DataService.Orders.Clear();
