@@ -25,10 +25,10 @@ namespace ExpressKasseHandelNet.Controls
                 RECT rc = (RECT)m.GetLParam(typeof(RECT));
 
                 // Step 4. Calculate your own values.
-                rc.Left = this.Left - this.Margin.Left;
-                rc.Right = this.Right + this.Margin.Right;
-                rc.Top = this.Top - this.Margin.Top;
-                rc.Bottom = this.Bottom + this.Margin.Bottom;
+                rc.Left = -this.Margin.Left;
+                rc.Right = this.ClientSize.Width + this.Margin.Right;
+                rc.Top = -this.Margin.Top;
+                rc.Bottom = this.ClientSize.Height + this.Margin.Bottom;
 
                 // Step 5. Update the RECT object and let it go.
                 Marshal.StructureToPtr(rc, m.LParam, true);
