@@ -136,7 +136,7 @@ namespace ExpressKasseHandelNet
             {
                 return;
             }
-            if (!Quantity.Focused || !Price.Focused)
+            if (!Quantity.Focused && !Price.Focused)
             {
                 NameField.Focus();
             }
@@ -148,7 +148,7 @@ namespace ExpressKasseHandelNet
             {
                 return;
             }
-            if (!Quantity.Focused || !NameField.Focused)
+            if (!Quantity.Focused && !NameField.Focused)
             {
                 Price.Focus();
             }
@@ -160,7 +160,7 @@ namespace ExpressKasseHandelNet
             {
                 return;
             }
-            if (!Price.Focused || !NameField.Focused)
+            if (!Price.Focused && !NameField.Focused)
             {
                 Quantity.Focus();
             }
