@@ -487,6 +487,12 @@ namespace ExpressKasseHandelNet
                     };
                     task.RunWorkerCompleted += (o, args) =>
                     {
+                        if (args.Error != null)
+                        {
+                            Cursor.Current = Cursors.Default;
+                            MessageBox.Show(@"Keine Belege seit dem letzten Abschlag");
+                            return;
+                        }
                         new DocumentPreview(printRequest, true).ShowDialog();
                         Cursor.Current = Cursors.Default;
                     };
@@ -530,7 +536,7 @@ namespace ExpressKasseHandelNet
                         return;
                     }
 
-                    Payment.AcceptPayment(receipt);
+                    if (!Payment.AcceptPayment(receipt)) return;
                 }
                 else
                 {
@@ -619,6 +625,7 @@ namespace ExpressKasseHandelNet
             {
                 if (Program.DataService.Categories.Count > i)
                 {
+                    TableLayoutCategories.Controls["buttonCategory" + (i + 1)].Visible = true;
                     TableLayoutCategories.Controls["buttonCategory" + (i + 1)].Tag = Program.DataService.Categories[i];
                     TableLayoutCategories.Controls["buttonCategory" + (i + 1)].Text =
                         Program.DataService.Categories[i].Name;
