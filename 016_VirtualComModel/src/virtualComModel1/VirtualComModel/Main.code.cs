@@ -352,6 +352,7 @@ namespace IButtonClassLib
         public override void Stop()
         {
             stopThread = true;
+            comPort.DataReceived -= new SerialDataReceivedEventHandler(DataReceived);
             if (comPort.IsOpen)
                 comPort.Close();
         }
