@@ -43,6 +43,10 @@ namespace DalraFen
                 quantityUnit = quantityUnit.Substring(0, 8);
             }
             quantityUnit = CharacterSubstitution(quantityUnit);
+            if (quantityUnit == null)
+            {
+                return;
+            }
             hashBuff.Add(0xA1);
             hashBuff.Add((byte)quantityUnit.Length);
             for (int i = 0; i < quantityUnit.Length; i++)
