@@ -92,7 +92,7 @@ namespace InsikaLinuxServer
                     }
                     tC.turnover += tC.negativeTurnover;
                     transactionContainers[n].negativeTurnover = -transactionContainers[n].negativeTurnover;
-                    if (valueAddedTaxNotIncluded)
+                    if (valueAddedTaxNotIncluded && transactionContainers[n].valueAddedTaxRate != 0)
                     {
                         double d = ((float)transactionContainers[n].turnover * 10000d) / (float)transactionContainers[n].valueAddedTaxRate;
                         transactionContainers[n].turnover = CLICommonTools.CommercialRounding(d);
