@@ -1,5 +1,6 @@
 using PCSC.Monitoring;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -98,7 +99,7 @@ namespace DalraFen
             {
                 WrXmlDoc.WriteStartElement("item");
 
-                WrXmlDoc.WriteElementString("qnt", item.QuantityOrNumber.ToString());
+                WrXmlDoc.WriteElementString("qnt", item.QuantityOrNumber.ToString(CultureInfo.InvariantCulture));
                 if (!string.IsNullOrEmpty(item.QuantityUnit))
                     WrXmlDoc.WriteElementString("unit", item.QuantityUnit);
                 WrXmlDoc.WriteElementString("name", item.CommercialDesignation);

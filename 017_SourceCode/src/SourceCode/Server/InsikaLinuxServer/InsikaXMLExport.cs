@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 namespace InsikaLinuxServer
 {
@@ -86,7 +87,7 @@ namespace InsikaLinuxServer
             {
                 wrXmlDoc.WriteStartElement("item");
                 float tfloat = i.quantityOrNumber;
-                wrXmlDoc.WriteElementString("qnt", Convert.ToString(tfloat));
+                wrXmlDoc.WriteElementString("qnt", Convert.ToString(tfloat, CultureInfo.InvariantCulture));
                 if (!string.IsNullOrEmpty(i.quantityUnit))
                     wrXmlDoc.WriteElementString("unit", Convert.ToString(i.quantityUnit));
                 wrXmlDoc.WriteElementString("name", i.commercialDesignation);
