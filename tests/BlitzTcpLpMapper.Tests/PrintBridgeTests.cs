@@ -35,6 +35,7 @@ namespace BlitzTcpLpMapper.Tests
                 mapper = StartMono("BlitzTcpLpMapper.exe", "printer=" + queue + " port=" + mapperPort, "Server is listening");
 
                 Send(mapperPort, job1);
+                Reset(mapperPort); // ein Client, der die Verbindung abbricht, hält die Brücke nicht an
                 Send(mapperPort, job2);
 
                 var expected = job1.Concat(job2).ToArray();
@@ -58,6 +59,12 @@ namespace BlitzTcpLpMapper.Tests
             using (var client = new TcpClient("127.0.0.1", port))
             using (var stream = client.GetStream())
                 stream.Write(data, 0, data.Length);
+        }
+
+        static void Reset(int port)
+        {
+            using (var client = new TcpClient("127.0.0.1", port) { LingerState = new LingerOption(true, 0) })
+                client.Client.Close();
         }
 
         static long Length(string file) => File.Exists(file) ? new FileInfo(file).Length : 0;

@@ -71,13 +71,20 @@ namespace BlitzTcpLpMapper
                     Console.WriteLine("Writing stdin to lp....");
                     var lpInput = printerProcess.StandardInput.BaseStream;
                     int i;
-                    while ((i = ns.Read(bytes, 0, bytes.Length)) > 0)
+                    try
                     {
-                        lpInput.Write(bytes, 0, i);
-                        if (verbose)
+                        while ((i = ns.Read(bytes, 0, bytes.Length)) > 0)
                         {
-                            Console.Write(Encoding.ASCII.GetString(bytes, 0, i));
+                            lpInput.Write(bytes, 0, i);
+                            if (verbose)
+                            {
+                                Console.Write(Encoding.ASCII.GetString(bytes, 0, i));
+                            }
                         }
+                    }
+                    catch (IOException ex)
+                    {
+                        Console.WriteLine("Connection error while reading data: " + ex.Message);
                     }
                     if (verbose)
                     {
