@@ -253,6 +253,15 @@ namespace PrisaLor.Model
 
             return Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId));
         }
+
+        /// <summary>
+        /// true, wenn ?me= eine Sitzung mit Zugang zum Büro (Settings[7]) nennt
+        /// </summary>
+        public static bool HasDeskAccess(this NancyModule module)
+        {
+            var session = GetSession(module);
+            return session != null && session.SessionUser.Settings[7];
+        }
     }
 
     public class CompositeSession : ActiveSessionModel

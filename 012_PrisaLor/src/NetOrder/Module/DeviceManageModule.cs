@@ -42,7 +42,7 @@ namespace PrisaLor.Module
 
             Post<string>("/UploadReceiptImage", async _ =>
             {
-                if (!HasDeviceManagerRights())
+                if (!SessionDispatcher.HasDeskAccess(this))
                     return null;
                 var file = Request.Files.Single();
                 if (!new[] { "png", "jpg", "jpeg", "gif", "bmp" }.Contains(file.Name.Split('.').Last().ToLowerInvariant()))
@@ -379,12 +379,6 @@ namespace PrisaLor.Module
                     return null;
                 }
             });
-        }
-
-        private bool HasDeviceManagerRights()
-        {
-            var session = SessionDispatcher.GetSession(this);
-            return session != null && session.SessionUser.Settings[7];
         }
     }
 }

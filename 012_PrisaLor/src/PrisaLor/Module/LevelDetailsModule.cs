@@ -34,7 +34,7 @@ namespace PrisaLor.Module
 
             Post("/SaveLevelDetail", async _ =>
             {
-                if (!HasLevelDetailRights())
+                if (!SessionDispatcher.HasDeskAccess(this))
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -130,7 +130,7 @@ namespace PrisaLor.Module
 
             Post("/DeleteLevelDetail", async _ =>
             {
-                if (!HasLevelDetailRights())
+                if (!SessionDispatcher.HasDeskAccess(this))
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -167,12 +167,6 @@ namespace PrisaLor.Module
 
                 return Response.AsJson(true);
             });
-        }
-
-        private bool HasLevelDetailRights()
-        {
-            var session = SessionDispatcher.GetSession(this);
-            return session != null && session.SessionUser.Settings[7];
         }
     }
 }

@@ -31,7 +31,7 @@ namespace PrisaLor.Module
             Get<List<Redirect>>("/ElecticEyes", async _ => { return await LorsaLio.Module.RedirectModule.GetAllRedirects(); });
             Post<Response>("/SaveRedirect", async _ =>
             {
-                if (!HasRedirectRights())
+                if (!SessionDispatcher.HasDeskAccess(this))
                 {
                     return new Response
                     {
@@ -47,7 +47,7 @@ namespace PrisaLor.Module
 
             Post<Response>("/DeleteRedirect", async _ =>
             {
-                if (!HasRedirectRights())
+                if (!SessionDispatcher.HasDeskAccess(this))
                 {
                     return new Response
                     {
@@ -60,12 +60,6 @@ namespace PrisaLor.Module
                 return Response.AsJson(response,
                     HttpStatusCode.OK);
             });
-        }
-
-        private bool HasRedirectRights()
-        {
-            var session = SessionDispatcher.GetSession(this);
-            return session != null && session.SessionUser.Settings[7];
         }
     }
 }
