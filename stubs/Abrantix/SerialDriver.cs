@@ -1,4 +1,4 @@
-// Stand-in for the closed Abrantix MDB2Serial SDK ("Abrantix.MDB2Serial.Common"), used by 008_Shared
+// Stand-in for the closed Abrantix MDB2Serial SDK ("Abrantix.MDB2Serial.Common"), used by QUALARA.Shared
 // MDBConnectionAbrantix. Only the members that adapter calls; written from that caller.
 // The driver opens the serial port it is given (so a missing adapter is reported as the caller expects:
 // the constructor throws). The MDB2Serial wire protocol is not known here: a message gets no payload back.

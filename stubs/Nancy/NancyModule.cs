@@ -1,5 +1,5 @@
 // Stand-in für Nancy 2: NancyModule (Routen-Registrierung Get/Post/Put, Request, Response, View, After).
-// Geschrieben nach den Aufrufern in 012_PrisaLor. Der Self-Host (Nancy.Hosting.Self.NancyHost) legt jedes Modul beim Start
+// Geschrieben nach den Aufrufern in PrisaLor. Der Self-Host (Nancy.Hosting.Self.NancyHost) legt jedes Modul beim Start
 // einmal an (Routentabelle) und für jede Anfrage neu, wie Nancy es tut.
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 /*
  * Stand-in für die native TSE-Bibliothek "se-api-c" (BSI TR-03151 SE-API, Herstellerbibliothek, nicht erhältlich),
- * geschrieben aus dem Aufrufer 014 Tse/TseNativeApi.cs (DllImport "se-api-c.dll", unter Mono per dllmap auf
+ * geschrieben aus dem Aufrufer PosDeviceListener Tse/TseNativeApi.cs (DllImport "se-api-c.dll", unter Mono per dllmap auf
  * libse-api-c.so). Eine schlichte TSE: der Gerätepfad ist ein Ordner; darin hält "tse.state" den Zustand
  * (Schlüssel, PINs/PUKs, Fehlversuche, Zähler, ERS-Zuordnungen, offene Vorgänge) und "tse.log" die signierten
  * Protokollsätze, die der Export als TAR liefert. Signatur: HMAC-SHA256 über die Daten des Protokollsatzes.

@@ -1,4 +1,4 @@
-// Stand-in für die ältere Swissbit-API (WormAccess), geschrieben aus dem Aufrufer 014 SwissBitTse;
+// Stand-in für die ältere Swissbit-API (WormAccess), geschrieben aus dem Aufrufer PosDeviceListener SwissBitTse;
 // sie reicht alles an den WormStore-Stand-in weiter.
 using System;
 

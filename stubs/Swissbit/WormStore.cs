@@ -1,5 +1,5 @@
 // Stand-in für die Swissbit-TSE-API (WormStore, proprietär, nicht erhältlich), geschrieben aus den Aufrufern
-// (014 SwissWorm). Eine schlichte TSE: der Gerätepfad ist ein Ordner, darin hält "worm.state" den Zustand
+// (PosDeviceListener SwissWorm). Eine schlichte TSE: der Gerätepfad ist ein Ordner, darin hält "worm.state" den Zustand
 // (Schlüssel, PINs, Zähler, Clients). Signaturen: HMAC-SHA256 über die protokollierten Daten.
 using System;
 using System.Collections.Generic;

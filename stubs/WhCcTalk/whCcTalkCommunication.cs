@@ -1,5 +1,5 @@
 // Stand-in for the closed W.H. Münzprüfer ccTalk SDK "whCcTalkCommunication" (MDB tunnelled over ccTalk),
-// used by 008_Shared MDBConnectionCcTalk. Only the members that adapter calls; written from that caller.
+// used by QUALARA.Shared MDBConnectionCcTalk. Only the members that adapter calls; written from that caller.
 // It stands for a bus with no device attached: opening a port that does not exist, or on which no
 // ccTalk device answers, reports ccTalkNoReplyReceived, and the device search finds nothing.
 using System;

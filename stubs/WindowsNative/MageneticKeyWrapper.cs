@@ -1,5 +1,5 @@
 // Stand-in für den Magnetschlüssel-Leser aus "WindowsNative" (Herstellerbibliothek, nicht erhältlich), geschrieben
-// aus dem Aufrufer 014 MagneticLockUtility. Der Leser meldet einen Schlüssel als Textzeile (Schlüsselcode); gelesen
+// aus dem Aufrufer PosDeviceListener MagneticLockUtility. Der Leser meldet einen Schlüssel als Textzeile (Schlüsselcode); gelesen
 // wird die Gerätedatei aus der Umgebungsvariablen MAGNETIC_KEY_DEVICE (serieller Port oder pty). Ohne sie steckt
 // nie ein Schlüssel. Eine leere Zeile meldet, dass der Schlüssel abgezogen wurde (Disconneted, so heißt das Ereignis beim Aufrufer).
 using System;

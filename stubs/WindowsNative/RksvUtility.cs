@@ -1,6 +1,6 @@
 // Stand-in für die RKSV-Signaturkarte aus "WindowsNative" (österreichische Registrierkassen-Signatur über eine
-// Smartcard; Herstellerbibliothek, nicht erhältlich), geschrieben aus dem Aufrufer GetRksvSignature (001, im 014-Build)
-// und den Lesern seiner Antworten (012 Rksv/FiscalModule). Schlichte Signaturkarte in Software: die Karte ist die Datei
+// Smartcard; Herstellerbibliothek, nicht erhältlich), geschrieben aus dem Aufrufer GetRksvSignature (PosDeviceListener)
+// und den Lesern seiner Antworten (PrisaLor Rksv/FiscalModule). Schlichte Signaturkarte in Software: die Karte ist die Datei
 // in der Umgebungsvariablen RKSV_CARD (ECDSA-P-256-Schlüssel, selbst ausgestelltes Zertifikat, letzte Signatur der
 // Kette); sie wird beim ersten Gebrauch angelegt. Ohne RKSV_CARD steckt keine Karte: InitializeCard meldet false, Belege
 // werden nicht signiert. Jeder Beleg wird wie in der RKSV signiert: maschinenlesbarer Code
@@ -55,7 +55,7 @@ namespace WindowsNative
 {
     public class RksvUtility
     {
-        // Belegarten wie 019 EKindOfBon
+        // Belegarten wie RKSV EKindOfBon
         private static readonly string[] KindsOfReceipt = { "START", "TRAINING", "NUL", "STANDARD", "STORNO" };
         private const int Training = 1, Storno = 4;
         private const string JwsHeader = "eyJhbGciOiJFUzI1NiJ9"; // {"alg":"ES256"}

@@ -1,5 +1,5 @@
 // Stand-in für die TLV-Parameter der Wiffzack CardTerminalLibrary (ZVT-Anwendungsschicht, nicht erhältlich), geschrieben
-// aus den Aufrufern 014 EcPaymentResponse.Register und 001 EcModal.Register: new TLVItem(new TLV.TLVTag(TagValue.X), daten),
+// aus den Aufrufern PosDeviceListener EcPaymentResponse.Register und Fenviza EcModal.Register: new TLVItem(new TLV.TLVTag(TagValue.X), daten),
 // SubItems.
 // Ein TLVItem wird BER-TLV-kodiert in den TLV-Container (BMP 06) der Registrierung gelegt.
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ namespace Wiffzack.Devices.CardTerminals.Protocols.ZVT.ApplicationLayer.Paramete
     public enum TagValue
     {
         RegistrationConfigurationByte = 0x1F73, // Wert gewählt: aus den Aufrufern nicht ersichtlich
-        PAT_OPT = 0x1F74 // Container der PAT-Optionen (001 EcModal.Register); Wert gewählt wie oben
+        PAT_OPT = 0x1F74 // Container der PAT-Optionen (Fenviza EcModal.Register); Wert gewählt wie oben
     }
 
     public static class TLV

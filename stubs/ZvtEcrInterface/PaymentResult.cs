@@ -1,5 +1,5 @@
 // Stand-in für die Ergebnisklassen der Wiffzack CardTerminalLibrary (nicht erhältlich), geschrieben aus den Aufrufern
-// (014 EcPaymentResponse_Feig.cs / EcPaymentResponse.cs, dort EcrExtensions.WrapResult): das Ergebnis eines
+// (PosDeviceListener EcPaymentResponse_Feig.cs / EcPaymentResponse.cs, dort EcrExtensions.WrapResult): das Ergebnis eines
 // Terminal-Kommandos, einer Zahlung mit ihren Statusinformationen (04 0F) und dem Belegtext des Terminals.
 namespace Wiffzack.Devices.CardTerminals.Commands
 {

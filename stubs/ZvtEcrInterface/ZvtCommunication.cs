@@ -1,10 +1,10 @@
 // Stand-in für Cynox.ZvtEcrInterface / ZvtEcrInterface.ZvtCommunication (ZVT-ECR-Client mit der Wiffzack
-// CardTerminalLibrary, nicht erhältlich), geschrieben aus dem Aufrufer 014 EcPaymentResponse.cs: Register, Pay,
+// CardTerminalLibrary, nicht erhältlich), geschrieben aus dem Aufrufer PosDeviceListener EcPaymentResponse.cs: Register, Pay,
 // Refund, EndOfDay an einem ZVT-Terminal über TCP (ZvtNetworkSettings) oder die serielle Schnittstelle
 // (ZvtSerialPortSettings). Die ZVT-Arbeit macht der ZVT-Stack der Suite: QUALARA.IO ZVTService mit ZVTSocketProtocol
 // bzw. ZVTIsoProtocol (DLE/STX-Rahmen, CRC, ACK). Die Verbindung öffnet das erste Kommando; Register lässt sie für das
 // folgende Kommando offen, Pay/Refund/EndOfDay schließen sie. Pay registriert sich zuerst, wenn dieser Client es noch
-// nicht getan hat. Verbindungsfehler werfen eine IOException. PayAsync (001 EcModal) zahlt im Hintergrund und ruft
+// nicht getan hat. Verbindungsfehler werfen eine IOException. PayAsync (Fenviza EcModal) zahlt im Hintergrund und ruft
 // mit dem Ergebnis oder der Ausnahme im Kontext des Aufrufers (dem UI-Thread) zurück; Dispose bricht ab.
 using System;
 using System.Collections.Generic;

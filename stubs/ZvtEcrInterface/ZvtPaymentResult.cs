@@ -1,6 +1,6 @@
 // Stand-in für Cynox.ZvtEcrInterface.ZvtPaymentResult (Cynox ZvtEcrInterface, nicht erhältlich), geschrieben aus den
-// Aufrufern (014 EcPaymentResponse_Feig.cs baut es aus einem PaymentResult und schickt es als JSON; 001 EcModal liest
-// Success und ProtocolSpecificErrorDescription; 014 EcrExtensions.WrapResult liest die Statusinformation und den Beleg).
+// Aufrufern (PosDeviceListener EcPaymentResponse_Feig.cs baut es aus einem PaymentResult und schickt es als JSON; Fenviza EcModal liest
+// Success und ProtocolSpecificErrorDescription; PosDeviceListener EcrExtensions.WrapResult liest die Statusinformation und den Beleg).
 using Newtonsoft.Json;
 using Wiffzack.Devices.CardTerminals.Commands;
 

@@ -1,4 +1,4 @@
-// Teil des ZVT-Client-Stand-ins (siehe ZvtCommunication.cs), geschrieben aus dem Aufrufer 001 EcModal.Execute: eine
+// Teil des ZVT-Client-Stand-ins (siehe ZvtCommunication.cs), geschrieben aus dem Aufrufer Fenviza EcModal.Execute: eine
 // Zahlung am Terminal an der seriellen Schnittstelle (9600 Baud, 8N2) in einem Aufruf. Messages sammelt die
 // ZVT-Nachrichten des laufenden Vorgangs (EcModal zeigt alle 1,5 s die letzte), ErrorMessage den Grund eines Fehlschlags.
 // Die Zahlung selbst macht ZvtCommunication.Pay.

@@ -1,5 +1,5 @@
 // Stand-in for a ZVT card payment terminal (PT) on the network, the device that QUALARA's ZVTService
-// (007_QUALARAIO) talks to over TCP or TLS (014 EcPaymentResponse_Feig, 001 EcModal). Written from those callers.
+// (QUALARA.IO) talks to over TCP or TLS (PosDeviceListener EcPaymentResponse_Feig, Fenviza EcModal). Written from those callers.
 //
 //   mono ZvtTerminal.exe [--port N] [--tls | --serial] [--max-amount CENTS] [--tid 8DIGITS]
 //

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BlitzTcpLpMapper.Tests
 {
-    // Der Job von 018: Rohdaten auf dem TCP-Port → lp → CUPS-Rohwarteschlange → Bondrucker (hier der Stand-in).
+    // Der Job von BlitzTcpLpMapper: Rohdaten auf dem TCP-Port → lp → CUPS-Rohwarteschlange → Bondrucker (hier der Stand-in).
     public class PrintBridgeTests
     {
         // CodeBase statt Location: xunit kopiert die Test-DLL in ein Schattenverzeichnis.

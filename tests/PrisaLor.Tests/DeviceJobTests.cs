@@ -66,7 +66,7 @@ namespace PrisaLor.Tests
                 var queueScript = Path.Combine(Path.GetDirectoryName(Exe(Path.Combine("stubs", "ReceiptPrinter"), "x")), "..", "..", "..", "cups-queue.sh");
                 foreach (var (queue, port) in new[] { (PrinterQueue, printerPort), (DisplayQueue, displayPort) })
                     using (var script = Process.Start("sh", $"{queueScript} {queue} {port}")) script.WaitForExit(60000);
-                _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
+                _listener = Start("mono", Exe("PosDeviceListener", "PosDeviceListener.exe"), null);
                 WaitFor(() => new WebClient().DownloadString("http://127.0.0.1:8005/printers"),
                     () => _listener.HasExited ? "PosDeviceListener ended" : null);
 
@@ -99,7 +99,7 @@ namespace PrisaLor.Tests
             public JObject DeviceSettings => _deviceSettings.Value;
 
             public static string View(string name) =>
-                File.ReadAllText(Path.Combine(Path.GetDirectoryName(Exe("012_PrisaLor", "x")), "Views", name + ".html"));
+                File.ReadAllText(Path.Combine(Path.GetDirectoryName(Exe("PrisaLor", "x")), "Views", name + ".html"));
 
             public static string Read(string file, string expected)
             {

@@ -84,7 +84,7 @@ namespace PrisaLor.Tests
                     using (var queue = Process.Start(new ProcessStartInfo("sh", script + " " + Queue + " " + port) { UseShellExecute = false }))
                         queue.WaitForExit(60000);
                     Process.Start("lpadmin", "-d " + Queue).WaitForExit(10000);
-                    _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
+                    _listener = Start("mono", Exe("PosDeviceListener", "PosDeviceListener.exe"), null);
                     WaitFor(() => new System.Net.Sockets.TcpClient("127.0.0.1", 8005).Dispose(), () => null);
                 }
 

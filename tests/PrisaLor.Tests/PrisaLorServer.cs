@@ -70,7 +70,7 @@ namespace PrisaLor.Tests
 
         public void StartServer()
         {
-            _server = Start("mono", Exe("012_PrisaLor", "PrisaLor.exe") + " " + Path.Combine(_directory, "kasse.settings.json"),
+            _server = Start("mono", Exe("PrisaLor", "PrisaLor.exe") + " " + Path.Combine(_directory, "kasse.settings.json"),
                 line => { lock (_serverOutput) _serverOutput.AppendLine(line); });
             WaitFor(() => Get("/Test"), () => _server.HasExited ? "PrisaLor ended: " + _serverOutput : null);
         }
@@ -88,7 +88,7 @@ namespace PrisaLor.Tests
             Start("chmod", "+x " + Path.Combine(Bin, "lp"), null).WaitForExit();
             var path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", Bin + ":" + path);
-            _listener = Start("mono", Exe("014_Cassini40Infrastructure", "PosDeviceListener.exe"), null);
+            _listener = Start("mono", Exe("PosDeviceListener", "PosDeviceListener.exe"), null);
             Environment.SetEnvironmentVariable("PATH", path);
             WaitFor(() => new TcpClient().Connect("127.0.0.1", 8005), () => _listener.HasExited ? "listener ended" : null);
         }

@@ -14,7 +14,7 @@ namespace Qualara.Tests
 {
     /// <summary>
     /// Kartenzahlung und Kassenschnitt über ZVTService gegen den Terminal-Stand-in, so wie
-    /// FeigTerminalResponse (014 EcPaymentResponse_Feig.cs) die Bibliotheken aufruft.
+    /// FeigTerminalResponse (PosDeviceListener EcPaymentResponse_Feig.cs) die Bibliotheken aufruft.
     /// </summary>
     public class ZvtPaymentTests
     {

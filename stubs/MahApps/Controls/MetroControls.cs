@@ -1,4 +1,4 @@
-// Stand-in für MahApps.Metro (MahApps.Metro.Controls): MetroWindow, Tile und Flyout, wie Fenviza (001) sie in XAML
+// Stand-in für MahApps.Metro (MahApps.Metro.Controls): MetroWindow, Tile und Flyout, wie Fenviza sie in XAML
 // und Code-behind nutzt, samt dem XAML-Namespace http://metro.mahapps.com/winfx/xaml/controls. Schlichte WPF-Controls
 // ohne das Metro-Aussehen.
 using System.Windows;
