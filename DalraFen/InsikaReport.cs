@@ -102,24 +102,24 @@ namespace DalraFen
                         {
                             tagValue = Convert.ToInt32(receiveBuffer[i + 2 + idx]);
                             this.bookedMonths[idx] = "+" + string.Format("{0, 3}", tagValue) + " | ";
-                            int baggage = 0;
+                            int yearCarry = 0;
                             if (tagValue >= 12)
                             {
                                 int res = tagValue / 12;
-                                baggage = res;
+                                yearCarry = res;
                                 tagValue = (res * -12) + tagValue;
                             }
                             int sum = tagValue + startMonth;
                             if (sum > 12)
                             {
-                                baggage++;
+                                yearCarry++;
                                 monthValue = sum % 12;
                             }
                             else
                             {
                                 monthValue = sum;
                             }
-                            this.bookedMonths[idx] += String.Format("{0, 0:D2}/{1, 4:D4}", monthValue, startYear + baggage);
+                            this.bookedMonths[idx] += String.Format("{0, 0:D2}/{1, 4:D4}", monthValue, startYear + yearCarry);
 
 
                             idx++;
@@ -138,7 +138,7 @@ namespace DalraFen
         {
             int i = 0;
             int tl, buffer_i;
-            UInt32 test;
+            UInt32 value;
             UInt32 endOfDaySequenceNumber = 0;
             String buffer = null;
             byte tag;
@@ -166,29 +166,29 @@ namespace DalraFen
                         break;
 
                     case 0xCC:
-                        for (test = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
+                        for (value = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
                         {
-                            test = receiveBuffer[buffer_i] | ((UInt32)test << 8);
-                            endOfDaySequenceNumber = test;
+                            value = receiveBuffer[buffer_i] | ((UInt32)value << 8);
+                            endOfDaySequenceNumber = value;
                         }
                         EndOfDaySeqeneceNumber = endOfDaySequenceNumber;
                         break;
 
                     case 0xD2:
                         firstBookingSequenceNummer = 0;
-                        for (test = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
+                        for (value = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
                         {
-                            test = receiveBuffer[buffer_i] | ((UInt32)test << 8);
-                            firstBookingSequenceNummer = test;
+                            value = receiveBuffer[buffer_i] | ((UInt32)value << 8);
+                            firstBookingSequenceNummer = value;
                         }
                         break;
 
                     case 0xD3:
                         lastBookingSequenceNummer = 0;
-                        for(test = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
+                        for(value = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
                         {
-                            test = receiveBuffer[buffer_i] | ((UInt32)test << 8);
-                            lastBookingSequenceNummer = test;
+                            value = receiveBuffer[buffer_i] | ((UInt32)value << 8);
+                            lastBookingSequenceNummer = value;
                         }
                         break;
 

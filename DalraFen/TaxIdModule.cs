@@ -80,8 +80,8 @@ namespace DalraFen
 
         public bool CheckTaxIdModuleValidity()
         {
-            CommandApdu requestFoto = new CommandApdu(IsoCase.Case2Short, SCardId.ActiveProtocol) { CLA = 0x00, Instruction = InstructionCode.GetData, P1 = 0x01, P2 = 0xF0, Le = 0 };
-            byte[] RecievedResponse = SmartCardExchange(requestFoto.ToArray(), IsoCase.Case2Short);
+            CommandApdu getStatusApdu = new CommandApdu(IsoCase.Case2Short, SCardId.ActiveProtocol) { CLA = 0x00, Instruction = InstructionCode.GetData, P1 = 0x01, P2 = 0xF0, Le = 0 };
+            byte[] RecievedResponse = SmartCardExchange(getStatusApdu.ToArray(), IsoCase.Case2Short);
             return RecievedResponse?[0] == 0xc0 && RecievedResponse?[2] == 0x03;
         }
 
