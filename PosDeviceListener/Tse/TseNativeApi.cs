@@ -67,7 +67,7 @@ namespace PosDeviceListener.Tse
         private static extern int GetNumberOfCurrentTransactions(ref uint currentTransactions);
 
         [DllImport("se-api-c.dll", EntryPoint = "se_getSupportedTransactionUpdateVariants")]
-        private static extern int GetSupportedUpdateVariants(ref TseNativeApi.UpdateVariants maxTransactions);
+        private static extern int GetSupportedUpdateVariants(ref TseNativeApi.UpdateVariants updateVariants);
 
         [DllImport("se-api-c.dll", EntryPoint = "se_authenticateUser", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
         private static extern int AuthenticateUser(string userName, uint userNameLength, IntPtr userPin, uint pinLength, ref AuthenticationResult authResult, ref short remainingTries);
@@ -636,25 +636,25 @@ namespace PosDeviceListener.Tse
         public static long GetCertificateExpirationDate(byte[] serialNumbers)
         {
             var expirationDate = (long)0;
-            var pinTemp = Marshal.AllocHGlobal(32);
-            Marshal.Copy(serialNumbers, 6, pinTemp, 32);
-            GetCertificateExpirationDate(pinTemp, 32, ref expirationDate);
-            Marshal.FreeHGlobal(pinTemp);
+            var serialNumberPtr = Marshal.AllocHGlobal(32);
+            Marshal.Copy(serialNumbers, 6, serialNumberPtr, 32);
+            GetCertificateExpirationDate(serialNumberPtr, 32, ref expirationDate);
+            Marshal.FreeHGlobal(serialNumberPtr);
             return expirationDate;
         }
 
         public static byte[] GetPublicKey(byte[] serialNumber)
         {
             var publicKeyLength = (long)0;
-            var mappings = new IntPtr();
-            var pinTemp = Marshal.AllocHGlobal(32);
-            Marshal.Copy(serialNumber, 6, pinTemp, 32);
-            GetPublicKey(pinTemp, 32, ref mappings, ref publicKeyLength);
+            var publicKeyPtr = new IntPtr();
+            var serialNumberPtr = Marshal.AllocHGlobal(32);
+            Marshal.Copy(serialNumber, 6, serialNumberPtr, 32);
+            GetPublicKey(serialNumberPtr, 32, ref publicKeyPtr, ref publicKeyLength);
 
             var publicKey = new byte[publicKeyLength];
-            Marshal.Copy(mappings, publicKey, 0, Convert.ToInt32(publicKeyLength));
-            Marshal.FreeHGlobal(pinTemp);
-            Marshal.FreeHGlobal(mappings);
+            Marshal.Copy(publicKeyPtr, publicKey, 0, Convert.ToInt32(publicKeyLength));
+            Marshal.FreeHGlobal(serialNumberPtr);
+            Marshal.FreeHGlobal(publicKeyPtr);
             return publicKey;
         }
 
@@ -674,14 +674,14 @@ namespace PosDeviceListener.Tse
         public static byte[] GetSignatureAlgorithm()
         {
             var length = (uint)0;
-            var algorithm = new IntPtr();
+            var algorithmPtr = new IntPtr();
 
-            GetSignatureAlgorithm(ref algorithm, ref length);
+            GetSignatureAlgorithm(ref algorithmPtr, ref length);
 
-            var mapping = new byte[length];
-            Marshal.Copy(algorithm, mapping, 0, Convert.ToInt32(length));
-            Marshal.FreeHGlobal(algorithm);
-            return mapping;
+            var algorithm = new byte[length];
+            Marshal.Copy(algorithmPtr, algorithm, 0, Convert.ToInt32(length));
+            Marshal.FreeHGlobal(algorithmPtr);
+            return algorithm;
         }
 
         public static int GetTransactionCounter()

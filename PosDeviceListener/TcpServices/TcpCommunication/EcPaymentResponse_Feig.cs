@@ -80,12 +80,12 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
 
             if (resError != AppError.APP_OK)
             { 
-                var erroreZvtLogIn = new EcrZvtResponseWrapper
+                var loginError = new EcrZvtResponseWrapper
                 {
                     Success = false,
                     Exception = "Log In failed"
                 };
-                context.Response.SendResponse(JsonConvert.SerializeObject(erroreZvtLogIn));
+                context.Response.SendResponse(JsonConvert.SerializeObject(loginError));
                 sslClientConnection.Disconnect();
                 return context;
             }
@@ -196,12 +196,12 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
 
             if (resError != AppError.APP_OK)
             {
-                var erroreZvtLogIn = new EcrZvtResponseWrapper
+                var loginError = new EcrZvtResponseWrapper
                 {
                     Success = false,
                     Exception = "Log In failed"
                 };
-                context.Response.SendResponse(JsonConvert.SerializeObject(erroreZvtLogIn));
+                context.Response.SendResponse(JsonConvert.SerializeObject(loginError));
                 sslClientConnection.Disconnect();
                 return context;
             }

@@ -64,9 +64,9 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             Console.WriteLine("Device Path: " + tseData.DevicePath);
             
             
-            var u = TseClient.OpenDirect();
+            var openResult = TseClient.OpenDirect();
             
-            Console.WriteLine("ResultOpen: " + u);
+            Console.WriteLine("ResultOpen: " + openResult);
 
             TseStatus status;
 
@@ -229,8 +229,8 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
                 }
                 catch (Exception)
                 {
-                    var answer0 = JsonConvert.SerializeObject("RESET FAILED");
-                    context.Response.SendResponse(answer0);
+                    var failedAnswer = JsonConvert.SerializeObject("RESET FAILED");
+                    context.Response.SendResponse(failedAnswer);
                     return context;
                 }
 
@@ -265,8 +265,8 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
                 }
                 catch (Exception)
                 {
-                    var answer0 = JsonConvert.SerializeObject("RESET FAILED");
-                    context.Response.SendResponse(answer0);
+                    var failedAnswer = JsonConvert.SerializeObject("RESET FAILED");
+                    context.Response.SendResponse(failedAnswer);
                     return context;
                 }
 
