@@ -162,7 +162,7 @@ namespace ExpressKasseHandelNet
             }
         }
 
-        private void button12_Click(object sender, EventArgs e)
+        private void ButtonClose_Click(object sender, EventArgs e)
         {
             Close();
         }
@@ -171,7 +171,7 @@ namespace ExpressKasseHandelNet
         {
         }
 
-        private void button14_Click(object sender, EventArgs e)
+        private void ShowKeyboard_Click(object sender, EventArgs e)
         {
             try
             {
@@ -201,7 +201,7 @@ namespace ExpressKasseHandelNet
         {
         }
 
-        private void button10_Click(object sender, EventArgs e)
+        private void TestTerminal_Click(object sender, EventArgs e)
         {
             if (MessageBox.Show("Es wird eine Testzahlung von einem Cent an das Terminal gesended, \r\nBitte die Zahlung auf dem Terminal abbrechen und warten", @"Terminal Test", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
@@ -641,7 +641,7 @@ namespace ExpressKasseHandelNet
             this.button10.TabIndex = 28;
             this.button10.Text = "&TEST";
             this.button10.UseVisualStyleBackColor = false;
-            this.button10.Click += new EventHandler(this.button10_Click);
+            this.button10.Click += new EventHandler(this.TestTerminal_Click);
             // 
             // ZvtPort
             // 
@@ -714,7 +714,7 @@ namespace ExpressKasseHandelNet
             this.button14.Size = new Size(34, 35);
             this.button14.TabIndex = 37;
             this.button14.UseVisualStyleBackColor = false;
-            this.button14.Click += new EventHandler(this.button14_Click);
+            this.button14.Click += new EventHandler(this.ShowKeyboard_Click);
             // 
             // TcpCustomerDisplayPort
             // 
@@ -844,7 +844,7 @@ namespace ExpressKasseHandelNet
             this.ButtonClose.TabIndex = 21;
             this.ButtonClose.Text = "&ZURÜCK";
             this.ButtonClose.UseVisualStyleBackColor = false;
-            this.ButtonClose.Click += new EventHandler(this.button12_Click);
+            this.ButtonClose.Click += new EventHandler(this.ButtonClose_Click);
             // 
             // StructureLayoutPanel
             // 

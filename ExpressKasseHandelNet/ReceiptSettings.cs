@@ -57,7 +57,7 @@ namespace ExpressKasseHandelNet
         /// <summary>
         /// Tastatur aufrufen
         /// </summary>
-        private void button14_Click(object sender, EventArgs e)
+        private void ShowKeyboard_Click(object sender, EventArgs e)
         {
             try
             {
@@ -416,7 +416,7 @@ namespace ExpressKasseHandelNet
             button14.Size = new Size(653, 110);
             button14.TabIndex = 15;
             button14.UseVisualStyleBackColor = false;
-            button14.Click += new EventHandler(button14_Click);
+            button14.Click += new EventHandler(ShowKeyboard_Click);
             // 
             // groupBox3
             // 

@@ -85,8 +85,8 @@ namespace ExpressKasseHandelNet
             else
             {
                 /* Find Product by PLU */
-                var producctWithPLU = Program.DataService.Products.Any(item => item.Plu.Equals(PluText.Text));
-                if (producctWithPLU)
+                var hasProductWithPlu = Program.DataService.Products.Any(item => item.Plu.Equals(PluText.Text));
+                if (hasProductWithPlu)
                 {
                     var product = Program.DataService.Products.First(item => item.Plu.Equals(PluText.Text));
                     if (product.IsHoldingSet)
