@@ -210,7 +210,7 @@ namespace ExpressKasseHandelNet
                     BaudRate = int.Parse(Program.DataService.CurrentConfig.ZvtBaud),
                     NetworkZvt = Program.DataService.CurrentConfig.NetworkZvt,
                     ZvtIpAddress = Program.DataService.CurrentConfig.ZvtIpAddress,
-                    PaymentSum = int.Parse(((float) 01).ToString()),
+                    PaymentSum = 1,
                     Port = Program.DataService.CurrentConfig.EcTerminalPort,
                     ZvtNetworkPort = Program.DataService.CurrentConfig.ZvtNetworkPort
                 };

@@ -144,9 +144,7 @@ namespace ExpressKasseHandelNet
             }
             toSend.Order.ProductCount = countProducts;
 
-            var result = Program.DataService.PrintTempReceipt(toSend);
-
-            return result;
+            return Program.DataService.PrintTempReceipt(toSend);
         }
 
 

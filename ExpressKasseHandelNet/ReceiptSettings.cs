@@ -13,12 +13,9 @@ namespace ExpressKasseHandelNet
         {
             InitializeComponent();
 
-            string[] ln = File.ReadAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl");
-            ReceiptHeader.Lines = ln;
-            string[] l2 = File.ReadAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_footer.tpl");
-            ReceiptFooter.Lines = l2;
-            string[] l3 = File.ReadAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bewirtungsbeleg.tpl");
-            AllowanceReceipt.Lines = l3;
+            ReceiptHeader.Lines = File.ReadAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl");
+            ReceiptFooter.Lines = File.ReadAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_footer.tpl");
+            AllowanceReceipt.Lines = File.ReadAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bewirtungsbeleg.tpl");
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace ExpressKasseHandelNet
                 /* Get all products containing passed EAN */
                 try
                 {
-                    var productId = Task.Run(
+                    var productIds = Task.Run(
                         () =>
                         {
                             return
@@ -51,10 +51,9 @@ namespace ExpressKasseHandelNet
                                             y.Id)
                                         .ToList());
                         })
-                        .ContinueWith(z => z.Result).Result;
+                        .Result;
 
                     /* Get first entry for now...  selection logic is magic witchcraft */
-                    var productIds = productId.ToList();
 
                     /* Get product */
 

@@ -839,8 +839,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
         public async Task<BarcodeFormat> GetBarcodeFormatByBarcodeAsync(string barcode)
         {
             var ack = await RestCommunication.PostToServerAsync(barcode, "GetBarcodeFormatByBarcode?me=" + SessionId);
-            var results = JsonConvert.DeserializeObject<BarcodeFormat>(ack);
-            return results;
+            return JsonConvert.DeserializeObject<BarcodeFormat>(ack);
         }
 
         public async Task<List<CompositeOrderItem>> GetSessionCompositeOrderItemAsync()
@@ -937,7 +936,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
 
         public string UploadImage(string imagePath)
         {
-            return RestCommunication.UploadFile(imagePath, $"UploadImage");
+            return RestCommunication.UploadFile(imagePath, "UploadImage");
         }
 
         public void DeleteCustomerImage(CustomerToImage toDelete)
@@ -1117,9 +1116,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
         {
             var content = RestCommunication.DownloadObject($"BarcodeByProduct?productId={productId}");
 
-            var ack = JsonConvert.DeserializeObject<string>(content);
-
-            return ack;
+            return JsonConvert.DeserializeObject<string>(content);
         }
 
         /// <summary>
