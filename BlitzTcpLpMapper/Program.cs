@@ -116,7 +116,7 @@ namespace BlitzTcpLpMapper
 
         static Process StartPrint(string deviceName)
         {
-            var _printProcess = new Process
+            var printProcess = new Process
             {
                 StartInfo =
                 {
@@ -129,8 +129,8 @@ namespace BlitzTcpLpMapper
                 }
             };
 
-            _printProcess.Start();
-            return _printProcess;
+            printProcess.Start();
+            return printProcess;
         }
     }
 }
