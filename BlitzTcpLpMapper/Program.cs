@@ -44,7 +44,7 @@ namespace BlitzTcpLpMapper
                     verbose = true;
                 }
             }
-            AppDomain.CurrentDomain.ProcessExit += new EventHandler(CurrentDomain_ProcessExit);
+            AppDomain.CurrentDomain.ProcessExit += CurrentDomain_ProcessExit;
 
             try
             {
