@@ -27,7 +27,7 @@ namespace DalraFen
 
         private void ClearReportContainers()
         {
-            for (int i=0; i < (int)reportContainers.Length; i++)
+            for (int i=0; i < reportContainers.Length; i++)
             {
                 reportContainers[i].Turnover = 0;
                 reportContainers[i].NegativeTurnover = 0;
@@ -168,7 +168,7 @@ namespace DalraFen
                     case 0xCC:
                         for (value = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
                         {
-                            value = receiveBuffer[buffer_i] | ((UInt32)value << 8);
+                            value = receiveBuffer[buffer_i] | (value << 8);
                             endOfDaySequenceNumber = value;
                         }
                         EndOfDaySeqeneceNumber = endOfDaySequenceNumber;
@@ -178,7 +178,7 @@ namespace DalraFen
                         firstBookingSequenceNummer = 0;
                         for (value = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
                         {
-                            value = receiveBuffer[buffer_i] | ((UInt32)value << 8);
+                            value = receiveBuffer[buffer_i] | (value << 8);
                             firstBookingSequenceNummer = value;
                         }
                         break;
@@ -187,7 +187,7 @@ namespace DalraFen
                         lastBookingSequenceNummer = 0;
                         for(value = 0, buffer_i = i + 2; buffer_i < i + tl + 2; buffer_i++)
                         {
-                            value = receiveBuffer[buffer_i] | ((UInt32)value << 8);
+                            value = receiveBuffer[buffer_i] | (value << 8);
                             lastBookingSequenceNummer = value;
                         }
                         break;
@@ -201,7 +201,7 @@ namespace DalraFen
                     case 0xE7:
                     case 0xE8:
                     case 0xE9:
-                        ParseContainer(receiveBuffer, (((int)tag & 0xF) - 1), tl, ref i);
+                        ParseContainer(receiveBuffer, ((tag & 0xF) - 1), tl, ref i);
                         tag = receiveBuffer[i];
                         continue;
 
@@ -223,9 +223,7 @@ namespace DalraFen
                 tag = receiveBuffer[i];
             }
 
-            int receiveBufferLen = receiveBuffer.Length;
-            var fix_receiveBufferLen = receiveBufferLen - 2;
-            Byte[] _reportBase64Response = new Byte[fix_receiveBufferLen];
+            Byte[] _reportBase64Response = new Byte[receiveBuffer.Length - 2];
             for (i = 0; i < receiveBuffer.Length - 2; i++)
                 _reportBase64Response[i] = receiveBuffer[i];
             reportBase64Response = Convert.ToBase64String(_reportBase64Response);
@@ -254,15 +252,13 @@ namespace DalraFen
                     case 0xD8:
                         for (j = offset + 2; j < (offset + tl + 2); j++)
                             buffer_turnover += string.Format("{0, 2:X2}", receiveBuffer[j]);
-                        Int64 buffLong = Convert.ToInt64(buffer_turnover.Substring(0, buffer_turnover.Length - 1));
-                        this.reportContainers[i].Turnover = buffLong;
+                        this.reportContainers[i].Turnover = Convert.ToInt64(buffer_turnover.Substring(0, buffer_turnover.Length - 1));
                         break;
 
                     case 0xD9:
                         for (j = offset + 2; j < (offset + tl + 2); j++)
                             buffer_negTurnover += string.Format("{0, 2:X2}", receiveBuffer[j]);
-                        buffLong = Convert.ToInt64(buffer_negTurnover.Substring(0, buffer_negTurnover.Length - 1));
-                        this.reportContainers[i].NegativeTurnover = buffLong;
+                        this.reportContainers[i].NegativeTurnover = Convert.ToInt64(buffer_negTurnover.Substring(0, buffer_negTurnover.Length - 1));
                         break;
 
                     case 0xDB:
@@ -274,7 +270,7 @@ namespace DalraFen
                     case 0xDC:
                         this.reportContainers[i].BookingsCounter = 0;
                         for (j = offset + 2; j < (offset + tl + 2); j++)
-                            this.reportContainers[i].BookingsCounter = receiveBuffer[j] | ((UInt32)this.reportContainers[i].BookingsCounter << 8);
+                            this.reportContainers[i].BookingsCounter = receiveBuffer[j] | (this.reportContainers[i].BookingsCounter << 8);
                         break;
 
                     case 0xDD:

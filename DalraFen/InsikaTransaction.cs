@@ -246,7 +246,7 @@ namespace DalraFen
                     {
                         byte length = 0;
 
-                        byte tag = (byte)(0xe0 | (((byte)i+1) & 0x0f));
+                        byte tag = (byte)(0xe0 | ((i + 1) & 0x0f));
                         TransactionBuffer.Add(tag);
                         if (TransactionContainers[i].Turnover != 0)
                         {
