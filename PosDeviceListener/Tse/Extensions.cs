@@ -20,7 +20,7 @@ namespace PosDeviceListener.Tse
         {
             List<byte> toWork = toConvert.ToList();
 
-            if (toWork.ToList().Count == 0 || toWork.ToList().Count > 4)
+            if (toWork.Count == 0 || toWork.Count > 4)
                 return 0;
 
             uint ret = 0;

@@ -520,8 +520,7 @@ namespace PosDeviceListener.Tse
             {
                 return (int) authErrorResult;
             }
-            var result = MapErsToKey(clientId, serialNumberTmp);
-            return result;
+            return MapErsToKey(clientId, serialNumberTmp);
         }
 
         public static int GetMaxClients()

@@ -91,8 +91,8 @@ namespace PosDeviceListener.TcpServices.TcpCommunication
             }
 
             var readCardCommand = new ZVTReadCardCommand(
-                (byte)0x1E,
-                (byte)0x07);
+                0x1E,
+                0x07);
 
             var myStatus = new MyStatusInfo();
             ZVTMessageFactory.CustomCommands.Add(myStatus);
