@@ -589,7 +589,7 @@ namespace QUALARA.IO.Protocols.MDB
         appError = this._ExecuteCommand((IMDBCommand) new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, ReaderLevelType.Level3, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
       if (appError == AppError.APP_OK && (int) this.NegotiatedReaderLevel >= 2)
       {
-        uint cancelVal = 0U;
+        uint allowedOptFeatures = 0U;
         MDBExpansionRequestIdCommand requestIdCommand = new MDBExpansionRequestIdCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ManufacturerCode, this._mdbConfig.SerialNumber, this._mdbConfig.ModelNumber, 9729);
         appError = this._ExecuteCommand((IMDBCommand) requestIdCommand);
         if (appError == AppError.APP_OK)
@@ -604,15 +604,15 @@ namespace QUALARA.IO.Protocols.MDB
             return AppError.MDB_DEVICE_NOT_FOUND;
           }
           if (this._mdbConfig.FTL)
-            cancelVal |= 1U;
+            allowedOptFeatures |= 1U;
           if (this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
-            cancelVal |= 2U;
-          cancelVal |= 4U;
+            allowedOptFeatures |= 2U;
+          allowedOptFeatures |= 4U;
           if (this._mdbConfig.Refund)
-            cancelVal |= 8U;
+            allowedOptFeatures |= 8U;
           if (this._mdbConfig.VendMode == VendModeType.AlwaysIdle)
-            cancelVal |= 32U;
-          this._negotiatedOptFeatures &= cancelVal;
+            allowedOptFeatures |= 32U;
+          this._negotiatedOptFeatures &= allowedOptFeatures;
           if (((int) this._negotiatedOptFeatures & 2) == 0 && ((int) this._negotiatedOptFeatures & 4) == 0 && this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
             this.NegotiatedReaderLevel = ReaderLevelType.Level3;
           this._mdbProtocol.SetReaderLevel(this.NegotiatedReaderLevel);

@@ -1092,10 +1092,10 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
 
         protected void AddLLVLength(List<byte> command, int length)
         {
-            byte lengthLower = (byte)((length / 10) | 0xF0);
-            byte lengthUpper = (byte)((length % 10) | 0xF0);
-            command.Add(lengthLower);
-            command.Add(lengthUpper);
+            byte tensDigit = (byte)((length / 10) | 0xF0);
+            byte onesDigit = (byte)((length % 10) | 0xF0);
+            command.Add(tensDigit);
+            command.Add(onesDigit);
         }
     }
 }

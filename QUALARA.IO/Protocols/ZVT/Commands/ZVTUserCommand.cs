@@ -180,22 +180,22 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
                     {
                         // LV as in len and value, each nibble of the byte gets converted
                         // to human readable format
-                        byte lastNibbleBCD = (byte)(length % 10);
-                        byte lastNibbleASCII = (byte)(length / 10);
-                        lengthInformationAsString += ((byte)((lastNibbleASCII & 0x0f) | 0xf0)).ToString("X2");
-                        lengthInformationAsString += ((byte)((lastNibbleBCD & 0x0f) | 0xf0)).ToString("X2");
+                        byte onesDigit = (byte)(length % 10);
+                        byte tensDigit = (byte)(length / 10);
+                        lengthInformationAsString += ((byte)((tensDigit & 0x0f) | 0xf0)).ToString("X2");
+                        lengthInformationAsString += ((byte)((onesDigit & 0x0f) | 0xf0)).ToString("X2");
                     }
                     else if (goodTag == "3LV")
                     {
                         // LV as in len and value, each nibble of the byte gets converted
                         // to human readable format
-                        byte ln1 = (byte)(length % 10);
+                        byte onesDigit = (byte)(length % 10);
                         length = length / 10;
-                        byte ln2 = (byte)(length % 10);
-                        byte ln3 = (byte)(length / 10);
-                        lengthInformationAsString += ((byte)((ln3 & 0x0f) | 0xf0)).ToString("X2");
-                        lengthInformationAsString += ((byte)((ln2 & 0x0f) | 0xf0)).ToString("X2");
-                        lengthInformationAsString += ((byte)((ln1 & 0x0f) | 0xf0)).ToString("X2");
+                        byte tensDigit = (byte)(length % 10);
+                        byte hundredsDigit = (byte)(length / 10);
+                        lengthInformationAsString += ((byte)((hundredsDigit & 0x0f) | 0xf0)).ToString("X2");
+                        lengthInformationAsString += ((byte)((tensDigit & 0x0f) | 0xf0)).ToString("X2");
+                        lengthInformationAsString += ((byte)((onesDigit & 0x0f) | 0xf0)).ToString("X2");
                     }
                     else
                     {
