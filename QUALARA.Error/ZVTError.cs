@@ -39,7 +39,7 @@ namespace QUALARA.Error
         public static ZVTError ZVT_FUNCTION_NOT_ALLOWED_DUE_TO_PCI_DSS = new ZVTError(0xA5, ZVT_ERROR, "function not allowed due to PCI-DSS/P2PE rules");
         public static ZVTError ZVT_MEMORY_FULL = new ZVTError(0xB1, ZVT_ERROR, "memory full");
         public static ZVTError ZVT_MERCHANT_JOURNAL_FULL = new ZVTError(0xB2, ZVT_ERROR, "merchant-journal full");
-        public static ZVTError ZVT_ALREADY_RESERVED = new ZVTError(0xB4, ZVT_ERROR, "already reversed");
+        public static ZVTError ZVT_ALREADY_REVERSED = new ZVTError(0xB4, ZVT_ERROR, "already reversed");
         public static ZVTError ZVT_REVERSAL_NOT_POSSSIBLE = new ZVTError(0xB5, ZVT_ERROR, "reversal not possible");
         public static ZVTError ZVT_PRE_AUTHORIZATION_INCORRECT = new ZVTError(0xB7, ZVT_ERROR, "pre-authorization incorrect");
         public static ZVTError ZVT_ERROR_PRE_AUTHORIZATION = new ZVTError(0xB8, ZVT_ERROR, "error pre-authorisation");
