@@ -32,22 +32,22 @@ namespace IButtonClassLib
         public delegate void IButtonConnectEventHandler(object source, EventArgs e);
         public event IButtonConnectEventHandler Connect;
         [SpecialName]
-        protected void raise_Connect(object value0, EventArgs value1)
+        protected void raise_Connect(object source, EventArgs e)
         {
             var eventHandler = Connect;
             if (eventHandler != null)
-                eventHandler(value0, value1);
+                eventHandler(source, e);
         }
 
         // Signalisierung, daß IButton entnommen
         public delegate void IButtonDisconnectEventHandler(object source, EventArgs e);
         public event IButtonDisconnectEventHandler Disconnect;
         [SpecialName]
-        protected void raise_Disconnect(object value0, EventArgs value1)
+        protected void raise_Disconnect(object source, EventArgs e)
         {
             var eventHandler = Disconnect;
             if (eventHandler != null)
-                eventHandler(value0, value1);
+                eventHandler(source, e);
         }
 
         // findet die zusätzlich ans System angeschlossenen weiteren Ports
@@ -57,22 +57,22 @@ namespace IButtonClassLib
         {
             try
             {
-                foreach (var str in SerialPort.GetPortNames())
+                foreach (var name in SerialPort.GetPortNames())
                 {
                     if (!comPort.IsOpen)
                     {
-                        comPort.PortName = str;
+                        comPort.PortName = name;
                         try
                         {
                             comPort.Open();
                         }
-                        catch (Exception exp1)
+                        catch (Exception)
                         {
                         }
                     }
                     if (comPort.IsOpen)
                     {
-                        portName = str;
+                        portName = name;
                         // Aufruf der abstrakten Funktion zur Erkennung des Lesegerätes
                         //  Berechnung der Portnummer und speichern
                         if (FindIButtonReader())
@@ -88,9 +88,9 @@ namespace IButtonClassLib
                 portName = null;
                 return false;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                errorMessage = exception1.Message;
+                errorMessage = ex.Message;
                 portName = null;
                 return false;
             }
@@ -103,11 +103,10 @@ namespace IButtonClassLib
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool Compare(byte[] readBuff, byte[] expectedResponse)
         {
-            var num1 = readBuff.Length;
-            if (num1 != expectedResponse.Length)
+            var length = readBuff.Length;
+            if (length != expectedResponse.Length)
                 return false;
-            int num3 = num1;
-            for (int index = 0; index < num3; ++index)
+            for (int index = 0; index < length; ++index)
             {
                 if ((int)readBuff[index] != (int)expectedResponse[index])
                     return false;
@@ -155,18 +154,18 @@ namespace IButtonClassLib
             var readline = comPort.ReadLine();
             if (readline == removeString)
             {
-                EventArgs value1 = new EventArgs();
+                EventArgs args = new EventArgs();
                 var eventHandler = Disconnect;
                 if (eventHandler != null)
-                    eventHandler(this, value1);
+                    eventHandler(this, args);
             }
             else if (readline.Length == 17)
             {
                 romNumber = readline.Substring(1, 16);
-                EventArgs value1 = new EventArgs();
+                EventArgs args = new EventArgs();
                 var eventHandler = Connect;
                 if (eventHandler != null)
-                    eventHandler(this, value1);
+                    eventHandler(this, args);
             }
             else
                 errorMessage = "Die Information aus dem COM-Port konnte nicht erkannt werden";
@@ -338,9 +337,9 @@ namespace IButtonClassLib
                 // Anmelden der Empfangsbehandlung
                 comPort.DataReceived += new SerialDataReceivedEventHandler(DataReceived);
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                errorMessage = exception1.Message;
+                errorMessage = ex.Message;
                 if (comPort.IsOpen)
                     comPort.Close();
                 return false;
