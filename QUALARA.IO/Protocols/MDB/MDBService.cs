@@ -322,14 +322,14 @@ namespace QUALARA.IO.Protocols.MDB
                 }
                 else
                 {
-                  int num = sessionRequest.FundsAvailable * (int) this._termScaleFactor;
+                  int funds = sessionRequest.FundsAvailable * (int) this._termScaleFactor;
                   for (int index = this._termDecPlacesCorrection; index < 0; ++index)
-                    num *= 10;
+                    funds *= 10;
                   for (int index = this._termDecPlacesCorrection; index > 0; --index)
-                    num /= 10;
+                    funds /= 10;
                   Action<string> eventHandler = this.SelectEvent;
                   if (eventHandler != null)
-                    eventHandler("\n" + this._mdbConfig.FormatAmountString(num) + "\n");
+                    eventHandler("\n" + this._mdbConfig.FormatAmountString(funds) + "\n");
                 }
                 if (this.MdbState == MdbState.Enabled || this.MdbState == MdbState.AlwaysIdle)
                   this.MdbState = MdbState.Idle;
@@ -337,27 +337,27 @@ namespace QUALARA.IO.Protocols.MDB
               else if (response is MDBDisplayDataRequest)
               {
                 MDBDisplayDataRequest displayDataRequest = response as MDBDisplayDataRequest;
-                string str1 = Encoding.GetEncoding(this._mdbConfig.DisplayEncoding).GetString(displayDataRequest.Text, 0, displayDataRequest.Text.Length);
+                string displayText = Encoding.GetEncoding(this._mdbConfig.DisplayEncoding).GetString(displayDataRequest.Text, 0, displayDataRequest.Text.Length);
                 for (int index = 0; index < this._mdbConfig.AmountOfRows - 1; ++index)
-                  str1 = str1.Insert(this._mdbConfig.AmountOfCollumns * (index + 1) + index, "\n");
-                string str2 = "\n" + str1;
+                  displayText = displayText.Insert(this._mdbConfig.AmountOfCollumns * (index + 1) + index, "\n");
+                string displayLines = "\n" + displayText;
                 Action<string> eventHandler = this.DisplayEvent;
                 if (eventHandler != null)
-                  eventHandler(str2);
+                  eventHandler(displayLines);
               }
               else if (response is MDBSessionCancelRequest)
                 Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
               else if (response is MDBVendingApprovedResponse)
               {
-                bool? nullable = new bool?(true);
+                bool? goodsIssued = new bool?(true);
                 if (this._mdbConfig.IssueOfGoods)
                 {
-                  Func<bool> func = this.IssueOfGoodsEvent;
-                  nullable = func != null ? new bool?(func()) : new bool?();
+                  Func<bool> issueOfGoods = this.IssueOfGoodsEvent;
+                  goodsIssued = issueOfGoods != null ? new bool?(issueOfGoods()) : new bool?();
                 }
                 Task.Run((Action) (() =>
                 {
-                  if (nullable.GetValueOrDefault() == true & nullable.HasValue)
+                  if (goodsIssued.GetValueOrDefault() == true & goodsIssued.HasValue)
                   {
                     this._ExecuteCommand((IMDBCommand) new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingSuccess, this._selectedProduct));
                     this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
@@ -495,11 +495,11 @@ namespace QUALARA.IO.Protocols.MDB
             {
               if ((int) this._xFtl.FileId == 160)
               {
-                string str = Encoding.GetEncoding(this._mdbConfig.Encoding).GetString(this._xFtl.RecDataBuf.ToArray(), 0, this._xFtl.RecDataBuf.Count);
-                str = str.Replace('\r', '\n');
+                string printText = Encoding.GetEncoding(this._mdbConfig.Encoding).GetString(this._xFtl.RecDataBuf.ToArray(), 0, this._xFtl.RecDataBuf.Count);
+                printText = printText.Replace('\r', '\n');
                 Action<string> eventHandler = this.PrintEvent;
                 if (eventHandler != null)
-                  eventHandler(str);
+                  eventHandler(printText);
               }
               if ((int) this._xFtl.FileId == 192)
               {

@@ -213,7 +213,7 @@ namespace QUALARA.IO.Protocols.ZVT
             stringBuilder.Append(data[0].ToString("X2"));
 
             List<byte> tempList = new List<byte>();
-            bool status = false;
+            bool afterDle = false;
             int index = 2;
 
             while (true)
@@ -236,13 +236,13 @@ namespace QUALARA.IO.Protocols.ZVT
                     stringBuilder.Append(data[0].ToString("X2"));
                 }
 
-                if (data[0] == 0x10 && !status)
+                if (data[0] == 0x10 && !afterDle)
                 {
-                    status = true;
+                    afterDle = true;
                     continue;
                 }
 
-                if (status)
+                if (afterDle)
                 {
                     if (data[0] == 0x03)
                     {
@@ -251,7 +251,7 @@ namespace QUALARA.IO.Protocols.ZVT
                     }
                     else
                     {
-                        status = false;
+                        afterDle = false;
                     }
                 }
                 
@@ -606,10 +606,10 @@ namespace QUALARA.IO.Protocols.ZVT
         {
             for (int i = 0; i < 8; i++)
             {
-                bool mb = ((data ^ _checksum) & 1) != 0;
+                bool lowBitDiffers = ((data ^ _checksum) & 1) != 0;
                 _checksum >>= 1;
 
-                if (mb)
+                if (lowBitDiffers)
                 {
                     _checksum ^= 0x8408;
                 }

@@ -298,9 +298,9 @@ namespace QUALARA.IO.Connections
         {
             for (int j = 0; j < 8; j++)
             {
-                bool n = ((data ^ _checksum) & 1) != 0;
+                bool lowBitDiffers = ((data ^ _checksum) & 1) != 0;
                 _checksum >>= 1;
-                if (n)
+                if (lowBitDiffers)
                     _checksum ^= 0x8408;
                 data >>= 1;
             }

@@ -17,18 +17,18 @@ namespace QUALARA.IO.Protocols.ZVT.Commands.RDM
 
         public ZVTRDMSetTKMStringCommand(byte[] tkm)
         {
-            var tempA = new List<byte>();
-            tempA.AddRange(SetTKMCommand);
+            var tkmCommand = new List<byte>();
+            tkmCommand.AddRange(SetTKMCommand);
 
-            var tempB = new List<byte>();
-            tempB.AddRange(new byte[] { 0x06, 0xEA }); // Tag 06EA
-            tempB.AddRange(new [] { (byte)(tkm.Length >> 8), (byte)(tkm.Length & 0xff) }); // lenght of Bytes
-            tempB.AddRange(tkm); // TKM content
+            var tkmTag = new List<byte>();
+            tkmTag.AddRange(new byte[] { 0x06, 0xEA }); // Tag 06EA
+            tkmTag.AddRange(new [] { (byte)(tkm.Length >> 8), (byte)(tkm.Length & 0xff) }); // lenght of Bytes
+            tkmTag.AddRange(tkm); // TKM content
 
-            tempA.AddRange(new[] { (byte)(tempB.Count >> 8), (byte)(tempB.Count & 0xff) }); // Bytes to follow
-            tempA.AddRange(tempB.ToArray()); // Tag 06EA content
+            tkmCommand.AddRange(new[] { (byte)(tkmTag.Count >> 8), (byte)(tkmTag.Count & 0xff) }); // Bytes to follow
+            tkmCommand.AddRange(tkmTag.ToArray()); // Tag 06EA content
 
-            tlvConatainer = tempA.ToArray();
+            tlvConatainer = tkmCommand.ToArray();
         }
 
         public override string GetTrace()
