@@ -35,11 +35,11 @@ namespace QUALARA.IO.Protocols.MDB
     {
       this._mdbConfig = mdbConfig;
       this._mdbProtocol = mdbProtocol;
-      this._mdbProtocol.TraceEvent += new Action<string>(this.TraceEventHandler);
+      this._mdbProtocol.TraceEvent += this.TraceEventHandler;
       this.MdbState = MdbState.Reset;
       this._sentEvent = new ManualResetEvent(false);
       this._receiveEvent = new ManualResetEvent(false);
-      this._selectedProduct = (ushort) 1;
+      this._selectedProduct = 1;
       this._selectedAmount = 100U;
       this._xFtl = new FtlContext();
       this.NegotiatedReaderLevel = this._mdbConfig.ReaderLevelType;
@@ -47,9 +47,9 @@ namespace QUALARA.IO.Protocols.MDB
       this._termScaleFactor = 1U;
       this._termDecPlacesCorrection = -this._mdbConfig.DecimalPlaces;
       this._negotiatedOptFeatures = 0U;
-      this._selectedProduct = (ushort) 0;
+      this._selectedProduct = 0;
       this._pollTaskCancel = new CancellationTokenSource();
-      this._pollTask = new Task(new Action(this.PollHandler));
+      this._pollTask = new Task(this.PollHandler);
       this._pollTask.Start();
     }
 
@@ -79,7 +79,7 @@ namespace QUALARA.IO.Protocols.MDB
     {
       get
       {
-        return ((int) this._negotiatedOptFeatures & 8) != 0;
+        return (this._negotiatedOptFeatures & 8) != 0;
       }
     }
 
@@ -87,7 +87,7 @@ namespace QUALARA.IO.Protocols.MDB
     {
       get
       {
-        return ((int) this._negotiatedOptFeatures & 1) != 0;
+        return (this._negotiatedOptFeatures & 1) != 0;
       }
     }
 
@@ -95,7 +95,7 @@ namespace QUALARA.IO.Protocols.MDB
     {
       get
       {
-        return ((int) this._negotiatedOptFeatures & 32) != 0;
+        return (this._negotiatedOptFeatures & 32) != 0;
       }
     }
 
@@ -105,7 +105,7 @@ namespace QUALARA.IO.Protocols.MDB
 
     public Task<AppError> Pay(uint amount, ushort productNumber)
     {
-      IMDBCommand mdbCommand = (IMDBCommand) null;
+      IMDBCommand mdbCommand = null;
       if (this._mdbConfig.VendMode == VendModeType.Extended && this.MdbState == MdbState.Enabled)
       {
         this._selectedProduct = productNumber;
@@ -115,14 +115,14 @@ namespace QUALARA.IO.Protocols.MDB
       {
         this._selectedProduct = productNumber;
         this.MdbState = MdbState.Vend;
-        mdbCommand = (IMDBCommand) new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, amount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct);
+        mdbCommand = new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, amount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct);
       }
       return this.ExecuteCommandAsync(mdbCommand);
     }
 
     public Task<AppError> Refund(uint amount, ushort productNumber)
     {
-      IMDBCommand mdbCommand = (IMDBCommand) null;
+      IMDBCommand mdbCommand = null;
       if (this._mdbConfig.VendMode == VendModeType.Extended && this.MdbState == MdbState.Enabled)
       {
         this._selectedProduct = productNumber;
@@ -132,7 +132,7 @@ namespace QUALARA.IO.Protocols.MDB
       {
         this._selectedProduct = productNumber;
         this.MdbState = MdbState.Vend;
-        mdbCommand = (IMDBCommand) new MDBNegVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, amount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct);
+        mdbCommand = new MDBNegVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, amount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct);
       }
       return this.ExecuteCommandAsync(mdbCommand);
     }
@@ -167,10 +167,10 @@ namespace QUALARA.IO.Protocols.MDB
     public Task<AppError> ExecuteCommandAsync(IMDBCommand mdbCommand)
     {
       if (this.MdbState == MdbState.Reset && !(mdbCommand is MDBResetCommand))
-        return Task.Run<AppError>((Func<AppError>) (() => AppError.MDB_NOT_INITIALIZED));
+        return Task.Run<AppError>(() => AppError.MDB_NOT_INITIALIZED);
       if (this._comandTask != null && !this._comandTask.IsCompleted)
-        return Task.Run<AppError>((Func<AppError>) (() => AppError.MDB_SERVICE_IS_BUSY));
-      this._comandTask = Task.Run<AppError>((Func<AppError>) (() =>
+        return Task.Run<AppError>(() => AppError.MDB_SERVICE_IS_BUSY);
+      this._comandTask = Task.Run<AppError>(() =>
       {
         Action<string> eventHandler1 = this.TraceEvent;
         if (eventHandler1 != null)
@@ -183,9 +183,9 @@ namespace QUALARA.IO.Protocols.MDB
           eventHandler3(null);
         Action<byte> eventHandler4 = this.MalfunctionEvent;
         if (eventHandler4 != null)
-          eventHandler4((byte) 0);
+          eventHandler4(0);
         return this._ExecuteCommand(mdbCommand);
-      }));
+      });
       return this._comandTask;
     }
 
@@ -217,7 +217,7 @@ namespace QUALARA.IO.Protocols.MDB
     private void PollHandler()
     {
       CancellationToken token = this._pollTaskCancel.Token;
-      IMDBCommand mdbCommand = (IMDBCommand) null;
+      IMDBCommand mdbCommand = null;
       while (!token.IsCancellationRequested)
       {
         if (this.MdbState == MdbState.Sleep)
@@ -226,29 +226,29 @@ namespace QUALARA.IO.Protocols.MDB
         }
         else
         {
-          IMDBCommand request = (IMDBCommand) null;
-          IMDBRequestResponse response = (IMDBRequestResponse) null;
+          IMDBCommand request = null;
+          IMDBRequestResponse response = null;
           lock (this)
           {
             if (this._xFtl.receiveActive && this._xFtl.NumBlocks > 0)
             {
-              if (this._xFtl.PollCnt == (byte) 0)
-                request = (IMDBCommand) new MDBFtlOkToSendCommand(this._mdbConfig.CashlessAddress);
+              if (this._xFtl.PollCnt == 0)
+                request = new MDBFtlOkToSendCommand(this._mdbConfig.CashlessAddress);
               ++this._xFtl.PollCnt;
-              if (this._xFtl.PollCnt == (byte) 40)
+              if (this._xFtl.PollCnt == 40)
               {
                 this._xFtl.receiveActive = false;
-                request = (IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0);
+                request = new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0);
               }
             }
             else if (this._xFtl.sendActive)
             {
-              if ((int) this._xFtl.NextExpectedBlockId < (int) this._xFtl.NumBlocks)
+              if (this._xFtl.NextExpectedBlockId < this._xFtl.NumBlocks)
               {
-                request = (IMDBCommand) new MDBFtlSendBlockCommand(this._mdbConfig.CashlessAddress, this._xFtl.NextExpectedBlockId, this._xFtl.SendDataBuf);
+                request = new MDBFtlSendBlockCommand(this._mdbConfig.CashlessAddress, this._xFtl.NextExpectedBlockId, this._xFtl.SendDataBuf);
                 ++this._xFtl.NextExpectedBlockId;
               }
-              if ((int) this._xFtl.NextExpectedBlockId == (int) this._xFtl.NumBlocks)
+              if (this._xFtl.NextExpectedBlockId == this._xFtl.NumBlocks)
                 this._xFtl.sendActive = false;
             }
             if (this._sendCommand != null)
@@ -257,11 +257,11 @@ namespace QUALARA.IO.Protocols.MDB
               mdbCommand = request;
             }
             if (request == null)
-              request = (IMDBCommand) new MDBPollCommand(this._mdbConfig.CashlessAddress);
+              request = new MDBPollCommand(this._mdbConfig.CashlessAddress);
             AppError appError = this._mdbProtocol.SendReceiveCommand(request, out response, 100);
             if (this._sendCommand != null && appError == AppError.APP_OK)
               this._sentEvent.Set();
-            this._sendCommand = (IMDBCommand) null;
+            this._sendCommand = null;
             if (appError == AppError.APP_OK && response != null)
             {
               if (response is MDBJustResetResponse)
@@ -269,22 +269,22 @@ namespace QUALARA.IO.Protocols.MDB
                 if (this.MdbState != MdbState.Initializing)
                 {
                   this.MdbState = MdbState.Reset;
-                  Task.Run<AppError>((Func<AppError>) (() => this.Initialize()));
+                  Task.Run<AppError>(() => this.Initialize());
                 }
               }
               else if (response is MDBReaderConfigDataResponse)
               {
                 MDBReaderConfigDataResponse configDataResponse = response as MDBReaderConfigDataResponse;
-                if (((int) configDataResponse.ReaderFeatureLevel & 15) == 2 && this.NegotiatedReaderLevel > ReaderLevelType.Level2)
+                if ((configDataResponse.ReaderFeatureLevel & 15) == 2 && this.NegotiatedReaderLevel > ReaderLevelType.Level2)
                   this.NegotiatedReaderLevel = ReaderLevelType.Level2;
-                else if (((int) configDataResponse.ReaderFeatureLevel & 15) <= 1)
+                else if ((configDataResponse.ReaderFeatureLevel & 15) <= 1)
                   this.NegotiatedReaderLevel = ReaderLevelType.Level1;
                 this._mdbProtocol.SetReaderLevel(this.NegotiatedReaderLevel);
                 this._cashlessCurrency = configDataResponse.CurrencyCode;
-                this._cashlessCurrency &= (ushort) 4095;
+                this._cashlessCurrency &= 4095;
                 this._termScaleFactor = configDataResponse.ScaleFactor;
                 this._termDecPlacesCorrection = configDataResponse.DecimalPlaces - this._mdbConfig.DecimalPlaces;
-                if (this._mdbConfig.BatteryOperatedMode && ((int) configDataResponse.ReaderFeatureLevel & 128) == 128)
+                if (this._mdbConfig.BatteryOperatedMode && (configDataResponse.ReaderFeatureLevel & 128) == 128)
                   this._negotiatedBatteryMode = true;
                 else
                   this._negotiatedBatteryMode = false;
@@ -297,21 +297,21 @@ namespace QUALARA.IO.Protocols.MDB
               else if (response is MDBBeginSessionRequest)
               {
                 MDBBeginSessionRequest sessionRequest = response as MDBBeginSessionRequest;
-                if (this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro && ((int) sessionRequest.CurrencyCode & 4095) != (int) this._mdbConfig.BaseCurrency)
+                if (this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro && (sessionRequest.CurrencyCode & 4095) != this._mdbConfig.BaseCurrency)
                 {
                   Action<string> eventHandler = this.DisplayEvent;
                   if (eventHandler != null)
                     eventHandler("\nCurrency\nmismatch!");
-                  Task.Run<AppError>((Func<AppError>) (() =>
+                  Task.Run<AppError>(() =>
                   {
                     Task.Delay(2000).Wait();
-                    return this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
-                  }));
+                    return this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+                  });
                   continue;
                 }
                 if (this._mdbConfig.VendMode == VendModeType.Extended)
                 {
-                  Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._selectedAmount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct))));
+                  Task.Run<AppError>(() => this._ExecuteCommand(new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._selectedAmount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct)));
                   this.MdbState = MdbState.Vend;
                 }
                 else if (sessionRequest.FundsAvailable == -1)
@@ -346,7 +346,7 @@ namespace QUALARA.IO.Protocols.MDB
                   eventHandler(displayLines);
               }
               else if (response is MDBSessionCancelRequest)
-                Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
               else if (response is MDBVendingApprovedResponse)
               {
                 bool? goodsIssued = new bool?(true);
@@ -355,35 +355,35 @@ namespace QUALARA.IO.Protocols.MDB
                   Func<bool> issueOfGoods = this.IssueOfGoodsEvent;
                   goodsIssued = issueOfGoods != null ? new bool?(issueOfGoods()) : new bool?();
                 }
-                Task.Run((Action) (() =>
+                Task.Run(() =>
                 {
                   if (goodsIssued.GetValueOrDefault() == true & goodsIssued.HasValue)
                   {
-                    this._ExecuteCommand((IMDBCommand) new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingSuccess, this._selectedProduct));
-                    this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+                    this._ExecuteCommand(new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingSuccess, this._selectedProduct));
+                    this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
                   }
                   else
                   {
-                    this._ExecuteCommand((IMDBCommand) new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingFailure, (ushort) 0));
-                    this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+                    this._ExecuteCommand(new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingFailure, 0));
+                    this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
                     Action<string> eventHandler = this.DisplayEvent;
                     if (eventHandler == null)
                       return;
-                    eventHandler((string) null);
+                    eventHandler(null);
                   }
-                }));
+                });
               }
               else if (response is MDBVendingDeniedResponse)
-                Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
               else if (response is MDBEndSessionResponse)
               {
-                if (((int) this._negotiatedOptFeatures & 32) != 0)
+                if ((this._negotiatedOptFeatures & 32) != 0)
                   this.MdbState = MdbState.AlwaysIdle;
                 else
                   this.MdbState = MdbState.Enabled;
                 Action<string> eventHandler = this.DisplayEvent;
                 if (eventHandler != null)
-                  eventHandler((string) null);
+                  eventHandler(null);
               }
               else if (!(response is MDBCancelledResponse))
               {
@@ -395,38 +395,38 @@ namespace QUALARA.IO.Protocols.MDB
                 }
                 else if (response is MDBCommandOutOfSequenseResponse)
                 {
-                  if (((int) this._negotiatedOptFeatures & 32) != 0)
+                  if ((this._negotiatedOptFeatures & 32) != 0)
                     this.MdbState = MdbState.AlwaysIdle;
                   else
                     this.MdbState = MdbState.Enabled;
                 }
                 else if (response is MDBRevalueApprovedResponse)
-                  Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                  Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
                 else if (response is MDBRevalueDeniedResponse)
-                  Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                  Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
                 else if (!(response is MDBRevalueLimitAmountResponse))
                 {
                   if (response is MDBTimeDateRequest)
-                    Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now))));
+                    Task.Run<AppError>(() => this._ExecuteCommand(new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now)));
                   else if (response is MDBFtlRequestToReceiveRequest)
-                    Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                    Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                   else if (response is MDBFtlRetryDenyRequest)
                     this._xFtl.receiveActive = false;
                   else if (response is MDBFtlOkToSendResponse)
                   {
-                    if (!this._xFtl.sendActive && (int) this._xFtl.NextExpectedBlockId == 0 && (int) this._xFtl.NumBlocks > 0)
+                    if (!this._xFtl.sendActive && this._xFtl.NextExpectedBlockId == 0 && this._xFtl.NumBlocks > 0)
                       this._xFtl.sendActive = true;
                     else
-                      Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                      Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                   }
                   else if (response is MDBFtlRequestToSendRequest)
                   {
                     MDBFtlRequestToSendRequest sendRequest = response as MDBFtlRequestToSendRequest;
-                    if (((int) this._negotiatedOptFeatures & 1) != 0)
+                    if ((this._negotiatedOptFeatures & 1) != 0)
                     {
-                      if (this._xFtl.receiveActive && (int) sendRequest.DestinationAddress == (int) this._xFtl.Dest && ((int) sendRequest.SourceAddress == (int) this._xFtl.Src && (int) sendRequest.FileID == (int) this._xFtl.FileId))
+                      if (this._xFtl.receiveActive && sendRequest.DestinationAddress == this._xFtl.Dest && (sendRequest.SourceAddress == this._xFtl.Src && sendRequest.FileID == this._xFtl.FileId))
                       {
-                        this._xFtl.NextExpectedBlockId = (byte) 0;
+                        this._xFtl.NextExpectedBlockId = 0;
                         this._xFtl.NumBlocks = sendRequest.MaximumLength;
                         this._xFtl.Control = sendRequest.Control;
                       }
@@ -434,44 +434,44 @@ namespace QUALARA.IO.Protocols.MDB
                       {
                         this._xFtl.receiveActive = true;
                         this._xFtl.RecDataBuf.Clear();
-                        this._xFtl.NextExpectedBlockId = (byte) 0;
+                        this._xFtl.NextExpectedBlockId = 0;
                         this._xFtl.Dest = sendRequest.DestinationAddress;
                         this._xFtl.Src = sendRequest.SourceAddress;
                         this._xFtl.FileId = sendRequest.FileID;
                         this._xFtl.NumBlocks = sendRequest.MaximumLength;
                         this._xFtl.Control = sendRequest.Control;
                       }
-                      this._xFtl.PollCnt = (byte) 0;
+                      this._xFtl.PollCnt = 0;
                     }
                     else
-                      Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                      Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                   }
                   else if (response is MDBFtlSendBlockResponse)
                   {
                     MDBFtlSendBlockResponse ftlSendBlockResponse = response as MDBFtlSendBlockResponse;
-                    if (this._xFtl.receiveActive && (int) this._xFtl.NumBlocks > 0)
+                    if (this._xFtl.receiveActive && this._xFtl.NumBlocks > 0)
                     {
-                      this._xFtl.PollCnt = (byte) 0;
-                      if ((int) ftlSendBlockResponse.BlockNumber == (int) this._xFtl.NextExpectedBlockId)
+                      this._xFtl.PollCnt = 0;
+                      if (ftlSendBlockResponse.BlockNumber == this._xFtl.NextExpectedBlockId)
                       {
-                        this._xFtl.RecDataBuf.AddRange((IEnumerable<byte>) ftlSendBlockResponse.Data);
+                        this._xFtl.RecDataBuf.AddRange(ftlSendBlockResponse.Data);
                         ++this._xFtl.NextExpectedBlockId;
                         --this._xFtl.NumBlocks;
                       }
-                      else if ((int) ftlSendBlockResponse.BlockNumber + 1 != (int) this._xFtl.NextExpectedBlockId)
+                      else if (ftlSendBlockResponse.BlockNumber + 1 != this._xFtl.NextExpectedBlockId)
                       {
                         this._xFtl.receiveActive = false;
-                        Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                        Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                       }
                     }
                     else
-                      Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                      Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                   }
                   else if (response is MDBDiagnosticResponse)
                   {
                     Action<string> eventHandler = this.DisplayEvent;
                     if (eventHandler != null)
-                      eventHandler((string) null);
+                      eventHandler(null);
                   }
                 }
               }
@@ -481,19 +481,19 @@ namespace QUALARA.IO.Protocols.MDB
                 {
                   if (mdbCommand != null)
                     mdbCommand.MDBResponse = response;
-                  this._expectedResponse = (Type) null;
+                  this._expectedResponse = null;
                   this._receiveEvent.Set();
                 }
                 else if (response is MDBCommandOutOfSequenseResponse || response is MDBJustResetResponse)
                 {
-                  this._expectedResponse = (Type) null;
+                  this._expectedResponse = null;
                   this._receiveEvent.Set();
                 }
               }
             }
-            if (this._xFtl.receiveActive && ((int) this._xFtl.Control & 2) == 2 && (int) this._xFtl.NumBlocks == 0)
+            if (this._xFtl.receiveActive && (this._xFtl.Control & 2) == 2 && this._xFtl.NumBlocks == 0)
             {
-              if ((int) this._xFtl.FileId == 160)
+              if (this._xFtl.FileId == 160)
               {
                 string printText = Encoding.GetEncoding(this._mdbConfig.Encoding).GetString(this._xFtl.RecDataBuf.ToArray(), 0, this._xFtl.RecDataBuf.Count);
                 printText = printText.Replace('\r', '\n');
@@ -501,7 +501,7 @@ namespace QUALARA.IO.Protocols.MDB
                 if (eventHandler != null)
                   eventHandler(printText);
               }
-              if ((int) this._xFtl.FileId == 192)
+              if (this._xFtl.FileId == 192)
               {
                 Action<string> eventHandler1 = this.TraceEvent;
                 if (eventHandler1 != null)
@@ -529,12 +529,12 @@ namespace QUALARA.IO.Protocols.MDB
         if (command is MDBExtensionSendAPDUCommand && (command as MDBExtensionSendAPDUCommand).APDU.Length > 29)
         {
           this._xFtl.sendActive = false;
-          this._xFtl.FileId = (byte) (192 | (uint) (command as MDBExtensionSendAPDUCommand).ReaderDevice);
-          this._xFtl.Control = (byte) 2;
+          this._xFtl.FileId = (byte) (192 | (command as MDBExtensionSendAPDUCommand).ReaderDevice);
+          this._xFtl.Control = 2;
           this._xFtl.NumBlocks = (byte) (((command as MDBExtensionSendAPDUCommand).APDU.Length + 30) / 31);
           this._xFtl.SendDataBuf = (command as MDBExtensionSendAPDUCommand).APDU;
-          this._xFtl.NextExpectedBlockId = (byte) 0;
-          command = (IMDBCommand) new MDBFtlRequestToSendCommand(this._mdbConfig.CashlessAddress, this._xFtl.FileId, this._xFtl.NumBlocks, this._xFtl.Control);
+          this._xFtl.NextExpectedBlockId = 0;
+          command = new MDBFtlRequestToSendCommand(this._mdbConfig.CashlessAddress, this._xFtl.FileId, this._xFtl.NumBlocks, this._xFtl.Control);
         }
         if (command == null)
           return AppError.APP_OK;
@@ -551,24 +551,24 @@ namespace QUALARA.IO.Protocols.MDB
       if (command.MDBResponse is MDBDiagnosticResponse)
       {
         MDBDiagnosticResponse responseMdbResponse = command.MDBResponse as MDBDiagnosticResponse;
-        if (responseMdbResponse.ErrorCode != (byte) 0)
-          return (AppError) new MDBError(AppError.MDB_ERROR, "MDB error", responseMdbResponse.ErrorCode);
+        if (responseMdbResponse.ErrorCode != 0)
+          return new MDBError(AppError.MDB_ERROR, "MDB error", responseMdbResponse.ErrorCode);
       }
       return AppError.APP_OK;
     }
 
     public Task<AppError> CancelAsync()
     {
-      return Task.Run<AppError>((Func<AppError>) (() =>
+      return Task.Run<AppError>(() =>
       {
         if (this.MdbState == MdbState.Vend)
-          this._ExecuteCommand((IMDBCommand) new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingCancel, (ushort) 0));
+          this._ExecuteCommand(new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingCancel, 0));
         else if (this.MdbState == MdbState.Idle)
-          this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+          this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
         else
-          this._ExecuteCommand((IMDBCommand) new MDBResetCommand());
+          this._ExecuteCommand(new MDBResetCommand());
         return AppError.APP_OK;
-      }));
+      });
     }
 
     private void TraceEventHandler(string msg)
@@ -584,19 +584,19 @@ namespace QUALARA.IO.Protocols.MDB
       this.NegotiatedReaderLevel = this._mdbConfig.ReaderLevelType;
       this.MdbState = MdbState.Initializing;
       this._negotiatedOptFeatures = 0U;
-      AppError appError = this._ExecuteCommand((IMDBCommand) new MDBSetupConfigDataCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ReaderLevelType, this._mdbConfig.BatteryOperatedMode, this._mdbConfig.AmountOfRows, this._mdbConfig.AmountOfCollumns));
+      AppError appError = this._ExecuteCommand(new MDBSetupConfigDataCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ReaderLevelType, this._mdbConfig.BatteryOperatedMode, this._mdbConfig.AmountOfRows, this._mdbConfig.AmountOfCollumns));
       if (appError == AppError.APP_OK)
-        appError = this._ExecuteCommand((IMDBCommand) new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, ReaderLevelType.Level3, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
+        appError = this._ExecuteCommand(new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, ReaderLevelType.Level3, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
       if (appError == AppError.APP_OK && (int) this.NegotiatedReaderLevel >= 2)
       {
         uint allowedOptFeatures = 0U;
         MDBExpansionRequestIdCommand requestIdCommand = new MDBExpansionRequestIdCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ManufacturerCode, this._mdbConfig.SerialNumber, this._mdbConfig.ModelNumber, 9729);
-        appError = this._ExecuteCommand((IMDBCommand) requestIdCommand);
+        appError = this._ExecuteCommand(requestIdCommand);
         if (appError == AppError.APP_OK)
         {
           if (requestIdCommand.MDBResponse is MDBExpansionRequestIdResponse && !(requestIdCommand.MDBResponse as MDBExpansionRequestIdResponse).ManufactureCode.Contains("FEI"))
           {
-            this._ExecuteCommand((IMDBCommand) new MDBResetCommand());
+            this._ExecuteCommand(new MDBResetCommand());
             this.MdbState = MdbState.Reset;
             Action<AppError> eventHandler = this.InitializationCompleteEvent;
             if (eventHandler != null)
@@ -613,26 +613,26 @@ namespace QUALARA.IO.Protocols.MDB
           if (this._mdbConfig.VendMode == VendModeType.AlwaysIdle)
             allowedOptFeatures |= 32U;
           this._negotiatedOptFeatures &= allowedOptFeatures;
-          if (((int) this._negotiatedOptFeatures & 2) == 0 && ((int) this._negotiatedOptFeatures & 4) == 0 && this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
+          if ((this._negotiatedOptFeatures & 2) == 0 && (this._negotiatedOptFeatures & 4) == 0 && this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
             this.NegotiatedReaderLevel = ReaderLevelType.Level3;
           this._mdbProtocol.SetReaderLevel(this.NegotiatedReaderLevel);
           if (this._negotiatedOptFeatures != 0U)
-            appError = this._ExecuteCommand((IMDBCommand) new MDBExpansionEnableOptionCommand(this._mdbConfig.CashlessAddress, this._negotiatedOptFeatures));
+            appError = this._ExecuteCommand(new MDBExpansionEnableOptionCommand(this._mdbConfig.CashlessAddress, this._negotiatedOptFeatures));
         }
       }
       if (appError == AppError.APP_OK && this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
-        appError = this._ExecuteCommand((IMDBCommand) new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
+        appError = this._ExecuteCommand(new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
       if (appError == AppError.APP_OK && (int) this.NegotiatedReaderLevel >= 1)
-        this._ExecuteCommand((IMDBCommand) new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now));
-      if (this.NegotiatedReaderLevel != ReaderLevelType.Level3_Euro && (int) this._cashlessCurrency != (int) this._mdbConfig.BaseCurrency)
+        this._ExecuteCommand(new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now));
+      if (this.NegotiatedReaderLevel != ReaderLevelType.Level3_Euro && this._cashlessCurrency != this._mdbConfig.BaseCurrency)
         appError = AppError.MDB_ERROR;
       if (appError == AppError.APP_OK)
-        this._ExecuteCommand((IMDBCommand) new MDBExpansionSwitchOnOffAgeVerification(this._mdbConfig.AgeVerificationAge));
+        this._ExecuteCommand(new MDBExpansionSwitchOnOffAgeVerification(this._mdbConfig.AgeVerificationAge));
       if (appError == AppError.APP_OK)
-        appError = this._ExecuteCommand((IMDBCommand) new MDBSetReaderStateCommand(ReaderState.ReaderEnable));
+        appError = this._ExecuteCommand(new MDBSetReaderStateCommand(ReaderState.ReaderEnable));
       if (appError != AppError.APP_OK)
         this.MdbState = MdbState.Reset;
-      else if (((int) this._negotiatedOptFeatures & 32) != 0)
+      else if ((this._negotiatedOptFeatures & 32) != 0)
         this.MdbState = MdbState.AlwaysIdle;
       else
         this.MdbState = MdbState.Enabled;
