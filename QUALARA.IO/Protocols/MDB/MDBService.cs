@@ -587,7 +587,7 @@ namespace QUALARA.IO.Protocols.MDB
       AppError appError = this._ExecuteCommand(new MDBSetupConfigDataCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ReaderLevelType, this._mdbConfig.BatteryOperatedMode, this._mdbConfig.AmountOfRows, this._mdbConfig.AmountOfCollumns));
       if (appError == AppError.APP_OK)
         appError = this._ExecuteCommand(new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, ReaderLevelType.Level3, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
-      if (appError == AppError.APP_OK && (int) this.NegotiatedReaderLevel >= 2)
+      if (appError == AppError.APP_OK && this.NegotiatedReaderLevel >= ReaderLevelType.Level3)
       {
         uint allowedOptFeatures = 0U;
         MDBExpansionRequestIdCommand requestIdCommand = new MDBExpansionRequestIdCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ManufacturerCode, this._mdbConfig.SerialNumber, this._mdbConfig.ModelNumber, 9729);
@@ -622,7 +622,7 @@ namespace QUALARA.IO.Protocols.MDB
       }
       if (appError == AppError.APP_OK && this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
         appError = this._ExecuteCommand(new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
-      if (appError == AppError.APP_OK && (int) this.NegotiatedReaderLevel >= 1)
+      if (appError == AppError.APP_OK && this.NegotiatedReaderLevel >= ReaderLevelType.Level2)
         this._ExecuteCommand(new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now));
       if (this.NegotiatedReaderLevel != ReaderLevelType.Level3_Euro && this._cashlessCurrency != this._mdbConfig.BaseCurrency)
         appError = AppError.MDB_ERROR;

@@ -193,7 +193,7 @@ namespace QUALARA.IO.Protocols.ZVT
             }
 
             stringBuilder.Append("\n\nReceive (" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "):\n");
-            if (data[0] != 0x10)
+            if (data[0] != (byte)Controls.CTRL_DLE)
             {
                 return AppError.ZVT_FORMAT_ERROR.Log(0, tipInfo);
             }
@@ -236,7 +236,7 @@ namespace QUALARA.IO.Protocols.ZVT
                     stringBuilder.Append(data[0].ToString("X2"));
                 }
 
-                if (data[0] == 0x10 && !afterDle)
+                if (data[0] == (byte)Controls.CTRL_DLE && !afterDle)
                 {
                     afterDle = true;
                     continue;
@@ -244,7 +244,7 @@ namespace QUALARA.IO.Protocols.ZVT
 
                 if (afterDle)
                 {
-                    if (data[0] == 0x03)
+                    if (data[0] == (byte)Controls.CTRL_ETX)
                     {
                         CheckSumUpdate((int)data[0]);
                         break;
@@ -467,24 +467,24 @@ namespace QUALARA.IO.Protocols.ZVT
 
             _checksum = 0;
 
-            sendList.Add(0x10);
-            sendList.Add(0x02);
+            sendList.Add((byte)Controls.CTRL_DLE);
+            sendList.Add((byte)Controls.CTRL_STX);
 
             for (int i = 0; i < sendData.Length; i++)
             {
-                if (sendData[i] == 0x10)
+                if (sendData[i] == (byte)Controls.CTRL_DLE)
                 {
-                    sendList.Add(0x10);
+                    sendList.Add((byte)Controls.CTRL_DLE);
                 }
 
                 sendList.Add(sendData[i]);
             }
 
-            sendList.Add(0x10);
-            sendList.Add(0x03);
+            sendList.Add((byte)Controls.CTRL_DLE);
+            sendList.Add((byte)Controls.CTRL_ETX);
 
             CheckSumUpdate(sendData, 0);
-            CheckSumUpdate(0x03);
+            CheckSumUpdate((int)Controls.CTRL_ETX);
 
             sendList.Add((byte)((_checksum) & 0xff));
             sendList.Add((byte)((_checksum >> 8) & 0xff));
