@@ -117,14 +117,14 @@ namespace QUALARA.IO.Protocols.ZVT
             }
 
             if (recvDataList.Count < 3 ||
-                (recvDataList[2] == (byte)0xff && recvDataList.Count < 5))
+                (recvDataList[2] == 0xff && recvDataList.Count < 5))
             {
                 return AppError.ZVT_FORMAT_ERROR.Log(0, tipInfo);
             }
 
             byte[] recdata = null;
             int length;
-            if (recvDataList[2] != (byte)0xff)
+            if (recvDataList[2] != 0xff)
             {
                 length = recvDataList[2];
                 recdata = new byte[recvDataList.Count - 1];
@@ -246,7 +246,7 @@ namespace QUALARA.IO.Protocols.ZVT
                 {
                     if (data[0] == (byte)Controls.CTRL_ETX)
                     {
-                        CheckSumUpdate((int)data[0]);
+                        CheckSumUpdate(data[0]);
                         break;
                     }
                     else
@@ -256,7 +256,7 @@ namespace QUALARA.IO.Protocols.ZVT
                 }
                 
                 tempList.Add(data[0]);
-                CheckSumUpdate((int)data[0]);
+                CheckSumUpdate(data[0]);
             }
 
             for (int i = 0; i < 2; i++)
@@ -267,7 +267,7 @@ namespace QUALARA.IO.Protocols.ZVT
                     return error.Log(0, tipInfo);
                 }
                 stringBuilder.Append(data[0].ToString("X2"));
-                CheckSumUpdate((int)data[0]);
+                CheckSumUpdate(data[0]);
             }
 
             AppLog.Debug(3, tipInfo, stringBuilder.ToString());
@@ -598,7 +598,7 @@ namespace QUALARA.IO.Protocols.ZVT
         {
             for (int i = startIndex; i < array.Length; i++)
             {
-                CheckSumUpdate((int)array[i]);
+                CheckSumUpdate(array[i]);
             }
         }
 

@@ -433,10 +433,10 @@ namespace QUALARA.IO.Protocols.ZVT
                     else if (command is ZVTReadFileCommand)
                     {
                         Configuration.TLVList tlvList = new Configuration.TLVList((receivedCommand as ZVTStatusInfoCommand).TlvContainer);
-                        Configuration.TLVTag fileCommandTag = tlvList.GetTag((byte)0x2D);
-                        Configuration.TLVTag fileIdTag = fileCommandTag?.TLVList?.GetTag((byte)0x1D);
-                        Configuration.TLVTag fileAddressTag = fileCommandTag?.TLVList?.GetTag((byte)0x1E);
-                        Configuration.TLVTag fileDataTag = fileCommandTag?.TLVList?.GetTag((byte)0x1C);
+                        Configuration.TLVTag fileCommandTag = tlvList.GetTag(0x2D);
+                        Configuration.TLVTag fileIdTag = fileCommandTag?.TLVList?.GetTag(0x1D);
+                        Configuration.TLVTag fileAddressTag = fileCommandTag?.TLVList?.GetTag(0x1E);
+                        Configuration.TLVTag fileDataTag = fileCommandTag?.TLVList?.GetTag(0x1C);
                         if (fileIdTag != null && fileDataTag != null && fileIdTag.Value.Length > 0 && fileDataTag.Value.Length > 0)
                         {
                             byte fileId = fileIdTag.Value[fileIdTag.Value.Length - 1];

@@ -57,20 +57,20 @@ namespace QUALARA.IO.Protocols.MDB.Commands
 
       while (_decimalPlaces < 0)
       {
-        _itemPrice = (uint)( _itemPrice / 10);
+        _itemPrice = _itemPrice / 10;
         _decimalPlaces++;
       }
 
       while (_decimalPlaces > 0)
       {
-        _itemPrice = (uint)( _itemPrice * 10);
+        _itemPrice = _itemPrice * 10;
         _decimalPlaces--;
       }
 
       if ( _scaleFactor == 0)
         _scaleFactor = 1;
 
-      _itemPrice = (uint)(_itemPrice / _scaleFactor);
+      _itemPrice = _itemPrice / _scaleFactor;
       _scaleFactor = 1;
 
       _trace.Append("Cashless Address: " + _cashlessAddr.ToString("X2") + "\n");
@@ -93,7 +93,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands
       }
       else
       {
-        _itemPrice = (uint)(_itemPrice % 65536);
+        _itemPrice = _itemPrice % 65536;
         payload.Add((byte)( _itemPrice>>8));
         payload.Add((byte)( _itemPrice & 0xff));
         payload.Add((byte)( _itemNumber>>8));

@@ -755,7 +755,7 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
 
                         case 0x06: // TLVContainer 06
                             length = 0;
-                            if ((int)command[offset] < 0x80)
+                            if (command[offset] < 0x80)
                             {
                                 length = command[offset];
                             }

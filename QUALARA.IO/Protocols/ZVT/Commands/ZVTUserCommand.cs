@@ -127,7 +127,7 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
                 if (goodTag == "TXT")
                 {
                     Encoding encoding = System.Text.Encoding.GetEncoding(AppConfig.getInstance().ZVTConfiguration.Encoding);
-                    command = command.Replace(completeGoodTag, Util.ConvertToHexString(encoding.GetBytes((string)containedValue)));
+                    command = command.Replace(completeGoodTag, Util.ConvertToHexString(encoding.GetBytes(containedValue)));
                 }
                 else
                 {

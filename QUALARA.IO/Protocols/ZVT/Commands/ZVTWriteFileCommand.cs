@@ -49,8 +49,8 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
         public AppError BuildAckCommand(ZVTRequestFileCommand requestFile, out IZVTCommand ackCommand)
         {
             ackCommand = null;
-            TLVTag fileTag = new TLVList(requestFile?.TlvContainer).GetTag((byte)0x2D);
-            TLVTag offsetTag = fileTag?.TLVList?.GetTag((byte)0x1E);
+            TLVTag fileTag = new TLVList(requestFile?.TlvContainer).GetTag(0x2D);
+            TLVTag offsetTag = fileTag?.TLVList?.GetTag(0x1E);
             TLVTag lengthTag = fileTag?.TLVList?.GetTag(new byte[] { 0x1F, 0x01 });
             if (fileTag == null || offsetTag == null)
             {

@@ -74,7 +74,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands.CVEND
                 this._trace.Append("01: ").Append("Command Code - Detect Card\n");
             }
             this._trace.Append(this._readerDevice.ToString("X2")).Append(": Reader Device\n");
-            cmd.Add((byte)this._readerDevice);
+            cmd.Add(this._readerDevice);
 
             return cmd.ToArray();
         }

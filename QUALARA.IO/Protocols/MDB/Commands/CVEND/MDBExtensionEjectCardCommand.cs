@@ -69,7 +69,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands.CVEND
             cmd.Add((byte)0x06);
 
             this._trace.Append(this._readerDevice.ToString("X2")).Append(": Reader Device\n");
-            cmd.Add((byte)this._readerDevice);
+            cmd.Add(this._readerDevice);
             Byte ejectTimeout_100ms = (byte)(this._ejectTimeoutMs / 100);
             this._trace.Append(ejectTimeout_100ms.ToString("X2")).Append(": Eject Card Timeout (* 100ms)\n");
             cmd.Add(ejectTimeout_100ms);

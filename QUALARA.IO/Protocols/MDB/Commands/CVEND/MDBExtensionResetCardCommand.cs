@@ -64,7 +64,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands.CVEND
             this._trace.Append("02: ").Append("Command Code - Reset Card\n");
             cmd.Add((byte)0x02);
             this._trace.Append(this._readerDevice.ToString("X2")).Append(": Reader Device\n");
-            cmd.Add((byte)this._readerDevice);
+            cmd.Add(this._readerDevice);
             this._trace.Append("01: ").Append("Reset Type - Cold Reset\n");
             cmd.Add((byte)0x01);
             this._trace.Append("01: ").Append("Card Type - Asynchron\n");

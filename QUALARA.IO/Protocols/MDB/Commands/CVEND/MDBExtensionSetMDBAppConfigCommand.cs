@@ -53,8 +53,8 @@ namespace QUALARA.IO.Protocols.MDB.Commands.CVEND
             _trace.Append("02: ").Append("Application Config\n");
             buffer.Add((byte)0x02);
 
-            buffer.Add((byte)_mdbAppConfig.PrintMode);
-            buffer.Add((byte)_mdbAppConfig.PrinterWidth);
+            buffer.Add(_mdbAppConfig.PrintMode);
+            buffer.Add(_mdbAppConfig.PrinterWidth);
             buffer.Add((byte)((_mdbAppConfig.DummyCredit >> 24) & 0xFF));
             buffer.Add((byte)((_mdbAppConfig.DummyCredit >> 16) & 0xFF));
             buffer.Add((byte)((_mdbAppConfig.DummyCredit >> 8) & 0xFF));
@@ -72,7 +72,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands.CVEND
                     (_mdbAppConfig.MsamActivationMode == MsamActivationMode.ActivationExternal ? (1 << 6) | (1 << 7) : 0) +
                     (_mdbAppConfig.MsamActivationMode == MsamActivationMode.ActivationOnDemand ? (0 << 6) | (0 << 7) : 0)
                 );
-            buffer.Add((byte)vAppConfigBitmap1);
+            buffer.Add(vAppConfigBitmap1);
 
             byte codepage = 0x01;
             if (_mdbAppConfig.Encoding == "ISO-8859-1")
@@ -151,7 +151,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands.CVEND
                     (_mdbAppConfig.SendTerminalIdInsteadOfDeviceId ? (1 << 2) : 0) +
                     (_mdbAppConfig.SendVmcInfoInBmp60 ? (1 << 3) : 0)
                 );
-            buffer.Add((byte)vAppConfigBitmap2);
+            buffer.Add(vAppConfigBitmap2);
 
             _trace.Append("Print Mode: ").Append(_mdbAppConfig.PrintMode.ToString("X2")).Append("\n");
             _trace.Append("Printer Width: ").Append(_mdbAppConfig.PrinterWidth.ToString("X2")).Append("\n");

@@ -29,7 +29,7 @@ namespace QUALARA.IO.Protocols.MDB.Commands.RequestResponse {
                 _trace.Append("Payment Type: ").Append(PaymentType.ToString("X2")).Append("\n");
                 _trace.Append("Payment Data: ").Append(PaymentData.ToString("X4")).Append("\n");
             } else if(response.Length == 17) {
-                FundsAvailable = (int)((response[1] << 24) + (response[2] << 16) + (response[3] << 8) + response[4]);
+                FundsAvailable = (response[1] << 24) + (response[2] << 16) + (response[3] << 8) + response[4];
                 PaymentMediaID = (((uint)response[5]) << 24) + (((uint)response[6]) << 16) + (((uint)response[7]) << 8) + response[8];
                 PaymentType = response[9];
                 PaymentData = (ushort)((response[10] << 8) + response[11]);
