@@ -130,7 +130,7 @@ namespace QUALARA.Configuration
                 return "";
             }
             string str = System.Text.Encoding.GetEncoding(AppConfig.getInstance().ZVTConfiguration.Encoding)
-                .GetString(Value, 0, (int) Value.Length);
+                .GetString(Value, 0, Value.Length);
             bool isAscii = false;
             if (str.Length > 1)
             {
@@ -155,7 +155,7 @@ namespace QUALARA.Configuration
         private string ValueToString()
         {
             StringBuilder strBuf = new StringBuilder(Value.Length * 2);
-            int limit = (int)(Value.Length > Util.MAX_TRACE_BUFFER_SIZE ? Util.MAX_TRACE_BUFFER_SIZE : Value.Length);
+            int limit = Value.Length > Util.MAX_TRACE_BUFFER_SIZE ? Util.MAX_TRACE_BUFFER_SIZE : Value.Length;
             if (Value.Length > limit)
             {
                 for(int i=0; i < limit; i++)

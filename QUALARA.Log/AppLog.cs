@@ -42,7 +42,7 @@ namespace QUALARA.Log
         {
             lock (_mutex)
             {
-                if (!_logConfig.LogDebugs || level > (int)_logConfig.LogLevel)
+                if (!_logConfig.LogDebugs || level > _logConfig.LogLevel)
                     return;
 
                 var tempMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + ">        " + level.ToString("00") + "@DEBUG      " + function + msg;
@@ -63,7 +63,7 @@ namespace QUALARA.Log
             lock (_mutex)
             {
 
-                if (!_logConfig.LogWarnings || level > (int)_logConfig.LogLevel)
+                if (!_logConfig.LogWarnings || level > _logConfig.LogLevel)
                     return;
 
                 var tempMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + ">        " + level.ToString("00") + "@WARNING      " + function + msg;
@@ -83,7 +83,7 @@ namespace QUALARA.Log
         {
             lock (_mutex)
             {
-                if (!_logConfig.LogErrors || level > (int)_logConfig.LogLevel)
+                if (!_logConfig.LogErrors || level > _logConfig.LogLevel)
                     return;
 
                 var tempMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + ">        " + level.ToString("00") + "@ERROR      " + function + msg;
@@ -103,7 +103,7 @@ namespace QUALARA.Log
             lock (_mutex)
             {
 
-                if (!_logConfig.LogFatals || level > (int)_logConfig.LogLevel)
+                if (!_logConfig.LogFatals || level > _logConfig.LogLevel)
                     return;
 
                 var tempMessage = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + ">        " + level.ToString("00") + "@FATAL      " + function + msg;

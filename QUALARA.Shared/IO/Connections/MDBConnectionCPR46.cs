@@ -111,7 +111,7 @@ namespace QUALARA.IO.Connections
             cmd.Add((byte)0x01);
             cmd.Add((byte)0x42);
             byte laneNumber = (byte)0x14;
-            cmd.Add((byte)laneNumber);
+            cmd.Add(laneNumber);
             cmd.Add((byte)0x00);
             cmd.Add((byte)0x02);
 
