@@ -108,7 +108,7 @@ namespace IButtonClassLib
                 return false;
             for (int index = 0; index < length; ++index)
             {
-                if ((int)readBuff[index] != (int)expectedResponse[index])
+                if (readBuff[index] != expectedResponse[index])
                     return false;
             }
             return true;
