@@ -8,36 +8,29 @@ namespace QUALARA.IO.Protocols.MDB
     {
         public static IMDBRequestResponse ParseCommand(byte[] command, ReaderLevelType readerLevel)
         {
-            IMDBRequestResponse result = null;
+            IMDBRequestResponse result = MDBExtensionReadMDBStatemachineConfigResponse.Parse(command);
 
-            MDBExtensionReadMDBStatemachineConfigResponse configResponse = MDBExtensionReadMDBStatemachineConfigResponse.Parse(command);
-            result = configResponse;
-
-            if (configResponse != null)
+            if (result != null)
                 return result;
 
-            MDBExtensionReadMDBLowLevelConfigResponse mdbLowLevelConfigResponse = MDBExtensionReadMDBLowLevelConfigResponse.Parse(command);
-            result = mdbLowLevelConfigResponse;
+            result = MDBExtensionReadMDBLowLevelConfigResponse.Parse(command);
 
-            if (mdbLowLevelConfigResponse != null)
+            if (result != null)
                 return result;
 
-            MDBExtensionReadMDBAppConfigResponse mdbAppResponse = MDBExtensionReadMDBAppConfigResponse.Parse(command);
-            result = mdbAppResponse;
+            result = MDBExtensionReadMDBAppConfigResponse.Parse(command);
 
-            if (mdbAppResponse != null)
+            if (result != null)
                 return result;
 
-            MDBExpansionRequestAgeVerificationStatusResponse ageResponse = MDBExpansionRequestAgeVerificationStatusResponse.Parse(command);
-            result = ageResponse;
+            result = MDBExpansionRequestAgeVerificationStatusResponse.Parse(command);
 
-            if (ageResponse != null)
+            if (result != null)
                 return result;
 
-            MDBExpansionSwitchOnOffAgeVerificationResponse verSwitchResponse = MDBExpansionSwitchOnOffAgeVerificationResponse.Parse(command);
-            result = verSwitchResponse;
+            result = MDBExpansionSwitchOnOffAgeVerificationResponse.Parse(command);
 
-            if (verSwitchResponse != null)
+            if (result != null)
                 return result;
 
             result = MDBJustResetResponse.Parse(command);
@@ -80,107 +73,90 @@ namespace QUALARA.IO.Protocols.MDB
             if (result != null)
                 return result;
 
-            MDBEndSessionResponse endSessionResponse = MDBEndSessionResponse.Parse(command);
-            result = endSessionResponse;
+            result = MDBEndSessionResponse.Parse(command);
 
-            if (endSessionResponse != null)
+            if (result != null)
                 return result;
 
-            MDBCancelledResponse cancelledResponse = MDBCancelledResponse.Parse(command);
-            result = cancelledResponse;
+            result = MDBCancelledResponse.Parse(command);
 
-            if (cancelledResponse != null)
+            if (result != null)
                 return result;
 
-            MDBMalfunctionErrorResponse malfunctionResponse = MDBMalfunctionErrorResponse.Parse(command);
-            result = malfunctionResponse;
+            result = MDBMalfunctionErrorResponse.Parse(command);
 
-            if (malfunctionResponse != null)
+            if (result != null)
                 return result;
 
-            MDBCommandOutOfSequenseResponse outOfSeqResponse = MDBCommandOutOfSequenseResponse.Parse(command, readerLevel);
-            result = outOfSeqResponse;
+            result = MDBCommandOutOfSequenseResponse.Parse(command, readerLevel);
 
-            if (outOfSeqResponse != null)
+            if (result != null)
                 return result;
 
-            MDBRevalueApprovedResponse revalueApprovedResponse = MDBRevalueApprovedResponse.Parse(command);
-            result = revalueApprovedResponse;
+            result = MDBRevalueApprovedResponse.Parse(command);
 
-            if (revalueApprovedResponse != null)
+            if (result != null)
                 return result;
 
-            MDBRevalueDeniedResponse revalueDeniedResponse = MDBRevalueDeniedResponse.Parse(command);
-            result = revalueDeniedResponse;
+            result = MDBRevalueDeniedResponse.Parse(command);
 
-            if (revalueDeniedResponse != null)
+            if (result != null)
                 return result;
 
-            MDBFtlRequestToReceiveRequest requestToReceive = MDBFtlRequestToReceiveRequest.Parse(command);
-            result = requestToReceive;
+            result = MDBFtlRequestToReceiveRequest.Parse(command);
 
-            if (requestToReceive != null)
+            if (result != null)
                 return result;
 
-            MDBFtlRequestToSendRequest requestToSend = MDBFtlRequestToSendRequest.Parse(command);
-            result = requestToSend;
+            result = MDBFtlRequestToSendRequest.Parse(command);
 
-            if (requestToSend != null)
+            if (result != null)
                 return result;
 
-            MDBFtlRetryDenyRequest retryDenyRequest = MDBFtlRetryDenyRequest.Parse(command);
-            result = retryDenyRequest;
+            result = MDBFtlRetryDenyRequest.Parse(command);
 
-            if (retryDenyRequest != null)
+            if (result != null)
                 return result;
 
-            MDBFtlOkToSendResponse okToSendResponse = MDBFtlOkToSendResponse.Parse(command);
-            result = okToSendResponse;
+            result = MDBFtlOkToSendResponse.Parse(command);
 
-            if (okToSendResponse != null)
+            if (result != null)
                 return result;
 
-            MDBFtlSendBlockResponse sendBlockResponse = MDBFtlSendBlockResponse.Parse(command);
-            result = sendBlockResponse;
+            result = MDBFtlSendBlockResponse.Parse(command);
 
-            if (sendBlockResponse != null)
+            if (result != null)
                 return result;
 
-            MDBDiagnosticResponse diagnosticResponse = MDBDiagnosticResponse.Parse(command);
-            result = diagnosticResponse;
+            result = MDBDiagnosticResponse.Parse(command);
 
-            if (diagnosticResponse != null)
+            if (result != null)
                 return result;
 
             // Handle CVEND commands
-            MDBExtensionDetectCardResponse detectCardResponse = MDBExtensionDetectCardResponse.Parse(command);
-            result = detectCardResponse;
+            result = MDBExtensionDetectCardResponse.Parse(command);
 
-            if (detectCardResponse != null)
+            if (result != null)
                 return result;
 
-            MDBExtensionResetCardResponse resetCardResponse = MDBExtensionResetCardResponse.Parse(command);
-            result = resetCardResponse;
+            result = MDBExtensionResetCardResponse.Parse(command);
 
-            if (resetCardResponse != null)
+            if (result != null)
                 return result;
 
-            MDBExtensionCardPowerOffResponse powerOffResponse = MDBExtensionCardPowerOffResponse.Parse(command);
-            result = powerOffResponse;
+            result = MDBExtensionCardPowerOffResponse.Parse(command);
 
-            if (powerOffResponse != null)
+            if (result != null)
                 return result;
 
-            MDBExtensionEjectCardResponse ejectCardResponse = MDBExtensionEjectCardResponse.Parse(command);
-            result = ejectCardResponse;
+            result = MDBExtensionEjectCardResponse.Parse(command);
 
-            if (ejectCardResponse != null)
+            if (result != null)
                 return result;
 
-            MDBExtensionSendAPDUResponse apduResponse = MDBExtensionSendAPDUResponse.Parse(command);
-            result = apduResponse;
+            result = MDBExtensionSendAPDUResponse.Parse(command);
 
-            if (apduResponse != null)
+            if (result != null)
                 return result;
 
             return null;

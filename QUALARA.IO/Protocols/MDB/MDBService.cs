@@ -172,18 +172,10 @@ namespace QUALARA.IO.Protocols.MDB
         return Task.Run<AppError>(() => AppError.MDB_SERVICE_IS_BUSY);
       this._comandTask = Task.Run<AppError>(() =>
       {
-        Action<string> eventHandler1 = this.TraceEvent;
-        if (eventHandler1 != null)
-          eventHandler1(null);
-        Action<string> eventHandler2 = this.PrintEvent;
-        if (eventHandler2 != null)
-          eventHandler2(null);
-        Action<string> eventHandler3 = this.DisplayEvent;
-        if (eventHandler3 != null)
-          eventHandler3(null);
-        Action<byte> eventHandler4 = this.MalfunctionEvent;
-        if (eventHandler4 != null)
-          eventHandler4(0);
+        this.TraceEvent?.Invoke(null);
+        this.PrintEvent?.Invoke(null);
+        this.DisplayEvent?.Invoke(null);
+        this.MalfunctionEvent?.Invoke(0);
         return this._ExecuteCommand(mdbCommand);
       });
       return this._comandTask;
@@ -299,9 +291,7 @@ namespace QUALARA.IO.Protocols.MDB
                 MDBBeginSessionRequest sessionRequest = response as MDBBeginSessionRequest;
                 if (this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro && (sessionRequest.CurrencyCode & 4095) != this._mdbConfig.BaseCurrency)
                 {
-                  Action<string> eventHandler = this.DisplayEvent;
-                  if (eventHandler != null)
-                    eventHandler("\nCurrency\nmismatch!");
+                  this.DisplayEvent?.Invoke("\nCurrency\nmismatch!");
                   Task.Run<AppError>(() =>
                   {
                     Task.Delay(2000).Wait();
@@ -316,9 +306,7 @@ namespace QUALARA.IO.Protocols.MDB
                 }
                 else if (sessionRequest.FundsAvailable == -1)
                 {
-                  Action<string> eventHandler = this.SelectEvent;
-                  if (eventHandler != null)
-                    eventHandler("\n");
+                  this.SelectEvent?.Invoke("\n");
                 }
                 else
                 {
@@ -327,9 +315,7 @@ namespace QUALARA.IO.Protocols.MDB
                     funds *= 10;
                   for (int index = this._termDecPlacesCorrection; index > 0; --index)
                     funds /= 10;
-                  Action<string> eventHandler = this.SelectEvent;
-                  if (eventHandler != null)
-                    eventHandler("\n" + this._mdbConfig.FormatAmountString(funds) + "\n");
+                  this.SelectEvent?.Invoke("\n" + this._mdbConfig.FormatAmountString(funds) + "\n");
                 }
                 if (this.MdbState == MdbState.Enabled || this.MdbState == MdbState.AlwaysIdle)
                   this.MdbState = MdbState.Idle;
@@ -341,9 +327,7 @@ namespace QUALARA.IO.Protocols.MDB
                 for (int index = 0; index < this._mdbConfig.AmountOfRows - 1; ++index)
                   displayText = displayText.Insert(this._mdbConfig.AmountOfCollumns * (index + 1) + index, "\n");
                 string displayLines = "\n" + displayText;
-                Action<string> eventHandler = this.DisplayEvent;
-                if (eventHandler != null)
-                  eventHandler(displayLines);
+                this.DisplayEvent?.Invoke(displayLines);
               }
               else if (response is MDBSessionCancelRequest)
                 Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
@@ -366,10 +350,7 @@ namespace QUALARA.IO.Protocols.MDB
                   {
                     this._ExecuteCommand(new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingFailure, 0));
                     this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
-                    Action<string> eventHandler = this.DisplayEvent;
-                    if (eventHandler == null)
-                      return;
-                    eventHandler(null);
+                    this.DisplayEvent?.Invoke(null);
                   }
                 });
               }
@@ -381,17 +362,13 @@ namespace QUALARA.IO.Protocols.MDB
                   this.MdbState = MdbState.AlwaysIdle;
                 else
                   this.MdbState = MdbState.Enabled;
-                Action<string> eventHandler = this.DisplayEvent;
-                if (eventHandler != null)
-                  eventHandler(null);
+                this.DisplayEvent?.Invoke(null);
               }
               else if (!(response is MDBCancelledResponse))
               {
                 if (response is MDBMalfunctionErrorResponse)
                 {
-                  Action<byte> eventHandler = this.MalfunctionEvent;
-                  if (eventHandler != null)
-                    eventHandler((response as MDBMalfunctionErrorResponse).ErrorCode);
+                  this.MalfunctionEvent?.Invoke((response as MDBMalfunctionErrorResponse).ErrorCode);
                 }
                 else if (response is MDBCommandOutOfSequenseResponse)
                 {
@@ -469,9 +446,7 @@ namespace QUALARA.IO.Protocols.MDB
                   }
                   else if (response is MDBDiagnosticResponse)
                   {
-                    Action<string> eventHandler = this.DisplayEvent;
-                    if (eventHandler != null)
-                      eventHandler(null);
+                    this.DisplayEvent?.Invoke(null);
                   }
                 }
               }
@@ -497,21 +472,13 @@ namespace QUALARA.IO.Protocols.MDB
               {
                 string printText = Encoding.GetEncoding(this._mdbConfig.Encoding).GetString(this._xFtl.RecDataBuf.ToArray(), 0, this._xFtl.RecDataBuf.Count);
                 printText = printText.Replace('\r', '\n');
-                Action<string> eventHandler = this.PrintEvent;
-                if (eventHandler != null)
-                  eventHandler(printText);
+                this.PrintEvent?.Invoke(printText);
               }
               if (this._xFtl.FileId == 192)
               {
-                Action<string> eventHandler1 = this.TraceEvent;
-                if (eventHandler1 != null)
-                  eventHandler1("APDU Response FTL:\n");
-                Action<string> eventHandler2 = this.TraceEvent;
-                if (eventHandler2 != null)
-                  eventHandler2(QUALARA.Configuration.Util.ConvertToHexString(this._xFtl.RecDataBuf.ToArray()));
-                Action<string> eventHandler3 = this.TraceEvent;
-                if (eventHandler3 != null)
-                  eventHandler3("\n");
+                this.TraceEvent?.Invoke("APDU Response FTL:\n");
+                this.TraceEvent?.Invoke(QUALARA.Configuration.Util.ConvertToHexString(this._xFtl.RecDataBuf.ToArray()));
+                this.TraceEvent?.Invoke("\n");
               }
               this._xFtl.receiveActive = false;
             }
@@ -573,10 +540,7 @@ namespace QUALARA.IO.Protocols.MDB
 
     private void TraceEventHandler(string msg)
     {
-      Action<string> eventHandler = this.TraceEvent;
-      if (eventHandler == null)
-        return;
-      eventHandler(msg);
+      this.TraceEvent?.Invoke(msg);
     }
 
     private AppError Initialize()
@@ -598,9 +562,7 @@ namespace QUALARA.IO.Protocols.MDB
           {
             this._ExecuteCommand(new MDBResetCommand());
             this.MdbState = MdbState.Reset;
-            Action<AppError> eventHandler = this.InitializationCompleteEvent;
-            if (eventHandler != null)
-              eventHandler(AppError.MDB_DEVICE_NOT_FOUND);
+            this.InitializationCompleteEvent?.Invoke(AppError.MDB_DEVICE_NOT_FOUND);
             return AppError.MDB_DEVICE_NOT_FOUND;
           }
           if (this._mdbConfig.FTL)
@@ -636,9 +598,7 @@ namespace QUALARA.IO.Protocols.MDB
         this.MdbState = MdbState.AlwaysIdle;
       else
         this.MdbState = MdbState.Enabled;
-      Action<AppError> eventHandler1 = this.InitializationCompleteEvent;
-      if (eventHandler1 != null)
-        eventHandler1(appError);
+      this.InitializationCompleteEvent?.Invoke(appError);
       return appError;
     }
   }
