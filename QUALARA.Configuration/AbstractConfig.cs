@@ -24,8 +24,7 @@ namespace QUALARA.Configuration
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true;
 
-                System.Text.Encoding encoding = System.Text.Encoding.UTF8;
-                settings.Encoding = encoding;
+                settings.Encoding = System.Text.Encoding.UTF8;
 
                 stream.SetLength(0);
 

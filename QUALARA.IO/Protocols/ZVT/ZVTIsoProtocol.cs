@@ -523,7 +523,7 @@ namespace QUALARA.IO.Protocols.ZVT
             }
             else
             {
-                stringBuilder.Append(sendData.Select(m => m).ToArray().ConvertToHexString()).Append("\n");
+                stringBuilder.Append(sendData.ConvertToHexString()).Append("\n");
             }
 
             AppLog.Debug(3, tipInfo, stringBuilder.ToString());

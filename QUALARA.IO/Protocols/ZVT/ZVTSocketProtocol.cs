@@ -87,7 +87,7 @@ namespace QUALARA.IO.Protocols.ZVT
             }
             else
             {
-                messageStr.Append(dataBytes.ToArray().ConvertToHexString()).Append("\n");
+                messageStr.Append(dataBytes.ConvertToHexString()).Append("\n");
             }
 
             zvtCommand = ZVTMessageFactory.ParseCommand(cmdBytes);
@@ -163,7 +163,7 @@ namespace QUALARA.IO.Protocols.ZVT
             }
             else
             {
-                messageStr.Append(data.ToArray().ConvertToHexString()).Append("\n");
+                messageStr.Append(data.ConvertToHexString()).Append("\n");
             }
 
             messageStr.Append(zvtCommand.GetTrace());

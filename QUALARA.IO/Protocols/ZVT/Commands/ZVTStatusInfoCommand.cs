@@ -126,8 +126,7 @@ namespace QUALARA.IO.Protocols.ZVT.Commands
 
             if (tagAppLabel != null)
             {
-                var lblText = Encoding.GetEncoding(AppConfig.getInstance().ZVTConfiguration.Encoding).GetString(tagAppLabel.Value, 0, tagAppLabel.Value.Length);
-                ApplicationLabel = lblText;
+                ApplicationLabel = Encoding.GetEncoding(AppConfig.getInstance().ZVTConfiguration.Encoding).GetString(tagAppLabel.Value, 0, tagAppLabel.Value.Length);
             }
         }
 
