@@ -253,14 +253,14 @@ namespace IButtonClassLib
         {
             var command = new byte[5]
             {
-            (byte) 27, (byte) 28, (byte) 0, (byte) 16, (byte) 31
+            27, 28, 0, 16, 31
             };
             var expectedResponse = new byte[36]
             {
-            (byte) 27, (byte) 28, (byte) 0, (byte) 16, (byte) 31, (byte) 0, (byte) 0, (byte) 0, (byte) 0, (byte) 16,
-            (byte) 0, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 0, (byte) 32,
-            (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 7, (byte) 69, (byte) 42, (byte) 42,
-            (byte) 42, (byte) 42, (byte) 42, (byte) 69, (byte) 1, (byte) 0
+            27, 28, 0, 16, 31, 0, 0, 0, 0, 16,
+            0, 32, 32, 32, 32, 32, 32, 32, 0, 32,
+            32, 32, 32, 32, 32, 32, 7, 69, 42, 42,
+            42, 42, 42, 69, 1, 0
             };
             if (!FindIButtonReader())
                 return false;
@@ -274,14 +274,14 @@ namespace IButtonClassLib
         {
             var command = new byte[36]
             {
-            (byte) 27, (byte) 29, (byte) 0, (byte) 16, (byte) 31, (byte) 0, (byte) 0, (byte) 0, (byte) 0, (byte) 16,
-            (byte) 0, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 0, (byte) 32,
-            (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 7, (byte) 69, (byte) 42, (byte) 42,
-            (byte) 42, (byte) 42, (byte) 42, (byte) 69, (byte) 1, (byte) 0
+            27, 29, 0, 16, 31, 0, 0, 0, 0, 16,
+            0, 32, 32, 32, 32, 32, 32, 32, 0, 32,
+            32, 32, 32, 32, 32, 32, 7, 69, 42, 42,
+            42, 42, 42, 69, 1, 0
             };
             var expectedResponse = new byte[6]
             {
-            (byte) 27, (byte) 29, (byte) 0, (byte) 16, (byte) 1, (byte) 170
+            27, 29, 0, 16, 1, 170
             };
             if (!FindIButtonReader())
                 return false;
@@ -293,10 +293,10 @@ namespace IButtonClassLib
         [return: MarshalAs(UnmanagedType.U1)]
         protected override bool FindIButtonReader()
         {
-            var command = new byte[2] { (byte) 27, (byte) 0 };
+            var command = new byte[2] { 27, 0 };
             var expectedResponse = new byte[10]
             {
-            (byte) 27, (byte) 0, (byte) 7, (byte) 74, (byte) 66, (byte) 45, (byte) 49, (byte) 51, (byte) 48, (byte) 48
+            27, 0, 7, 74, 66, 45, 49, 51, 48, 48
             };
             return ExecuteCommand(command, expectedResponse, "Falsche Antwort vom JarlTeh1300B-Leser");
         }
