@@ -32,22 +32,22 @@ namespace IButtonClassLib
         public delegate void IButtonConnectEventHandler(object source, EventArgs e);
         public event IButtonConnectEventHandler Connect;
         [SpecialName]
-        protected void raise_Connect(object value0, EventArgs value1)
+        protected void raise_Connect(object source, EventArgs e)
         {
             var eventHandler = Connect;
             if (eventHandler != null)
-                eventHandler(value0, value1);
+                eventHandler(source, e);
         }
 
         // Signalisierung, daß IButton entnommen
         public delegate void IButtonDisconnectEventHandler(object source, EventArgs e);
         public event IButtonDisconnectEventHandler Disconnect;
         [SpecialName]
-        protected void raise_Disconnect(object value0, EventArgs value1)
+        protected void raise_Disconnect(object source, EventArgs e)
         {
             var eventHandler = Disconnect;
             if (eventHandler != null)
-                eventHandler(value0, value1);
+                eventHandler(source, e);
         }
 
         // findet die zusätzlich ans System angeschlossenen weiteren Ports
@@ -57,22 +57,22 @@ namespace IButtonClassLib
         {
             try
             {
-                foreach (var str in SerialPort.GetPortNames())
+                foreach (var name in SerialPort.GetPortNames())
                 {
                     if (!comPort.IsOpen)
                     {
-                        comPort.PortName = str;
+                        comPort.PortName = name;
                         try
                         {
                             comPort.Open();
                         }
-                        catch (Exception exp1)
+                        catch (Exception)
                         {
                         }
                     }
                     if (comPort.IsOpen)
                     {
-                        portName = str;
+                        portName = name;
                         // Aufruf der abstrakten Funktion zur Erkennung des Lesegerätes
                         //  Berechnung der Portnummer und speichern
                         if (FindIButtonReader())
@@ -88,9 +88,9 @@ namespace IButtonClassLib
                 portName = null;
                 return false;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                errorMessage = exception1.Message;
+                errorMessage = ex.Message;
                 portName = null;
                 return false;
             }
@@ -103,13 +103,12 @@ namespace IButtonClassLib
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool Compare(byte[] readBuff, byte[] expectedResponse)
         {
-            var num1 = readBuff.Length;
-            if (num1 != expectedResponse.Length)
+            var length = readBuff.Length;
+            if (length != expectedResponse.Length)
                 return false;
-            int num3 = num1;
-            for (int index = 0; index < num3; ++index)
+            for (int index = 0; index < length; ++index)
             {
-                if ((int)readBuff[index] != (int)expectedResponse[index])
+                if (readBuff[index] != expectedResponse[index])
                     return false;
             }
             return true;
@@ -155,18 +154,18 @@ namespace IButtonClassLib
             var readline = comPort.ReadLine();
             if (readline == removeString)
             {
-                EventArgs value1 = new EventArgs();
+                EventArgs args = new EventArgs();
                 var eventHandler = Disconnect;
                 if (eventHandler != null)
-                    eventHandler(this, value1);
+                    eventHandler(this, args);
             }
             else if (readline.Length == 17)
             {
                 romNumber = readline.Substring(1, 16);
-                EventArgs value1 = new EventArgs();
+                EventArgs args = new EventArgs();
                 var eventHandler = Connect;
                 if (eventHandler != null)
-                    eventHandler(this, value1);
+                    eventHandler(this, args);
             }
             else
                 errorMessage = "Die Information aus dem COM-Port konnte nicht erkannt werden";
@@ -254,14 +253,14 @@ namespace IButtonClassLib
         {
             var command = new byte[5]
             {
-            (byte) 27, (byte) 28, (byte) 0, (byte) 16, (byte) 31
+            27, 28, 0, 16, 31
             };
             var expectedResponse = new byte[36]
             {
-            (byte) 27, (byte) 28, (byte) 0, (byte) 16, (byte) 31, (byte) 0, (byte) 0, (byte) 0, (byte) 0, (byte) 16,
-            (byte) 0, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 0, (byte) 32,
-            (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 7, (byte) 69, (byte) 42, (byte) 42,
-            (byte) 42, (byte) 42, (byte) 42, (byte) 69, (byte) 1, (byte) 0
+            27, 28, 0, 16, 31, 0, 0, 0, 0, 16,
+            0, 32, 32, 32, 32, 32, 32, 32, 0, 32,
+            32, 32, 32, 32, 32, 32, 7, 69, 42, 42,
+            42, 42, 42, 69, 1, 0
             };
             if (!FindIButtonReader())
                 return false;
@@ -275,14 +274,14 @@ namespace IButtonClassLib
         {
             var command = new byte[36]
             {
-            (byte) 27, (byte) 29, (byte) 0, (byte) 16, (byte) 31, (byte) 0, (byte) 0, (byte) 0, (byte) 0, (byte) 16,
-            (byte) 0, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 0, (byte) 32,
-            (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 32, (byte) 7, (byte) 69, (byte) 42, (byte) 42,
-            (byte) 42, (byte) 42, (byte) 42, (byte) 69, (byte) 1, (byte) 0
+            27, 29, 0, 16, 31, 0, 0, 0, 0, 16,
+            0, 32, 32, 32, 32, 32, 32, 32, 0, 32,
+            32, 32, 32, 32, 32, 32, 7, 69, 42, 42,
+            42, 42, 42, 69, 1, 0
             };
             var expectedResponse = new byte[6]
             {
-            (byte) 27, (byte) 29, (byte) 0, (byte) 16, (byte) 1, (byte) 170
+            27, 29, 0, 16, 1, 170
             };
             if (!FindIButtonReader())
                 return false;
@@ -294,10 +293,10 @@ namespace IButtonClassLib
         [return: MarshalAs(UnmanagedType.U1)]
         protected override bool FindIButtonReader()
         {
-            var command = new byte[2] { (byte) 27, (byte) 0 };
+            var command = new byte[2] { 27, 0 };
             var expectedResponse = new byte[10]
             {
-            (byte) 27, (byte) 0, (byte) 7, (byte) 74, (byte) 66, (byte) 45, (byte) 49, (byte) 51, (byte) 48, (byte) 48
+            27, 0, 7, 74, 66, 45, 49, 51, 48, 48
             };
             return ExecuteCommand(command, expectedResponse, "Falsche Antwort vom JarlTeh1300B-Leser");
         }
@@ -338,9 +337,9 @@ namespace IButtonClassLib
                 // Anmelden der Empfangsbehandlung
                 comPort.DataReceived += new SerialDataReceivedEventHandler(DataReceived);
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                errorMessage = exception1.Message;
+                errorMessage = ex.Message;
                 if (comPort.IsOpen)
                     comPort.Close();
                 return false;

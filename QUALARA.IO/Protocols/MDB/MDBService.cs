@@ -35,11 +35,11 @@ namespace QUALARA.IO.Protocols.MDB
     {
       this._mdbConfig = mdbConfig;
       this._mdbProtocol = mdbProtocol;
-      this._mdbProtocol.TraceEvent += new Action<string>(this.TraceEventHandler);
+      this._mdbProtocol.TraceEvent += this.TraceEventHandler;
       this.MdbState = MdbState.Reset;
       this._sentEvent = new ManualResetEvent(false);
       this._receiveEvent = new ManualResetEvent(false);
-      this._selectedProduct = (ushort) 1;
+      this._selectedProduct = 1;
       this._selectedAmount = 100U;
       this._xFtl = new FtlContext();
       this.NegotiatedReaderLevel = this._mdbConfig.ReaderLevelType;
@@ -47,9 +47,9 @@ namespace QUALARA.IO.Protocols.MDB
       this._termScaleFactor = 1U;
       this._termDecPlacesCorrection = -this._mdbConfig.DecimalPlaces;
       this._negotiatedOptFeatures = 0U;
-      this._selectedProduct = (ushort) 0;
+      this._selectedProduct = 0;
       this._pollTaskCancel = new CancellationTokenSource();
-      this._pollTask = new Task(new Action(this.PollHandler));
+      this._pollTask = new Task(this.PollHandler);
       this._pollTask.Start();
     }
 
@@ -79,7 +79,7 @@ namespace QUALARA.IO.Protocols.MDB
     {
       get
       {
-        return ((int) this._negotiatedOptFeatures & 8) != 0;
+        return (this._negotiatedOptFeatures & 8) != 0;
       }
     }
 
@@ -87,7 +87,7 @@ namespace QUALARA.IO.Protocols.MDB
     {
       get
       {
-        return ((int) this._negotiatedOptFeatures & 1) != 0;
+        return (this._negotiatedOptFeatures & 1) != 0;
       }
     }
 
@@ -95,7 +95,7 @@ namespace QUALARA.IO.Protocols.MDB
     {
       get
       {
-        return ((int) this._negotiatedOptFeatures & 32) != 0;
+        return (this._negotiatedOptFeatures & 32) != 0;
       }
     }
 
@@ -105,7 +105,7 @@ namespace QUALARA.IO.Protocols.MDB
 
     public Task<AppError> Pay(uint amount, ushort productNumber)
     {
-      IMDBCommand mdbCommand = (IMDBCommand) null;
+      IMDBCommand mdbCommand = null;
       if (this._mdbConfig.VendMode == VendModeType.Extended && this.MdbState == MdbState.Enabled)
       {
         this._selectedProduct = productNumber;
@@ -115,14 +115,14 @@ namespace QUALARA.IO.Protocols.MDB
       {
         this._selectedProduct = productNumber;
         this.MdbState = MdbState.Vend;
-        mdbCommand = (IMDBCommand) new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, amount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct);
+        mdbCommand = new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, amount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct);
       }
       return this.ExecuteCommandAsync(mdbCommand);
     }
 
     public Task<AppError> Refund(uint amount, ushort productNumber)
     {
-      IMDBCommand mdbCommand = (IMDBCommand) null;
+      IMDBCommand mdbCommand = null;
       if (this._mdbConfig.VendMode == VendModeType.Extended && this.MdbState == MdbState.Enabled)
       {
         this._selectedProduct = productNumber;
@@ -132,7 +132,7 @@ namespace QUALARA.IO.Protocols.MDB
       {
         this._selectedProduct = productNumber;
         this.MdbState = MdbState.Vend;
-        mdbCommand = (IMDBCommand) new MDBNegVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, amount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct);
+        mdbCommand = new MDBNegVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, amount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct);
       }
       return this.ExecuteCommandAsync(mdbCommand);
     }
@@ -167,25 +167,17 @@ namespace QUALARA.IO.Protocols.MDB
     public Task<AppError> ExecuteCommandAsync(IMDBCommand mdbCommand)
     {
       if (this.MdbState == MdbState.Reset && !(mdbCommand is MDBResetCommand))
-        return Task.Run<AppError>((Func<AppError>) (() => AppError.MDB_NOT_INITIALIZED));
+        return Task.Run<AppError>(() => AppError.MDB_NOT_INITIALIZED);
       if (this._comandTask != null && !this._comandTask.IsCompleted)
-        return Task.Run<AppError>((Func<AppError>) (() => AppError.MDB_SERVICE_IS_BUSY));
-      this._comandTask = Task.Run<AppError>((Func<AppError>) (() =>
+        return Task.Run<AppError>(() => AppError.MDB_SERVICE_IS_BUSY);
+      this._comandTask = Task.Run<AppError>(() =>
       {
-        Action<string> eventHandler1 = this.TraceEvent;
-        if (eventHandler1 != null)
-          eventHandler1(null);
-        Action<string> eventHandler2 = this.PrintEvent;
-        if (eventHandler2 != null)
-          eventHandler2(null);
-        Action<string> eventHandler3 = this.DisplayEvent;
-        if (eventHandler3 != null)
-          eventHandler3(null);
-        Action<byte> eventHandler4 = this.MalfunctionEvent;
-        if (eventHandler4 != null)
-          eventHandler4((byte) 0);
+        this.TraceEvent?.Invoke(null);
+        this.PrintEvent?.Invoke(null);
+        this.DisplayEvent?.Invoke(null);
+        this.MalfunctionEvent?.Invoke(0);
         return this._ExecuteCommand(mdbCommand);
-      }));
+      });
       return this._comandTask;
     }
 
@@ -217,7 +209,7 @@ namespace QUALARA.IO.Protocols.MDB
     private void PollHandler()
     {
       CancellationToken token = this._pollTaskCancel.Token;
-      IMDBCommand mdbCommand = (IMDBCommand) null;
+      IMDBCommand mdbCommand = null;
       while (!token.IsCancellationRequested)
       {
         if (this.MdbState == MdbState.Sleep)
@@ -226,29 +218,29 @@ namespace QUALARA.IO.Protocols.MDB
         }
         else
         {
-          IMDBCommand request = (IMDBCommand) null;
-          IMDBRequestResponse response = (IMDBRequestResponse) null;
+          IMDBCommand request = null;
+          IMDBRequestResponse response = null;
           lock (this)
           {
             if (this._xFtl.receiveActive && this._xFtl.NumBlocks > 0)
             {
-              if (this._xFtl.PollCnt == (byte) 0)
-                request = (IMDBCommand) new MDBFtlOkToSendCommand(this._mdbConfig.CashlessAddress);
+              if (this._xFtl.PollCnt == 0)
+                request = new MDBFtlOkToSendCommand(this._mdbConfig.CashlessAddress);
               ++this._xFtl.PollCnt;
-              if (this._xFtl.PollCnt == (byte) 40)
+              if (this._xFtl.PollCnt == 40)
               {
                 this._xFtl.receiveActive = false;
-                request = (IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0);
+                request = new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0);
               }
             }
             else if (this._xFtl.sendActive)
             {
-              if ((int) this._xFtl.NextExpectedBlockId < (int) this._xFtl.NumBlocks)
+              if (this._xFtl.NextExpectedBlockId < this._xFtl.NumBlocks)
               {
-                request = (IMDBCommand) new MDBFtlSendBlockCommand(this._mdbConfig.CashlessAddress, this._xFtl.NextExpectedBlockId, this._xFtl.SendDataBuf);
+                request = new MDBFtlSendBlockCommand(this._mdbConfig.CashlessAddress, this._xFtl.NextExpectedBlockId, this._xFtl.SendDataBuf);
                 ++this._xFtl.NextExpectedBlockId;
               }
-              if ((int) this._xFtl.NextExpectedBlockId == (int) this._xFtl.NumBlocks)
+              if (this._xFtl.NextExpectedBlockId == this._xFtl.NumBlocks)
                 this._xFtl.sendActive = false;
             }
             if (this._sendCommand != null)
@@ -257,11 +249,11 @@ namespace QUALARA.IO.Protocols.MDB
               mdbCommand = request;
             }
             if (request == null)
-              request = (IMDBCommand) new MDBPollCommand(this._mdbConfig.CashlessAddress);
+              request = new MDBPollCommand(this._mdbConfig.CashlessAddress);
             AppError appError = this._mdbProtocol.SendReceiveCommand(request, out response, 100);
             if (this._sendCommand != null && appError == AppError.APP_OK)
               this._sentEvent.Set();
-            this._sendCommand = (IMDBCommand) null;
+            this._sendCommand = null;
             if (appError == AppError.APP_OK && response != null)
             {
               if (response is MDBJustResetResponse)
@@ -269,22 +261,22 @@ namespace QUALARA.IO.Protocols.MDB
                 if (this.MdbState != MdbState.Initializing)
                 {
                   this.MdbState = MdbState.Reset;
-                  Task.Run<AppError>((Func<AppError>) (() => this.Initialize()));
+                  Task.Run<AppError>(() => this.Initialize());
                 }
               }
               else if (response is MDBReaderConfigDataResponse)
               {
                 MDBReaderConfigDataResponse configDataResponse = response as MDBReaderConfigDataResponse;
-                if (((int) configDataResponse.ReaderFeatureLevel & 15) == 2 && this.NegotiatedReaderLevel > ReaderLevelType.Level2)
+                if ((configDataResponse.ReaderFeatureLevel & 15) == 2 && this.NegotiatedReaderLevel > ReaderLevelType.Level2)
                   this.NegotiatedReaderLevel = ReaderLevelType.Level2;
-                else if (((int) configDataResponse.ReaderFeatureLevel & 15) <= 1)
+                else if ((configDataResponse.ReaderFeatureLevel & 15) <= 1)
                   this.NegotiatedReaderLevel = ReaderLevelType.Level1;
                 this._mdbProtocol.SetReaderLevel(this.NegotiatedReaderLevel);
                 this._cashlessCurrency = configDataResponse.CurrencyCode;
-                this._cashlessCurrency &= (ushort) 4095;
+                this._cashlessCurrency &= 4095;
                 this._termScaleFactor = configDataResponse.ScaleFactor;
                 this._termDecPlacesCorrection = configDataResponse.DecimalPlaces - this._mdbConfig.DecimalPlaces;
-                if (this._mdbConfig.BatteryOperatedMode && ((int) configDataResponse.ReaderFeatureLevel & 128) == 128)
+                if (this._mdbConfig.BatteryOperatedMode && (configDataResponse.ReaderFeatureLevel & 128) == 128)
                   this._negotiatedBatteryMode = true;
                 else
                   this._negotiatedBatteryMode = false;
@@ -297,39 +289,33 @@ namespace QUALARA.IO.Protocols.MDB
               else if (response is MDBBeginSessionRequest)
               {
                 MDBBeginSessionRequest sessionRequest = response as MDBBeginSessionRequest;
-                if (this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro && ((int) sessionRequest.CurrencyCode & 4095) != (int) this._mdbConfig.BaseCurrency)
+                if (this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro && (sessionRequest.CurrencyCode & 4095) != this._mdbConfig.BaseCurrency)
                 {
-                  Action<string> eventHandler = this.DisplayEvent;
-                  if (eventHandler != null)
-                    eventHandler("\nCurrency\nmismatch!");
-                  Task.Run<AppError>((Func<AppError>) (() =>
+                  this.DisplayEvent?.Invoke("\nCurrency\nmismatch!");
+                  Task.Run<AppError>(() =>
                   {
                     Task.Delay(2000).Wait();
-                    return this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
-                  }));
+                    return this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+                  });
                   continue;
                 }
                 if (this._mdbConfig.VendMode == VendModeType.Extended)
                 {
-                  Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._selectedAmount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct))));
+                  Task.Run<AppError>(() => this._ExecuteCommand(new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._selectedAmount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct)));
                   this.MdbState = MdbState.Vend;
                 }
                 else if (sessionRequest.FundsAvailable == -1)
                 {
-                  Action<string> eventHandler = this.SelectEvent;
-                  if (eventHandler != null)
-                    eventHandler("\n");
+                  this.SelectEvent?.Invoke("\n");
                 }
                 else
                 {
-                  int num = sessionRequest.FundsAvailable * (int) this._termScaleFactor;
+                  int funds = sessionRequest.FundsAvailable * (int) this._termScaleFactor;
                   for (int index = this._termDecPlacesCorrection; index < 0; ++index)
-                    num *= 10;
+                    funds *= 10;
                   for (int index = this._termDecPlacesCorrection; index > 0; --index)
-                    num /= 10;
-                  Action<string> eventHandler = this.SelectEvent;
-                  if (eventHandler != null)
-                    eventHandler("\n" + this._mdbConfig.FormatAmountString(num) + "\n");
+                    funds /= 10;
+                  this.SelectEvent?.Invoke("\n" + this._mdbConfig.FormatAmountString(funds) + "\n");
                 }
                 if (this.MdbState == MdbState.Enabled || this.MdbState == MdbState.AlwaysIdle)
                   this.MdbState = MdbState.Idle;
@@ -337,96 +323,87 @@ namespace QUALARA.IO.Protocols.MDB
               else if (response is MDBDisplayDataRequest)
               {
                 MDBDisplayDataRequest displayDataRequest = response as MDBDisplayDataRequest;
-                string str1 = Encoding.GetEncoding(this._mdbConfig.DisplayEncoding).GetString(displayDataRequest.Text, 0, displayDataRequest.Text.Length);
+                string displayText = Encoding.GetEncoding(this._mdbConfig.DisplayEncoding).GetString(displayDataRequest.Text, 0, displayDataRequest.Text.Length);
                 for (int index = 0; index < this._mdbConfig.AmountOfRows - 1; ++index)
-                  str1 = str1.Insert(this._mdbConfig.AmountOfCollumns * (index + 1) + index, "\n");
-                string str2 = "\n" + str1;
-                Action<string> eventHandler = this.DisplayEvent;
-                if (eventHandler != null)
-                  eventHandler(str2);
+                  displayText = displayText.Insert(this._mdbConfig.AmountOfCollumns * (index + 1) + index, "\n");
+                string displayLines = "\n" + displayText;
+                this.DisplayEvent?.Invoke(displayLines);
               }
               else if (response is MDBSessionCancelRequest)
-                Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
               else if (response is MDBVendingApprovedResponse)
               {
-                bool? nullable = new bool?(true);
+                bool? goodsIssued = new bool?(true);
                 if (this._mdbConfig.IssueOfGoods)
                 {
-                  Func<bool> func = this.IssueOfGoodsEvent;
-                  nullable = func != null ? new bool?(func()) : new bool?();
+                  Func<bool> issueOfGoods = this.IssueOfGoodsEvent;
+                  goodsIssued = issueOfGoods != null ? new bool?(issueOfGoods()) : new bool?();
                 }
-                Task.Run((Action) (() =>
+                Task.Run(() =>
                 {
-                  if (nullable.GetValueOrDefault() == true & nullable.HasValue)
+                  if (goodsIssued.GetValueOrDefault() == true & goodsIssued.HasValue)
                   {
-                    this._ExecuteCommand((IMDBCommand) new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingSuccess, this._selectedProduct));
-                    this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+                    this._ExecuteCommand(new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingSuccess, this._selectedProduct));
+                    this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
                   }
                   else
                   {
-                    this._ExecuteCommand((IMDBCommand) new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingFailure, (ushort) 0));
-                    this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
-                    Action<string> eventHandler = this.DisplayEvent;
-                    if (eventHandler == null)
-                      return;
-                    eventHandler((string) null);
+                    this._ExecuteCommand(new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingFailure, 0));
+                    this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+                    this.DisplayEvent?.Invoke(null);
                   }
-                }));
+                });
               }
               else if (response is MDBVendingDeniedResponse)
-                Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
               else if (response is MDBEndSessionResponse)
               {
-                if (((int) this._negotiatedOptFeatures & 32) != 0)
+                if ((this._negotiatedOptFeatures & 32) != 0)
                   this.MdbState = MdbState.AlwaysIdle;
                 else
                   this.MdbState = MdbState.Enabled;
-                Action<string> eventHandler = this.DisplayEvent;
-                if (eventHandler != null)
-                  eventHandler((string) null);
+                this.DisplayEvent?.Invoke(null);
               }
               else if (!(response is MDBCancelledResponse))
               {
                 if (response is MDBMalfunctionErrorResponse)
                 {
-                  Action<byte> eventHandler = this.MalfunctionEvent;
-                  if (eventHandler != null)
-                    eventHandler((response as MDBMalfunctionErrorResponse).ErrorCode);
+                  this.MalfunctionEvent?.Invoke((response as MDBMalfunctionErrorResponse).ErrorCode);
                 }
                 else if (response is MDBCommandOutOfSequenseResponse)
                 {
-                  if (((int) this._negotiatedOptFeatures & 32) != 0)
+                  if ((this._negotiatedOptFeatures & 32) != 0)
                     this.MdbState = MdbState.AlwaysIdle;
                   else
                     this.MdbState = MdbState.Enabled;
                 }
                 else if (response is MDBRevalueApprovedResponse)
-                  Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                  Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
                 else if (response is MDBRevalueDeniedResponse)
-                  Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress))));
+                  Task.Run<AppError>(() => this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress)));
                 else if (!(response is MDBRevalueLimitAmountResponse))
                 {
                   if (response is MDBTimeDateRequest)
-                    Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now))));
+                    Task.Run<AppError>(() => this._ExecuteCommand(new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now)));
                   else if (response is MDBFtlRequestToReceiveRequest)
-                    Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                    Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                   else if (response is MDBFtlRetryDenyRequest)
                     this._xFtl.receiveActive = false;
                   else if (response is MDBFtlOkToSendResponse)
                   {
-                    if (!this._xFtl.sendActive && (int) this._xFtl.NextExpectedBlockId == 0 && (int) this._xFtl.NumBlocks > 0)
+                    if (!this._xFtl.sendActive && this._xFtl.NextExpectedBlockId == 0 && this._xFtl.NumBlocks > 0)
                       this._xFtl.sendActive = true;
                     else
-                      Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                      Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                   }
                   else if (response is MDBFtlRequestToSendRequest)
                   {
                     MDBFtlRequestToSendRequest sendRequest = response as MDBFtlRequestToSendRequest;
-                    if (((int) this._negotiatedOptFeatures & 1) != 0)
+                    if ((this._negotiatedOptFeatures & 1) != 0)
                     {
-                      if (this._xFtl.receiveActive && (int) sendRequest.DestinationAddress == (int) this._xFtl.Dest && ((int) sendRequest.SourceAddress == (int) this._xFtl.Src && (int) sendRequest.FileID == (int) this._xFtl.FileId))
+                      if (this._xFtl.receiveActive && sendRequest.DestinationAddress == this._xFtl.Dest && (sendRequest.SourceAddress == this._xFtl.Src && sendRequest.FileID == this._xFtl.FileId))
                       {
-                        this._xFtl.NextExpectedBlockId = (byte) 0;
+                        this._xFtl.NextExpectedBlockId = 0;
                         this._xFtl.NumBlocks = sendRequest.MaximumLength;
                         this._xFtl.Control = sendRequest.Control;
                       }
@@ -434,44 +411,42 @@ namespace QUALARA.IO.Protocols.MDB
                       {
                         this._xFtl.receiveActive = true;
                         this._xFtl.RecDataBuf.Clear();
-                        this._xFtl.NextExpectedBlockId = (byte) 0;
+                        this._xFtl.NextExpectedBlockId = 0;
                         this._xFtl.Dest = sendRequest.DestinationAddress;
                         this._xFtl.Src = sendRequest.SourceAddress;
                         this._xFtl.FileId = sendRequest.FileID;
                         this._xFtl.NumBlocks = sendRequest.MaximumLength;
                         this._xFtl.Control = sendRequest.Control;
                       }
-                      this._xFtl.PollCnt = (byte) 0;
+                      this._xFtl.PollCnt = 0;
                     }
                     else
-                      Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                      Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                   }
                   else if (response is MDBFtlSendBlockResponse)
                   {
                     MDBFtlSendBlockResponse ftlSendBlockResponse = response as MDBFtlSendBlockResponse;
-                    if (this._xFtl.receiveActive && (int) this._xFtl.NumBlocks > 0)
+                    if (this._xFtl.receiveActive && this._xFtl.NumBlocks > 0)
                     {
-                      this._xFtl.PollCnt = (byte) 0;
-                      if ((int) ftlSendBlockResponse.BlockNumber == (int) this._xFtl.NextExpectedBlockId)
+                      this._xFtl.PollCnt = 0;
+                      if (ftlSendBlockResponse.BlockNumber == this._xFtl.NextExpectedBlockId)
                       {
-                        this._xFtl.RecDataBuf.AddRange((IEnumerable<byte>) ftlSendBlockResponse.Data);
+                        this._xFtl.RecDataBuf.AddRange(ftlSendBlockResponse.Data);
                         ++this._xFtl.NextExpectedBlockId;
                         --this._xFtl.NumBlocks;
                       }
-                      else if ((int) ftlSendBlockResponse.BlockNumber + 1 != (int) this._xFtl.NextExpectedBlockId)
+                      else if (ftlSendBlockResponse.BlockNumber + 1 != this._xFtl.NextExpectedBlockId)
                       {
                         this._xFtl.receiveActive = false;
-                        Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                        Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                       }
                     }
                     else
-                      Task.Run<AppError>((Func<AppError>) (() => this._ExecuteCommand((IMDBCommand) new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, (byte) 0))));
+                      Task.Run<AppError>(() => this._ExecuteCommand(new MDBFtlRetryDenyCommand(this._mdbConfig.CashlessAddress, 0)));
                   }
                   else if (response is MDBDiagnosticResponse)
                   {
-                    Action<string> eventHandler = this.DisplayEvent;
-                    if (eventHandler != null)
-                      eventHandler((string) null);
+                    this.DisplayEvent?.Invoke(null);
                   }
                 }
               }
@@ -481,37 +456,29 @@ namespace QUALARA.IO.Protocols.MDB
                 {
                   if (mdbCommand != null)
                     mdbCommand.MDBResponse = response;
-                  this._expectedResponse = (Type) null;
+                  this._expectedResponse = null;
                   this._receiveEvent.Set();
                 }
                 else if (response is MDBCommandOutOfSequenseResponse || response is MDBJustResetResponse)
                 {
-                  this._expectedResponse = (Type) null;
+                  this._expectedResponse = null;
                   this._receiveEvent.Set();
                 }
               }
             }
-            if (this._xFtl.receiveActive && ((int) this._xFtl.Control & 2) == 2 && (int) this._xFtl.NumBlocks == 0)
+            if (this._xFtl.receiveActive && (this._xFtl.Control & 2) == 2 && this._xFtl.NumBlocks == 0)
             {
-              if ((int) this._xFtl.FileId == 160)
+              if (this._xFtl.FileId == 160)
               {
-                string str = Encoding.GetEncoding(this._mdbConfig.Encoding).GetString(this._xFtl.RecDataBuf.ToArray(), 0, this._xFtl.RecDataBuf.Count);
-                str = str.Replace('\r', '\n');
-                Action<string> eventHandler = this.PrintEvent;
-                if (eventHandler != null)
-                  eventHandler(str);
+                string printText = Encoding.GetEncoding(this._mdbConfig.Encoding).GetString(this._xFtl.RecDataBuf.ToArray(), 0, this._xFtl.RecDataBuf.Count);
+                printText = printText.Replace('\r', '\n');
+                this.PrintEvent?.Invoke(printText);
               }
-              if ((int) this._xFtl.FileId == 192)
+              if (this._xFtl.FileId == 192)
               {
-                Action<string> eventHandler1 = this.TraceEvent;
-                if (eventHandler1 != null)
-                  eventHandler1("APDU Response FTL:\n");
-                Action<string> eventHandler2 = this.TraceEvent;
-                if (eventHandler2 != null)
-                  eventHandler2(QUALARA.Configuration.Util.ConvertToHexString(this._xFtl.RecDataBuf.ToArray()));
-                Action<string> eventHandler3 = this.TraceEvent;
-                if (eventHandler3 != null)
-                  eventHandler3("\n");
+                this.TraceEvent?.Invoke("APDU Response FTL:\n");
+                this.TraceEvent?.Invoke(QUALARA.Configuration.Util.ConvertToHexString(this._xFtl.RecDataBuf.ToArray()));
+                this.TraceEvent?.Invoke("\n");
               }
               this._xFtl.receiveActive = false;
             }
@@ -529,12 +496,12 @@ namespace QUALARA.IO.Protocols.MDB
         if (command is MDBExtensionSendAPDUCommand && (command as MDBExtensionSendAPDUCommand).APDU.Length > 29)
         {
           this._xFtl.sendActive = false;
-          this._xFtl.FileId = (byte) (192 | (uint) (command as MDBExtensionSendAPDUCommand).ReaderDevice);
-          this._xFtl.Control = (byte) 2;
+          this._xFtl.FileId = (byte) (192 | (command as MDBExtensionSendAPDUCommand).ReaderDevice);
+          this._xFtl.Control = 2;
           this._xFtl.NumBlocks = (byte) (((command as MDBExtensionSendAPDUCommand).APDU.Length + 30) / 31);
           this._xFtl.SendDataBuf = (command as MDBExtensionSendAPDUCommand).APDU;
-          this._xFtl.NextExpectedBlockId = (byte) 0;
-          command = (IMDBCommand) new MDBFtlRequestToSendCommand(this._mdbConfig.CashlessAddress, this._xFtl.FileId, this._xFtl.NumBlocks, this._xFtl.Control);
+          this._xFtl.NextExpectedBlockId = 0;
+          command = new MDBFtlRequestToSendCommand(this._mdbConfig.CashlessAddress, this._xFtl.FileId, this._xFtl.NumBlocks, this._xFtl.Control);
         }
         if (command == null)
           return AppError.APP_OK;
@@ -551,32 +518,29 @@ namespace QUALARA.IO.Protocols.MDB
       if (command.MDBResponse is MDBDiagnosticResponse)
       {
         MDBDiagnosticResponse responseMdbResponse = command.MDBResponse as MDBDiagnosticResponse;
-        if (responseMdbResponse.ErrorCode != (byte) 0)
-          return (AppError) new MDBError(AppError.MDB_ERROR, "MDB error", responseMdbResponse.ErrorCode);
+        if (responseMdbResponse.ErrorCode != 0)
+          return new MDBError(AppError.MDB_ERROR, "MDB error", responseMdbResponse.ErrorCode);
       }
       return AppError.APP_OK;
     }
 
     public Task<AppError> CancelAsync()
     {
-      return Task.Run<AppError>((Func<AppError>) (() =>
+      return Task.Run<AppError>(() =>
       {
         if (this.MdbState == MdbState.Vend)
-          this._ExecuteCommand((IMDBCommand) new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingCancel, (ushort) 0));
+          this._ExecuteCommand(new MDBSetVandingStateCommand(this._mdbConfig.CashlessAddress, VandingState.VendingCancel, 0));
         else if (this.MdbState == MdbState.Idle)
-          this._ExecuteCommand((IMDBCommand) new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
+          this._ExecuteCommand(new MDBSessionCompleteCommand(this._mdbConfig.CashlessAddress));
         else
-          this._ExecuteCommand((IMDBCommand) new MDBResetCommand());
+          this._ExecuteCommand(new MDBResetCommand());
         return AppError.APP_OK;
-      }));
+      });
     }
 
     private void TraceEventHandler(string msg)
     {
-      Action<string> eventHandler = this.TraceEvent;
-      if (eventHandler == null)
-        return;
-      eventHandler(msg);
+      this.TraceEvent?.Invoke(msg);
     }
 
     private AppError Initialize()
@@ -584,61 +548,57 @@ namespace QUALARA.IO.Protocols.MDB
       this.NegotiatedReaderLevel = this._mdbConfig.ReaderLevelType;
       this.MdbState = MdbState.Initializing;
       this._negotiatedOptFeatures = 0U;
-      AppError appError = this._ExecuteCommand((IMDBCommand) new MDBSetupConfigDataCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ReaderLevelType, this._mdbConfig.BatteryOperatedMode, this._mdbConfig.AmountOfRows, this._mdbConfig.AmountOfCollumns));
+      AppError appError = this._ExecuteCommand(new MDBSetupConfigDataCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ReaderLevelType, this._mdbConfig.BatteryOperatedMode, this._mdbConfig.AmountOfRows, this._mdbConfig.AmountOfCollumns));
       if (appError == AppError.APP_OK)
-        appError = this._ExecuteCommand((IMDBCommand) new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, ReaderLevelType.Level3, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
-      if (appError == AppError.APP_OK && (int) this.NegotiatedReaderLevel >= 2)
+        appError = this._ExecuteCommand(new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, ReaderLevelType.Level3, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
+      if (appError == AppError.APP_OK && this.NegotiatedReaderLevel >= ReaderLevelType.Level3)
       {
-        uint cancelVal = 0U;
+        uint allowedOptFeatures = 0U;
         MDBExpansionRequestIdCommand requestIdCommand = new MDBExpansionRequestIdCommand(this._mdbConfig.CashlessAddress, this._mdbConfig.ManufacturerCode, this._mdbConfig.SerialNumber, this._mdbConfig.ModelNumber, 9729);
-        appError = this._ExecuteCommand((IMDBCommand) requestIdCommand);
+        appError = this._ExecuteCommand(requestIdCommand);
         if (appError == AppError.APP_OK)
         {
           if (requestIdCommand.MDBResponse is MDBExpansionRequestIdResponse && !(requestIdCommand.MDBResponse as MDBExpansionRequestIdResponse).ManufactureCode.Contains("FEI"))
           {
-            this._ExecuteCommand((IMDBCommand) new MDBResetCommand());
+            this._ExecuteCommand(new MDBResetCommand());
             this.MdbState = MdbState.Reset;
-            Action<AppError> eventHandler = this.InitializationCompleteEvent;
-            if (eventHandler != null)
-              eventHandler(AppError.MDB_DEVICE_NOT_FOUND);
+            this.InitializationCompleteEvent?.Invoke(AppError.MDB_DEVICE_NOT_FOUND);
             return AppError.MDB_DEVICE_NOT_FOUND;
           }
           if (this._mdbConfig.FTL)
-            cancelVal |= 1U;
+            allowedOptFeatures |= 1U;
           if (this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
-            cancelVal |= 2U;
-          cancelVal |= 4U;
+            allowedOptFeatures |= 2U;
+          allowedOptFeatures |= 4U;
           if (this._mdbConfig.Refund)
-            cancelVal |= 8U;
+            allowedOptFeatures |= 8U;
           if (this._mdbConfig.VendMode == VendModeType.AlwaysIdle)
-            cancelVal |= 32U;
-          this._negotiatedOptFeatures &= cancelVal;
-          if (((int) this._negotiatedOptFeatures & 2) == 0 && ((int) this._negotiatedOptFeatures & 4) == 0 && this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
+            allowedOptFeatures |= 32U;
+          this._negotiatedOptFeatures &= allowedOptFeatures;
+          if ((this._negotiatedOptFeatures & 2) == 0 && (this._negotiatedOptFeatures & 4) == 0 && this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
             this.NegotiatedReaderLevel = ReaderLevelType.Level3;
           this._mdbProtocol.SetReaderLevel(this.NegotiatedReaderLevel);
           if (this._negotiatedOptFeatures != 0U)
-            appError = this._ExecuteCommand((IMDBCommand) new MDBExpansionEnableOptionCommand(this._mdbConfig.CashlessAddress, this._negotiatedOptFeatures));
+            appError = this._ExecuteCommand(new MDBExpansionEnableOptionCommand(this._mdbConfig.CashlessAddress, this._negotiatedOptFeatures));
         }
       }
       if (appError == AppError.APP_OK && this.NegotiatedReaderLevel == ReaderLevelType.Level3_Euro)
-        appError = this._ExecuteCommand((IMDBCommand) new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
-      if (appError == AppError.APP_OK && (int) this.NegotiatedReaderLevel >= 1)
-        this._ExecuteCommand((IMDBCommand) new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now));
-      if (this.NegotiatedReaderLevel != ReaderLevelType.Level3_Euro && (int) this._cashlessCurrency != (int) this._mdbConfig.BaseCurrency)
+        appError = this._ExecuteCommand(new MDBSetupMaxMinPricesCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._mdbConfig.MinPriceValue, this._mdbConfig.MaxPriceValue, this._termDecPlacesCorrection, this._termScaleFactor, this._mdbConfig.BaseCurrency));
+      if (appError == AppError.APP_OK && this.NegotiatedReaderLevel >= ReaderLevelType.Level2)
+        this._ExecuteCommand(new MDBExpansionWriteDateTimeCommand(this._mdbConfig.CashlessAddress, DateTime.Now));
+      if (this.NegotiatedReaderLevel != ReaderLevelType.Level3_Euro && this._cashlessCurrency != this._mdbConfig.BaseCurrency)
         appError = AppError.MDB_ERROR;
       if (appError == AppError.APP_OK)
-        this._ExecuteCommand((IMDBCommand) new MDBExpansionSwitchOnOffAgeVerification(this._mdbConfig.AgeVerificationAge));
+        this._ExecuteCommand(new MDBExpansionSwitchOnOffAgeVerification(this._mdbConfig.AgeVerificationAge));
       if (appError == AppError.APP_OK)
-        appError = this._ExecuteCommand((IMDBCommand) new MDBSetReaderStateCommand(ReaderState.ReaderEnable));
+        appError = this._ExecuteCommand(new MDBSetReaderStateCommand(ReaderState.ReaderEnable));
       if (appError != AppError.APP_OK)
         this.MdbState = MdbState.Reset;
-      else if (((int) this._negotiatedOptFeatures & 32) != 0)
+      else if ((this._negotiatedOptFeatures & 32) != 0)
         this.MdbState = MdbState.AlwaysIdle;
       else
         this.MdbState = MdbState.Enabled;
-      Action<AppError> eventHandler1 = this.InitializationCompleteEvent;
-      if (eventHandler1 != null)
-        eventHandler1(appError);
+      this.InitializationCompleteEvent?.Invoke(appError);
       return appError;
     }
   }

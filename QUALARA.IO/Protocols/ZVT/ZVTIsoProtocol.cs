@@ -117,14 +117,14 @@ namespace QUALARA.IO.Protocols.ZVT
             }
 
             if (recvDataList.Count < 3 ||
-                (recvDataList[2] == (byte)0xff && recvDataList.Count < 5))
+                (recvDataList[2] == 0xff && recvDataList.Count < 5))
             {
                 return AppError.ZVT_FORMAT_ERROR.Log(0, tipInfo);
             }
 
             byte[] recdata = null;
             int length;
-            if (recvDataList[2] != (byte)0xff)
+            if (recvDataList[2] != 0xff)
             {
                 length = recvDataList[2];
                 recdata = new byte[recvDataList.Count - 1];
@@ -193,7 +193,7 @@ namespace QUALARA.IO.Protocols.ZVT
             }
 
             stringBuilder.Append("\n\nReceive (" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "):\n");
-            if (data[0] != 0x10)
+            if (data[0] != (byte)Controls.CTRL_DLE)
             {
                 return AppError.ZVT_FORMAT_ERROR.Log(0, tipInfo);
             }
@@ -213,7 +213,7 @@ namespace QUALARA.IO.Protocols.ZVT
             stringBuilder.Append(data[0].ToString("X2"));
 
             List<byte> tempList = new List<byte>();
-            bool status = false;
+            bool afterDle = false;
             int index = 2;
 
             while (true)
@@ -236,27 +236,27 @@ namespace QUALARA.IO.Protocols.ZVT
                     stringBuilder.Append(data[0].ToString("X2"));
                 }
 
-                if (data[0] == 0x10 && !status)
+                if (data[0] == (byte)Controls.CTRL_DLE && !afterDle)
                 {
-                    status = true;
+                    afterDle = true;
                     continue;
                 }
 
-                if (status)
+                if (afterDle)
                 {
-                    if (data[0] == 0x03)
+                    if (data[0] == (byte)Controls.CTRL_ETX)
                     {
-                        CheckSumUpdate((int)data[0]);
+                        CheckSumUpdate(data[0]);
                         break;
                     }
                     else
                     {
-                        status = false;
+                        afterDle = false;
                     }
                 }
                 
                 tempList.Add(data[0]);
-                CheckSumUpdate((int)data[0]);
+                CheckSumUpdate(data[0]);
             }
 
             for (int i = 0; i < 2; i++)
@@ -267,7 +267,7 @@ namespace QUALARA.IO.Protocols.ZVT
                     return error.Log(0, tipInfo);
                 }
                 stringBuilder.Append(data[0].ToString("X2"));
-                CheckSumUpdate((int)data[0]);
+                CheckSumUpdate(data[0]);
             }
 
             AppLog.Debug(3, tipInfo, stringBuilder.ToString());
@@ -467,24 +467,24 @@ namespace QUALARA.IO.Protocols.ZVT
 
             _checksum = 0;
 
-            sendList.Add(0x10);
-            sendList.Add(0x02);
+            sendList.Add((byte)Controls.CTRL_DLE);
+            sendList.Add((byte)Controls.CTRL_STX);
 
             for (int i = 0; i < sendData.Length; i++)
             {
-                if (sendData[i] == 0x10)
+                if (sendData[i] == (byte)Controls.CTRL_DLE)
                 {
-                    sendList.Add(0x10);
+                    sendList.Add((byte)Controls.CTRL_DLE);
                 }
 
                 sendList.Add(sendData[i]);
             }
 
-            sendList.Add(0x10);
-            sendList.Add(0x03);
+            sendList.Add((byte)Controls.CTRL_DLE);
+            sendList.Add((byte)Controls.CTRL_ETX);
 
             CheckSumUpdate(sendData, 0);
-            CheckSumUpdate(0x03);
+            CheckSumUpdate((int)Controls.CTRL_ETX);
 
             sendList.Add((byte)((_checksum) & 0xff));
             sendList.Add((byte)((_checksum >> 8) & 0xff));
@@ -523,7 +523,7 @@ namespace QUALARA.IO.Protocols.ZVT
             }
             else
             {
-                stringBuilder.Append(sendData.Select(m => m).ToArray().ConvertToHexString()).Append("\n");
+                stringBuilder.Append(sendData.ConvertToHexString()).Append("\n");
             }
 
             AppLog.Debug(3, tipInfo, stringBuilder.ToString());
@@ -598,7 +598,7 @@ namespace QUALARA.IO.Protocols.ZVT
         {
             for (int i = startIndex; i < array.Length; i++)
             {
-                CheckSumUpdate((int)array[i]);
+                CheckSumUpdate(array[i]);
             }
         }
 
@@ -606,10 +606,10 @@ namespace QUALARA.IO.Protocols.ZVT
         {
             for (int i = 0; i < 8; i++)
             {
-                bool mb = ((data ^ _checksum) & 1) != 0;
+                bool lowBitDiffers = ((data ^ _checksum) & 1) != 0;
                 _checksum >>= 1;
 
-                if (mb)
+                if (lowBitDiffers)
                 {
                     _checksum ^= 0x8408;
                 }

@@ -111,7 +111,7 @@ namespace QUALARA.IO.Connections
             cmd.Add((byte)0x01);
             cmd.Add((byte)0x42);
             byte laneNumber = (byte)0x14;
-            cmd.Add((byte)laneNumber);
+            cmd.Add(laneNumber);
             cmd.Add((byte)0x00);
             cmd.Add((byte)0x02);
 
@@ -298,9 +298,9 @@ namespace QUALARA.IO.Connections
         {
             for (int j = 0; j < 8; j++)
             {
-                bool n = ((data ^ _checksum) & 1) != 0;
+                bool lowBitDiffers = ((data ^ _checksum) & 1) != 0;
                 _checksum >>= 1;
-                if (n)
+                if (lowBitDiffers)
                     _checksum ^= 0x8408;
                 data >>= 1;
             }
