@@ -74,11 +74,11 @@ namespace CyriLix.ViewModel
             }
         }
 
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         public void RefreshCustomers()
         {
-            Customers = new ObservableCollection<Customer>(_httpDataDataService.GetCustomers(Filter));
+            Customers = new ObservableCollection<Customer>(_httpDataService.GetCustomers(Filter));
         }
 
         private RelayCommand<object> _markCustomer;
@@ -100,7 +100,7 @@ namespace CyriLix.ViewModel
                             return;
                         }
 
-                        _httpDataDataService.ActiveCustomer = SelectedCustomer;
+                        _httpDataService.ActiveCustomer = SelectedCustomer;
                         
                         _navigationService.GoBack();
                     });
@@ -133,10 +133,10 @@ namespace CyriLix.ViewModel
             }
         }
 
-        public CustomerSelectViewModel(IFrameNavigationService navigationService, IHttpDataService httpDataDataService)
+        public CustomerSelectViewModel(IFrameNavigationService navigationService, IHttpDataService httpDataService)
         {
             _navigationService = navigationService;
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
 
             UpdateCustomers(string.Empty);
         }
@@ -172,7 +172,7 @@ namespace CyriLix.ViewModel
 
         private async Task UpdateCustomers(string searchTerms = null)
         {
-            Customers = new ObservableCollection<Customer>(_httpDataDataService.GetCustomers(searchTerms));
+            Customers = new ObservableCollection<Customer>(_httpDataService.GetCustomers(searchTerms));
         }
     }
 }

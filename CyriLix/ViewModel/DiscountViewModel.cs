@@ -19,7 +19,7 @@ namespace CyriLix.ViewModel
 
         private readonly BillingViewModel _parent;
         private readonly IFrameNavigationService _navigationService;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         public User ActiveUser
         {
@@ -147,7 +147,7 @@ namespace CyriLix.ViewModel
                     {
                         if (!chosenDiscount.OverrideMinimalPrice)
                         {
-                            var productPrice = await _httpDataDataService.GetProductById(o.ProductId);
+                            var productPrice = await _httpDataService.GetProductById(o.ProductId);
                             var minPrice = productPrice.HappyHourPrice;
 
                             if (o.Price * discountMultiplier < minPrice)
@@ -243,12 +243,12 @@ namespace CyriLix.ViewModel
             
         }
 
-        public DiscountViewModel(BillingViewModel billing, IFrameNavigationService navigationService, IHttpDataService httpDataDataService)
+        public DiscountViewModel(BillingViewModel billing, IFrameNavigationService navigationService, IHttpDataService httpDataService)
         {
-            _httpDataDataService = httpDataDataService;
-            ActiveUser = _httpDataDataService.ActiveUser;
+            _httpDataService = httpDataService;
+            ActiveUser = _httpDataService.ActiveUser;
             _navigationService = navigationService;
-            AvailableDiscounts = _httpDataDataService.Discounts;
+            AvailableDiscounts = _httpDataService.Discounts;
             _parent = billing;
         }
     }

@@ -100,7 +100,7 @@ namespace CyriLix.ViewModel
         /// </summary>
         public const string PassPropertyName = "Pass";
 
-        public LoginViewModel(IDataService dataService, IFrameNavigationService navigationService, IHttpDataService httpDataDataService, IDeviceService deviceService)
+        public LoginViewModel(IDataService dataService, IFrameNavigationService navigationService, IHttpDataService httpDataService, IDeviceService deviceService)
         {
             if (
                 !Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\BlitzKasseSettings\"))
@@ -108,14 +108,14 @@ namespace CyriLix.ViewModel
                 Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\BlitzKasseSettings\");
             }
 
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
             _deviceService = deviceService;
 
             dataService.GetUiSetup((uiVals, error) =>
             {
                 _uiVals = uiVals;
 
-            },_httpDataDataService.ActiveUser.Id);
+            },_httpDataService.ActiveUser.Id);
 
             try
             {
@@ -157,7 +157,7 @@ namespace CyriLix.ViewModel
                     {
                         ShowPasswordHint = false;
                         _uiVals.ShowDefaultPasswordHint = false;
-                        _uiVals.ToXml(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\BlitzKasseSettings\" + _httpDataDataService.ActiveUser.Id);
+                        _uiVals.ToXml(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\BlitzKasseSettings\" + _httpDataService.ActiveUser.Id);
                     }
                 });
             }
@@ -209,7 +209,7 @@ namespace CyriLix.ViewModel
 
         private IAsyncCommand _checkLogin;
         private readonly IFrameNavigationService _navigationService;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
         private readonly IDeviceService _deviceService;
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace CyriLix.ViewModel
 
             try
             {
-                sessionId = await _httpDataDataService.LoginSessionAsync(password);
+                sessionId = await _httpDataService.LoginSessionAsync(password);
 
             }
             catch (Exception exception)
@@ -267,14 +267,14 @@ namespace CyriLix.ViewModel
             }
 
             var main = new ViewModelLocator().Main;
-            _httpDataDataService.SessionId = sessionId;
+            _httpDataService.SessionId = sessionId;
             await _deviceService.PrintCustomerDisplayGreetingAsync();
             main.ButtonsToolbarObjects[4].Visible = Visibility.Collapsed;
             await main.Level.SetLevelList();
             RaisePropertyChanged("PathStatusPanel");
 
-            MessengerInstance.Send(_httpDataDataService.ActiveUser);
-            if (_httpDataDataService.CurrentConfig.UseOldLevelSelector)
+            MessengerInstance.Send(_httpDataService.ActiveUser);
+            if (_httpDataService.CurrentConfig.UseOldLevelSelector)
             {
                 _navigationService.NavigateTo("LevelGimped");
             }
@@ -287,9 +287,9 @@ namespace CyriLix.ViewModel
 
             main.SalesPage.SetUi();
 
-            if (_httpDataDataService.CurrentConfig.CheckProductConsisted &&
-                _httpDataDataService.Products.Any(
-                    x => x.ProductConsisted <= _httpDataDataService.CurrentConfig.MessageByProductConsistedLittleAs))
+            if (_httpDataService.CurrentConfig.CheckProductConsisted &&
+                _httpDataService.Products.Any(
+                    x => x.ProductConsisted <= _httpDataService.CurrentConfig.MessageByProductConsistedLittleAs))
             {
                 MessengerInstance.Send(new CriticalConsistencyMessage());
             }
@@ -313,7 +313,7 @@ namespace CyriLix.ViewModel
 
             try
             {
-                 sessionId =  await _httpDataDataService.LoginSessionByMagneticKeyAsync(Pass);
+                 sessionId =  await _httpDataService.LoginSessionByMagneticKeyAsync(Pass);
 
             }
             catch (Exception exception)
@@ -344,14 +344,14 @@ namespace CyriLix.ViewModel
                 return;
             }
             var main = new ViewModelLocator().Main;
-            _httpDataDataService.SessionId = sessionId;
+            _httpDataService.SessionId = sessionId;
             await _deviceService.PrintCustomerDisplayGreetingAsync();
             main.ButtonsToolbarObjects[4].Visible = Visibility.Collapsed;
             await main.Level.SetLevelList();
             RaisePropertyChanged("PathStatusPanel");
             main.SalesPage.SetUi();
 
-            if (_httpDataDataService.CurrentConfig.UseOldLevelSelector)
+            if (_httpDataService.CurrentConfig.UseOldLevelSelector)
             {
                 _navigationService.NavigateTo("LevelGimped");
             }
@@ -361,12 +361,12 @@ namespace CyriLix.ViewModel
                 _navigationService.NavigateTo("LevelsAndDetails");
             }
             main.MenuStripVisible = true;
-            MessengerInstance.Send(_httpDataDataService.ActiveUser);
+            MessengerInstance.Send(_httpDataService.ActiveUser);
 
 
-            if (_httpDataDataService.CurrentConfig.CheckProductConsisted &&
-                _httpDataDataService.Products.Any(
-                    x => x.ProductConsisted <= _httpDataDataService.CurrentConfig.MessageByProductConsistedLittleAs))
+            if (_httpDataService.CurrentConfig.CheckProductConsisted &&
+                _httpDataService.Products.Any(
+                    x => x.ProductConsisted <= _httpDataService.CurrentConfig.MessageByProductConsistedLittleAs))
             {
                 MessengerInstance.Send(new CriticalConsistencyMessage());
             }

@@ -32,7 +32,7 @@ namespace CyriLix.ViewModel
         private RelayCommand<object> _selectMiscProduct;
 
         private readonly SalesPageViewModel _sales;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         private int _count = 1;
 
@@ -142,7 +142,7 @@ namespace CyriLix.ViewModel
             Product product = new Product
             {
                 Id = id,
-                CategoryId = _httpDataDataService.Categories[0].Id,
+                CategoryId = _httpDataService.Categories[0].Id,
                 KitchenName = "",
                 Name = Name,
                 Tax = ActiveTax.TaxValue,
@@ -160,10 +160,10 @@ namespace CyriLix.ViewModel
             };
 
             List<PrintersInCategory> relations =
-                _httpDataDataService.CategoryPrinters.Where(relation => relation.CategoryId == tempCategory.Id).ToList();
+                _httpDataService.CategoryPrinters.Where(relation => relation.CategoryId == tempCategory.Id).ToList();
             if (relations.Count == 0)
             {
-                _httpDataDataService.CategoryPrinters.Add(new PrintersInCategory
+                _httpDataService.CategoryPrinters.Add(new PrintersInCategory
                 {
                     Id = -1,
                     CategoryId = tempCategory.Id,
@@ -175,7 +175,7 @@ namespace CyriLix.ViewModel
 
             product.CategoryId = tempCategory.Id;
 
-            var o = await _httpDataDataService.AddOrderAsync(new ProductOrderWrapper
+            var o = await _httpDataService.AddOrderAsync(new ProductOrderWrapper
             {
                 Payload = product,
                 Count = Count,
@@ -185,7 +185,7 @@ namespace CyriLix.ViewModel
             if (o != null)
             {
 
-                _httpDataDataService.Orders.Add(o);
+                _httpDataService.Orders.Add(o);
 
                 List<string> text = new List<string> { o.ProductName, o.ProductCount + "x" + o.FullPrice.ToString("F2") + " Total:" + (new ViewModelLocator().Main.SalesPage.Sum + o.ProductPrice * o.ProductCount).ToString("F2") };
                 await _deviceService.PrintToCustomerDisplayAsync(text);
@@ -269,7 +269,7 @@ namespace CyriLix.ViewModel
                                                                   Plu = mp.Plu
                                                               };
 
-                                                              var order = await _httpDataDataService.AddOrderAsync(new
+                                                              var order = await _httpDataService.AddOrderAsync(new
                                                                   ProductOrderWrapper
                                                               {
                                                                   Payload = selectedProduct,
@@ -278,21 +278,21 @@ namespace CyriLix.ViewModel
                                                               });
                                                               if (order != null)
                                                               {
-                                                                  _httpDataDataService.Orders.Add(order);
+                                                                  _httpDataService.Orders.Add(order);
                                                               }
                                                           }));
 
-        public MiscProductViewModel(IHttpDataService httpDataDataService, IDeviceService deviceService)
+        public MiscProductViewModel(IHttpDataService httpDataService, IDeviceService deviceService)
         {
             _sales = ServiceLocator.Current.GetInstance<SalesPageViewModel>();
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
             _deviceService = deviceService;
 
-            Printers = _httpDataDataService.Printers;
-            Taxes = _httpDataDataService.Taxes;
+            Printers = _httpDataService.Printers;
+            Taxes = _httpDataService.Taxes;
             ActiveTax = Taxes[0];
 
-            Name = _httpDataDataService.CurrentConfig.OtherProductsStartText;
+            Name = _httpDataService.CurrentConfig.OtherProductsStartText;
         }
 
         public RelayCommand StartOsk => new RelayCommand(() =>

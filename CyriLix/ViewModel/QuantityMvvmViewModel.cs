@@ -17,12 +17,12 @@ namespace CyriLix.ViewModel
         private RelayCommand _plus;
         private RelayCommand _minus;
         private RelayCommand _confirm;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
-        public QuantitySelectMvvmViewModel(SalesPageViewModel sales, IHttpDataService httpDataDataService)
+        public QuantitySelectMvvmViewModel(SalesPageViewModel sales, IHttpDataService httpDataService)
         {
             _sales = sales;
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
         }
 
         public int Quantity
@@ -46,7 +46,7 @@ namespace CyriLix.ViewModel
             }
             set
             {
-                if (!_httpDataDataService.ActiveUser.CanUseNumericKeys) return;
+                if (!_httpDataService.ActiveUser.CanUseNumericKeys) return;
                 if (_quantityIsOpen == value) return;
                 _quantityIsOpen = value;
                 RaisePropertyChanged(nameof(QuantityIsOpen));
@@ -149,7 +149,7 @@ namespace CyriLix.ViewModel
                         if (_sales.ActiveOrderItem.IsSaldo) return;
                         _sales.ActiveOrderItem.ProductCount++;
                         Quantity = _sales.ActiveOrderItem.ProductCount;
-                        _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                        _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                         _sales.ShoppingCartView.Refresh();
                         _sales.CalcSum();
                     }));
@@ -168,7 +168,7 @@ namespace CyriLix.ViewModel
                         {
                             _sales.ActiveOrderItem.ProductCount--;
                             _quantity = _sales.ActiveOrderItem.ProductCount;
-                            _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                            _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                             _sales.ShoppingCartView.Refresh();
                             _sales.CalcSum();
                         }
@@ -188,7 +188,7 @@ namespace CyriLix.ViewModel
                         try
                         {
                             _sales.ActiveOrderItem.ProductCount = Quantity;
-                            _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                            _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                             _sales.ShoppingCartView.Refresh();
                             _sales.CalcSum();
                             QuantityIsOpen = false;

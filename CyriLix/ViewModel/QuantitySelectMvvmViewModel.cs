@@ -25,7 +25,7 @@ namespace CyriLix.ViewModel
 
         private RelayCommand _confirm;
 
-        private IHttpDataService _httpDataDataService;
+        private IHttpDataService _httpDataService;
 
 
         public int Quantity
@@ -51,7 +51,7 @@ namespace CyriLix.ViewModel
             {
 
   
-    if (!_httpDataDataService.ActiveUser.CanUseNumericKeys)
+    if (!_httpDataService.ActiveUser.CanUseNumericKeys)
         {
             return;
         }
@@ -164,7 +164,7 @@ namespace CyriLix.ViewModel
                                 return;
                             }
                             _sales.ActiveOrderItem.ProductCount++;
-                            _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                            _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                             _sales.ShoppingCartView.Refresh();
                             _sales.CalcSum();
                         }));
@@ -180,7 +180,7 @@ namespace CyriLix.ViewModel
                            if (_sales.ActiveOrderItem.ProductCount > 1)
                            {
                                _sales.ActiveOrderItem.ProductCount--;
-                               _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                               _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                                _sales.ShoppingCartView.Refresh();
                                 _sales.CalcSum();
                            }
@@ -199,7 +199,7 @@ namespace CyriLix.ViewModel
                                 if (Quantity > 0)
                                 {
                                     _sales.ActiveOrderItem.ProductCount = Quantity;
-                                    _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                                    _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                                 }
                                 _sales.ShoppingCartView.Refresh();
                                 QuantityIsOpen = false;
@@ -212,10 +212,10 @@ namespace CyriLix.ViewModel
         }
 
         public QuantitySelectMvvmViewModel(SalesPageViewModel sales,
-            IHttpDataService httpDataDataService)
+            IHttpDataService httpDataService)
         {
             _sales = sales;
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
         }
     }            
 }

@@ -19,7 +19,7 @@ namespace CyriLix.ViewModel
         private RelayCommand _minus;
         private RelayCommand _confirm;
 
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         public int Quantity
         {
@@ -36,7 +36,7 @@ namespace CyriLix.ViewModel
             get => _quantityIsOpen;
             set
             {
-                if (!_httpDataDataService.ActiveUser.CanUseNumericKeys)
+                if (!_httpDataService.ActiveUser.CanUseNumericKeys)
                 {
                     return;
                 }
@@ -132,7 +132,7 @@ namespace CyriLix.ViewModel
                                               _sales.ActiveOrderItem.ProductCount++;
                                               Quantity = _sales.ActiveOrderItem.ProductCount;
 
-                                              _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                                              _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                                               _sales.UpdateOrders();
 
                                               _sales.CalcSum();
@@ -151,7 +151,7 @@ namespace CyriLix.ViewModel
                                                    _sales.ActiveOrderItem.ProductCount--;
                                                    _quantity = _sales.ActiveOrderItem.ProductCount;
 
-                                                   _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                                                   _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                                                    _sales.UpdateOrders();
 
                                                    _sales.CalcSum();
@@ -173,7 +173,7 @@ namespace CyriLix.ViewModel
                                                 try
                                                 {
                                                     _sales.ActiveOrderItem.ProductCount = Quantity;
-                                                    _httpDataDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
+                                                    _httpDataService.SaveChangesToCompositeOrder(_sales.ActiveOrderItem);
                                                     _sales.UpdateOrders();
 
                                                     _sales.CalcSum();
@@ -185,10 +185,10 @@ namespace CyriLix.ViewModel
                                                 }
                                             }));
 
-        public QuantitySelectViewModel(SalesPageViewModel sales, IHttpDataService httpDataDataService)
+        public QuantitySelectViewModel(SalesPageViewModel sales, IHttpDataService httpDataService)
         {
             _sales = sales;
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace CyriLix.ViewModel
         private RelayCommand<object> _acceptDiscount;
         private RelayCommand _setDiscountType;
         private RelayCommand _cancel;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         #endregion
 
@@ -70,7 +70,7 @@ namespace CyriLix.ViewModel
                                                                   if (DiscountEntireReceipt)
                                                                   {
                                                                       // entire receipt is discounted
-                                                                      if (_httpDataDataService.ActiveUser.Discount <
+                                                                      if (_httpDataService.ActiveUser.Discount <
                                                                           chosenDiscount.DiscountValue)
                                                                       {
                                                                           MessageBox.Show(
@@ -101,7 +101,7 @@ namespace CyriLix.ViewModel
                                                                                                       chosenDiscount
                                                                                                           .DiscountName;
                                                                                   order.IsDiscounted = true;
-                                                                                  await _httpDataDataService
+                                                                                  await _httpDataService
                                                                                       .SaveChangesToCompositeOrder(
                                                                                           order);
                                                                               }
@@ -119,7 +119,7 @@ namespace CyriLix.ViewModel
                                                                                   && order.IsDiscounted == false)
                                                                               {
                                                                                   var product =
-                                                                                      await _httpDataDataService
+                                                                                      await _httpDataService
                                                                                           .GetProductById(
                                                                                               order.ProductId);
 
@@ -151,7 +151,7 @@ namespace CyriLix.ViewModel
                                                                                                       chosenDiscount
                                                                                                           .DiscountName;
                                                                                   order.IsDiscounted = true;
-                                                                                  await _httpDataDataService
+                                                                                  await _httpDataService
                                                                                       .SaveChangesToCompositeOrder(
                                                                                           order);
                                                                               }
@@ -161,7 +161,7 @@ namespace CyriLix.ViewModel
                                                                   else
                                                                   {
                                                                       // single item is discounted
-                                                                      if (_httpDataDataService.ActiveUser.Discount <
+                                                                      if (_httpDataService.ActiveUser.Discount <
                                                                           chosenDiscount.DiscountValue)
                                                                       {
                                                                           MessageBox.Show(
@@ -177,7 +177,7 @@ namespace CyriLix.ViewModel
                                                                       var discounted = (float)System.Math.Round(Sales.ActiveOrderItem.ProductPrice * discountMultiplier, 2);
 
                                                                       var product =
-                                                                          await _httpDataDataService.GetProductById(
+                                                                          await _httpDataService.GetProductById(
                                                                               Sales.ActiveOrderItem.ProductId);
 
                                                                       var happyHourPrice = product.HappyHourPrice;
@@ -202,7 +202,7 @@ namespace CyriLix.ViewModel
                                                                                                           "% " +
                                                                                                           chosenDiscount.DiscountName;
                                                                       Sales.ActiveOrderItem.IsDiscounted = true;
-                                                                      await _httpDataDataService
+                                                                      await _httpDataService
                                                                           .SaveChangesToCompositeOrder(
                                                                               Sales.ActiveOrderItem);
                                                                   }
@@ -223,11 +223,11 @@ namespace CyriLix.ViewModel
 
         public RelayCommand Cancel => _cancel ?? (_cancel = new RelayCommand(() => { DialogResult = false; }));
 
-        public RapidDiscountViewModel(SalesPageViewModel sales, IHttpDataService httpDataDataService)
+        public RapidDiscountViewModel(SalesPageViewModel sales, IHttpDataService httpDataService)
         {
             Sales = sales;
-            _httpDataDataService = httpDataDataService;
-            AvailableDiscounts = _httpDataDataService.Discounts;
+            _httpDataService = httpDataService;
+            AvailableDiscounts = _httpDataService.Discounts;
         }
     }
 }

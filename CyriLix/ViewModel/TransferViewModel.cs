@@ -30,7 +30,7 @@ namespace CyriLix.ViewModel
 
         private readonly IFrameNavigationService _navigationService;
 
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         private ObservableCollection<CompositeOrderItem> _activeOrderItems;
 
@@ -47,13 +47,13 @@ namespace CyriLix.ViewModel
                         {
                             if (param == null || param.GetType() != typeof(Level)) return;
 
-                            _httpDataDataService.ActiveTransferLevel = (Level)param;
+                            _httpDataService.ActiveTransferLevel = (Level)param;
 
-                            TransferDetails = new ObservableCollection<LevelDetail>(_httpDataDataService.LevelDetails.Where(x => x.LevelId == _httpDataDataService.ActiveTransferLevel.Id));
-                            _httpDataDataService.ActiveTransferDetail = TransferDetails[0];
+                            TransferDetails = new ObservableCollection<LevelDetail>(_httpDataService.LevelDetails.Where(x => x.LevelId == _httpDataService.ActiveTransferLevel.Id));
+                            _httpDataService.ActiveTransferDetail = TransferDetails[0];
 
-                            var tmpItems = await _httpDataDataService.GetCompositeOrderItems();
-                            ActiveTransferItems = new ObservableCollection<CompositeOrderItem>(tmpItems.Where(x => x.TableId == _httpDataDataService.ActiveTransferDetail.Id));
+                            var tmpItems = await _httpDataService.GetCompositeOrderItems();
+                            ActiveTransferItems = new ObservableCollection<CompositeOrderItem>(tmpItems.Where(x => x.TableId == _httpDataService.ActiveTransferDetail.Id));
                         }
                         catch (Exception)
                         {
@@ -101,16 +101,16 @@ namespace CyriLix.ViewModel
 
         void ExecuteTransferOrderItem(object parameter)
         {
-            if (_httpDataDataService.ActiveTransferDetail.Id == _httpDataDataService.ActiveLevelDetail.Id) return;
+            if (_httpDataService.ActiveTransferDetail.Id == _httpDataService.ActiveLevelDetail.Id) return;
 
             if (parameter == null || parameter.GetType() != typeof(CompositeOrderItem) ||
                 (parameter as CompositeOrderItem)?.ProductName == String.Empty) return;
 
             var tmpItem = (CompositeOrderItem)parameter;
-            tmpItem.TableId = _httpDataDataService.ActiveTransferDetail.Id;
-            tmpItem.TableName = _httpDataDataService.ActiveTransferDetail.Name;
+            tmpItem.TableId = _httpDataService.ActiveTransferDetail.Id;
+            tmpItem.TableName = _httpDataService.ActiveTransferDetail.Name;
 
-            _httpDataDataService.SaveChangesToCompositeOrder(tmpItem);
+            _httpDataService.SaveChangesToCompositeOrder(tmpItem);
 
             ActiveTransferItems.Add(tmpItem);
 
@@ -136,15 +136,15 @@ namespace CyriLix.ViewModel
                 return _transferAllOrderItems
                        ?? (_transferAllOrderItems = new RelayCommand(delegate
                        {
-                           if (_httpDataDataService.ActiveTransferDetail.Id == _httpDataDataService.ActiveLevelDetail.Id ||
-                               _httpDataDataService.Orders.Where(x => x.TableId == _httpDataDataService.ActiveLevelDetail.Id).ToList().Count == 0) return;
+                           if (_httpDataService.ActiveTransferDetail.Id == _httpDataService.ActiveLevelDetail.Id ||
+                               _httpDataService.Orders.Where(x => x.TableId == _httpDataService.ActiveLevelDetail.Id).ToList().Count == 0) return;
                             
-                           foreach (var orderItem in _httpDataDataService.Orders.Where(x => x.TableId == _httpDataDataService.ActiveLevelDetail.Id).ToList())
+                           foreach (var orderItem in _httpDataService.Orders.Where(x => x.TableId == _httpDataService.ActiveLevelDetail.Id).ToList())
                            {
-                               orderItem.TableId = _httpDataDataService.ActiveTransferDetail.Id;
-                               orderItem.TableName = _httpDataDataService.ActiveTransferDetail.Name;
+                               orderItem.TableId = _httpDataService.ActiveTransferDetail.Id;
+                               orderItem.TableName = _httpDataService.ActiveTransferDetail.Name;
 
-                               _httpDataDataService.SaveChangesToCompositeOrder(orderItem);
+                               _httpDataService.SaveChangesToCompositeOrder(orderItem);
                                ActiveTransferItems.Add(orderItem);
                            }
                            var sales = ServiceLocator.Current.GetInstance<SalesPageViewModel>();
@@ -162,15 +162,15 @@ namespace CyriLix.ViewModel
                 return _backTransferAllOrderItems
                        ?? (_backTransferAllOrderItems = new RelayCommand(delegate
                        {
-                           if (_httpDataDataService.ActiveTransferDetail.Id == _httpDataDataService.ActiveLevelDetail.Id ||
+                           if (_httpDataService.ActiveTransferDetail.Id == _httpDataService.ActiveLevelDetail.Id ||
                                ActiveTransferItems.Count == 0) return;
 
                            foreach (var orderItem in ActiveTransferItems)
                            {
-                               orderItem.TableId = _httpDataDataService.ActiveLevelDetail.Id;
-                               orderItem.TableName = _httpDataDataService.ActiveLevelDetail.Name;
+                               orderItem.TableId = _httpDataService.ActiveLevelDetail.Id;
+                               orderItem.TableName = _httpDataService.ActiveLevelDetail.Name;
 
-                               _httpDataDataService.SaveChangesToCompositeOrder(orderItem);
+                               _httpDataService.SaveChangesToCompositeOrder(orderItem);
                            }
 
                            var sales = ServiceLocator.Current.GetInstance<SalesPageViewModel>();
@@ -194,10 +194,10 @@ namespace CyriLix.ViewModel
 
                            var send = (List<LevelDetail>)param;
 
-                           _httpDataDataService.ActiveTransferLevel =
-                               _httpDataDataService.Levels.FirstOrDefault(x => x.Id == send[0].LevelId);
+                           _httpDataService.ActiveTransferLevel =
+                               _httpDataService.Levels.FirstOrDefault(x => x.Id == send[0].LevelId);
                            main.ButtonsToolbarObjects[1].Visible = System.Windows.Visibility.Visible;
-                           TransferDetails = new ObservableCollection<LevelDetail>(_httpDataDataService.LevelDetails.Where(x => x.LevelId == send[0].LevelId));
+                           TransferDetails = new ObservableCollection<LevelDetail>(_httpDataService.LevelDetails.Where(x => x.LevelId == send[0].LevelId));
                            _navigationService.NavigateTo("TransferDetailSelect");
 
                        }));
@@ -211,21 +211,21 @@ namespace CyriLix.ViewModel
                 return _selectTransferDetail
                        ?? (_selectTransferDetail = new RelayCommand<object>(async delegate (object param)
                        {
-                           if (_httpDataDataService.ActiveTransferLevel == null)
-                               _httpDataDataService.ActiveTransferLevel =
-                                   _httpDataDataService.Levels.FirstOrDefault(x => x.Id == ((LevelDetail)param).LevelId);
+                           if (_httpDataService.ActiveTransferLevel == null)
+                               _httpDataService.ActiveTransferLevel =
+                                   _httpDataService.Levels.FirstOrDefault(x => x.Id == ((LevelDetail)param).LevelId);
 
-                           if (_httpDataDataService.ActiveUser.Id != 1 &&
-                               _httpDataDataService.CurrentConfig.OnlyFirsrtUserCanServe &&
-                               _httpDataDataService.Orders.Any(x =>
-                                   x.TableId == ((LevelDetail)param).Id && !(x.UserId == _httpDataDataService.ActiveUser.Id)))
+                           if (_httpDataService.ActiveUser.Id != 1 &&
+                               _httpDataService.CurrentConfig.OnlyFirsrtUserCanServe &&
+                               _httpDataService.Orders.Any(x =>
+                                   x.TableId == ((LevelDetail)param).Id && !(x.UserId == _httpDataService.ActiveUser.Id)))
                                return;
 
-                           _httpDataDataService.ActiveTransferDetail = (LevelDetail)param;
+                           _httpDataService.ActiveTransferDetail = (LevelDetail)param;
 
-                           var tmpItems = await _httpDataDataService.GetCompositeOrderItems();
+                           var tmpItems = await _httpDataService.GetCompositeOrderItems();
                            
-                           ActiveTransferItems = new ObservableCollection<CompositeOrderItem>(tmpItems.Where(x => x.TableId == _httpDataDataService.ActiveTransferDetail.Id));
+                           ActiveTransferItems = new ObservableCollection<CompositeOrderItem>(tmpItems.Where(x => x.TableId == _httpDataService.ActiveTransferDetail.Id));
 
                            _navigationService.NavigateTo("Transfer");
                        }));
@@ -244,7 +244,7 @@ namespace CyriLix.ViewModel
                           sales.CalcSum();
                           sales.DelayedSum = sales.Sum;
 
-                          if (_httpDataDataService.CurrentConfig.SalesPageLayout == 0)
+                          if (_httpDataService.CurrentConfig.SalesPageLayout == 0)
                               _navigationService.NavigateTo("SalesPage");
                           else
                               _navigationService.NavigateTo("SalesPageAlternate");
@@ -272,35 +272,35 @@ namespace CyriLix.ViewModel
                 return _detailSelectionChangedCommand
                        ?? (_detailSelectionChangedCommand = new RelayCommand<object>(async delegate (object param)
                        {
-                           if (_httpDataDataService.ActiveTransferLevel == null)
-                               _httpDataDataService.ActiveTransferLevel =
-                                   _httpDataDataService.Levels.FirstOrDefault(x => x.Id == ((LevelDetail)param).LevelId);
+                           if (_httpDataService.ActiveTransferLevel == null)
+                               _httpDataService.ActiveTransferLevel =
+                                   _httpDataService.Levels.FirstOrDefault(x => x.Id == ((LevelDetail)param).LevelId);
 
-                           _httpDataDataService.ActiveTransferDetail = (LevelDetail)param;
+                           _httpDataService.ActiveTransferDetail = (LevelDetail)param;
 
-                           var tmpItems = await _httpDataDataService.GetCompositeOrderItems();
-                           ActiveTransferItems = new ObservableCollection<CompositeOrderItem>(tmpItems.Where(x => x.TableId == _httpDataDataService.ActiveTransferDetail.Id));
+                           var tmpItems = await _httpDataService.GetCompositeOrderItems();
+                           ActiveTransferItems = new ObservableCollection<CompositeOrderItem>(tmpItems.Where(x => x.TableId == _httpDataService.ActiveTransferDetail.Id));
                        }));
             }
         }
 
-        public TransferViewModel(IFrameNavigationService navigationService, IHttpDataService httpDataDataService)
+        public TransferViewModel(IFrameNavigationService navigationService, IHttpDataService httpDataService)
         {
             _navigationService = navigationService;
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
         }
         void BackTransfer(object param)
         {
-            if (_httpDataDataService.ActiveTransferDetail.Id == _httpDataDataService.ActiveLevelDetail.Id) return;
+            if (_httpDataService.ActiveTransferDetail.Id == _httpDataService.ActiveLevelDetail.Id) return;
 
             if (param == null || param.GetType() != typeof(CompositeOrderItem) ||
                 (param as CompositeOrderItem)?.ProductName == String.Empty) return;
 
             var tmpItem = (CompositeOrderItem)param;
-            tmpItem.TableId = _httpDataDataService.ActiveLevelDetail.Id;
-            tmpItem.TableName = _httpDataDataService.ActiveLevelDetail.Name;
+            tmpItem.TableId = _httpDataService.ActiveLevelDetail.Id;
+            tmpItem.TableName = _httpDataService.ActiveLevelDetail.Name;
 
-            _httpDataDataService.SaveChangesToCompositeOrder(tmpItem);
+            _httpDataService.SaveChangesToCompositeOrder(tmpItem);
 
             var sales = ServiceLocator.Current.GetInstance<SalesPageViewModel>();
             sales.UpdateOrders();

@@ -62,7 +62,7 @@ namespace CyriLix.ViewModel
             }
         }
         public RelayCommand RunOsk => _runOsk ?? (_runOsk = new RelayCommand(WinApiHelpers.ToggleOnScreenKeyboard));
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
         private RelayCommand<object> _markCustomer;
 
         public RelayCommand<object> CustomerSelect => new RelayCommand<object>(param =>
@@ -75,7 +75,7 @@ namespace CyriLix.ViewModel
             {
                 return;
             }
-            _httpDataDataService.ActiveCustomer = SelectedCustomer;
+            _httpDataService.ActiveCustomer = SelectedCustomer;
             _navigationService.GoBack();
         });
 
@@ -94,18 +94,18 @@ namespace CyriLix.ViewModel
 
         public async Task RefreshCustomers()
         {
-            var result = await _httpDataDataService.GetCustomersAsync();
+            var result = await _httpDataService.GetCustomersAsync();
             Customers = new ObservableCollection<Customer>(result);
             CustomersView = CollectionViewSource.GetDefaultView(Customers);
             CustomersView.Filter = CustomersFilter;
             RaisePropertyChanged(nameof(CustomersView));
             CustomersView.Refresh();
         }
-        public CustomerSelectViewModel(IFrameNavigationService navigationService, IHttpDataService httpDataDataService)
+        public CustomerSelectViewModel(IFrameNavigationService navigationService, IHttpDataService httpDataService)
         {
             _navigationService = navigationService;
-            _httpDataDataService = httpDataDataService;
-            var cusomerBuffer = _httpDataDataService.Customers;
+            _httpDataService = httpDataService;
+            var cusomerBuffer = _httpDataService.Customers;
             Customers = new ObservableCollection<Customer>(cusomerBuffer.ToList());
             CustomersView = CollectionViewSource.GetDefaultView(Customers);
             CustomersView.Filter = CustomersFilter;

@@ -15,7 +15,7 @@ namespace CyriLix.ViewModel
         private double _verticalScrollOffest;
         private readonly BillingViewModel _parent;
         private readonly IFrameNavigationService _navigationService;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
         private User _activeUser=new User();
         public User ActiveUser
         {
@@ -77,7 +77,7 @@ namespace CyriLix.ViewModel
                     {
                         if (!chosenDiscount.OverrideMinimalPrice)
                         {
-                            var productPriceById = await _httpDataDataService.GetProductById(product.ProductId);
+                            var productPriceById = await _httpDataService.GetProductById(product.ProductId);
                             var happyHourPrice = productPriceById.HappyHourPrice;
                             if ((product.Price * discountMultiplier) < happyHourPrice)
                             {
@@ -151,12 +151,12 @@ namespace CyriLix.ViewModel
                 
             }
         }
-        public DiscountViewModel(BillingViewModel billing, IFrameNavigationService navigationService, IHttpDataService httpDataDataService)
+        public DiscountViewModel(BillingViewModel billing, IFrameNavigationService navigationService, IHttpDataService httpDataService)
         {
-            _httpDataDataService = httpDataDataService;
-            ActiveUser = _httpDataDataService.ActiveUser;
+            _httpDataService = httpDataService;
+            ActiveUser = _httpDataService.ActiveUser;
             _navigationService = navigationService;
-            AvailableDiscounts = _httpDataDataService.Discounts;
+            AvailableDiscounts = _httpDataService.Discounts;
             _parent = billing;
         }
     }

@@ -49,7 +49,7 @@ namespace CyriLix.ViewModel
 
         private readonly IFrameNavigationService _navigationService;
 
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         private readonly IDeviceService _deviceService;
 
@@ -146,7 +146,7 @@ namespace CyriLix.ViewModel
                 {
                     ShowPasswordHint = false;
                     _uiVals.ShowDefaultPasswordHint = false;
-                    Serializer.ToXml(_uiVals, Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\BlitzKasseSettings\\" + _httpDataDataService.ActiveUser.Id);
+                    Serializer.ToXml(_uiVals, Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\BlitzKasseSettings\\" + _httpDataService.ActiveUser.Id);
                 }
             });
 
@@ -229,7 +229,7 @@ namespace CyriLix.ViewModel
 
             try
             {
-                sessionId = await _httpDataDataService.LoginSessionAsync(Pass);
+                sessionId = await _httpDataService.LoginSessionAsync(Pass);
             }
             catch (Exception ex)
             {
@@ -260,23 +260,23 @@ namespace CyriLix.ViewModel
 
             ViewModelLocator locator = new ViewModelLocator();
             var main = locator.Main;
-            _httpDataDataService.SessionId = sessionId;
+            _httpDataService.SessionId = sessionId;
             await _deviceService.PrintCustomerDisplayGreetingAsync();
             main.ButtonsToolbarObjects[4].Visible = Visibility.Collapsed;
             await main.Level.SetLevelList();
             RaisePropertyChanged("PathStatusPanel");
-            MessengerInstance.Send(_httpDataDataService.ActiveUser);
+            MessengerInstance.Send(_httpDataService.ActiveUser);
 
             _navigationService.NavigateTo("LevelGimped");
 
             main.MenuStripVisible = true;
             main.SalesPage.SetUi();
 
-            if ((_httpDataDataService.CurrentConfig.CheckProductConsisted) &&
-                _httpDataDataService.Products.Any(
+            if ((_httpDataService.CurrentConfig.CheckProductConsisted) &&
+                _httpDataService.Products.Any(
                     x =>
                     x.ProductConsisted
-                    <= _httpDataDataService.CurrentConfig.MessageByProductConsistedLittleAs))
+                    <= _httpDataService.CurrentConfig.MessageByProductConsistedLittleAs))
             {
                 MessengerInstance.Send(new CriticalConsistencyMessage());
             }
@@ -302,7 +302,7 @@ namespace CyriLix.ViewModel
 
             try
             {
-                sessionId = await _httpDataDataService.LoginSessionByMagneticKeyAsync(Pass);
+                sessionId = await _httpDataService.LoginSessionByMagneticKeyAsync(Pass);
             }
             catch (Exception ex)
             {
@@ -329,7 +329,7 @@ namespace CyriLix.ViewModel
 
             ViewModelLocator locator = new ViewModelLocator();
             var main = locator.Main;
-            _httpDataDataService.SessionId = sessionId;
+            _httpDataService.SessionId = sessionId;
             await _deviceService.PrintCustomerDisplayGreetingAsync();
             main.ButtonsToolbarObjects[4].Visible = Visibility.Collapsed;
             await main.Level.SetLevelList();
@@ -338,12 +338,12 @@ namespace CyriLix.ViewModel
             _navigationService.NavigateTo("LevelGimped");
 
             main.MenuStripVisible = true;
-            MessengerInstance.Send(_httpDataDataService.ActiveUser);
-            if ((_httpDataDataService.CurrentConfig.CheckProductConsisted) &&
-                _httpDataDataService.Products.Any(
+            MessengerInstance.Send(_httpDataService.ActiveUser);
+            if ((_httpDataService.CurrentConfig.CheckProductConsisted) &&
+                _httpDataService.Products.Any(
                     x =>
                     x.ProductConsisted
-                    <= _httpDataDataService.CurrentConfig.MessageByProductConsistedLittleAs))
+                    <= _httpDataService.CurrentConfig.MessageByProductConsistedLittleAs))
             {
                 MessengerInstance.Send(new CriticalConsistencyMessage());
             }
@@ -384,12 +384,12 @@ namespace CyriLix.ViewModel
         /// </summary>
         /// <param name="dataService">The data service.</param>
         /// <param name="navigationService">The navigation service.</param>
-        /// <param name="httpDataDataService">The HTTP data data service.</param>
+        /// <param name="httpDataService">The HTTP data data service.</param>
         /// <param name="deviceService">The device service.</param>
         public LoginViewModel(
             IDataService dataService,
             IFrameNavigationService navigationService,
-            IHttpDataService httpDataDataService,
+            IHttpDataService httpDataService,
             IDeviceService deviceService)
         {
             if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\BlitzKasseSettings\"))
@@ -397,9 +397,9 @@ namespace CyriLix.ViewModel
                 Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\BlitzKasseSettings\");
             }
 
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
             _deviceService = deviceService;
-            dataService.GetUiSetup((uiVals, error) => { _uiVals = uiVals; }, _httpDataDataService.ActiveUser.Id);
+            dataService.GetUiSetup((uiVals, error) => { _uiVals = uiVals; }, _httpDataService.ActiveUser.Id);
 
             try
             {

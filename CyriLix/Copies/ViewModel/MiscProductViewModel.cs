@@ -39,7 +39,7 @@ namespace CyriLix.ViewModel
 
         private RelayCommand<object> _selectMiscProduct;
 
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         private int _count = 1;
 
@@ -184,7 +184,7 @@ namespace CyriLix.ViewModel
                                  var miscProd = new Product
                                  {
                                      Id = miscId,
-                                     CategoryId = _httpDataDataService.Categories[0].Id,
+                                     CategoryId = _httpDataService.Categories[0].Id,
                                      KitchenName = "",
                                      Name = Name,
                                      Tax = ActiveTax.TaxValue,
@@ -202,7 +202,7 @@ namespace CyriLix.ViewModel
                                      Id = int.Parse("-" + Printers[SelectedPrinterId].Id)
                                  };
                                  var tempCatPrnts =
-                                       _httpDataDataService.CategoryPrinters.Where(
+                                       _httpDataService.CategoryPrinters.Where(
                                              relation => relation.CategoryId == cataMaran.Id).ToList();
 
                                  if (tempCatPrnts.Count == 0)
@@ -215,14 +215,14 @@ namespace CyriLix.ViewModel
                                          AssignedCategory = cataMaran,
                                          AssignedPrinterDriver = Printers[SelectedPrinterId]
                                      };
-                                     _httpDataDataService.CategoryPrinters.Add(relation);
+                                     _httpDataService.CategoryPrinters.Add(relation);
                                  }
 
                                  miscProd.CategoryId = cataMaran.Id;
 
                                  var order =
                                   await
-                                  _httpDataDataService.AddOrder(new ProductOrderWrapper
+                                  _httpDataService.AddOrder(new ProductOrderWrapper
                                   {
                                       Payload = miscProd,
                                       Count = Count,
@@ -232,7 +232,7 @@ namespace CyriLix.ViewModel
 
                                  if (order != null)
                                  {
-                                     _httpDataDataService.Orders.Add(order);
+                                     _httpDataService.Orders.Add(order);
                                  }
 
                                  Price = string.Empty;
@@ -329,12 +329,12 @@ namespace CyriLix.ViewModel
                                  Price = product.Price,
                                  Plu = product.Plu
                              };
-                             var textList = _httpDataDataService.Orders;
+                             var textList = _httpDataService.Orders;
 
 
                              var order =
                                  await
-                                 _httpDataDataService.AddOrder(new ProductOrderWrapper
+                                 _httpDataService.AddOrder(new ProductOrderWrapper
                                  {
                                      Payload = productToAdd,
                                      Count = Count,
@@ -368,17 +368,17 @@ namespace CyriLix.ViewModel
             }
         }
 
-        public MiscProductViewModel(IHttpDataService httpDataDataService)
+        public MiscProductViewModel(IHttpDataService httpDataService)
         {
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
 
-            Printers = _httpDataDataService.Printers;
+            Printers = _httpDataService.Printers;
 
-            Taxes = _httpDataDataService.Taxes;
+            Taxes = _httpDataService.Taxes;
 
             ActiveTax = Taxes[0];
 
-            Name = _httpDataDataService.CurrentConfig.OtherProductsStartText;
+            Name = _httpDataService.CurrentConfig.OtherProductsStartText;
         }
     }
 }

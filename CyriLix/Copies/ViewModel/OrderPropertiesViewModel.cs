@@ -15,7 +15,7 @@ namespace CyriLix.ViewModel
 
         private bool? _dialogResult;
 
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         private readonly MainViewModel _main;
 
@@ -24,7 +24,7 @@ namespace CyriLix.ViewModel
             _main.SalesPage.ActiveOrderItem.Comment = Comment;
             _main.SalesPage.ActiveOrderItem.CourseNumber = Course;
             _main.SalesPage.ActiveOrderItem.PlaceNumber = Seat;
-            _httpDataDataService.SaveChangesToCompositeOrder(_main.SalesPage.ActiveOrderItem);
+            _httpDataService.SaveChangesToCompositeOrder(_main.SalesPage.ActiveOrderItem);
             DialogResult = true;
         }
 
@@ -132,10 +132,10 @@ namespace CyriLix.ViewModel
 
         public OrderPropertiesViewModel(
               MainViewModel main,
-              IHttpDataService httpDataDataService)
+              IHttpDataService httpDataService)
         {
             _main = main;
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
             Seat = _main.SalesPage.ActiveOrderItem.PlaceNumber;
             Course = _main.SalesPage.ActiveOrderItem.CourseNumber;
             Comment = _main.SalesPage.ActiveOrderItem.Comment;

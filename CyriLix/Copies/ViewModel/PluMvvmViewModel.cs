@@ -31,7 +31,7 @@ namespace CyriLix.ViewModel
 
         private RelayCommand _addProduct;
 
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         public int Quantity
         {
@@ -163,21 +163,21 @@ namespace CyriLix.ViewModel
                                           }
 
                                           _sales.QuantityVm.Quantity = Quantity;
-                                          var products = _httpDataDataService.Products.Where(x => x.Plu == Plu).ToList();
+                                          var products = _httpDataService.Products.Where(x => x.Plu == Plu).ToList();
 
                                           if (products.Count == 1)
                                           {
                                               var product = products[0];
                                               ProductOrderWrapper wrapper = _sales.ExecuteSelectProduct(product);
 
-                                              var order = await _httpDataDataService.AddOrder(wrapper);
+                                              var order = await _httpDataService.AddOrder(wrapper);
 
                                               if (order == null)
                                               {
                                                   return;
                                               }
 
-                                              _httpDataDataService.Orders.Add(order);
+                                              _httpDataService.Orders.Add(order);
                                               Plu = string.Empty;
                                               _sales.ShoppingCartView.Refresh();
                                               _sales.CalcSum();
@@ -196,14 +196,14 @@ namespace CyriLix.ViewModel
                                                   var multiProduct = _sales.MultipleSelectProduct;
 
                                                   ProductOrderWrapper wrapper = _sales.ExecuteSelectProduct(multiProduct);
-                                                  var order = await _httpDataDataService.AddOrder(wrapper);
+                                                  var order = await _httpDataService.AddOrder(wrapper);
 
                                                   if (order == null)
                                                   {
                                                       return;
                                                   }
 
-                                                  _httpDataDataService.Orders.Add(order);
+                                                  _httpDataService.Orders.Add(order);
                                                   Plu = string.Empty;
                                                   _sales.ShoppingCartView.Refresh();
                                                   _sales.CalcSum();
@@ -225,10 +225,10 @@ namespace CyriLix.ViewModel
             }
         }
 
-        public PluMvvmViewModel(SalesPageViewModel sales, IHttpDataService httpDataDataService)
+        public PluMvvmViewModel(SalesPageViewModel sales, IHttpDataService httpDataService)
         {
             _sales = sales;
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
         }
     }
 }

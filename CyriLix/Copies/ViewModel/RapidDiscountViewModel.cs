@@ -26,7 +26,7 @@ namespace CyriLix.ViewModel
         private RelayCommand<object> _acceptDiscount;
         private RelayCommand _setDiscountType;
         private RelayCommand _cancel;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
 
         //******************************************************************************************//
@@ -106,7 +106,7 @@ namespace CyriLix.ViewModel
                     float discountMultiplier;
                     if (DiscountEntireReceipt) // Wenn Gesamte Bestellung Rabattiert wird sollen.
                     {
-                        if (_httpDataDataService.ActiveUser.Discount < chosenDiscount.DiscountValue) // Wenn der freigegebene Rabat für den Nutzer übterschritten wird, MessageBox anzeigen. 
+                        if (_httpDataService.ActiveUser.Discount < chosenDiscount.DiscountValue) // Wenn der freigegebene Rabat für den Nutzer übterschritten wird, MessageBox anzeigen. 
                         {
                             MessageBox.Show("Der gewählte Rabat übersteigt den maximalen Rabatwert für diesen Nutzer");
                             return;
@@ -120,7 +120,7 @@ namespace CyriLix.ViewModel
                                 orderItem.ProductDiscount = orderItem.ProductPrice; // Das bedeutet der geamte Preis wird als Rabatt abgezogen
                                 orderItem.ProductPrice = 0.0f; //Artikel wird auf 0€ gesetzt, da im Preis schon der Rabatt eingerechnet wird.
                                 orderItem.ProductName += " -" + chosenDiscount.DiscountValue + "% " + chosenDiscount.DiscountName; //Bezeichnung vom Artikel wird um Rabatt: x erweitert.
-                                await _httpDataDataService.SaveChangesToCompositeOrder(orderItem);
+                                await _httpDataService.SaveChangesToCompositeOrder(orderItem);
                             }
                         }
                         else //Allgemeiner Rabatt wird durchgeführt.
@@ -129,7 +129,7 @@ namespace CyriLix.ViewModel
                             foreach (var orderItem in Sales.ShoppingCartView.Cast<CompositeOrderItem>().ToList())
                             {
                                 if (orderItem.CategoryId < 0) continue; // New Item -> Skip
-                                var product = await _httpDataDataService.GetProductById(orderItem.ProductId);
+                                var product = await _httpDataService.GetProductById(orderItem.ProductId);
                                 float happyHourPrice = product.HappyHourPrice; // Artikel Preis in der Happy Hour
                                 float newProductPrice = orderItem.ProductPrice * discountMultiplier;
                                 if (newProductPrice < happyHourPrice) continue;
@@ -137,13 +137,13 @@ namespace CyriLix.ViewModel
                                 var priceString = newProductPrice.ToString("N2");
                                 orderItem.ProductPrice = float.Parse(priceString);
                                 orderItem.ProductName += " -" + chosenDiscount.DiscountValue + "%" + chosenDiscount.DiscountName;
-                                await _httpDataDataService.SaveChangesToCompositeOrder(orderItem);
+                                await _httpDataService.SaveChangesToCompositeOrder(orderItem);
                             }
                         }
                     }
                     else //Rabattierung einzel Artikel
                     {
-                        if (_httpDataDataService.ActiveUser.Discount < chosenDiscount.DiscountValue) // Wenn der freigegebene Rabat für den Nutzer übterschritten wird, MessageBox anzeigen.
+                        if (_httpDataService.ActiveUser.Discount < chosenDiscount.DiscountValue) // Wenn der freigegebene Rabat für den Nutzer übterschritten wird, MessageBox anzeigen.
                         {
                             MessageBox.Show("Der gewählte Rabat übersteigt den maximalen Rabatwert für diesen Nutzer");
                             return;
@@ -154,14 +154,14 @@ namespace CyriLix.ViewModel
 
                         var rounded = (float)Math.Round(1f - chosenDiscount.DiscountValue / 100f, 2);
                         discountMultiplier = (float)Math.Round(Sales.ActiveOrderItem.ProductPrice * rounded, 2); // 20% Rabat => 1 - (20 / 100f) => 0.8 * Preis
-                        float happyHourPrice = (await _httpDataDataService.GetProductById(Sales.ActiveOrderItem.ProductId)).HappyHourPrice;
+                        float happyHourPrice = (await _httpDataService.GetProductById(Sales.ActiveOrderItem.ProductId)).HappyHourPrice;
 
                         if (discountMultiplier < happyHourPrice) { return; }
                         var priceString = discountMultiplier.ToString("N2");
                         Sales.ActiveOrderItem.ProductDiscount = Sales.ActiveOrderItem.ProductPrice - discountMultiplier;
                         Sales.ActiveOrderItem.ProductPrice = float.Parse(priceString);
                         Sales.ActiveOrderItem.ProductName += " -" + chosenDiscount.DiscountValue + "% " + chosenDiscount.DiscountName; //Bezeichnung vom Artikel wird um Rabatt: x erweitert.
-                        await _httpDataDataService.SaveChangesToCompositeOrder(Sales.ActiveOrderItem);
+                        await _httpDataService.SaveChangesToCompositeOrder(Sales.ActiveOrderItem);
                     }
                 }
 
@@ -183,11 +183,11 @@ namespace CyriLix.ViewModel
 
         #region Constructor
 
-        public RapidDiscountViewModel(SalesPageViewModel sales, IHttpDataService httpDataDataService)
+        public RapidDiscountViewModel(SalesPageViewModel sales, IHttpDataService httpDataService)
         {
             Sales = sales;
-            _httpDataDataService = httpDataDataService;
-            AvailableDiscounts = _httpDataDataService.Discounts;
+            _httpDataService = httpDataService;
+            AvailableDiscounts = _httpDataService.Discounts;
         }
         #endregion
 
