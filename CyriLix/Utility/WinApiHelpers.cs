@@ -20,18 +20,18 @@ namespace CyriLix.Utility
 		[DllImport("user32.dll", EntryPoint = "GetDesktopWindow")]
 		private static extern IntPtr GetDesktopWindow();
 
-		private static Process _oSk;
+		private static Process _osk;
 
 		public static Process Osk
 		{
 			get
 			{
-				if(_oSk != null)
+				if(_osk != null)
 				{
-					return _oSk;
+					return _osk;
 				}
 
-				_oSk = new Process()
+				_osk = new Process()
 				{
 					StartInfo =
 					{
@@ -39,7 +39,7 @@ namespace CyriLix.Utility
 					}
 				};
 
-				return _oSk;
+				return _osk;
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace CyriLix.ViewModel
     {
 		// Booleans
 
-		private bool _shippmentReceipt;
+		private bool _shipmentReceipt;
 		private bool _allowanceReceipt;
 		private FileSystemWatcher _gameWatch;
 		private bool _showEcDialog;
@@ -317,14 +317,14 @@ namespace CyriLix.ViewModel
 	    public RelayCommand PrintShipmentReceipt => _printShipmentReceipt ??
 	                                                (_printShipmentReceipt = new RelayCommand(() =>
 		                                                {
-			                                                if (_shippmentReceipt)
+			                                                if (_shipmentReceipt)
 			                                                {
-				                                                _shippmentReceipt = !_shippmentReceipt;
+				                                                _shipmentReceipt = !_shipmentReceipt;
 				                                                PrintShipmentReceiptMark = "";
 			                                                }
-			                                                else if (!_shippmentReceipt)
+			                                                else if (!_shipmentReceipt)
 			                                                {
-				                                                _shippmentReceipt = !_shippmentReceipt;
+				                                                _shipmentReceipt = !_shipmentReceipt;
 				                                                PrintShipmentReceiptMark = "🗸";
 			                                                }
 		                                                }));
@@ -624,7 +624,7 @@ namespace CyriLix.ViewModel
 				OrderPrecursors = Precursors,
 				NoPrint = NoPrintReceipt,
 				AllowanceReceipt = _allowanceReceipt,
-				ShipmentReceipt = _shippmentReceipt,
+				ShipmentReceipt = _shipmentReceipt,
 				ShipmentAddress = ShipmentAddress,
 				ActiveCustomer = _httpDataService.ActiveCustomer,
 		    };
@@ -640,7 +640,7 @@ namespace CyriLix.ViewModel
 			    _httpDataService.ActiveCustomer = null;
 			    _allowanceReceipt = false;
 			    PrintAllowanceReceiptMark = "";
-			    _shippmentReceipt = false;
+			    _shipmentReceipt = false;
 				ShipmentAddress = string.Empty;
 				PrintShipmentReceiptMark = "";
 			    split.SplitSum = 0;
@@ -800,7 +800,7 @@ namespace CyriLix.ViewModel
 		    _httpDataService.ActiveCustomer = null;
 		    _allowanceReceipt = false;
 		    PrintAllowanceReceiptMark = "";
-		    _shippmentReceipt = false;
+		    _shipmentReceipt = false;
 
 		    PrintShipmentReceiptMark = "";
 		    NoPrintReceipt = false;
@@ -1186,7 +1186,7 @@ namespace CyriLix.ViewModel
 	    public RelayCommand SetShipmentAddress => new RelayCommand(() =>
 	    {
             Order.ShippingAdress = ShipmentAddress;
-		    _shippmentReceipt = true;
+		    _shipmentReceipt = true;
 			PrintShipmentReceiptMark = "🗸";
 		    ShowShipmentDialog = false;
 	    });
@@ -1195,7 +1195,7 @@ namespace CyriLix.ViewModel
         {
             Order.ShippingAdress = string.Empty;
 	        ShipmentAddress = string.Empty;
-	        _shippmentReceipt = false;
+	        _shipmentReceipt = false;
 	        PrintShipmentReceiptMark = "";
 	        ShowShipmentDialog = false;
 		});

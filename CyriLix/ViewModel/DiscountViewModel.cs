@@ -13,8 +13,8 @@ namespace CyriLix.ViewModel
 {
     public class DiscountViewModel : ViewModelBase
     {
-        private ObservableCollection<Discount> _avaliableDisocunt;
-        private double _verticalScrollOffest;
+        private ObservableCollection<Discount> _availableDiscounts;
+        private double _verticalScrollOffset;
         private User _activeUser = new User();
 
         private readonly BillingViewModel _parent;
@@ -39,12 +39,12 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return _avaliableDisocunt;
+                return _availableDiscounts;
             }
 
             set
             {
-                _avaliableDisocunt = value;
+                _availableDiscounts = value;
                 RaisePropertyChanged("AvailableDiscounts");
             }
         }
@@ -53,11 +53,11 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return _verticalScrollOffest;
+                return _verticalScrollOffset;
             }
             set
             {
-                _verticalScrollOffest = value;
+                _verticalScrollOffset = value;
                 RaisePropertyChanged("VerticalScrollOffset");
             }
         }

@@ -114,7 +114,7 @@ namespace CyriLix.ViewModel
 
         #region enhandelt
         private bool _showFunctionsMenu;
-        private bool _showCutomerMenu;
+        private bool _showCustomerMenu;
         private string SoftwareEdition { get; }
         private Visibility _panelVisible;
         private int _categorieMode;
@@ -129,10 +129,10 @@ namespace CyriLix.ViewModel
         }
         public bool ShowCustomerMenu
         {
-            get => _showCutomerMenu;
+            get => _showCustomerMenu;
             set
             {
-                _showCutomerMenu = value;
+                _showCustomerMenu = value;
                 RaisePropertyChanged(nameof(ShowCustomerMenu));
             }
         }
@@ -221,7 +221,7 @@ namespace CyriLix.ViewModel
         private RelayCommand _startCommander;
         private RelayCommand _drawerPull;
         private RelayCommand _printLastReceipt;
-        private RelayCommand _printLastReceiptWithBussines;
+        private RelayCommand _printLastReceiptWithBusiness;
         public RelayCommand ToggleOsk => _toggleOsk ?? (_toggleOsk = new RelayCommand(WinApiHelpers.ToggleOnScreenKeyboard));
         public RelayCommand BackToLevel => _backToLevel ?? (_backToLevel = new RelayCommand(ExecuteBackToLevel));
         public void ExecuteBackToLevel()
@@ -399,7 +399,7 @@ namespace CyriLix.ViewModel
                                                     await _deviceService.ReprintLastReceiptAsync();
                                                     ShowFunctionsMenu = false;
                                                 }));
-        public RelayCommand PrintLastReceiptWithBussiness => _printLastReceiptWithBussines ?? (_printLastReceiptWithBussines = new RelayCommand(async () =>
+        public RelayCommand PrintLastReceiptWithBussiness => _printLastReceiptWithBusiness ?? (_printLastReceiptWithBusiness = new RelayCommand(async () =>
                                                 {
                                                     await _deviceService.ReprintLastBusinessReceiptAsync();
                                                     ShowFunctionsMenu = false;

@@ -24,7 +24,7 @@ namespace CyriLix.ViewModel
         private ObservableCollection<MiscProduct> _miscProducts;
         private ObservableCollection<PrinterDriver> _printers;
         private RelayCommand _cancel;
-        private RelayCommand _acceptCustom;
+        private RelayCommand _acceptProduct;
         private RelayCommand _deletePrice;
         private RelayCommand _plusQuantity;
         private RelayCommand _minusQuantity;
@@ -120,7 +120,7 @@ namespace CyriLix.ViewModel
 
         public RelayCommand Cancel => _cancel ?? (_cancel = new RelayCommand(() => { }));
 
-        public RelayCommand AcceptProduct => _acceptCustom ?? (_acceptCustom = new RelayCommand(async () =>
+        public RelayCommand AcceptProduct => _acceptProduct ?? (_acceptProduct = new RelayCommand(async () =>
         {
             if (string.IsNullOrWhiteSpace(Name))
             {

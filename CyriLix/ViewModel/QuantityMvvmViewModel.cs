@@ -11,7 +11,7 @@ namespace CyriLix.ViewModel
         private readonly SalesPageViewModel _sales;
         private int _quantity;
         private bool _quantityIsOpen;
-        private RelayCommand<object> _editQunatity;
+        private RelayCommand<object> _editQuantity;
         private RelayCommand _showQuantity;
         private RelayCommand _delete;
         private RelayCommand _plus;
@@ -63,7 +63,7 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return _editQunatity ?? (_editQunatity = new RelayCommand<object>(
+                return _editQuantity ?? (_editQuantity = new RelayCommand<object>(
                     param =>
                     {
                         if (_sales.ActiveOrderItem != null)

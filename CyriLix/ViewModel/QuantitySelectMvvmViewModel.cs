@@ -13,7 +13,7 @@ namespace CyriLix.ViewModel
 
         private readonly SalesPageViewModel _sales;
 
-        private RelayCommand<object> _editQunatity;
+        private RelayCommand<object> _editQuantity;
 
         private RelayCommand _showQuantity;
 
@@ -77,7 +77,7 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return _editQunatity ?? (_editQunatity = new RelayCommand<object>(
+                return _editQuantity ?? (_editQuantity = new RelayCommand<object>(
                              param =>
                              {
                                  if (_sales.ActiveOrderItem != null && !_sales.ActiveOrderItem.IsSaldo)

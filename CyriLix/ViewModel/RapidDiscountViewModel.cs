@@ -12,15 +12,15 @@ namespace CyriLix.ViewModel
     {
         #region fields
 
-        private ObservableCollection<Discount> _availableDisocounts;
+        private ObservableCollection<Discount> _availableDiscounts;
         public SalesPageViewModel Sales { get; set; }
 
         public ObservableCollection<Discount> AvailableDiscounts
         {
-            get => _availableDisocounts ?? (_availableDisocounts = new ObservableCollection<Discount>());
+            get => _availableDiscounts ?? (_availableDiscounts = new ObservableCollection<Discount>());
             set
             {
-                _availableDisocounts = value;
+                _availableDiscounts = value;
                 RaisePropertyChanged();
             }
         }

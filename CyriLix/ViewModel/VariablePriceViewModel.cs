@@ -17,7 +17,7 @@ namespace CyriLix.ViewModel
 
         private RelayCommand _decrementCount;
 
-        private RelayCommand<object> _editQunatity;
+        private RelayCommand<object> _editQuantity;
 
         public bool? DialogResult
         {
@@ -139,8 +139,8 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return _editQunatity
-                    ?? (_editQunatity = new RelayCommand<object>(delegate (object param)
+                return _editQuantity
+                    ?? (_editQuantity = new RelayCommand<object>(delegate (object param)
                     {
                         if (param.Equals("00") && !Price.Contains(".") && !Price.Equals(""))
                         {

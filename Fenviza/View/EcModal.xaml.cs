@@ -61,7 +61,7 @@ namespace Fenviza.View
             else ExecuteNew();
         }
 
-        private Thread red = null;
+        private Thread _messageThread = null;
 
         private void PayAsyncCallback(ZvtPaymentResult result, Exception ex)
 		{
@@ -246,13 +246,13 @@ namespace Fenviza.View
 
         private async Task Execute(string serialPort)
         {
-            red = null;
+            _messageThread = null;
             try
             {
 
                 var l = new Task(() =>
                     {
-                        red = Thread.CurrentThread;
+                        _messageThread = Thread.CurrentThread;
                         var tmp = string.Empty;
                         while (true)
                         {
@@ -281,12 +281,12 @@ namespace Fenviza.View
                 if (res == true)
                 {
                 DialogResult = true;
-                red.Abort();
+                _messageThread.Abort();
                 return;
             }
             else
             {
-                red.Abort();
+                _messageThread.Abort();
                 Ecok.IsEnabled = true;
                 foreach (string str in ZvtUtility.Messages)
                 {
@@ -309,7 +309,7 @@ namespace Fenviza.View
         private void EcManualOk(object sender, RoutedEventArgs e)
         {
             DialogResult = true;
-            red?.Abort();
+            _messageThread?.Abort();
         }
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {

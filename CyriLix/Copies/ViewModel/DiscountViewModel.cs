@@ -11,8 +11,8 @@ namespace CyriLix.ViewModel
 {
     public class DiscountViewModel : ViewModelBase
     {
-        private ObservableCollection<Discount> _avaliableDisocunt;
-        private double _verticalScrollOffest;
+        private ObservableCollection<Discount> _availableDiscounts;
+        private double _verticalScrollOffset;
         private readonly BillingViewModel _parent;
         private readonly IFrameNavigationService _navigationService;
         private readonly IHttpDataService _httpDataService;
@@ -28,19 +28,19 @@ namespace CyriLix.ViewModel
         }
         public ObservableCollection<Discount> AvailableDiscounts
         {
-            get => _avaliableDisocunt;
+            get => _availableDiscounts;
             set
             {
-                _avaliableDisocunt = value;
+                _availableDiscounts = value;
                 RaisePropertyChanged(nameof(AvailableDiscounts));
             }
         }
         public double VerticalScrollOffset
         {
-            get => _verticalScrollOffest;
+            get => _verticalScrollOffset;
             set
             {
-                _verticalScrollOffest = value;
+                _verticalScrollOffset = value;
                 RaisePropertyChanged(nameof(VerticalScrollOffset));
             }
         }

@@ -27,7 +27,7 @@ namespace CyriLix.ViewModel
 
         private RelayCommand _cancel;
 
-        private RelayCommand _acceptCustom;
+        private RelayCommand _acceptProduct;
 
         private RelayCommand _deletePrice;
 
@@ -161,7 +161,7 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return _acceptCustom ?? (_acceptCustom = new RelayCommand(async () =>
+                return _acceptProduct ?? (_acceptProduct = new RelayCommand(async () =>
                              {
                                  if (string.IsNullOrWhiteSpace(Name))
                                  {

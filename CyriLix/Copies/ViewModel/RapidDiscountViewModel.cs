@@ -20,7 +20,7 @@ namespace CyriLix.ViewModel
 {
     public class RapidDiscountViewModel : ViewModelBase
     {
-        private ObservableCollection<Discount> _availableDisocounts;
+        private ObservableCollection<Discount> _availableDiscounts;
         private bool _discountEntireReceipt;
         private bool? _dialogResult;
         private RelayCommand<object> _acceptDiscount;
@@ -42,10 +42,10 @@ namespace CyriLix.ViewModel
         /// </summary>
         public ObservableCollection<Discount> AvailableDiscounts
         {
-            get => _availableDisocounts ?? (_availableDisocounts = new ObservableCollection<Discount>());
+            get => _availableDiscounts ?? (_availableDiscounts = new ObservableCollection<Discount>());
             set
             {
-                _availableDisocounts = value;
+                _availableDiscounts = value;
                 RaisePropertyChanged(nameof(AvailableDiscounts));
             }
         }
