@@ -55,7 +55,7 @@ namespace CyriLix.Utility
 			}
 		}
 
-		public static object GenericListFormXml(string path, Type toType, string rootElementName)
+		public static object GenericListFromXml(string path, Type toType, string rootElementName)
 		{
 			object toDeSerialize = null;
 			using(var stream = new FileStream(path, FileMode.Open, FileAccess.Read))

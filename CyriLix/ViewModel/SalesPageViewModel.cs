@@ -2220,7 +2220,7 @@ namespace CyriLix.ViewModel
 
         public void SetUi()
         {
-            _dataService.GetUiSetup(mm, _httpDataService.ActiveUser.Id);
+            _dataService.GetUiSetup(OnUiSetupLoaded, _httpDataService.ActiveUser.Id);
             ProductHeight = _uiValues.SalesPageProductHight;
             ProductWidth = _uiValues.SalesPageProductWidth;
             ProductFontSize = _uiValues.SalesPageProductFontSize;
@@ -2296,7 +2296,7 @@ namespace CyriLix.ViewModel
             RaisePropertyChanged("Sum");
         }
 
-        void mm(UserSettings uiValues, Exception error)
+        void OnUiSetupLoaded(UserSettings uiValues, Exception error)
         {
             _uiValues = uiValues;
         }

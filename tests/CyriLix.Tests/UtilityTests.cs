@@ -55,11 +55,11 @@ namespace CyriLix.Tests
 
                 File.WriteAllText(path, "<Rabatte xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">"
                     + "<anyType xsi:type=\"xsd:string\">Stammgast</anyType></Rabatte>");
-                var list = (System.Collections.Generic.List<object>)Serializer.GenericListFormXml(path, typeof(System.Collections.Generic.List<object>), "Rabatte");
+                var list = (System.Collections.Generic.List<object>)Serializer.GenericListFromXml(path, typeof(System.Collections.Generic.List<object>), "Rabatte");
                 Assert.Equal("Stammgast", Assert.Single(list));
 
                 File.WriteAllText(path, "kein xml");
-                Assert.Null(Serializer.GenericListFormXml(path, typeof(System.Collections.Generic.List<object>), "Rabatte"));
+                Assert.Null(Serializer.GenericListFromXml(path, typeof(System.Collections.Generic.List<object>), "Rabatte"));
                 Assert.ThrowsAny<InvalidOperationException>(() => Serializer.GenericFromXml(path, typeof(Discount)));
 
                 Serializer.ToXml(new Discount(), Path.Combine(path + ".fehlt", "x.xml"));
