@@ -424,9 +424,9 @@ namespace CyriLix.ViewModel
 		    {
 			    Thread.Sleep(200);
 			    string firstLine;
-			    using (StreamReader sr = new StreamReader(e.FullPath))
+			    using (StreamReader reader = new StreamReader(e.FullPath))
 			    {
-				    firstLine = sr.ReadLine();
+				    firstLine = reader.ReadLine();
 			    }
 			    payment = firstLine.Split(new[] { ';' }).ToList();
 		    }
@@ -617,7 +617,7 @@ namespace CyriLix.ViewModel
 			}
 			Order.ProductCount = itemPoints;
 
-			var recpt = new ReceiptWrapper
+			var receipt = new ReceiptWrapper
 		    {
 				Order = Order,
 				OrderProducts = BillingItems,
@@ -629,7 +629,7 @@ namespace CyriLix.ViewModel
 				ActiveCustomer = _httpDataService.ActiveCustomer,
 		    };
 
-		    if (await _httpDataService.SendReceipt(recpt))
+		    if (await _httpDataService.SendReceipt(receipt))
 		    {
 				CleanupOrders();
 				sales.CalcSum();
@@ -737,7 +737,7 @@ namespace CyriLix.ViewModel
 			sales.ShowBilling = false;
 		    split.ShowBilling = false;
 
-		    float lc1 = 0;
+		    float undiscountedSum = 0;
             Order.PaymentOrdersNumber = DateUtility.ToMillisecondEpoch(DateTime.Now).ToString();
 
 		    ActiveCustomer = _httpDataService.ActiveCustomer;
@@ -760,7 +760,7 @@ namespace CyriLix.ViewModel
 		    {
 			    foreach (SoldProduct i in BillingItems)
 			    {
-				    lc1 = lc1 + ((i.Price + i.AdditionsPrice) * i.Count);
+				    undiscountedSum = undiscountedSum + ((i.Price + i.AdditionsPrice) * i.Count);
 				    i.Discount = Order.CustomerDiscount;
 			    }
 		    }
@@ -769,7 +769,7 @@ namespace CyriLix.ViewModel
 		    {
 			    try
 			    {
-				    Order.DiscountSum = lc1 - Total;
+				    Order.DiscountSum = undiscountedSum - Total;
 			    }
 			    catch (Exception) {}
 		    }
@@ -902,8 +902,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -924,8 +924,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -946,8 +946,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -968,8 +968,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -990,8 +990,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1012,8 +1012,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1034,8 +1034,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1056,8 +1056,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1078,8 +1078,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1102,8 +1102,8 @@ namespace CyriLix.ViewModel
 				}
 				else if (InEdit.Contains("."))
 				{
-					string[] trimit = InEdit.Split('.');
-					if (trimit.Length == 2 && trimit[1].Length == 2)
+					string[] parts = InEdit.Split('.');
+					if (parts.Length == 2 && parts[1].Length == 2)
 					{
 						return;
 					}

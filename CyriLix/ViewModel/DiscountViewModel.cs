@@ -143,29 +143,29 @@ namespace CyriLix.ViewModel
 
                     float discountMultiplier = 1.0F - (chosenDiscount.DiscountValue / 100);
 
-                    foreach (var o in _parent.BillingItems)
+                    foreach (var item in _parent.BillingItems)
                     {
                         if (!chosenDiscount.OverrideMinimalPrice)
                         {
-                            var productPrice = await _httpDataService.GetProductById(o.ProductId);
-                            var minPrice = productPrice.HappyHourPrice;
+                            var product = await _httpDataService.GetProductById(item.ProductId);
+                            var minPrice = product.HappyHourPrice;
 
-                            if (o.Price * discountMultiplier < minPrice)
+                            if (item.Price * discountMultiplier < minPrice)
                             {
-                                o.Price = minPrice;
-                                o.Name = (o.Name + " -Maximal rabattiert");
+                                item.Price = minPrice;
+                                item.Name = (item.Name + " -Maximal rabattiert");
                             }
                             else
                             {
-                                o.Price = o.Price * discountMultiplier;
+                                item.Price = item.Price * discountMultiplier;
                             }
-                            o.Name = o.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+                            item.Name = item.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
 
                         }
                         else
                         {
-                            o.Price = o.Price * discountMultiplier;
-                            o.Name = o.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+                            item.Price = item.Price * discountMultiplier;
+                            item.Name = item.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
 
                         }
 
@@ -186,9 +186,9 @@ namespace CyriLix.ViewModel
             if (!chosenDiscount.IsPercentualDiscount)
             {
                 float totalOrderPrice = 0.0F;
-                foreach (var o in _parent.BillingItems)
+                foreach (var item in _parent.BillingItems)
                 {
-                    totalOrderPrice += (o.Price + o.AdditionsPrice) * o.Count;
+                    totalOrderPrice += (item.Price + item.AdditionsPrice) * item.Count;
                 }
 
                 if ((totalOrderPrice - chosenDiscount.DiscountValue < totalOrderPrice * (1 - ActiveUser.Discount))
@@ -198,21 +198,21 @@ namespace CyriLix.ViewModel
                     return;
                 }
 
-                float percentFor1 = totalOrderPrice / 100;
-                float discountPercentToApply = chosenDiscount.DiscountValue / percentFor1;
+                float onePercent = totalOrderPrice / 100;
+                float discountPercentToApply = chosenDiscount.DiscountValue / onePercent;
 
                 float discountMultiplier = 1.0F - (discountPercentToApply / 100);
 
-                foreach (var o in _parent.BillingItems)
+                foreach (var item in _parent.BillingItems)
                 {
-                    o.Price = o.Price * discountMultiplier;
+                    item.Price = item.Price * discountMultiplier;
 
-                    if (o.AdditionsPrice != 0)
+                    if (item.AdditionsPrice != 0)
                     {
-                        o.AdditionsPrice = o.AdditionsPrice * discountMultiplier;
+                        item.AdditionsPrice = item.AdditionsPrice * discountMultiplier;
                     }
 
-                    o.Name = o.Name + " !rabattiert!";
+                    item.Name = item.Name + " !rabattiert!";
 
                 }
 

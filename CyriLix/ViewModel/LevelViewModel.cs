@@ -723,27 +723,27 @@ object parameter)
         /// <returns></returns>
         public async Task ExecuteMarkLevelDetail(object parameter)
         {
-            var send = (List<LevelDetail>) parameter;
+            var levelDetails = (List<LevelDetail>) parameter;
 
-            if (send.Count < 2 && _httpDataService.ActiveUser.Id != 1 && _httpDataService.CurrentConfig.OnlyFirsrtUserCanServe)
+            if (levelDetails.Count < 2 && _httpDataService.ActiveUser.Id != 1 && _httpDataService.CurrentConfig.OnlyFirsrtUserCanServe)
             {
-                if (_httpDataService.Orders.Any(x => x.TableId == send[0].Id &&
+                if (_httpDataService.Orders.Any(x => x.TableId == levelDetails[0].Id &&
                     x.UserId != _httpDataService.ActiveUser.Id)) return;
             }
 
 
-            ActiveLevel = ButtonList.FirstOrDefault(x => x.Id == send[0].LevelId);
+            ActiveLevel = ButtonList.FirstOrDefault(x => x.Id == levelDetails[0].LevelId);
 
-            await _httpDataService.SelectLevelAsync(ButtonList.FirstOrDefault(x => x.Id == send[0].LevelId));
+            await _httpDataService.SelectLevelAsync(ButtonList.FirstOrDefault(x => x.Id == levelDetails[0].LevelId));
 
-            if (send.Count < 2 && SoftwareEdition.ToLower().Contains("handel"))
+            if (levelDetails.Count < 2 && SoftwareEdition.ToLower().Contains("handel"))
             {
                 var fakeDetail = new LevelDetail()
                 {
                     Name = _httpDataService.ActiveUser.Id.ToString() + GeneratedRate,
                     Description = "Sofortverkauf",
                     Id = -125,
-                    LevelId = send[0].LevelId
+                    LevelId = levelDetails[0].LevelId
                 };
                 QuickSelectDetails =new ObservableCollection<LevelDetail>();
                 QuickSelectDetails.Add(fakeDetail);
@@ -767,7 +767,7 @@ object parameter)
                 return;
             }
 
-            QuickSelectDetails = new ObservableCollection<LevelDetail>(send.OrderBy(x=>x.SortId).ToList());
+            QuickSelectDetails = new ObservableCollection<LevelDetail>(levelDetails.OrderBy(x=>x.SortId).ToList());
 
             foreach (var table in QuickSelectDetails)
             {
@@ -788,17 +788,17 @@ object parameter)
         public async Task ExecuteSelectLevelDetail(object parameter)
         {
 
-            var send = (List<LevelDetail>)parameter;
+            var levelDetails = (List<LevelDetail>)parameter;
 
-            if (send.Count < 2 && _httpDataService.ActiveUser.Id != 1 && _httpDataService.CurrentConfig.OnlyFirsrtUserCanServe)
+            if (levelDetails.Count < 2 && _httpDataService.ActiveUser.Id != 1 && _httpDataService.CurrentConfig.OnlyFirsrtUserCanServe)
             {
-                if (_httpDataService.Orders.Any(x => x.TableId == send[0].Id &&
+                if (_httpDataService.Orders.Any(x => x.TableId == levelDetails[0].Id &&
                     x.UserId != _httpDataService.ActiveUser.Id)) return;
             }
 
-            await _httpDataService.SelectLevelAsync(ButtonList.FirstOrDefault(x => x.Id == send[0].LevelId));
+            await _httpDataService.SelectLevelAsync(ButtonList.FirstOrDefault(x => x.Id == levelDetails[0].LevelId));
 
-            if (send.Count < 2)
+            if (levelDetails.Count < 2)
             {
                 if (SoftwareEdition.ToLower().Contains("handel"))
                 {
@@ -807,7 +807,7 @@ object parameter)
                         Name = _httpDataService.ActiveUser.Id.ToString() + GeneratedRate,
                         Description = "Sofortverkauf",
                         Id = -125,
-                        LevelId = send[0].LevelId
+                        LevelId = levelDetails[0].LevelId
                     };
 
                     bool success = await _httpDataService.SelectLevelDetailAsync(fakeDetail);
@@ -818,15 +818,15 @@ object parameter)
                     }
                 }
 
-                bool selected = await _httpDataService.SelectLevelDetailAsync(send[0]);
+                bool selected = await _httpDataService.SelectLevelDetailAsync(levelDetails[0]);
 
                 if (selected)
-                    MessengerInstance.Send(send[0]);
+                    MessengerInstance.Send(levelDetails[0]);
 
                 return;
             }
 
-            MessengerInstance.Send(send);
+            MessengerInstance.Send(levelDetails);
         }
 
         public void UpdateDetailStatus()
@@ -850,22 +850,22 @@ object parameter)
 
         public async Task SetLevelList()
         {
-            var btns = await _httpDataService.GetLevelsAndDetailsAsync();
+            var levels = await _httpDataService.GetLevelsAndDetailsAsync();
 
-            if (btns.Count == 1)
+            if (levels.Count == 1)
             {
-                ButtonList = new ObservableCollection<Level>(btns);
-                ExecuteSelectLevelDetail(btns[0].LevelDetails);
+                ButtonList = new ObservableCollection<Level>(levels);
+                ExecuteSelectLevelDetail(levels[0].LevelDetails);
                 return;
             }
 
             if (SoftwareEdition.ToLower().Contains("handel"))
             {
-                ButtonList = new ObservableCollection<Level>(btns);
+                ButtonList = new ObservableCollection<Level>(levels);
             }
             else
             {
-                ButtonList = new ObservableCollection<Level>(btns.Where(level => level.Users.Any(usr => usr == _httpDataService.ActiveUser.Id)).ToList());
+                ButtonList = new ObservableCollection<Level>(levels.Where(level => level.Users.Any(userId => userId == _httpDataService.ActiveUser.Id)).ToList());
             }
 
 

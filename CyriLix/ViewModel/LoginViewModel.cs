@@ -296,15 +296,15 @@ namespace CyriLix.ViewModel
         }
 
 
-        private static async Task<ProductAddition[]> GetProductAsync(HttpClient client)
+        private static async Task<ProductAddition[]> GetAdditionsAsync(HttpClient client)
         {
-            ProductAddition[] product = null;
+            ProductAddition[] additions = null;
             var response = await client.GetAsync("/GetAdditions");
             if (response.IsSuccessStatusCode)
             {
-                product = JsonConvert.DeserializeObject<ProductAddition[]>(await response.Content.ReadAsStringAsync());
+                additions = JsonConvert.DeserializeObject<ProductAddition[]>(await response.Content.ReadAsStringAsync());
             }
-            return product;
+            return additions;
         }
 
         public async Task ExecuteCheckLockLogin()

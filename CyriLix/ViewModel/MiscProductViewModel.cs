@@ -175,19 +175,19 @@ namespace CyriLix.ViewModel
 
             product.CategoryId = tempCategory.Id;
 
-            var o = await _httpDataService.AddOrderAsync(new ProductOrderWrapper
+            var addedOrder = await _httpDataService.AddOrderAsync(new ProductOrderWrapper
             {
                 Payload = product,
                 Count = Count,
                 Supplement = string.Empty
             });
 
-            if (o != null)
+            if (addedOrder != null)
             {
 
-                _httpDataService.Orders.Add(o);
+                _httpDataService.Orders.Add(addedOrder);
 
-                List<string> text = new List<string> { o.ProductName, o.ProductCount + "x" + o.FullPrice.ToString("F2") + " Total:" + (new ViewModelLocator().Main.SalesPage.Sum + o.ProductPrice * o.ProductCount).ToString("F2") };
+                List<string> text = new List<string> { addedOrder.ProductName, addedOrder.ProductCount + "x" + addedOrder.FullPrice.ToString("F2") + " Total:" + (new ViewModelLocator().Main.SalesPage.Sum + addedOrder.ProductPrice * addedOrder.ProductCount).ToString("F2") };
                 await _deviceService.PrintToCustomerDisplayAsync(text);
 
                 new ViewModelLocator().Main.SalesPage.UpdateOrders();
@@ -254,19 +254,19 @@ namespace CyriLix.ViewModel
 
         public RelayCommand<object> SelectMiscProduct => _selectMiscProduct ?? (_selectMiscProduct = new RelayCommand<object>(async parameter =>
                                                           {
-                                                              MiscProduct mp = (MiscProduct)parameter;
+                                                              MiscProduct miscProduct = (MiscProduct)parameter;
 
                                                               Product selectedProduct = new Product
                                                               {
                                                                   Id = -29,
                                                                   CategoryId = -29,
-                                                                  KitchenName = mp.KitchenName,
-                                                                  Name = mp.Name,
-                                                                  Tax = mp.Tax,
-                                                                  TaxId = mp.TaxId,
-                                                                  SortId = mp.SortId,
-                                                                  Price = mp.Price,
-                                                                  Plu = mp.Plu
+                                                                  KitchenName = miscProduct.KitchenName,
+                                                                  Name = miscProduct.Name,
+                                                                  Tax = miscProduct.Tax,
+                                                                  TaxId = miscProduct.TaxId,
+                                                                  SortId = miscProduct.SortId,
+                                                                  Price = miscProduct.Price,
+                                                                  Plu = miscProduct.Plu
                                                               };
 
                                                               var order = await _httpDataService.AddOrderAsync(new

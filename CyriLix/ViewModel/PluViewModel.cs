@@ -114,13 +114,13 @@ namespace CyriLix.ViewModel
                                                       if (tempProducts.Count == 1)
                                                       {
                                                           var oldArea = _sales.ActiveArea;
-                                                          var oldCat = _sales.ActiveCategory;
-                                                          var newCatId = _httpDataService.Categories
+                                                          var oldCategory = _sales.ActiveCategory;
+                                                          var newCategory = _httpDataService.Categories
                                                               .First(x => x.Id == tempProducts[0].CategoryId);
                                                           _sales.ActiveArea =
-                                                              _httpDataService.Areas.First(x => x.AreaMode == newCatId.Mode);
+                                                              _httpDataService.Areas.First(x => x.AreaMode == newCategory.Mode);
 
-                                                          _sales.ActiveCategory = newCatId;
+                                                          _sales.ActiveCategory = newCategory;
 
                                                           ProductOrderWrapper payLoad = _sales.ExecuteSelectProduct(tempProducts[0]);
 
@@ -134,7 +134,7 @@ namespace CyriLix.ViewModel
                                                           Plu = string.Empty;
 
                                                           _sales.ActiveArea = oldArea;
-                                                          _sales.ActiveCategory = oldCat;
+                                                          _sales.ActiveCategory = oldCategory;
 
                                                           _sales.UpdateOrders();
                                                           _sales.CalcSum();

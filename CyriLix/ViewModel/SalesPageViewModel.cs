@@ -996,10 +996,10 @@ namespace CyriLix.ViewModel
             {
                 return _createPayment ?? (_createPayment = new RelayCommand(() =>
                 {
-                    List<SoldProduct> jsonSoldProducts = PreparePayment();
-                    if (jsonSoldProducts == null) return;
+                    List<SoldProduct> soldProducts = PreparePayment();
+                    if (soldProducts == null) return;
 
-                    ServiceLocator.Current.GetInstance<BillingViewModel>().SetSoldProducts(jsonSoldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
+                    ServiceLocator.Current.GetInstance<BillingViewModel>().SetSoldProducts(soldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
                     ShowBilling = !ShowBilling;
                     ShowAdditions = false;
                 }));
@@ -1011,7 +1011,7 @@ namespace CyriLix.ViewModel
             try
             {
                 if (ShoppingCartView.Cast<CompositeOrderItem>().ToList().Count == 0) return null;
-                List<SoldProduct> jsonSoldProducts = new List<SoldProduct>();
+                List<SoldProduct> soldProducts = new List<SoldProduct>();
 
                 RefreshOrderItems();
                 foreach (CompositeOrderItem compositeOrderItem in ShoppingCartView.Cast<CompositeOrderItem>().ToList())
@@ -1022,7 +1022,7 @@ namespace CyriLix.ViewModel
                     {
                         adds += addition + ";";
                     }
-                    jsonSoldProducts.Add(
+                    soldProducts.Add(
                         new SoldProduct
                         {
                             Additions = adds,
@@ -1047,7 +1047,7 @@ namespace CyriLix.ViewModel
                             OrderIdName = compositeOrderItem.OrderIdName
                         });
                 }
-                return jsonSoldProducts;
+                return soldProducts;
             }
             catch (Exception e)
             {
@@ -1075,10 +1075,10 @@ namespace CyriLix.ViewModel
 
         public async Task ExecuteInstantPayment()
         {
-            List<SoldProduct> jsonSoldProducts = PreparePayment();
-            if (jsonSoldProducts == null) return;
+            List<SoldProduct> soldProducts = PreparePayment();
+            if (soldProducts == null) return;
             var instance = ServiceLocator.Current.GetInstance<BillingViewModel>();
-            instance.SetSoldProducts(jsonSoldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
+            instance.SetSoldProducts(soldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
             ShowBilling = !ShowBilling;
             ShowAdditions = false;
             await instance.ExecuteAcceptExternal();
@@ -1288,9 +1288,9 @@ namespace CyriLix.ViewModel
             _mouseDownTimer.Stop();
             try
             {
-                MouseEventArgs myParameter = (MouseEventArgs)parameter;
+                MouseEventArgs mouseArgs = (MouseEventArgs)parameter;
 
-                Expander container = (Expander)myParameter.Source;
+                Expander container = (Expander)mouseArgs.Source;
                 try
                 {
                     if (_mouseDownTimer.ElapsedMilliseconds > 1000)
@@ -1299,7 +1299,7 @@ namespace CyriLix.ViewModel
                         {
                             // ReSharper disable once PossibleInvalidOperationException
                             container.IsExpanded = (bool)container.IsExpanded;
-                            myParameter.Handled = true;
+                            mouseArgs.Handled = true;
                             ActiveOrderItem = (CompositeOrderItem)container.DataContext;
                         }
                     }
@@ -1333,9 +1333,9 @@ namespace CyriLix.ViewModel
             _mouseDownTimer.Stop();
             try
             {
-                MouseEventArgs myParameter = (MouseEventArgs)parameter;
-                TextBlock container = (TextBlock)myParameter.Source;
-                myParameter.Handled = true;
+                MouseEventArgs mouseArgs = (MouseEventArgs)parameter;
+                TextBlock container = (TextBlock)mouseArgs.Source;
+                mouseArgs.Handled = true;
                 if (ActiveOrderItem.GetType() == container.DataContext.GetType())
                 {
                     ActiveOrderItem = (CompositeOrderItem)container.DataContext;

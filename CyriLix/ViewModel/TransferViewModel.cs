@@ -106,13 +106,13 @@ namespace CyriLix.ViewModel
             if (parameter == null || parameter.GetType() != typeof(CompositeOrderItem) ||
                 (parameter as CompositeOrderItem)?.ProductName == String.Empty) return;
 
-            var tmpItem = (CompositeOrderItem)parameter;
-            tmpItem.TableId = _httpDataService.ActiveTransferDetail.Id;
-            tmpItem.TableName = _httpDataService.ActiveTransferDetail.Name;
+            var orderItem = (CompositeOrderItem)parameter;
+            orderItem.TableId = _httpDataService.ActiveTransferDetail.Id;
+            orderItem.TableName = _httpDataService.ActiveTransferDetail.Name;
 
-            _httpDataService.SaveChangesToCompositeOrder(tmpItem);
+            _httpDataService.SaveChangesToCompositeOrder(orderItem);
 
-            ActiveTransferItems.Add(tmpItem);
+            ActiveTransferItems.Add(orderItem);
 
             var sales = ServiceLocator.Current.GetInstance<SalesPageViewModel>();
             sales.UpdateOrders();
@@ -192,12 +192,12 @@ namespace CyriLix.ViewModel
                        {
                            var main = ServiceLocator.Current.GetInstance<MainViewModel>();
 
-                           var send = (List<LevelDetail>)param;
+                           var levelDetails = (List<LevelDetail>)param;
 
                            _httpDataService.ActiveTransferLevel =
-                               _httpDataService.Levels.FirstOrDefault(x => x.Id == send[0].LevelId);
+                               _httpDataService.Levels.FirstOrDefault(x => x.Id == levelDetails[0].LevelId);
                            main.ButtonsToolbarObjects[1].Visible = System.Windows.Visibility.Visible;
-                           TransferDetails = new ObservableCollection<LevelDetail>(_httpDataService.LevelDetails.Where(x => x.LevelId == send[0].LevelId));
+                           TransferDetails = new ObservableCollection<LevelDetail>(_httpDataService.LevelDetails.Where(x => x.LevelId == levelDetails[0].LevelId));
                            _navigationService.NavigateTo("TransferDetailSelect");
 
                        }));
@@ -296,18 +296,18 @@ namespace CyriLix.ViewModel
             if (param == null || param.GetType() != typeof(CompositeOrderItem) ||
                 (param as CompositeOrderItem)?.ProductName == String.Empty) return;
 
-            var tmpItem = (CompositeOrderItem)param;
-            tmpItem.TableId = _httpDataService.ActiveLevelDetail.Id;
-            tmpItem.TableName = _httpDataService.ActiveLevelDetail.Name;
+            var orderItem = (CompositeOrderItem)param;
+            orderItem.TableId = _httpDataService.ActiveLevelDetail.Id;
+            orderItem.TableName = _httpDataService.ActiveLevelDetail.Name;
 
-            _httpDataService.SaveChangesToCompositeOrder(tmpItem);
+            _httpDataService.SaveChangesToCompositeOrder(orderItem);
 
             var sales = ServiceLocator.Current.GetInstance<SalesPageViewModel>();
             sales.UpdateOrders();
             sales.CalcSum();
             sales.DelayedSum = sales.Sum;
 
-            ActiveTransferItems.Remove(tmpItem);
+            ActiveTransferItems.Remove(orderItem);
         }
     }
 }

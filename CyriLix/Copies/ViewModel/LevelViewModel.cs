@@ -400,21 +400,21 @@ namespace CyriLix.ViewModel
         /// <param name="parameter">The parameter.</param>
         public async Task ExecuteSelectLevelDetail(object parameter)
         {
-            var send = (System.Collections.Generic.List<LevelDetail>)parameter;
+            var levelDetails = (System.Collections.Generic.List<LevelDetail>)parameter;
 
-            if ((send.Count < 2) &&
+            if ((levelDetails.Count < 2) &&
                 (_httpDataService.ActiveUser.Id != 1) &&
-                _httpDataService.CurrentConfig.OnlyFirsrtUserCanServe && _httpDataService.Orders.Any(x => x.TableId == send[0].Id && (!(x.UserId == _httpDataService.ActiveUser.Id))))
+                _httpDataService.CurrentConfig.OnlyFirsrtUserCanServe && _httpDataService.Orders.Any(x => x.TableId == levelDetails[0].Id && (!(x.UserId == _httpDataService.ActiveUser.Id))))
             {
                 return;
             }
 
-            await _httpDataService.SelectLevelAsync(ButtonList.FirstOrDefault(x => x.Id == send[0].LevelId));
-            if (send.Count < 2)
+            await _httpDataService.SelectLevelAsync(ButtonList.FirstOrDefault(x => x.Id == levelDetails[0].LevelId));
+            if (levelDetails.Count < 2)
             {
                 if (SoftwareEdition.ToLower().Contains("handel"))
                 {
-                    LevelDetail fakeDetail = new LevelDetail { Name = _httpDataService.ActiveUser.Id + GeneratedRate, Description = "Sofortverkauf", Id = -125, LevelId = send[0].LevelId };
+                    LevelDetail fakeDetail = new LevelDetail { Name = _httpDataService.ActiveUser.Id + GeneratedRate, Description = "Sofortverkauf", Id = -125, LevelId = levelDetails[0].LevelId };
                     if (await _httpDataService.SelectLevelDetailAsync(fakeDetail))
                     {
                         MessengerInstance.Send(fakeDetail);
@@ -422,12 +422,12 @@ namespace CyriLix.ViewModel
                     }
                 }
 
-                if (await _httpDataService.SelectLevelDetailAsync(send[0]))
-                    MessengerInstance.Send(send[0]);
+                if (await _httpDataService.SelectLevelDetailAsync(levelDetails[0]))
+                    MessengerInstance.Send(levelDetails[0]);
             }
             else
             {
-                MessengerInstance.Send(send);
+                MessengerInstance.Send(levelDetails);
             }
         }
 
@@ -449,7 +449,7 @@ namespace CyriLix.ViewModel
             }
             else
             {
-                ButtonList = new ObservableCollection<Level>(list.Where(level => level.Users.Any(usr => usr == _httpDataService.ActiveUser.Id)).ToList());
+                ButtonList = new ObservableCollection<Level>(list.Where(level => level.Users.Any(userId => userId == _httpDataService.ActiveUser.Id)).ToList());
             }
         }
         #endregion
