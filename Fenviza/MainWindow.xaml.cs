@@ -63,7 +63,7 @@ namespace Fenviza
             var viewModelLocator = new ViewModelLocator();
             var mainViewModel = viewModelLocator.Main;
             AsyncHelpers.RunSync(mainViewModel.Unpaid.Refresh);
-            var x = new Window
+            var unpaidWindow = new Window
             {
                 Name = "Unpaid",
                 WindowStyle = WindowStyle.None,
@@ -72,7 +72,7 @@ namespace Fenviza
                 Content = new UnpaidTables(),
                 SizeToContent = SizeToContent.WidthAndHeight
             };
-            x.ShowDialog();
+            unpaidWindow.ShowDialog();
         }
 
         private void NavigationWindow_Loaded(object sender, RoutedEventArgs e)

@@ -136,14 +136,14 @@ namespace Fenviza.View
             EcCaption.Dispatcher.Invoke(new UpdateTextCallback(this.UpdateText), new object[] { "Anmeldung am Terminal" });
             err = await service.ExecuteCommandAsync(new ZVTLoginCommand(cfg.ZVTConfiguration.ZVTLogInConfiguration));
             if (err != AppError.APP_OK) { EcCaption.Dispatcher.Invoke(new UpdateTextCallback(this.UpdateText), new object[] { "Anmeldung fehlgeschlagen" }); return; }
-            var c2 = new ZVTReadCardCommand((byte)30 ,(byte) 7);
+            var readCardCommand = new ZVTReadCardCommand((byte)30 ,(byte) 7);
             MyStatusInfo customInfo = new MyStatusInfo();
             ZVTMessageFactory.CustomCommands.Add(customInfo);
 
 
 
-            var err2 = await service.ExecuteCommandAsync(c2);
-            if (err2 != AppError.APP_OK)
+            var readCardError = await service.ExecuteCommandAsync(readCardCommand);
+            if (readCardError != AppError.APP_OK)
             {
                 EcCaption.Dispatcher.Invoke(new UpdateTextCallback(this.UpdateText), new object[] { "Karte nicht lesbar" });
             }
@@ -151,10 +151,10 @@ namespace Fenviza.View
             {
                 var amount = (uint)int.Parse(new ViewModelLocator().Main.SalesPage.Billing.BillingItems.Sum(x => x.Price * x.Count)
                     .ToString("F2").Replace(".", "").Replace(",", ""));
-                var c = new ZVTPayCommand(amount.ToString());
+                var payCommand = new ZVTPayCommand(amount.ToString());
             
-                var err3 = await service.ExecuteCommandAsync(c);
-                if (err3 != AppError.APP_OK)
+                var payError = await service.ExecuteCommandAsync(payCommand);
+                if (payError != AppError.APP_OK)
                 {
                     EcCaption.Dispatcher.Invoke(new UpdateTextCallback(this.UpdateText), new object[] { "Zahlung Fehlgeschlagen" });
                 }
@@ -170,18 +170,18 @@ namespace Fenviza.View
         {
             _writer = Console.Out;      // Standard output object
 
-            StopBits sb = StopBits.None;
+            StopBits stopBits = StopBits.None;
             switch (float.Parse(_paymentMessage.StopBits))
             {
-                case 0: sb = StopBits.None;
+                case 0: stopBits = StopBits.None;
                     break;
-                case 1: sb = StopBits.One;
+                case 1: stopBits = StopBits.One;
                     break;
-                case 1.5f: sb = StopBits.OnePointFive;
+                case 1.5f: stopBits = StopBits.OnePointFive;
                     break;
-                case 2: sb = StopBits.Two;
+                case 2: stopBits = StopBits.Two;
                     break;
-                default: sb = StopBits.Two;
+                default: stopBits = StopBits.Two;
                     break;
             }
             EcCaption.Dispatcher.Invoke(new UpdateTextCallback(this.UpdateText), new object[] { "Port Initialisirung" });
@@ -193,7 +193,7 @@ namespace Fenviza.View
             else
             {
                 _communication = new ZvtCommunication(new ZvtSerialPortSettings(_paymentMessage.EcPort, int.Parse(_paymentMessage.BaudRate), Parity.None,
-                    sb), _writer, LogLevel.MaxLevel);
+                    stopBits), _writer, LogLevel.MaxLevel);
             } 
 
             if (_paymentMessage.RegistrationRequired)
@@ -250,18 +250,18 @@ namespace Fenviza.View
             try
             {
 
-                var l = new Task(() =>
+                var messagePolling = new Task(() =>
                     {
                         _messageThread = Thread.CurrentThread;
-                        var tmp = string.Empty;
+                        var lastMessage = string.Empty;
                         while (true)
                         {
                             try
                             {
-                                if (!tmp.Equals(ZvtUtility.Messages.Last()))
+                                if (!lastMessage.Equals(ZvtUtility.Messages.Last()))
                                 {
                                     EcCaption.Dispatcher.Invoke(new UpdateTextCallback(this.UpdateText), new object[] { ZvtUtility.Messages.Last() });
-                                    tmp = ZvtUtility.Messages.Last();
+                                    lastMessage = ZvtUtility.Messages.Last();
                                 }
                                 Thread.Sleep(1500);
                             }
@@ -272,7 +272,7 @@ namespace Fenviza.View
                         }
                     }
                 );
-                l.Start();
+                messagePolling.Start();
             
                 var res = await Task.Run(() => ZvtUtility.ProcessPayment(
                     int.Parse(new ViewModelLocator().Main.SalesPage.Billing.BillingItems.Sum(x => x.Price * x.Count)

@@ -54,8 +54,8 @@ namespace Fenviza.View.Pages
 
         private void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
-            CyriLix.ViewModel.SalesPageViewModel mymodel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<CyriLix.ViewModel.SalesPageViewModel>();
-            mymodel.CategoriesScrollableHeight = ScrollViewer.ScrollableHeight;
+            CyriLix.ViewModel.SalesPageViewModel viewModel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<CyriLix.ViewModel.SalesPageViewModel>();
+            viewModel.CategoriesScrollableHeight = ScrollViewer.ScrollableHeight;
 
         }
 
@@ -65,8 +65,8 @@ namespace Fenviza.View.Pages
 
         private void SalesPage_Loaded_1(object sender, RoutedEventArgs e)
         {
-            CyriLix.ViewModel.SalesPageViewModel mymodel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<CyriLix.ViewModel.SalesPageViewModel>();
-            ModeSelector.SelectedItem = mymodel.ActiveArea;
+            CyriLix.ViewModel.SalesPageViewModel viewModel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<CyriLix.ViewModel.SalesPageViewModel>();
+            ModeSelector.SelectedItem = viewModel.ActiveArea;
         }
 
         private void SalesPage_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -105,10 +105,10 @@ namespace Fenviza.View.Pages
             if (CartlistBox.SelectedItems.Count == 0)
                 CartlistBox.SelectedIndex = 0;
 
-            OrderProperties w = new OrderProperties();
-            w.Topmost = true;
+            OrderProperties orderPropertiesWindow = new OrderProperties();
+            orderPropertiesWindow.Topmost = true;
 
-            w.ShowDialog();
+            orderPropertiesWindow.ShowDialog();
 
             SimpleIoc.Default.Unregister<OrderPropertiesViewModel>();
             SimpleIoc.Default.Register<OrderPropertiesViewModel>();
