@@ -597,7 +597,7 @@ namespace CyriLix.ViewModel
                         ButtonWidth = _uiValues.DefaultLevelButtonWidth;
                         IsBackgroundImage = _uiValues.IsLevelBackgroundImage;
                         LevelBackground = _uiValues.IsLevelBackgroundImage
-                            ? (object)_uiValues.LevelBackground
+                            ? _uiValues.LevelBackground
                             : ColorConverter.ConvertFromString(_uiValues.LevelBackground);
 
                         QuickSettingsVisiblity = Visibility.Collapsed;

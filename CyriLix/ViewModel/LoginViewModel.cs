@@ -120,7 +120,7 @@ namespace CyriLix.ViewModel
             try
             {
                 if (_uiVals.IsLoginBackgroundImage)
-                    LoginBackColor = new ImageBrush((ImageSource) new System.Drawing.Bitmap(_uiVals.LoginBackground).BitmapToImageSource());
+                    LoginBackColor = new ImageBrush(new System.Drawing.Bitmap(_uiVals.LoginBackground).BitmapToImageSource());
                 else
                     LoginBackColor = (SolidColorBrush) new BrushConverter().ConvertFrom(_uiVals.LoginBackground);
             }

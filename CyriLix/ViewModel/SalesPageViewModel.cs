@@ -1297,8 +1297,7 @@ namespace CyriLix.ViewModel
                     {
                         if (ActiveOrderItem.GetType() == container.DataContext.GetType())
                         {
-                            // ReSharper disable once PossibleInvalidOperationException
-                            container.IsExpanded = (bool)container.IsExpanded;
+                            container.IsExpanded = container.IsExpanded;
                             mouseArgs.Handled = true;
                             ActiveOrderItem = (CompositeOrderItem)container.DataContext;
                         }
@@ -2093,9 +2092,9 @@ namespace CyriLix.ViewModel
                     {
                         if ((DateTime.Now - _lastKeystroke).TotalMilliseconds > 100)
                             _barcode.Clear();
-                        _barcode.Add(((KeyEventArgs)(object)param).Key.ToString()[1]);
+                        _barcode.Add(((KeyEventArgs)param).Key.ToString()[1]);
                         _lastKeystroke = DateTime.Now;
-                        if (((KeyEventArgs)(object)param).Key == Key.Return && _barcode.Count > 0)
+                        if (((KeyEventArgs)param).Key == Key.Return && _barcode.Count > 0)
                         {
                             var code = new string(_barcode.ToArray());
                             code = code.Remove(code.Length - 1, 1); //remove \r from barcode end
