@@ -126,8 +126,6 @@ namespace CyriLix.ViewModel
                 {
                     /*** A 100% discount has to be handled differently from normal discounts, since no price is allowed to be negative
                     ***/
-                    float discountMultiplier = (chosenDiscount.DiscountValue / 100);
-
                     foreach (var item in _parent.BillingItems)
                     {
                         item.AdditionsPrice = 0;

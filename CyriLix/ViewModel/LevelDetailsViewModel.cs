@@ -194,9 +194,8 @@ namespace CyriLix.ViewModel
 
                 if (success)
                 {
-                    var param = parameter;
                     EnableInput = false;
-                    MessengerInstance.Send((LevelDetail)param);
+                    MessengerInstance.Send((LevelDetail)parameter);
                 }
             }
         }

@@ -372,8 +372,7 @@ namespace CyriLix.ViewModel
             var id = int.Parse(SelectedReceipt.ReceiptNumber);
             var listSale = await _httpDataService.GetPaidOrdersByIdAsync(id);
 
-            var list = (SelectedReceipt.IsReversal) ? listSale.Where(element => element.Reversal).ToList() : listSale.Where(element => !element.Reversal).ToList();
-            ActiveProducts = list;
+            ActiveProducts = (SelectedReceipt.IsReversal) ? listSale.Where(element => element.Reversal).ToList() : listSale.Where(element => !element.Reversal).ToList();
         }
 
         public async Task RefreshReceipts()

@@ -264,7 +264,7 @@ namespace CyriLix.ViewModel
             MessengerInstance.Send(new User());
             if (!HttpDataService.CurrentConfig.CustomerDisplayHandle.Contains("VORHANDEN"))
             {
-                var tempBool =  AsyncHelpers.RunSync(() => _deviceService.PrintToCustomerDisplayClosedAsync());
+                AsyncHelpers.RunSync(() => _deviceService.PrintToCustomerDisplayClosedAsync());
 
             }
         }

@@ -2189,8 +2189,7 @@ namespace CyriLix.ViewModel
             _categorieScrollVerticalOffset = 0;
 
             SetUi();
-            var instance = ServiceLocator.Current.GetInstance<HeaderViewModel>();
-            SoftwareEdition = instance.SoftwareEdition;
+            SoftwareEdition = ServiceLocator.Current.GetInstance<HeaderViewModel>().SoftwareEdition;
 
             ShoppingCartView = CollectionViewSource.GetDefaultView(_httpDataService.Orders);
 

@@ -226,7 +226,7 @@ namespace Fenviza.View
                     tlvItems.Add(patOpt);
                 }
 
-                var initializationResult = _communication?.Register(tlvItems);
+                _communication?.Register(tlvItems);
             }
 
             catch (Exception)
