@@ -362,7 +362,7 @@ namespace CyriLix.ViewModel
 	    {
 		    if (Order.OrderMode == 1)
 		    {
-			    Order.OrderMode = 2;
+			    Order.OrderMode = Receipt.OrderModeTakeAway;
 			    TakeAwayMark = "🗸";
 		    }
 		    else
@@ -494,7 +494,7 @@ namespace CyriLix.ViewModel
 
 			if (_httpDataService.ActiveLevel.TakeoutOrder)
 		    {
-			    Order.OrderMode = 2;
+			    Order.OrderMode = Receipt.OrderModeTakeAway;
 			    TakeAwayMark = "🗸";
 		    }
 		    else
