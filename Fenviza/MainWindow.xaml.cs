@@ -140,7 +140,7 @@ namespace Fenviza
                     }
                     catch (Exception e)
                     {
-                        res = null; ;
+                        res = null;
                     }
 
                     if(res == null || res.Count == 0)
@@ -311,7 +311,7 @@ namespace Fenviza
                     }
                     catch (Exception ex)
                     {
-                        res = null; ;
+                        res = null;
                     }
 
                     if (res == null || res.Count == 0)
