@@ -24,7 +24,7 @@ namespace CyriLix.ViewModel
     {
 		// Booleans
 
-		private bool _shippmentReceipt;
+		private bool _shipmentReceipt;
 		private bool _allowanceReceipt;
 		private FileSystemWatcher _gameWatch;
 		private bool _showEcDialog;
@@ -317,14 +317,14 @@ namespace CyriLix.ViewModel
 	    public RelayCommand PrintShipmentReceipt => _printShipmentReceipt ??
 	                                                (_printShipmentReceipt = new RelayCommand(() =>
 		                                                {
-			                                                if (_shippmentReceipt)
+			                                                if (_shipmentReceipt)
 			                                                {
-				                                                _shippmentReceipt = !_shippmentReceipt;
+				                                                _shipmentReceipt = !_shipmentReceipt;
 				                                                PrintShipmentReceiptMark = "";
 			                                                }
-			                                                else if (!_shippmentReceipt)
+			                                                else if (!_shipmentReceipt)
 			                                                {
-				                                                _shippmentReceipt = !_shippmentReceipt;
+				                                                _shipmentReceipt = !_shipmentReceipt;
 				                                                PrintShipmentReceiptMark = "🗸";
 			                                                }
 		                                                }));
@@ -362,7 +362,7 @@ namespace CyriLix.ViewModel
 	    {
 		    if (Order.OrderMode == 1)
 		    {
-			    Order.OrderMode = 2;
+			    Order.OrderMode = Receipt.OrderModeTakeAway;
 			    TakeAwayMark = "🗸";
 		    }
 		    else
@@ -424,9 +424,9 @@ namespace CyriLix.ViewModel
 		    {
 			    Thread.Sleep(200);
 			    string firstLine;
-			    using (StreamReader sr = new StreamReader(e.FullPath))
+			    using (StreamReader reader = new StreamReader(e.FullPath))
 			    {
-				    firstLine = sr.ReadLine();
+				    firstLine = reader.ReadLine();
 			    }
 			    payment = firstLine.Split(new[] { ';' }).ToList();
 		    }
@@ -494,7 +494,7 @@ namespace CyriLix.ViewModel
 
 			if (_httpDataService.ActiveLevel.TakeoutOrder)
 		    {
-			    Order.OrderMode = 2;
+			    Order.OrderMode = Receipt.OrderModeTakeAway;
 			    TakeAwayMark = "🗸";
 		    }
 		    else
@@ -617,19 +617,19 @@ namespace CyriLix.ViewModel
 			}
 			Order.ProductCount = itemPoints;
 
-			var recpt = new ReceiptWrapper
+			var receipt = new ReceiptWrapper
 		    {
 				Order = Order,
 				OrderProducts = BillingItems,
 				OrderPrecursors = Precursors,
 				NoPrint = NoPrintReceipt,
 				AllowanceReceipt = _allowanceReceipt,
-				ShipmentReceipt = _shippmentReceipt,
+				ShipmentReceipt = _shipmentReceipt,
 				ShipmentAddress = ShipmentAddress,
 				ActiveCustomer = _httpDataService.ActiveCustomer,
 		    };
 
-		    if (await _httpDataService.SendReceipt(recpt))
+		    if (await _httpDataService.SendReceipt(receipt))
 		    {
 				CleanupOrders();
 				sales.CalcSum();
@@ -640,7 +640,7 @@ namespace CyriLix.ViewModel
 			    _httpDataService.ActiveCustomer = null;
 			    _allowanceReceipt = false;
 			    PrintAllowanceReceiptMark = "";
-			    _shippmentReceipt = false;
+			    _shipmentReceipt = false;
 				ShipmentAddress = string.Empty;
 				PrintShipmentReceiptMark = "";
 			    split.SplitSum = 0;
@@ -737,7 +737,7 @@ namespace CyriLix.ViewModel
 			sales.ShowBilling = false;
 		    split.ShowBilling = false;
 
-		    float lc1 = 0;
+		    float undiscountedSum = 0;
             Order.PaymentOrdersNumber = DateUtility.ToMillisecondEpoch(DateTime.Now).ToString();
 
 		    ActiveCustomer = _httpDataService.ActiveCustomer;
@@ -760,7 +760,7 @@ namespace CyriLix.ViewModel
 		    {
 			    foreach (SoldProduct i in BillingItems)
 			    {
-				    lc1 = lc1 + ((i.Price + i.AdditionsPrice) * i.Count);
+				    undiscountedSum = undiscountedSum + ((i.Price + i.AdditionsPrice) * i.Count);
 				    i.Discount = Order.CustomerDiscount;
 			    }
 		    }
@@ -769,7 +769,7 @@ namespace CyriLix.ViewModel
 		    {
 			    try
 			    {
-				    Order.DiscountSum = lc1 - Total;
+				    Order.DiscountSum = undiscountedSum - Total;
 			    }
 			    catch (Exception) {}
 		    }
@@ -800,7 +800,7 @@ namespace CyriLix.ViewModel
 		    _httpDataService.ActiveCustomer = null;
 		    _allowanceReceipt = false;
 		    PrintAllowanceReceiptMark = "";
-		    _shippmentReceipt = false;
+		    _shipmentReceipt = false;
 
 		    PrintShipmentReceiptMark = "";
 		    NoPrintReceipt = false;
@@ -902,8 +902,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -924,8 +924,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -946,8 +946,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -968,8 +968,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -990,8 +990,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1012,8 +1012,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1034,8 +1034,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1056,8 +1056,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1078,8 +1078,8 @@ namespace CyriLix.ViewModel
 		    }
 			else if (InEdit.Contains("."))
 			{
-				string[] trimit = InEdit.Split('.');
-				if (trimit.Length == 2 && trimit[1].Length == 2)
+				string[] parts = InEdit.Split('.');
+				if (parts.Length == 2 && parts[1].Length == 2)
 				{
 					return;
 				}
@@ -1102,8 +1102,8 @@ namespace CyriLix.ViewModel
 				}
 				else if (InEdit.Contains("."))
 				{
-					string[] trimit = InEdit.Split('.');
-					if (trimit.Length == 2 && trimit[1].Length == 2)
+					string[] parts = InEdit.Split('.');
+					if (parts.Length == 2 && parts[1].Length == 2)
 					{
 						return;
 					}
@@ -1186,7 +1186,7 @@ namespace CyriLix.ViewModel
 	    public RelayCommand SetShipmentAddress => new RelayCommand(() =>
 	    {
             Order.ShippingAdress = ShipmentAddress;
-		    _shippmentReceipt = true;
+		    _shipmentReceipt = true;
 			PrintShipmentReceiptMark = "🗸";
 		    ShowShipmentDialog = false;
 	    });
@@ -1195,7 +1195,7 @@ namespace CyriLix.ViewModel
         {
             Order.ShippingAdress = string.Empty;
 	        ShipmentAddress = string.Empty;
-	        _shippmentReceipt = false;
+	        _shipmentReceipt = false;
 	        PrintShipmentReceiptMark = "";
 	        ShowShipmentDialog = false;
 		});

@@ -13,13 +13,13 @@ namespace CyriLix.ViewModel
 {
     public class DiscountViewModel : ViewModelBase
     {
-        private ObservableCollection<Discount> _avaliableDisocunt;
-        private double _verticalScrollOffest;
+        private ObservableCollection<Discount> _availableDiscounts;
+        private double _verticalScrollOffset;
         private User _activeUser = new User();
 
         private readonly BillingViewModel _parent;
         private readonly IFrameNavigationService _navigationService;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         public User ActiveUser
         {
@@ -39,12 +39,12 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return _avaliableDisocunt;
+                return _availableDiscounts;
             }
 
             set
             {
-                _avaliableDisocunt = value;
+                _availableDiscounts = value;
                 RaisePropertyChanged("AvailableDiscounts");
             }
         }
@@ -53,11 +53,11 @@ namespace CyriLix.ViewModel
         {
             get
             {
-                return _verticalScrollOffest;
+                return _verticalScrollOffset;
             }
             set
             {
-                _verticalScrollOffest = value;
+                _verticalScrollOffset = value;
                 RaisePropertyChanged("VerticalScrollOffset");
             }
         }
@@ -126,8 +126,6 @@ namespace CyriLix.ViewModel
                 {
                     /*** A 100% discount has to be handled differently from normal discounts, since no price is allowed to be negative
                     ***/
-                    float discountMultiplier = (chosenDiscount.DiscountValue / 100);
-
                     foreach (var item in _parent.BillingItems)
                     {
                         item.AdditionsPrice = 0;
@@ -143,29 +141,29 @@ namespace CyriLix.ViewModel
 
                     float discountMultiplier = 1.0F - (chosenDiscount.DiscountValue / 100);
 
-                    foreach (var o in _parent.BillingItems)
+                    foreach (var item in _parent.BillingItems)
                     {
                         if (!chosenDiscount.OverrideMinimalPrice)
                         {
-                            var productPrice = await _httpDataDataService.GetProductById(o.ProductId);
-                            var minPrice = productPrice.HappyHourPrice;
+                            var product = await _httpDataService.GetProductById(item.ProductId);
+                            var minPrice = product.HappyHourPrice;
 
-                            if (o.Price * discountMultiplier < minPrice)
+                            if (item.Price * discountMultiplier < minPrice)
                             {
-                                o.Price = minPrice;
-                                o.Name = (o.Name + " -Maximal rabattiert");
+                                item.Price = minPrice;
+                                item.Name = (item.Name + " -Maximal rabattiert");
                             }
                             else
                             {
-                                o.Price = o.Price * discountMultiplier;
+                                item.Price = item.Price * discountMultiplier;
                             }
-                            o.Name = o.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+                            item.Name = item.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
 
                         }
                         else
                         {
-                            o.Price = o.Price * discountMultiplier;
-                            o.Name = o.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
+                            item.Price = item.Price * discountMultiplier;
+                            item.Name = item.Name + " -" + chosenDiscount.DiscountValue + "% rabatt";
 
                         }
 
@@ -186,9 +184,9 @@ namespace CyriLix.ViewModel
             if (!chosenDiscount.IsPercentualDiscount)
             {
                 float totalOrderPrice = 0.0F;
-                foreach (var o in _parent.BillingItems)
+                foreach (var item in _parent.BillingItems)
                 {
-                    totalOrderPrice += (o.Price + o.AdditionsPrice) * o.Count;
+                    totalOrderPrice += (item.Price + item.AdditionsPrice) * item.Count;
                 }
 
                 if ((totalOrderPrice - chosenDiscount.DiscountValue < totalOrderPrice * (1 - ActiveUser.Discount))
@@ -198,21 +196,21 @@ namespace CyriLix.ViewModel
                     return;
                 }
 
-                float percentFor1 = totalOrderPrice / 100;
-                float discountPercentToApply = chosenDiscount.DiscountValue / percentFor1;
+                float onePercent = totalOrderPrice / 100;
+                float discountPercentToApply = chosenDiscount.DiscountValue / onePercent;
 
                 float discountMultiplier = 1.0F - (discountPercentToApply / 100);
 
-                foreach (var o in _parent.BillingItems)
+                foreach (var item in _parent.BillingItems)
                 {
-                    o.Price = o.Price * discountMultiplier;
+                    item.Price = item.Price * discountMultiplier;
 
-                    if (o.AdditionsPrice != 0)
+                    if (item.AdditionsPrice != 0)
                     {
-                        o.AdditionsPrice = o.AdditionsPrice * discountMultiplier;
+                        item.AdditionsPrice = item.AdditionsPrice * discountMultiplier;
                     }
 
-                    o.Name = o.Name + " !rabattiert!";
+                    item.Name = item.Name + " !rabattiert!";
 
                 }
 
@@ -243,12 +241,12 @@ namespace CyriLix.ViewModel
             
         }
 
-        public DiscountViewModel(BillingViewModel billing, IFrameNavigationService navigationService, IHttpDataService httpDataDataService)
+        public DiscountViewModel(BillingViewModel billing, IFrameNavigationService navigationService, IHttpDataService httpDataService)
         {
-            _httpDataDataService = httpDataDataService;
-            ActiveUser = _httpDataDataService.ActiveUser;
+            _httpDataService = httpDataService;
+            ActiveUser = _httpDataService.ActiveUser;
             _navigationService = navigationService;
-            AvailableDiscounts = _httpDataDataService.Discounts;
+            AvailableDiscounts = _httpDataService.Discounts;
             _parent = billing;
         }
     }

@@ -24,7 +24,7 @@ namespace CyriLix.ViewModel
         private ObservableCollection<MiscProduct> _miscProducts;
         private ObservableCollection<PrinterDriver> _printers;
         private RelayCommand _cancel;
-        private RelayCommand _acceptCustom;
+        private RelayCommand _acceptProduct;
         private RelayCommand _deletePrice;
         private RelayCommand _plusQuantity;
         private RelayCommand _minusQuantity;
@@ -32,7 +32,7 @@ namespace CyriLix.ViewModel
         private RelayCommand<object> _selectMiscProduct;
 
         private readonly SalesPageViewModel _sales;
-        private readonly IHttpDataService _httpDataDataService;
+        private readonly IHttpDataService _httpDataService;
 
         private int _count = 1;
 
@@ -120,7 +120,7 @@ namespace CyriLix.ViewModel
 
         public RelayCommand Cancel => _cancel ?? (_cancel = new RelayCommand(() => { }));
 
-        public RelayCommand AcceptProduct => _acceptCustom ?? (_acceptCustom = new RelayCommand(async () =>
+        public RelayCommand AcceptProduct => _acceptProduct ?? (_acceptProduct = new RelayCommand(async () =>
         {
             if (string.IsNullOrWhiteSpace(Name))
             {
@@ -142,7 +142,7 @@ namespace CyriLix.ViewModel
             Product product = new Product
             {
                 Id = id,
-                CategoryId = _httpDataDataService.Categories[0].Id,
+                CategoryId = _httpDataService.Categories[0].Id,
                 KitchenName = "",
                 Name = Name,
                 Tax = ActiveTax.TaxValue,
@@ -160,10 +160,10 @@ namespace CyriLix.ViewModel
             };
 
             List<PrintersInCategory> relations =
-                _httpDataDataService.CategoryPrinters.Where(relation => relation.CategoryId == tempCategory.Id).ToList();
+                _httpDataService.CategoryPrinters.Where(relation => relation.CategoryId == tempCategory.Id).ToList();
             if (relations.Count == 0)
             {
-                _httpDataDataService.CategoryPrinters.Add(new PrintersInCategory
+                _httpDataService.CategoryPrinters.Add(new PrintersInCategory
                 {
                     Id = -1,
                     CategoryId = tempCategory.Id,
@@ -175,19 +175,19 @@ namespace CyriLix.ViewModel
 
             product.CategoryId = tempCategory.Id;
 
-            var o = await _httpDataDataService.AddOrderAsync(new ProductOrderWrapper
+            var addedOrder = await _httpDataService.AddOrderAsync(new ProductOrderWrapper
             {
                 Payload = product,
                 Count = Count,
                 Supplement = string.Empty
             });
 
-            if (o != null)
+            if (addedOrder != null)
             {
 
-                _httpDataDataService.Orders.Add(o);
+                _httpDataService.Orders.Add(addedOrder);
 
-                List<string> text = new List<string> { o.ProductName, o.ProductCount + "x" + o.FullPrice.ToString("F2") + " Total:" + (new ViewModelLocator().Main.SalesPage.Sum + o.ProductPrice * o.ProductCount).ToString("F2") };
+                List<string> text = new List<string> { addedOrder.ProductName, addedOrder.ProductCount + "x" + addedOrder.FullPrice.ToString("F2") + " Total:" + (new ViewModelLocator().Main.SalesPage.Sum + addedOrder.ProductPrice * addedOrder.ProductCount).ToString("F2") };
                 await _deviceService.PrintToCustomerDisplayAsync(text);
 
                 new ViewModelLocator().Main.SalesPage.UpdateOrders();
@@ -254,22 +254,22 @@ namespace CyriLix.ViewModel
 
         public RelayCommand<object> SelectMiscProduct => _selectMiscProduct ?? (_selectMiscProduct = new RelayCommand<object>(async parameter =>
                                                           {
-                                                              MiscProduct mp = (MiscProduct)parameter;
+                                                              MiscProduct miscProduct = (MiscProduct)parameter;
 
                                                               Product selectedProduct = new Product
                                                               {
                                                                   Id = -29,
                                                                   CategoryId = -29,
-                                                                  KitchenName = mp.KitchenName,
-                                                                  Name = mp.Name,
-                                                                  Tax = mp.Tax,
-                                                                  TaxId = mp.TaxId,
-                                                                  SortId = mp.SortId,
-                                                                  Price = mp.Price,
-                                                                  Plu = mp.Plu
+                                                                  KitchenName = miscProduct.KitchenName,
+                                                                  Name = miscProduct.Name,
+                                                                  Tax = miscProduct.Tax,
+                                                                  TaxId = miscProduct.TaxId,
+                                                                  SortId = miscProduct.SortId,
+                                                                  Price = miscProduct.Price,
+                                                                  Plu = miscProduct.Plu
                                                               };
 
-                                                              var order = await _httpDataDataService.AddOrderAsync(new
+                                                              var order = await _httpDataService.AddOrderAsync(new
                                                                   ProductOrderWrapper
                                                               {
                                                                   Payload = selectedProduct,
@@ -278,21 +278,21 @@ namespace CyriLix.ViewModel
                                                               });
                                                               if (order != null)
                                                               {
-                                                                  _httpDataDataService.Orders.Add(order);
+                                                                  _httpDataService.Orders.Add(order);
                                                               }
                                                           }));
 
-        public MiscProductViewModel(IHttpDataService httpDataDataService, IDeviceService deviceService)
+        public MiscProductViewModel(IHttpDataService httpDataService, IDeviceService deviceService)
         {
             _sales = ServiceLocator.Current.GetInstance<SalesPageViewModel>();
-            _httpDataDataService = httpDataDataService;
+            _httpDataService = httpDataService;
             _deviceService = deviceService;
 
-            Printers = _httpDataDataService.Printers;
-            Taxes = _httpDataDataService.Taxes;
+            Printers = _httpDataService.Printers;
+            Taxes = _httpDataService.Taxes;
             ActiveTax = Taxes[0];
 
-            Name = _httpDataDataService.CurrentConfig.OtherProductsStartText;
+            Name = _httpDataService.CurrentConfig.OtherProductsStartText;
         }
 
         public RelayCommand StartOsk => new RelayCommand(() =>

@@ -996,10 +996,10 @@ namespace CyriLix.ViewModel
             {
                 return _createPayment ?? (_createPayment = new RelayCommand(() =>
                 {
-                    List<SoldProduct> jsonSoldProducts = PreparePayment();
-                    if (jsonSoldProducts == null) return;
+                    List<SoldProduct> soldProducts = PreparePayment();
+                    if (soldProducts == null) return;
 
-                    ServiceLocator.Current.GetInstance<BillingViewModel>().SetSoldProducts(jsonSoldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
+                    ServiceLocator.Current.GetInstance<BillingViewModel>().SetSoldProducts(soldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
                     ShowBilling = !ShowBilling;
                     ShowAdditions = false;
                 }));
@@ -1011,7 +1011,7 @@ namespace CyriLix.ViewModel
             try
             {
                 if (ShoppingCartView.Cast<CompositeOrderItem>().ToList().Count == 0) return null;
-                List<SoldProduct> jsonSoldProducts = new List<SoldProduct>();
+                List<SoldProduct> soldProducts = new List<SoldProduct>();
 
                 RefreshOrderItems();
                 foreach (CompositeOrderItem compositeOrderItem in ShoppingCartView.Cast<CompositeOrderItem>().ToList())
@@ -1022,7 +1022,7 @@ namespace CyriLix.ViewModel
                     {
                         adds += addition + ";";
                     }
-                    jsonSoldProducts.Add(
+                    soldProducts.Add(
                         new SoldProduct
                         {
                             Additions = adds,
@@ -1047,7 +1047,7 @@ namespace CyriLix.ViewModel
                             OrderIdName = compositeOrderItem.OrderIdName
                         });
                 }
-                return jsonSoldProducts;
+                return soldProducts;
             }
             catch (Exception e)
             {
@@ -1075,10 +1075,10 @@ namespace CyriLix.ViewModel
 
         public async Task ExecuteInstantPayment()
         {
-            List<SoldProduct> jsonSoldProducts = PreparePayment();
-            if (jsonSoldProducts == null) return;
+            List<SoldProduct> soldProducts = PreparePayment();
+            if (soldProducts == null) return;
             var instance = ServiceLocator.Current.GetInstance<BillingViewModel>();
-            instance.SetSoldProducts(jsonSoldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
+            instance.SetSoldProducts(soldProducts, ShoppingCartView.Cast<CompositeOrderItem>().ToList());
             ShowBilling = !ShowBilling;
             ShowAdditions = false;
             await instance.ExecuteAcceptExternal();
@@ -1288,18 +1288,17 @@ namespace CyriLix.ViewModel
             _mouseDownTimer.Stop();
             try
             {
-                MouseEventArgs myParameter = (MouseEventArgs)parameter;
+                MouseEventArgs mouseArgs = (MouseEventArgs)parameter;
 
-                Expander container = (Expander)myParameter.Source;
+                Expander container = (Expander)mouseArgs.Source;
                 try
                 {
                     if (_mouseDownTimer.ElapsedMilliseconds > 1000)
                     {
                         if (ActiveOrderItem.GetType() == container.DataContext.GetType())
                         {
-                            // ReSharper disable once PossibleInvalidOperationException
-                            container.IsExpanded = (bool)container.IsExpanded;
-                            myParameter.Handled = true;
+                            container.IsExpanded = container.IsExpanded;
+                            mouseArgs.Handled = true;
                             ActiveOrderItem = (CompositeOrderItem)container.DataContext;
                         }
                     }
@@ -1333,9 +1332,9 @@ namespace CyriLix.ViewModel
             _mouseDownTimer.Stop();
             try
             {
-                MouseEventArgs myParameter = (MouseEventArgs)parameter;
-                TextBlock container = (TextBlock)myParameter.Source;
-                myParameter.Handled = true;
+                MouseEventArgs mouseArgs = (MouseEventArgs)parameter;
+                TextBlock container = (TextBlock)mouseArgs.Source;
+                mouseArgs.Handled = true;
                 if (ActiveOrderItem.GetType() == container.DataContext.GetType())
                 {
                     ActiveOrderItem = (CompositeOrderItem)container.DataContext;
@@ -2093,9 +2092,9 @@ namespace CyriLix.ViewModel
                     {
                         if ((DateTime.Now - _lastKeystroke).TotalMilliseconds > 100)
                             _barcode.Clear();
-                        _barcode.Add(((KeyEventArgs)(object)param).Key.ToString()[1]);
+                        _barcode.Add(((KeyEventArgs)param).Key.ToString()[1]);
                         _lastKeystroke = DateTime.Now;
-                        if (((KeyEventArgs)(object)param).Key == Key.Return && _barcode.Count > 0)
+                        if (((KeyEventArgs)param).Key == Key.Return && _barcode.Count > 0)
                         {
                             var code = new string(_barcode.ToArray());
                             code = code.Remove(code.Length - 1, 1); //remove \r from barcode end
@@ -2190,8 +2189,7 @@ namespace CyriLix.ViewModel
             _categorieScrollVerticalOffset = 0;
 
             SetUi();
-            var instance = ServiceLocator.Current.GetInstance<HeaderViewModel>();
-            SoftwareEdition = instance.SoftwareEdition;
+            SoftwareEdition = ServiceLocator.Current.GetInstance<HeaderViewModel>().SoftwareEdition;
 
             ShoppingCartView = CollectionViewSource.GetDefaultView(_httpDataService.Orders);
 
@@ -2220,7 +2218,7 @@ namespace CyriLix.ViewModel
 
         public void SetUi()
         {
-            _dataService.GetUiSetup(mm, _httpDataService.ActiveUser.Id);
+            _dataService.GetUiSetup(OnUiSetupLoaded, _httpDataService.ActiveUser.Id);
             ProductHeight = _uiValues.SalesPageProductHight;
             ProductWidth = _uiValues.SalesPageProductWidth;
             ProductFontSize = _uiValues.SalesPageProductFontSize;
@@ -2296,7 +2294,7 @@ namespace CyriLix.ViewModel
             RaisePropertyChanged("Sum");
         }
 
-        void mm(UserSettings uiValues, Exception error)
+        void OnUiSetupLoaded(UserSettings uiValues, Exception error)
         {
             _uiValues = uiValues;
         }
