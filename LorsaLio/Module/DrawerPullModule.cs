@@ -14,7 +14,7 @@ namespace LorsaLio.Module
 {
     public static class DrawerPullModule
     {
-        public static async Task<byte[]> PrintDrawerPullReceipt(string drawerPullNumber = "", float fakeStartCash = 0, PressReportModel pressWurst = null)
+        public static async Task<byte[]> PrintDrawerPullReceipt(string drawerPullNumber = "", float fakeStartCash = 0, PressReportModel pressReport = null)
         {
             try
             {
@@ -40,7 +40,7 @@ namespace LorsaLio.Module
                 }
                 payment.SoldProducts = soldProducts;
 
-                return await TemplateParser.GetDrawerPullBytes(payment, fakeStartCash, pressWurst);
+                return await TemplateParser.GetDrawerPullBytes(payment, fakeStartCash, pressReport);
             }
             catch (Exception)
             {

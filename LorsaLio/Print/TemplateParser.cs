@@ -19,7 +19,7 @@ namespace LorsaLio.Print
 {
     public class TemplateParser
     {
-        public static async Task<byte[]> GetDrawerPullBytes(DrawerPull drawerPull, float fakeStartCash = 0f, PressReportModel pressWurst = null)
+        public static async Task<byte[]> GetDrawerPullBytes(DrawerPull drawerPull, float fakeStartCash = 0f, PressReportModel pressReport = null)
         {
 
             var blankTemplate = new ReceiptTemplateParser().DrawerPullTemplate();
@@ -114,17 +114,17 @@ namespace LorsaLio.Print
                 else if (tammm.Contains("[CUSTOMBARCODE]"))
                 {
                     readyTemplate.Add(tammm.Replace("[CUSTOMBARCODE]", ""));
-                    if (pressWurst != null)
+                    if (pressReport != null)
                     {
                         try
                         {
-                            readyTemplate.Add("Presseartikel v.: " + DateTime.Parse(pressWurst.StartDate).ToString("dd.MM.yyyy HH:mm:ss"));
+                            readyTemplate.Add("Presseartikel v.: " + DateTime.Parse(pressReport.StartDate).ToString("dd.MM.yyyy HH:mm:ss"));
                             readyTemplate.Add("<br>");
-                            readyTemplate.Add("             Bis: " + DateTime.Parse(pressWurst.EndDate).ToString("dd.MM.yyyy HH:mm:ss"));
+                            readyTemplate.Add("             Bis: " + DateTime.Parse(pressReport.EndDate).ToString("dd.MM.yyyy HH:mm:ss"));
                             readyTemplate.Add("<br>");
                             readyTemplate.Add("<br>");
                             readyTemplate.Add("<br>");
-                            foreach (var entry in pressWurst.SingleEntries)
+                            foreach (var entry in pressReport.SingleEntries)
                             {
                                 readyTemplate.Add(entry.Name + " " + entry.Barcode + " " + entry.Tax.ToString());
                                 readyTemplate.Add("<br>");

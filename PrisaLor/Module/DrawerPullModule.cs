@@ -131,11 +131,11 @@ namespace PrisaLor.Module
                 var nullEnd = DateUtility.ToMillisecondEpoch(DateTime.Parse(reportNumber.ReturnEndDate));
                 if (nullStart == nullEnd) nullStart = 0;
 
-                var pressWurst = await PressProductModule.ReportDataCreator(nullStart, nullEnd);
+                var pressReport = await PressProductModule.ReportDataCreator(nullStart, nullEnd);
                 var reportNm = reportNumber.ReportNumber.ToString();
 
                 var config = await ConfigModule.GetHandicappedSettings(SessionDispatcher.SharedSession.CurrentConfig);
-                var payload = await SharedDrawerPullModule.PrintDrawerPullReceipt(reportNm,config.StartingMoney, pressWurst[0]);
+                var payload = await SharedDrawerPullModule.PrintDrawerPullReceipt(reportNm,config.StartingMoney, pressReport[0]);
                 var request = new PrintRequest { PrinterName = printer, Payload = payload };
                 return Response.AsJson(request);
             });
