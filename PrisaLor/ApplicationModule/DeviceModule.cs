@@ -42,17 +42,17 @@ public static class DeviceModule
         var printerAddress = SessionDispatcher.SharedSession.CurrentConfig.CashDrawerPort.Contains("angeschlossen") ? printDriver.WinHandle : SessionDispatcher.SharedSession.CurrentConfig.CashDrawerPort;
         var printRequest = new PrintRequest { PrinterName = printerAddress, Payload = printData.ToArray() };
             
-        var httpWebRequest2 = (HttpWebRequest)WebRequest.Create("http://" + address + ":8005/print");
-        httpWebRequest2.ContentType = "application/json";
-        httpWebRequest2.Method = "POST";
-        using (var streamWriter = new StreamWriter(httpWebRequest2.GetRequestStream()))
+        var printWebRequest = (HttpWebRequest)WebRequest.Create("http://" + address + ":8005/print");
+        printWebRequest.ContentType = "application/json";
+        printWebRequest.Method = "POST";
+        using (var streamWriter = new StreamWriter(printWebRequest.GetRequestStream()))
         {
             streamWriter.Write(JsonConvert.SerializeObject(printRequest));
             streamWriter.Flush();
             streamWriter.Close();
         }
 
-        using (var streamReader = new StreamReader(((HttpWebResponse)httpWebRequest2.GetResponse()).GetResponseStream() ?? throw new InvalidOperationException()))
+        using (var streamReader = new StreamReader(((HttpWebResponse)printWebRequest.GetResponse()).GetResponseStream() ?? throw new InvalidOperationException()))
             streamReader.ReadToEnd();
         return true;
     }

@@ -329,12 +329,12 @@ namespace PrisaLor.Model
                 {
                     pullModel.ReportNumber = dbResult.Any() ? dbResult.Last().DrawerPullNumber + 1 : 1;
                 }
-                foreach (var paidOrders1 in paidOrders.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeCasch) && (!y.LevelDetailText.Equals("Input//Output"))))
-                    pullModel.CashTax += listProducts.Where(y => y.PaymentOrderNumber.Equals(paidOrders1.PaymentOrdersNumber))
+                foreach (var cashOrder in paidOrders.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeCasch) && (!y.LevelDetailText.Equals("Input//Output"))))
+                    pullModel.CashTax += listProducts.Where(y => y.PaymentOrderNumber.Equals(cashOrder.PaymentOrdersNumber))
                         .Sum(b => b.Count * b.Price - (b.Count * b.Price) / (b.Tax + 100) * 100);
 
-                foreach (var paidOrders2 in paidOrders.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeEcCard) && (!y.LevelDetailText.Equals("Input//Output"))))
-                    pullModel.EcTax += listProducts.Where(y => y.PaymentOrderNumber.Equals(paidOrders2.PaymentOrdersNumber))
+                foreach (var ecOrder in paidOrders.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeEcCard) && (!y.LevelDetailText.Equals("Input//Output"))))
+                    pullModel.EcTax += listProducts.Where(y => y.PaymentOrderNumber.Equals(ecOrder.PaymentOrdersNumber))
                         .Sum(b => b.Count * b.Price - (b.Count * b.Price) / (b.Tax + 100 ) * 100);
 
                 pullModel.CashSum = (float)(paidOrders.Where(x => x.PaymentMode.Contains("Cash") && x.Summ > 0).Sum(x => x.Summ));

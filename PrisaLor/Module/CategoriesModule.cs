@@ -51,10 +51,10 @@ namespace PrisaLor.Module
                 {
                     if (await LorsaLio.Module.CategoriesModule.SaveCategory(category).ConfigureAwait(false))
                     {
-                        var test = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
-                        SessionDispatcher.SharedSession.Categories.Add(test);
-                        test.PrinterId = category.PrinterId;
-                        category = test;
+                        var createdCategory = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
+                        SessionDispatcher.SharedSession.Categories.Add(createdCategory);
+                        createdCategory.PrinterId = category.PrinterId;
+                        category = createdCategory;
                     }
                 }
 
@@ -111,10 +111,10 @@ namespace PrisaLor.Module
                 {
                     if (await LorsaLio.Module.CategoriesModule.SaveCategory(category).ConfigureAwait(false))
                     {
-                        var test = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
-                        SessionDispatcher.SharedSession.Categories.Add(test);
-                        test.PrinterId = category.PrinterId;
-                        category = test;
+                        var createdCategory = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
+                        SessionDispatcher.SharedSession.Categories.Add(createdCategory);
+                        createdCategory.PrinterId = category.PrinterId;
+                        category = createdCategory;
                     }
                 }
                 if (category.PrinterId == 0)

@@ -263,7 +263,7 @@ namespace PrisaLor.Module
                                               PRIMARY KEY  (`ID`)
                                             )";
 
-        private const string TblBarcodeFormatPrefix = @"CREATE TABLE IF NOT EXISTS settings.`tbl_barcodeformatfields` (
+        private const string TblBarcodeFormatFields = @"CREATE TABLE IF NOT EXISTS settings.`tbl_barcodeformatfields` (
                                                       `ID` int(11) NOT NULL auto_increment,
                                                       `BarcodeFormatID` int(11) NOT NULL default '0',
                                                       `BarcodeFormatFieldTyp` int(11) NOT NULL default '0',
@@ -579,7 +579,7 @@ namespace PrisaLor.Module
                     "settings",
                     new List<string>(new[]
                     {
-                        TblAdditions, TblAreas, TblBarcodeToProduct, TblBarcodeFormat, TblBarcodeFormatPrefix, TblCategories,
+                        TblAdditions, TblAreas, TblBarcodeToProduct, TblBarcodeFormat, TblBarcodeFormatFields, TblCategories,
                         TblConfig, TblCustomers, TblDiscount, TblHappyHour, TblLevelDetails, TblLevels, TblMiscProducts,
                         TblPaymentTypes, TblPersonal, TblPicInPicUrls, TblPluToEan, TblPrinters, TblPrintersInCategories,
                         TblProductsChain, TblProducts, TblTax, TblSupplements, TblPaymentDevices

@@ -48,10 +48,10 @@ namespace PrisaLor.Module
                 if (!new[] { "png", "jpg", "jpeg", "gif", "bmp" }.Contains(file.Name.Split('.').Last().ToLowerInvariant()))
                     return null;
                 var fileName = $"{DateUtility.ToMillisecondEpoch(DateTime.Now)}.{file.Name.Split('.').Last()}";
-                using (var fileSteam = System.IO.File.OpenWrite(
+                using (var fileStream = System.IO.File.OpenWrite(
                     $"{Environment.GetFolderPath(Environment.SpecialFolder.Personal)}{System.IO.Path.DirectorySeparatorChar}FenviZaImages{System.IO.Path.DirectorySeparatorChar}{fileName}"))
                 {
-                    file.Value.CopyTo(fileSteam);
+                    file.Value.CopyTo(fileStream);
                 }
 
                 await SettingsParameterModule.SaveSettingsParameter(
@@ -111,26 +111,26 @@ namespace PrisaLor.Module
                 initCommands.AddRange(printer.InitPrinterCommand);
                 initCommands.AddRange(printer.OpenCashDrawerCommand);
 
-                var request0 = new PrintRequest
+                var drawerRequest = new PrintRequest
                 {
                     PrinterName = fromJson[0].CashDrawerPort,
                     Payload = initCommands.ToArray(),
                 };
 
-                var httpWebRequest1 = (HttpWebRequest)WebRequest.Create(
+                var printWebRequest = (HttpWebRequest)WebRequest.Create(
                     $"http://{Request.UserHostAddress.Replace("::1", "localhost")}:8005/print");
-                httpWebRequest1.ContentType = "application/json";
-                httpWebRequest1.Method = "POST";
+                printWebRequest.ContentType = "application/json";
+                printWebRequest.Method = "POST";
 
-                using (var streamWriter = new System.IO.StreamWriter(httpWebRequest1.GetRequestStream()))
+                using (var streamWriter = new System.IO.StreamWriter(printWebRequest.GetRequestStream()))
                 {
-                    streamWriter.Write(JsonConvert.SerializeObject(request0));
+                    streamWriter.Write(JsonConvert.SerializeObject(drawerRequest));
                     streamWriter.Flush();
                     streamWriter.Close();
                 }
 
-                using var streamReader1 = new System.IO.StreamReader((httpWebRequest1.GetResponse() as HttpWebResponse)?.GetResponseStream() ?? throw new InvalidOperationException());
-                streamReader1.ReadToEnd();
+                using var printReader = new System.IO.StreamReader((printWebRequest.GetResponse() as HttpWebResponse)?.GetResponseStream() ?? throw new InvalidOperationException());
+                printReader.ReadToEnd();
                 
                 return Response.AsJson(true);
             });

@@ -120,19 +120,19 @@ namespace PrisaLor.Module
 
             Post<Response>("/GetPullPrintPreview", async _ =>
             {
-                var reportNumber = this.Bind<DrawerPullModel>();
+                var drawerPull = this.Bind<DrawerPullModel>();
                 string printer = (await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession.CurrentConfig.DefaultPrinterId)).WinHandle;
-                var entry = (await DrawerPullHelpers.GetAllPullMarkers()).First(x => x.DrawerPullNumber == reportNumber.ReportNumber);
+                var entry = (await DrawerPullHelpers.GetAllPullMarkers()).First(x => x.DrawerPullNumber == drawerPull.ReportNumber);
 
-                reportNumber = (await DrawerPullHelpers.GetDrawerPull(entry.StartReceiptNumber, entry.EndReceiptNumber, entry.PullDate))[0];
+                drawerPull = (await DrawerPullHelpers.GetDrawerPull(entry.StartReceiptNumber, entry.EndReceiptNumber, entry.PullDate))[0];
                 if (SessionDispatcher.SharedSession.CurrentConfig.UseDrawerPullPrinter) printer = SessionDispatcher.SharedSession.CurrentConfig.DrawerPullPrinter;
 
-                var nullStart = DateUtility.ToMillisecondEpoch(DateTime.Parse(reportNumber.ReturnStartDate));
-                var nullEnd = DateUtility.ToMillisecondEpoch(DateTime.Parse(reportNumber.ReturnEndDate));
+                var nullStart = DateUtility.ToMillisecondEpoch(DateTime.Parse(drawerPull.ReturnStartDate));
+                var nullEnd = DateUtility.ToMillisecondEpoch(DateTime.Parse(drawerPull.ReturnEndDate));
                 if (nullStart == nullEnd) nullStart = 0;
 
                 var pressReport = await PressProductModule.ReportDataCreator(nullStart, nullEnd);
-                var reportNm = reportNumber.ReportNumber.ToString();
+                var reportNm = drawerPull.ReportNumber.ToString();
 
                 var config = await ConfigModule.GetHandicappedSettings(SessionDispatcher.SharedSession.CurrentConfig);
                 var payload = await SharedDrawerPullModule.PrintDrawerPullReceipt(reportNm,config.StartingMoney, pressReport[0]);
@@ -174,16 +174,16 @@ namespace PrisaLor.Module
                     string printer = (await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession.CurrentConfig.DefaultPrinterId)).WinHandle;
                     if (SessionDispatcher.SharedSession.CurrentConfig.UseDrawerPullPrinter) printer = SessionDispatcher.SharedSession.CurrentConfig.DrawerPullPrinter;
                     var request = new PrintRequest { PrinterName = printer, Payload = await SharedDrawerPullModule.PrintDrawerPullReceipt(pull[0].ReportNumber.ToString(), 0f, null) };
-                    var solo = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint;
+                    var localPrint = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint;
                     try
                     {
-                        solo = bool.Parse(Request.Query.local.Value.Replace("\"", "").Replace("/", ""));
+                        localPrint = bool.Parse(Request.Query.local.Value.Replace("\"", "").Replace("/", ""));
                     }
                     catch (Exception)
                     {
                     }
 
-                    var hostAddress = solo ? "localhost" : Request.UserHostAddress.Replace("::1", "localhost");
+                    var hostAddress = localPrint ? "localhost" : Request.UserHostAddress.Replace("::1", "localhost");
                     var httpWebRequest = (HttpWebRequest)WebRequest.Create("http://" + hostAddress + ":8005/print");
                     httpWebRequest.ContentType = "application/json";
                     httpWebRequest.Method = "POST";

@@ -46,11 +46,11 @@ namespace PrisaLor.Module
                 {
                     return Task.FromResult<DrawerPullModel[]>(null);
                 }
-                var i = this.Bind<int>();
+                var variant = this.Bind<int>();
                 try
                 {
                     long end, start;
-                    switch (i)
+                    switch (variant)
                     {
                         case 0:
                             start = DateTime.Now.StartOfDay().ToMillisecondEpoch();
@@ -95,16 +95,16 @@ namespace PrisaLor.Module
                 {
                     return null;
                 }
-                var i = this.Bind<string[]>();
-                return await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(i[0]).ToMillisecondEpoch(),
-                    DateTime.Parse(i[1]).ToMillisecondEpoch());
+                var dates = this.Bind<string[]>();
+                return await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(dates[0]).ToMillisecondEpoch(),
+                    DateTime.Parse(dates[1]).ToMillisecondEpoch());
             });
 
             Post<Response>("/dynamicLookupPreview", async (_) =>
             {
-                var gettedDates = this.Bind<string[]>();
-                DrawerPullModel[] drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(gettedDates[0], CultureInfo.InvariantCulture).ToMillisecondEpoch(),
-                    DateTime.Parse(gettedDates[1], CultureInfo.InvariantCulture).ToMillisecondEpoch());
+                var dates = this.Bind<string[]>();
+                DrawerPullModel[] drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(dates[0], CultureInfo.InvariantCulture).ToMillisecondEpoch(),
+                    DateTime.Parse(dates[1], CultureInfo.InvariantCulture).ToMillisecondEpoch());
                 var preview = await LorsaLio.Module.DrawerPullModule.PrintStatisticReceipt(new DrawerPull
                 {
                     StartDate = DateTime.Parse(drawerPullModel[0].StartDate).ToMillisecondEpoch(),
@@ -130,14 +130,14 @@ namespace PrisaLor.Module
                 {
                     return HttpStatusCode.BadRequest;
                 }
-                string[] gettedDates = this.Bind();
+                string[] dates = this.Bind();
                 if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                 {
                     return null;
                 }
 
-                DrawerPullModel[] drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(gettedDates[0]).ToMillisecondEpoch(),
-                    DateTime.Parse(gettedDates[1]).ToMillisecondEpoch());
+                DrawerPullModel[] drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(dates[0]).ToMillisecondEpoch(),
+                    DateTime.Parse(dates[1]).ToMillisecondEpoch());
                 
            
                 IEnumerable<Receipt> receipts = await ReceiptModule.GetReceiptsByNumbersAsync(drawerPullModel.First().StartReceiptNumber, drawerPullModel.Last().EndReceiptNumber);
@@ -162,14 +162,14 @@ namespace PrisaLor.Module
                  {
                      return HttpStatusCode.BadRequest;
                  }
-                 string[] gettedDates = this.Bind();
+                 string[] dates = this.Bind();
                  if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                  {
                      return null;
                  }
 
-                 DrawerPullModel[] drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(gettedDates[0]).ToMillisecondEpoch(),
-                     DateTime.Parse(gettedDates[1]).ToMillisecondEpoch());
+                 DrawerPullModel[] drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(dates[0]).ToMillisecondEpoch(),
+                     DateTime.Parse(dates[1]).ToMillisecondEpoch());
                 
            
                  IEnumerable<Receipt> receipts = await ReceiptModule.GetReceiptsByNumbersAsync(drawerPullModel.First().StartReceiptNumber, drawerPullModel.Last().EndReceiptNumber);
@@ -194,13 +194,13 @@ namespace PrisaLor.Module
                 {
                     return null;
                 }
-                var gettedDates = this.Bind<string[]>();
+                var dates = this.Bind<string[]>();
                 if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                 {
                     return null;
                 }
-                List<SoldProduct> soldProducts = await PaymentModule.GetAllSoldProductsFromDates(DateTime.Parse(gettedDates[0]).ToMillisecondEpoch(),
-                    DateTime.Parse(gettedDates[1]).ToMillisecondEpoch());
+                List<SoldProduct> soldProducts = await PaymentModule.GetAllSoldProductsFromDates(DateTime.Parse(dates[0]).ToMillisecondEpoch(),
+                    DateTime.Parse(dates[1]).ToMillisecondEpoch());
 
                 IEnumerable<string> report = soldProducts.ToDatevCsvX(SessionDispatcher.SharedSession.CurrentConfig,
                     SessionDispatcher.SharedSession.TaxRates);
@@ -232,15 +232,15 @@ namespace PrisaLor.Module
                 {
                     return null;
                 }
-                var gettedDates = this.Bind<string[]>();
+                var dates = this.Bind<string[]>();
                 if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                 {
                     return null;
                 }
 
             
-                var drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(gettedDates[0]).ToMillisecondEpoch(),
-                    DateTime.Parse(gettedDates[1]).ToMillisecondEpoch());
+                var drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(dates[0]).ToMillisecondEpoch(),
+                    DateTime.Parse(dates[1]).ToMillisecondEpoch());
                 
            
                 var receipts = await ReceiptModule.GetReceiptsByNumbersAsync(drawerPullModel.First().StartReceiptNumber, drawerPullModel.Last().EndReceiptNumber);
@@ -277,7 +277,7 @@ namespace PrisaLor.Module
                     return null;
                 }
                 
-                var gettedDates = this.Bind<string[]>();
+                var dates = this.Bind<string[]>();
                 if (!await InternetLicenseCheckup.CheckDatevLicenseAsync())
                 {
                     return null;
@@ -285,8 +285,8 @@ namespace PrisaLor.Module
 
               
 
-                var statisticPull = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(gettedDates[0]).ToMillisecondEpoch(),
-                    DateTime.Parse(gettedDates[1]).ToMillisecondEpoch());
+                var statisticPull = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(dates[0]).ToMillisecondEpoch(),
+                    DateTime.Parse(dates[1]).ToMillisecondEpoch());
 
                 var reportDrawerPull = statisticPull[0];
 

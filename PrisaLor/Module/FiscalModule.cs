@@ -136,17 +136,17 @@ namespace PrisaLor.Module
 
             Post("/ActivateRksv", async _ =>
             {
-                var acceptableRksvWrapper = this.Bind<ActivateModel>();
+                var activation = this.Bind<ActivateModel>();
 
                 var response = RksvSignature.RksvInfoFromHttp(new ActivateRksvWrapper
                 {
-                    RegisterId = acceptableRksvWrapper.RegisterName,
+                    RegisterId = activation.RegisterName,
                     // ReSharper disable once StringLiteralTypo
-                    AesKey = acceptableRksvWrapper.AesKey,
+                    AesKey = activation.AesKey,
                     // ReSharper disable once StringLiteralTypo
-                    AesChecksum = acceptableRksvWrapper.AesChecksum,
-                    Pin = acceptableRksvWrapper.Pin,
-                    ReceiptId = acceptableRksvWrapper.ReceiptPrefix
+                    AesChecksum = activation.AesChecksum,
+                    Pin = activation.Pin,
+                    ReceiptId = activation.ReceiptPrefix
                 }, "localhost");
                 SessionDispatcher.SharedSession.CurrentConfig.Cin = response.Cin;
                 await SettingsParameterModule.SaveSettingsParameter(

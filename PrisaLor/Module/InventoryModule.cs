@@ -64,11 +64,11 @@ namespace PrisaLor.Module
                 }
                 var forUpload = Request.Files.Single();
                 var imageName = "KitchenImage" +sessionId+".bmp";
-                var testing = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar
+                var imagePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar
                                                                                             +"FenviZaImages"+ Path.DirectorySeparatorChar + imageName;
 
                 Image.FromStream(forUpload.Value)
-                    .Save(testing, ImageFormat.Bmp);
+                    .Save(imagePath, ImageFormat.Bmp);
 
                 return HttpStatusCode.OK;
             });
@@ -82,90 +82,90 @@ namespace PrisaLor.Module
                 }
             
                 var imageName = "KitchenImage" + sessionId + ".bmp";
-                var testing = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar
+                var imagePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar
                                                                                             + "FenviZaImages" + Path.DirectorySeparatorChar + imageName;
 
-                File.Delete(testing);
+                File.Delete(imagePath);
 
                 return HttpStatusCode.OK;
             });
 
             Post<Response>("/SaveProduct", async _ =>
             {
-                var newProductw = this.Bind<WrappedProduct>();
+                var wrappedProduct = this.Bind<WrappedProduct>();
 
-                if (newProductw.ProductTaxId == 0)
+                if (wrappedProduct.ProductTaxId == 0)
                 {
-                    newProductw.ProductTaxId = new InventoryModel().Taxes.First().Id;
-                    newProductw.ProductTax = new InventoryModel().Taxes.First().TaxValue;
+                    wrappedProduct.ProductTaxId = new InventoryModel().Taxes.First().Id;
+                    wrappedProduct.ProductTax = new InventoryModel().Taxes.First().TaxValue;
                 }
 
                 var newProduct = new Product
                 {
-                    Name = newProductw.ProductName,
-                    CategoryId = newProductw.ProductCategoryId,
-                    ProductColor = newProductw.ProductColor,
-                    HappyHourPrice = newProductw.ProductHappyHourPrice,
-                    Id = newProductw.ProductId,
+                    Name = wrappedProduct.ProductName,
+                    CategoryId = wrappedProduct.ProductCategoryId,
+                    ProductColor = wrappedProduct.ProductColor,
+                    HappyHourPrice = wrappedProduct.ProductHappyHourPrice,
+                    Id = wrappedProduct.ProductId,
                     KitchenName = "",
-                    MaxDiscount = newProductw.ProductHappyHourPrice,
-                    Price = newProductw.ProductPrice,
-                    Plu = newProductw.ProductPlu,
-                    ProductConsisted = newProductw.ProductInventoryCount,
-                    SortId = newProductw.ProductSortId,
-                    StaticTax = newProductw.StaticTax,
-                    WithSupplement = newProductw.WithSupplement,
-                    TaxId = newProductw.ProductTaxId,
-                    Tax = (await TaxesModule.GetTaxById(newProductw.ProductTaxId)).TaxValue,
-                    IsHoldingSet = newProductw.IsHoldingSet,
-                    HasVariablePrice = newProductw.HasVariablePrice
+                    MaxDiscount = wrappedProduct.ProductHappyHourPrice,
+                    Price = wrappedProduct.ProductPrice,
+                    Plu = wrappedProduct.ProductPlu,
+                    ProductConsisted = wrappedProduct.ProductInventoryCount,
+                    SortId = wrappedProduct.ProductSortId,
+                    StaticTax = wrappedProduct.StaticTax,
+                    WithSupplement = wrappedProduct.WithSupplement,
+                    TaxId = wrappedProduct.ProductTaxId,
+                    Tax = (await TaxesModule.GetTaxById(wrappedProduct.ProductTaxId)).TaxValue,
+                    IsHoldingSet = wrappedProduct.IsHoldingSet,
+                    HasVariablePrice = wrappedProduct.HasVariablePrice
                 };
 
                 await ProductsModule.SaveProduct(newProduct);
 
-                if (newProductw.ProductId != 0)
+                if (wrappedProduct.ProductId != 0)
                 {
-                    if (!string.IsNullOrWhiteSpace(newProductw.ProductBarcode))
+                    if (!string.IsNullOrWhiteSpace(wrappedProduct.ProductBarcode))
                     {
                         await new BarcodeDbAdapter(Constants.MySqlConnection)
-                            .DeleteBarcodeByCoded(newProductw.ProductBarcode);
+                            .DeleteBarcodeByCoded(wrappedProduct.ProductBarcode);
                     }
 
                     SessionDispatcher.SharedSession.Products[SessionDispatcher.SharedSession.Products.IndexOf(
                         SessionDispatcher.SharedSession.Products.First(
                             x => x.Id == newProduct.Id))] = newProduct; //edit existing product
                     await new BarcodeDbAdapter(Constants.MySqlConnection).DeleteBarcodeByProductId(
-                        newProductw.ProductId);
-                    await new BarcodeDbAdapter(Constants.MySqlConnection).InsertBarcode(newProductw.ProductId,
-                        newProductw.ProductBarcode);
+                        wrappedProduct.ProductId);
+                    await new BarcodeDbAdapter(Constants.MySqlConnection).InsertBarcode(wrappedProduct.ProductId,
+                        wrappedProduct.ProductBarcode);
                 }
                 else
                 {
-                    if (!string.IsNullOrWhiteSpace(newProductw.ProductBarcode))
+                    if (!string.IsNullOrWhiteSpace(wrappedProduct.ProductBarcode))
                     {
                         await new BarcodeDbAdapter(Constants.MySqlConnection)
-                            .DeleteBarcodeByCoded(newProductw.ProductBarcode);
+                            .DeleteBarcodeByCoded(wrappedProduct.ProductBarcode);
                     }
 
-                    var newbornProduct = await ProductsModule.GetLastCreatedProduct();
-                    var lastProductId = newbornProduct.Id;
-                    SessionDispatcher.SharedSession.Products.Add(newbornProduct); //add new product
+                    var createdProduct = await ProductsModule.GetLastCreatedProduct();
+                    var lastProductId = createdProduct.Id;
+                    SessionDispatcher.SharedSession.Products.Add(createdProduct); //add new product
                     await new BarcodeDbAdapter(Constants.MySqlConnection).DeleteBarcodeByProductId(lastProductId);
                     await new BarcodeDbAdapter(Constants.MySqlConnection).InsertBarcode(lastProductId,
-                        newProductw.ProductBarcode);
+                        wrappedProduct.ProductBarcode);
                 }
 
                 var inventoryModels = new[] {new InventoryModel()};
                 inventoryModels[0].SelectedProductCategorie =
-                    inventoryModels[0].Categories.First(x => x.Id == newProductw.ProductCategoryId);
-                if (newProductw.ProductId == 0)
+                    inventoryModels[0].Categories.First(x => x.Id == wrappedProduct.ProductCategoryId);
+                if (wrappedProduct.ProductId == 0)
                 {
                     LogModule.SaveLog(new LogEntry
                     {
                         Comment = "OFFICE_PRODUCTS",
                         EntryType = "110",
-                        OriginalValue = newProductw.ProductId.ToString(),
-                        ChangedValue = newProductw.ToString()
+                        OriginalValue = wrappedProduct.ProductId.ToString(),
+                        ChangedValue = wrappedProduct.ToString()
                     });
                 }
                 else
@@ -174,8 +174,8 @@ namespace PrisaLor.Module
                     {
                         Comment = "OFFICE_PRODUCTS",
                         EntryType = "120",
-                        OriginalValue = newProductw.ProductId.ToString(),
-                        ChangedValue = newProductw.ToString()
+                        OriginalValue = wrappedProduct.ProductId.ToString(),
+                        ChangedValue = wrappedProduct.ToString()
                     });
                 }
 
@@ -377,15 +377,15 @@ namespace PrisaLor.Module
 
             Post<InventoryModel[]>("/addPrinterToCategory", async _ =>
             {
-                var updPic = this.Bind<PrintersInCategory>();
-                await PrintersInCategoryModule.AddPrinterInCategory(updPic);
+                var printerInCategory = this.Bind<PrintersInCategory>();
+                await PrintersInCategoryModule.AddPrinterInCategory(printerInCategory);
 
                 LogModule.SaveLog(new LogEntry
                 {
                     Comment = "OFFICE_PRINTER-IN-CATEGORY",
                     EntryType = "110",
-                    OriginalValue = updPic.CategoryId.ToString(),
-                    ChangedValue = updPic.PrinterId.ToString()
+                    OriginalValue = printerInCategory.CategoryId.ToString(),
+                    ChangedValue = printerInCategory.PrinterId.ToString()
                 });
 
                 return new[] {new InventoryModel()};
@@ -393,15 +393,15 @@ namespace PrisaLor.Module
 
             Post<InventoryModel[]>("/removePrinterInCategory", async _ =>
             {
-                var delPic = this.Bind<PrintersInCategory>();
-                await PrintersInCategoryModule.DeletePrintersInCategory(delPic);
+                var printerInCategory = this.Bind<PrintersInCategory>();
+                await PrintersInCategoryModule.DeletePrintersInCategory(printerInCategory);
 
                 LogModule.SaveLog(new LogEntry
                 {
                     Comment = "OFFICE_PRINTER-IN-CATEGORY",
                     EntryType = "130",
-                    OriginalValue = delPic.CategoryId.ToString(),
-                    ChangedValue = delPic.PrinterId.ToString()
+                    OriginalValue = printerInCategory.CategoryId.ToString(),
+                    ChangedValue = printerInCategory.PrinterId.ToString()
                 });
 
                 return new[] {new InventoryModel()};
@@ -454,9 +454,9 @@ namespace PrisaLor.Module
                 if (category.Id == 0)
                 {
                     await LorsaLio.Module.CategoriesModule.SaveCategory(category);
-                    var newbornCategory = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory();
-                    category = newbornCategory;
-                    SessionDispatcher.SharedSession.Categories.Add(newbornCategory);
+                    var createdCategory = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory();
+                    category = createdCategory;
+                    SessionDispatcher.SharedSession.Categories.Add(createdCategory);
 
                     if (category.PrinterId == 0)
                     {

@@ -119,11 +119,11 @@ namespace PrisaLor.Module
                 if (ArchivActive == false) return false;
 
                 var data = this.Bind<KdsOrder>();
-                CompositeOrderItem optionsList = await CompositeOrderItemModule.GetCompositeOrderItemsById(data.OrderId);
-                optionsList.IsProcessed = 1;
-                await CompositeOrderItemModule.SaveCompositeOrderItem(optionsList);
+                CompositeOrderItem orderItem = await CompositeOrderItemModule.GetCompositeOrderItemsById(data.OrderId);
+                orderItem.IsProcessed = 1;
+                await CompositeOrderItemModule.SaveCompositeOrderItem(orderItem);
 
-                var item = new List<OrderItem> { optionsList.ConvertCompositeOrderItemToOrderItem() };
+                var item = new List<OrderItem> { orderItem.ConvertCompositeOrderItemToOrderItem() };
 
                 var printPayload = await TemplateParser.SendKitchenDisplayDone(item, 
                     SessionDispatcher.SharedSession.CurrentConfig.KdsPrinterHandle);
@@ -277,11 +277,11 @@ namespace PrisaLor.Module
                 if (ArchivActive == false) return false;
 
                 var data = this.Bind<KdsLevelDetail>();
-                var optionsList = (await CompositeOrderItemModule.GetAllCompositeOrderItemsByTableId(data.LevelDetailId))
+                var openItems = (await CompositeOrderItemModule.GetAllCompositeOrderItemsByTableId(data.LevelDetailId))
                                 .Where(x => x.IsProcessed == 0 && x.IsSaldo).ToList();
 
                 var byteWiseCollector = new List<byte>();
-                foreach (var item in optionsList)
+                foreach (var item in openItems)
                 {
                     item.IsProcessed = 1;
                     await CompositeOrderItemModule.SaveCompositeOrderItem(item);
@@ -299,11 +299,11 @@ namespace PrisaLor.Module
                 if (ArchivActive == false) return false;
 
                 var data = this.Bind<KdsLevelDetail>();
-                var optionsList = (await CompositeOrderItemModule.GetAllCompositeOrderItemsByTableId(data.LevelDetailId))
+                var openItems = (await CompositeOrderItemModule.GetAllCompositeOrderItemsByTableId(data.LevelDetailId))
                                 .Where(x => x.IsProcessed == 0 && x.IsSaldo).ToList();
 
                 var byteWiseCollector = new List<byte>();
-                foreach (var item in optionsList)
+                foreach (var item in openItems)
                 {
                     item.IsProcessed = 1;
                     await CompositeOrderItemModule.SaveCompositeOrderItem(item);

@@ -72,9 +72,9 @@ namespace PrisaLor.Module
 
                     try
                     {
-                        int pageNumberCast = int.Parse(((string)Request.Query.page.Value).Replace("\"", "").Replace("/", ""));
+                        int requestedPage = int.Parse(((string)Request.Query.page.Value).Replace("\"", "").Replace("/", ""));
 
-                        pageNumber = pageNumberCast < 1 ? 1 : pageNumberCast;
+                        pageNumber = requestedPage < 1 ? 1 : requestedPage;
                     }
                     catch (Exception)
                     {
@@ -158,11 +158,11 @@ namespace PrisaLor.Module
                         }
                         else
                         {
-                            Assembly cat = Assembly.GetExecutingAssembly();
+                            Assembly assembly = Assembly.GetExecutingAssembly();
 
-                            string resourcePath = cat.GetName().Name + ".Views.Invoice.html";
+                            string resourcePath = assembly.GetName().Name + ".Views.Invoice.html";
 
-                            using (Stream stream = cat.GetManifestResourceStream(resourcePath))
+                            using (Stream stream = assembly.GetManifestResourceStream(resourcePath))
                             {
                                 using (StreamReader reader = new StreamReader(stream ?? throw new InvalidOperationException()))
                                 {
@@ -217,11 +217,11 @@ namespace PrisaLor.Module
                     else
                     {
                         
-                        Assembly cat = Assembly.GetExecutingAssembly();
+                        Assembly assembly = Assembly.GetExecutingAssembly();
 
-                        string resourcePath = cat.GetName().Name + ".Views.Invoice.html";
+                        string resourcePath = assembly.GetName().Name + ".Views.Invoice.html";
 
-                        using (Stream stream = cat.GetManifestResourceStream(resourcePath))
+                        using (Stream stream = assembly.GetManifestResourceStream(resourcePath))
                         {
                             using (StreamReader reader = new StreamReader(stream ?? throw new InvalidOperationException()))
                             {
@@ -800,16 +800,16 @@ namespace PrisaLor.Module
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> firstPage = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
-                    receipts = new List<PaidOrders>(tUpdateData);
+                    receipts = new List<PaidOrders>(firstPage);
 
                     return Response.AsJson(receipts.ToArray());
                 });
 
                 this.Post<Response>("/acceptReturn", async _ =>
                 {
-                    int paidOrdersId = this.Bind<int>();
+                    int receiptNumber = this.Bind<int>();
 
                     string sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
 
@@ -836,9 +836,9 @@ namespace PrisaLor.Module
                         return Response.AsJson(false);
                     }
 
-                    PaidOrders paidOrders = await PaymentModule.GetPaidOrdersByBonNumber(paidOrdersId.ToString());
+                    PaidOrders paidOrders = await PaymentModule.GetPaidOrdersByBonNumber(receiptNumber.ToString());
 
-                    List<SoldProduct> soldProducts = await PaymentModule.GetSoldProductsByBonNumber(paidOrdersId.ToString());
+                    List<SoldProduct> soldProducts = await PaymentModule.GetSoldProductsByBonNumber(receiptNumber.ToString());
 
                     Receipt receipt = await ReceiptModule.MakeNewReceipt(paidOrders, soldProducts);
 
@@ -956,21 +956,21 @@ namespace PrisaLor.Module
                             Comment = "OFFICE_RECEIPT-LOOKUP",
                             EntryType = "110",
                             OriginalValue = "RETURN",
-                            ChangedValue = paidOrdersId.ToString()
+                            ChangedValue = receiptNumber.ToString()
                         });
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> firstPage = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
-                    receipts = new List<PaidOrders>(tUpdateData);
+                    receipts = new List<PaidOrders>(firstPage);
 
                     return Response.AsJson(receipts.ToArray());
                 });
 
                 this.Post<Response>("/reactivateReceipt", async _ =>
                 {
-                    int paidOrdersId = this.Bind<int>();
+                    int receiptNumber = this.Bind<int>();
 
                     string sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
 
@@ -997,9 +997,9 @@ namespace PrisaLor.Module
                         return Response.AsJson(false);
                     }
 
-                    PaidOrders paidOrders = await PaymentModule.GetPaidOrdersByBonNumber(paidOrdersId.ToString());
+                    PaidOrders paidOrders = await PaymentModule.GetPaidOrdersByBonNumber(receiptNumber.ToString());
 
-                    List<SoldProduct> soldProducts = await PaymentModule.GetSoldProductsByBonNumber(paidOrdersId.ToString());
+                    List<SoldProduct> soldProducts = await PaymentModule.GetSoldProductsByBonNumber(receiptNumber.ToString());
 
                     Receipt receipt = await ReceiptModule.MakeNewReceipt(paidOrders, soldProducts);
 
@@ -1117,7 +1117,7 @@ namespace PrisaLor.Module
                             Comment = "OFFICE_RECEIPT-LOOKUP",
                             EntryType = "110",
                             OriginalValue = "RETURN",
-                            ChangedValue = paidOrdersId.ToString()
+                            ChangedValue = receiptNumber.ToString()
                         });
 
                     List<CompositeOrderItem> reOrders = new List<CompositeOrderItem>();
@@ -1137,9 +1137,9 @@ namespace PrisaLor.Module
 
                     // Return.
 
-                    List<PaidOrders> tUpdateData = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
+                    List<PaidOrders> firstPage = PaymentModule.Take(0, 50).Result.OrderByDescending(x => x.Id).ToList();
 
-                    receipts = new List<PaidOrders>(tUpdateData);
+                    receipts = new List<PaidOrders>(firstPage);
 
                     return Response.AsJson(receipts.ToArray());
                 });

@@ -167,14 +167,14 @@ namespace PrisaLor.Module
                     await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession.CurrentConfig
                         .DefaultPrinterId);
 
-                var podget = await ReceiptModule.GetReceiptFromPaidOrders(await PaymentModule.GetLastPaidOrders());
+                var lastReceipt = await ReceiptModule.GetReceiptFromPaidOrders(await PaymentModule.GetLastPaidOrders());
 
                 byte[] qrRaw = null;
 
-                if (!string.IsNullOrWhiteSpace(podget.ReceiptsSignature))
+                if (!string.IsNullOrWhiteSpace(lastReceipt.ReceiptsSignature))
                 {
                     var qrGenerator = new QRCodeGenerator();
-                    var qrCodeData = qrGenerator.CreateQrCode(podget.ReceiptsSignature, QRCodeGenerator.ECCLevel.M);
+                    var qrCodeData = qrGenerator.CreateQrCode(lastReceipt.ReceiptsSignature, QRCodeGenerator.ECCLevel.M);
                     var qrCode = new QRCode(qrCodeData);
 
                     qrRaw = PicturePrint.GetBytesFromQrObject(qrCode);
@@ -182,9 +182,9 @@ namespace PrisaLor.Module
 
                 if (!SessionDispatcher.SharedSession.CurrentConfig.PrintTseQr) qrRaw = null;
 
-                var bla = await TemplateParser.SendReceipt(podget, qrRaw);
+                var printData = await TemplateParser.SendReceipt(lastReceipt, qrRaw);
 
-                PrintRequest request = new PrintRequest {PrinterName = driver.WinHandle, Payload = bla};
+                PrintRequest request = new PrintRequest {PrinterName = driver.WinHandle, Payload = printData};
 
                 var local = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint;
 
@@ -234,14 +234,14 @@ namespace PrisaLor.Module
                 var driver =
                     await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession.CurrentConfig
                         .DefaultPrinterId);
-                var podget = await ReceiptModule.GetReceiptFromPaidOrders(await PaymentModule.GetLastPaidOrders());
+                var lastReceipt = await ReceiptModule.GetReceiptFromPaidOrders(await PaymentModule.GetLastPaidOrders());
 
                 byte[] qrRaw = null;
 
-                if (!string.IsNullOrWhiteSpace(podget.ReceiptsSignature))
+                if (!string.IsNullOrWhiteSpace(lastReceipt.ReceiptsSignature))
                 {
                     var qrGenerator = new QRCodeGenerator();
-                    var qrCodeData = qrGenerator.CreateQrCode(podget.ReceiptsSignature, QRCodeGenerator.ECCLevel.M);
+                    var qrCodeData = qrGenerator.CreateQrCode(lastReceipt.ReceiptsSignature, QRCodeGenerator.ECCLevel.M);
                     var qrCode = new QRCode(qrCodeData);
 
                     qrRaw = PicturePrint.GetBytesFromQrObject(qrCode);
@@ -249,9 +249,9 @@ namespace PrisaLor.Module
 
                 if (!SessionDispatcher.SharedSession.CurrentConfig.PrintTseQr) qrRaw = null;
 
-                var bla = await TemplateParser.SendAllowanceReceipt(podget, qrRaw);
+                var printData = await TemplateParser.SendAllowanceReceipt(lastReceipt, qrRaw);
 
-                PrintRequest request = new PrintRequest {PrinterName = driver.WinHandle, Payload = bla};
+                PrintRequest request = new PrintRequest {PrinterName = driver.WinHandle, Payload = printData};
 
 
                 var local = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint;
@@ -336,11 +336,11 @@ namespace PrisaLor.Module
                 var receiptNumber = await ReceiptModule.GetNextReceiptNumber();
                 order.ReceiptNumber = receiptNumber;
                 obj.Order.Date = DateUtility.ToMillisecondEpoch(DateTime.Now);
-                var bestellList = obj.OrderProducts;
+                var orderProducts = obj.OrderProducts;
 
-                if (bestellList.Count == 0) return Response.AsJson(new Receipt());
+                if (orderProducts.Count == 0) return Response.AsJson(new Receipt());
 
-                foreach (var soldProduct in bestellList)
+                foreach (var soldProduct in orderProducts)
                 {
                     soldProduct.ReceiptNumber = obj.Order.ReceiptNumber;
                 }
@@ -349,7 +349,7 @@ namespace PrisaLor.Module
 
                 obj.Order.Date = DateUtility.ToMillisecondEpoch(DateTime.Now);
 
-                var newBon = await ReceiptModule.MakeNewReceipt(obj.Order, bestellList);
+                var newBon = await ReceiptModule.MakeNewReceipt(obj.Order, orderProducts);
 
                 if (SessionDispatcher.SharedSession.CurrentConfig.UseRksvModule)
                 {
@@ -360,13 +360,13 @@ namespace PrisaLor.Module
                             await Rksv.CreateRksvCollectionReceiptAsync(session, Request.UserHostAddress);
                     }
 
-                    var rkvsData = await Rksv.RksvTransactionAsync(bestellList);
+                    var rksvResult = await Rksv.RksvTransactionAsync(orderProducts);
 
-                    newBon.Comment = $"{rkvsData.Key[1]}_{rkvsData.Key[2]}_{rkvsData.Key[3]}";
+                    newBon.Comment = $"{rksvResult.Key[1]}_{rksvResult.Key[2]}_{rksvResult.Key[3]}";
 
-                    newBon.ReceiptsSignature = $"{rkvsData.Key[0]}";
+                    newBon.ReceiptsSignature = $"{rksvResult.Key[0]}";
 
-                    fiscalQr = rkvsData.Value;
+                    fiscalQr = rksvResult.Value;
                 }
                 else
                 {
@@ -399,37 +399,37 @@ namespace PrisaLor.Module
                             newBon.SecureElementStartTime = obj.Order.Date - 2000;
                         }
 
-                        var tseData = TseHelpers.GenerateTransactionData(bestellList, obj.Order.PaymentMode);
+                        var tseData = TseHelpers.GenerateTransactionData(orderProducts, obj.Order.PaymentMode);
 
-                        var tAns = TseConnector.TseTransaction(tseData,
+                        var transactionResult = TseConnector.TseTransaction(tseData,
                             !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                                 ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                                 : Request.UserHostAddress);
 
-                        if (tAns.Result != 0)
+                        if (transactionResult.Result != 0)
                             throw new Exception();
 
-                        newBon.ReceiptsSignature = tAns.SignatureValue;
+                        newBon.ReceiptsSignature = transactionResult.SignatureValue;
 
-                        newBon.SecureElementSequence = tAns.TransactionId;
+                        newBon.SecureElementSequence = transactionResult.TransactionId;
                         newBon.SecureElementClient = SessionDispatcher.SharedSession.CurrentConfig.TseClientId;
 
-                        if (tAns.LogTime == 0)
+                        if (transactionResult.LogTime == 0)
                             newBon.SecureElementLogTime = DateUtility.ToMillisecondEpoch(DateTime.Now);
                         else
                         {
-                            if (tAns.LogTime.ToString().Length < 12 + 1)
-                                tAns.LogTime = long.Parse(tAns.LogTime + "000");
+                            if (transactionResult.LogTime.ToString().Length < 12 + 1)
+                                transactionResult.LogTime = long.Parse(transactionResult.LogTime + "000");
 
-                            newBon.SecureElementLogTime = tAns.LogTime;
+                            newBon.SecureElementLogTime = transactionResult.LogTime;
                         }
 
-                        newBon.SecureElementCounter = tAns.SignatureCounter;
-                        newBon.SecureElementSerial = tAns.SerialNumber;
+                        newBon.SecureElementCounter = transactionResult.SignatureCounter;
+                        newBon.SecureElementSerial = transactionResult.SerialNumber;
                         newBon.TransactionData = tseData;
-                        newBon.ReceiptsSignature = tAns.GetSignatureString(newBon);
+                        newBon.ReceiptsSignature = transactionResult.GetSignatureString(newBon);
 
-                        fiscalQr = tAns.GetQrBytes(newBon).ToArray();
+                        fiscalQr = transactionResult.GetQrBytes(newBon).ToArray();
                     }
                     catch (Exception)
                     {
@@ -449,10 +449,10 @@ namespace PrisaLor.Module
                 if (SessionDispatcher.SharedSession.CurrentConfig.PrintReceiptPicture)
                 try
                     {
-                        var pirateBeer = SessionDispatcher.SharedSession.CurrentConfig.ReceiptPictureUrl
+                        var pictureName = SessionDispatcher.SharedSession.CurrentConfig.ReceiptPictureUrl
                             .Split('/').Last();
                         var pathToPicture =
-                            $@"{Environment.GetFolderPath(Environment.SpecialFolder.Personal)}{Path.DirectorySeparatorChar}BlitzKasseImages{Path.DirectorySeparatorChar}{pirateBeer}";
+                            $@"{Environment.GetFolderPath(Environment.SpecialFolder.Personal)}{Path.DirectorySeparatorChar}BlitzKasseImages{Path.DirectorySeparatorChar}{pictureName}";
 
                         if (File.Exists(pathToPicture)) pictureBytes = PicturePrint.GetBytesFromFile(pathToPicture);
                     }
@@ -466,7 +466,7 @@ namespace PrisaLor.Module
 
                 if (!await ReceiptModule.InsertReceipt(newBon)) return new Response {StatusCode = HttpStatusCode.Conflict};
 
-                await PaymentModule.DecrementSoldProductsConsisted(bestellList);
+                await PaymentModule.DecrementSoldProductsConsisted(orderProducts);
 
                 try
                 {
@@ -488,12 +488,12 @@ namespace PrisaLor.Module
                     {
                         if (!obj.NoPrint && !obj.AllowanceReceipt && !obj.ShipmentReceipt)
                         {
-                            var bla = await TemplateParser.SendReceipt(newBon, session.ActiveLevelDetail.Name,
+                            var printData = await TemplateParser.SendReceipt(newBon, session.ActiveLevelDetail.Name,
                                 session.ActiveUser.Name, false, fiscalQr,
                                 SessionDispatcher.SharedSession.CurrentConfig.RksvTrainingMode, obj.ActiveCustomer, false,
                                 pictureBytes);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -503,12 +503,12 @@ namespace PrisaLor.Module
 
                         if (obj.AllowanceReceipt)
                         {
-                            var bla = await TemplateParser.SendAllowanceReceipt(newBon, session.ActiveLevelDetail.Name,
+                            var printData = await TemplateParser.SendAllowanceReceipt(newBon, session.ActiveLevelDetail.Name,
                                 session.ActiveUser.Name, fiscalQr,
                                 SessionDispatcher.SharedSession.CurrentConfig.RksvTrainingMode, obj.ActiveCustomer,
                                 pictureBytes);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -519,12 +519,12 @@ namespace PrisaLor.Module
                         if (obj.ShipmentReceipt)
                         {
                             newBon.ShippingAdress = obj.ShipmentAddress;
-                            var bla = await TemplateParser.SendShipmentReceipt(newBon, session.ActiveLevelDetail.Name,
+                            var printData = await TemplateParser.SendShipmentReceipt(newBon, session.ActiveLevelDetail.Name,
                                 session.ActiveUser.Name, fiscalQr,
                                 SessionDispatcher.SharedSession.CurrentConfig.RksvTrainingMode, obj.ActiveCustomer,
                                 pictureBytes);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -536,11 +536,11 @@ namespace PrisaLor.Module
                     {
                         if (!obj.NoPrint && !obj.AllowanceReceipt && !obj.ShipmentReceipt)
                         {
-                            var bla = await TemplateParser.SendReceipt(newBon, session.ActiveLevelDetail.Name,
+                            var printData = await TemplateParser.SendReceipt(newBon, session.ActiveLevelDetail.Name,
                                 session.ActiveUser.Name, false, fiscalQr,
                                 activeCustomer: obj.ActiveCustomer, image: pictureBytes);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -551,11 +551,11 @@ namespace PrisaLor.Module
 
                         if (obj.AllowanceReceipt)
                         {
-                            var bla = await TemplateParser.SendAllowanceReceipt(newBon, session.ActiveLevelDetail.Name,
+                            var printData = await TemplateParser.SendAllowanceReceipt(newBon, session.ActiveLevelDetail.Name,
                                 session.ActiveUser.Name, fiscalQr, activeCustomer: obj.ActiveCustomer,
                                 image: pictureBytes);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -566,29 +566,29 @@ namespace PrisaLor.Module
 
                         if (obj.ShipmentReceipt)
                         {
-                            var bla = await TemplateParser.SendReceipt(newBon, session.ActiveLevelDetail.Name,
+                            var printData = await TemplateParser.SendReceipt(newBon, session.ActiveLevelDetail.Name,
                                 session.ActiveUser.Name, false, fiscalQr, activeCustomer: obj.ActiveCustomer,
                                 image: pictureBytes);
 
 
                             newBon.ShippingAdress = obj.ShipmentAddress;
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
                             request.PrinterName = driver.WinHandle;
                             request.PrintToHttp(requestAddress);
 
-                            var bla_shipment = await TemplateParser.SendShipmentReceipt(newBon,
+                            var shipmentPrintData = await TemplateParser.SendShipmentReceipt(newBon,
                                 session.ActiveLevelDetail.Name,
                                 session.ActiveUser.Name, fiscalQr, activeCustomer: obj.ActiveCustomer);
 
-                            var request_Shipment = new PrintRequest {Payload = bla_shipment};
-                            var rDriver =
+                            var shipmentRequest = new PrintRequest {Payload = shipmentPrintData};
+                            var shipmentDriver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
-                            request_Shipment.PrinterName = rDriver.WinHandle;
-                            request_Shipment.PrintToHttp(requestAddress);
+                            shipmentRequest.PrinterName = shipmentDriver.WinHandle;
+                            shipmentRequest.PrintToHttp(requestAddress);
                         }
                     }
 
@@ -689,11 +689,11 @@ namespace PrisaLor.Module
                 var receiptNumber = await ReceiptModule.GetNextReceiptNumber();
                 order.ReceiptNumber = receiptNumber;
                 obj.Order.Date = DateUtility.ToMillisecondEpoch(DateTime.Now);
-                var bestellList = obj.OrderProducts;
+                var orderProducts = obj.OrderProducts;
 
-                if (bestellList.Count == 0) return Response.AsJson(new Receipt());
+                if (orderProducts.Count == 0) return Response.AsJson(new Receipt());
 
-                foreach (var soldProduct in bestellList)
+                foreach (var soldProduct in orderProducts)
                 {
                     soldProduct.ReceiptNumber = obj.Order.ReceiptNumber;
                 }
@@ -702,7 +702,7 @@ namespace PrisaLor.Module
 
                 obj.Order.Date = DateUtility.ToMillisecondEpoch(DateTime.Now);
 
-                var newBon = await ReceiptModule.MakeNewReceipt(obj.Order, bestellList);
+                var newBon = await ReceiptModule.MakeNewReceipt(obj.Order, orderProducts);
 
                 if (SessionDispatcher.SharedSession.CurrentConfig.UseRksvModule)
                 {
@@ -711,19 +711,19 @@ namespace PrisaLor.Module
                     {
                         if (SessionDispatcher.SharedSession.CurrentConfig.AwaitingCollectionReceipt)
                         {
-                            var dataShop = new CompositeSession() { SessionUser = new User() { Id = -1, Name = "SHOPORDER"} };
+                            var shopSession = new CompositeSession() { SessionUser = new User() { Id = -1, Name = "SHOPORDER"} };
 
-                            await Rksv.CreateRksvCollectionReceiptAsync(dataShop, Request.UserHostAddress);
+                            await Rksv.CreateRksvCollectionReceiptAsync(shopSession, Request.UserHostAddress);
                         }
                     }
 
-                    var rkvsData = await Rksv.RksvTransactionAsync(bestellList);
+                    var rksvResult = await Rksv.RksvTransactionAsync(orderProducts);
 
-                    newBon.Comment = $"{rkvsData.Key[1]}_{rkvsData.Key[2]}_{rkvsData.Key[3]}";
+                    newBon.Comment = $"{rksvResult.Key[1]}_{rksvResult.Key[2]}_{rksvResult.Key[3]}";
 
-                    newBon.ReceiptsSignature = $"{rkvsData.Key[0]}";
+                    newBon.ReceiptsSignature = $"{rksvResult.Key[0]}";
 
-                    fiscalQr = rkvsData.Value;
+                    fiscalQr = rksvResult.Value;
                 }
                 else
                 {
@@ -756,37 +756,37 @@ namespace PrisaLor.Module
                             newBon.SecureElementStartTime = obj.Order.Date - 2000;
                         }
 
-                        var tseData = TseHelpers.GenerateTransactionData(bestellList, obj.Order.PaymentMode);
+                        var tseData = TseHelpers.GenerateTransactionData(orderProducts, obj.Order.PaymentMode);
 
-                        var tAns = TseConnector.TseTransaction(tseData,
+                        var transactionResult = TseConnector.TseTransaction(tseData,
                             !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                                 ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                                 : Request.UserHostAddress);
 
-                        if (tAns.Result != 0)
+                        if (transactionResult.Result != 0)
                             throw new Exception();
 
-                        newBon.ReceiptsSignature = tAns.SignatureValue;
+                        newBon.ReceiptsSignature = transactionResult.SignatureValue;
 
-                        newBon.SecureElementSequence = tAns.TransactionId;
+                        newBon.SecureElementSequence = transactionResult.TransactionId;
                         newBon.SecureElementClient = SessionDispatcher.SharedSession.CurrentConfig.TseClientId;
 
-                        if (tAns.LogTime == 0)
+                        if (transactionResult.LogTime == 0)
                             newBon.SecureElementLogTime = DateUtility.ToMillisecondEpoch(DateTime.Now);
                         else
                         {
-                            if (tAns.LogTime.ToString().Length < 12 + 1)
-                                tAns.LogTime = long.Parse(tAns.LogTime + "000");
+                            if (transactionResult.LogTime.ToString().Length < 12 + 1)
+                                transactionResult.LogTime = long.Parse(transactionResult.LogTime + "000");
 
-                            newBon.SecureElementLogTime = tAns.LogTime;
+                            newBon.SecureElementLogTime = transactionResult.LogTime;
                         }
 
-                        newBon.SecureElementCounter = tAns.SignatureCounter;
-                        newBon.SecureElementSerial = tAns.SerialNumber;
+                        newBon.SecureElementCounter = transactionResult.SignatureCounter;
+                        newBon.SecureElementSerial = transactionResult.SerialNumber;
                         newBon.TransactionData = tseData;
-                        newBon.ReceiptsSignature = tAns.GetSignatureString(newBon);
+                        newBon.ReceiptsSignature = transactionResult.GetSignatureString(newBon);
 
-                        fiscalQr = tAns.GetQrBytes(newBon).ToArray();
+                        fiscalQr = transactionResult.GetQrBytes(newBon).ToArray();
                     }
                     catch (Exception)
                     {
@@ -807,7 +807,7 @@ namespace PrisaLor.Module
 
                 if (!await ReceiptModule.InsertReceipt(newBon)) return new Response {StatusCode = HttpStatusCode.Conflict};
 
-                await PaymentModule.DecrementSoldProductsConsisted(bestellList);
+                await PaymentModule.DecrementSoldProductsConsisted(orderProducts);
 
                 try
                 {
@@ -829,11 +829,11 @@ namespace PrisaLor.Module
                     {
                         if (!obj.NoPrint && !obj.AllowanceReceipt && !obj.ShipmentReceipt)
                         {
-                            var bla = await TemplateParser.SendReceipt(newBon, @"SHOP BESTELLUNG",
+                            var printData = await TemplateParser.SendReceipt(newBon, @"SHOP BESTELLUNG",
                                 @"SHOP BESTELLUNG", false, fiscalQr,
                                 SessionDispatcher.SharedSession.CurrentConfig.RksvTrainingMode, obj.ActiveCustomer);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -843,11 +843,11 @@ namespace PrisaLor.Module
 
                         if (obj.AllowanceReceipt)
                         {
-                            var bla = await TemplateParser.SendAllowanceReceipt(newBon, @"SHOP BESTELLUNG",
+                            var printData = await TemplateParser.SendAllowanceReceipt(newBon, @"SHOP BESTELLUNG",
                                 @"SHOP BESTELLUNG", fiscalQr,
                                 SessionDispatcher.SharedSession.CurrentConfig.RksvTrainingMode, obj.ActiveCustomer);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -858,11 +858,11 @@ namespace PrisaLor.Module
                         if (obj.ShipmentReceipt)
                         {
                             newBon.ShippingAdress = obj.ShipmentAddress;
-                            var bla = await TemplateParser.SendShipmentReceipt(newBon, @"SHOP BESTELLUNG",
+                            var printData = await TemplateParser.SendShipmentReceipt(newBon, @"SHOP BESTELLUNG",
                                 @"SHOP BESTELLUNG", fiscalQr,
                                 SessionDispatcher.SharedSession.CurrentConfig.RksvTrainingMode, obj.ActiveCustomer);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -874,11 +874,11 @@ namespace PrisaLor.Module
                     {
                         if (!obj.NoPrint && !obj.AllowanceReceipt && !obj.ShipmentReceipt)
                         {
-                            var bla = await TemplateParser.SendReceipt(newBon, @"SHOP BESTELLUNG",
+                            var printData = await TemplateParser.SendReceipt(newBon, @"SHOP BESTELLUNG",
                                 @"SHOP BESTELLUNG", false, fiscalQr,
                                 activeCustomer: obj.ActiveCustomer);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -889,10 +889,10 @@ namespace PrisaLor.Module
 
                         if (obj.AllowanceReceipt)
                         {
-                            var bla = await TemplateParser.SendAllowanceReceipt(newBon, @"SHOP BESTELLUNG",
+                            var printData = await TemplateParser.SendAllowanceReceipt(newBon, @"SHOP BESTELLUNG",
                                 @"SHOP BESTELLUNG",fiscalQr, activeCustomer: obj.ActiveCustomer);
 
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
@@ -903,27 +903,27 @@ namespace PrisaLor.Module
 
                         if (obj.ShipmentReceipt)
                         {
-                            var bla = await TemplateParser.SendReceipt(newBon, @"SHOP BESTELLUNG",
+                            var printData = await TemplateParser.SendReceipt(newBon, @"SHOP BESTELLUNG",
                                 @"SHOP BESTELLUNG", false, fiscalQr, activeCustomer: obj.ActiveCustomer);
 
 
                             newBon.ShippingAdress = obj.ShipmentAddress;
-                            var request = new PrintRequest {Payload = bla};
+                            var request = new PrintRequest {Payload = printData};
                             var driver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
                             request.PrinterName = driver.WinHandle;
                             request.PrintToHttp(requestAddress);
 
-                            var bla_shipment = await TemplateParser.SendShipmentReceipt(newBon,
+                            var shipmentPrintData = await TemplateParser.SendShipmentReceipt(newBon,
                                 @"SHOP BESTELLUNG", @"SHOP BESTELLUNG", fiscalQr, activeCustomer: obj.ActiveCustomer);
 
-                            var request_Shipment = new PrintRequest {Payload = bla_shipment};
-                            var rDriver =
+                            var shipmentRequest = new PrintRequest {Payload = shipmentPrintData};
+                            var shipmentDriver =
                                 await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession
                                     .CurrentConfig.DefaultPrinterId);
-                            request_Shipment.PrinterName = rDriver.WinHandle;
-                            request_Shipment.PrintToHttp(requestAddress);
+                            shipmentRequest.PrinterName = shipmentDriver.WinHandle;
+                            shipmentRequest.PrintToHttp(requestAddress);
                         }
                     }
 
@@ -1018,12 +1018,12 @@ namespace PrisaLor.Module
 
             Post("/PrintTempReceipt", async _ =>
             {
-                var qq =
+                var requestBody =
                     new StreamReader(Request.Body).ReadToEnd();
 
                 var sessionId = ((string) Request.Query.me.Value).Replace("\"", "").Replace("/", "");
 
-                var obj = JsonConvert.DeserializeObject<ReceiptWrapper>(qq);
+                var obj = JsonConvert.DeserializeObject<ReceiptWrapper>(requestBody);
                 var session = SessionDispatcher.Sessions.Any()
                     ? // ReSharper disable once PossibleNullReferenceException
                     SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
@@ -1047,9 +1047,9 @@ namespace PrisaLor.Module
                 var requestAddress = local ? "localhost" : Request.UserHostAddress.Replace("::1", "localhost");
 
 
-                var bla = await TemplateParser.SendTempReceipt(newBon, @"ZWISCHENRECHNUNG", session.SessionUser.Name);
+                var printData = await TemplateParser.SendTempReceipt(newBon, @"ZWISCHENRECHNUNG", session.SessionUser.Name);
 
-                var request = new PrintRequest {Payload = bla};
+                var request = new PrintRequest {Payload = printData};
                 var driver =
                     await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession.CurrentConfig
                         .DefaultPrinterId);
@@ -1069,9 +1069,9 @@ namespace PrisaLor.Module
 
             Get("/PrintTestReceipt", async _ =>
             {
-                var qq = new ReceiptWrapper();
+                var receiptWrapper = new ReceiptWrapper();
 
-                qq.Order = new PaidOrders
+                receiptWrapper.Order = new PaidOrders
                 {
                     ShippingAdress = string.Empty,
                     Date = DateUtility.ToMillisecondEpoch(DateTime.MinValue),
@@ -1090,7 +1090,7 @@ namespace PrisaLor.Module
                     Summ = 2.50f
                 };
 
-                qq.OrderProducts = new List<SoldProduct>
+                receiptWrapper.OrderProducts = new List<SoldProduct>
                 {
                     new SoldProduct
                     {
@@ -1114,9 +1114,9 @@ namespace PrisaLor.Module
                     }
                 };
 
-                var bestellList = qq.OrderProducts;
+                var orderProducts = receiptWrapper.OrderProducts;
 
-                var newBon = await ReceiptModule.MakeNewReceipt(qq.Order, bestellList);
+                var newBon = await ReceiptModule.MakeNewReceipt(receiptWrapper.Order, orderProducts);
 
                 var local = SessionDispatcher.SharedSession.CurrentConfig.LocalPrint;
 
@@ -1131,9 +1131,9 @@ namespace PrisaLor.Module
 
                 var requestAddress = local ? "localhost" : Request.UserHostAddress.Replace("::1", "localhost");
 
-                var bla = await TemplateParser.SendReceipt(newBon, @"TESTRECHNUNG", @"Chef");
+                var printData = await TemplateParser.SendReceipt(newBon, @"TESTRECHNUNG", @"Chef");
 
-                var request = new PrintRequest {Payload = bla};
+                var request = new PrintRequest {Payload = printData};
                 var driver =
                     await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession.CurrentConfig
                         .DefaultPrinterId);
@@ -1206,9 +1206,9 @@ namespace PrisaLor.Module
 
                 var requestAddress = local ? "localhost" : Request.UserHostAddress.Replace("::1", "localhost");
 
-                var eRes = await TemplateParser.SendAllowanceReceipt(newBon, @"TESTRECHNUNG", @"Chef");
+                var printData = await TemplateParser.SendAllowanceReceipt(newBon, @"TESTRECHNUNG", @"Chef");
 
-                var request = new PrintRequest {Payload = eRes};
+                var request = new PrintRequest {Payload = printData};
                 var driver =
                     await PrinterDriversModule.GetPrinterDriverById(SessionDispatcher.SharedSession.CurrentConfig
                         .DefaultPrinterId);

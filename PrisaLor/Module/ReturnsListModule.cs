@@ -30,10 +30,10 @@ namespace PrisaLor.Module
 
             Post<Response>("/returnsDateLookup", async _ =>
             {
-                var toLowerDatepickerReturnsFilterLookupModel = this.Bind<ReturnsListModel>();
+                var filter = this.Bind<ReturnsListModel>();
 
-                var startDate = DateTime.Parse(toLowerDatepickerReturnsFilterLookupModel.ReturnStartDate);
-                var endDate = DateTime.Parse(toLowerDatepickerReturnsFilterLookupModel.ReturnEndDate);
+                var startDate = DateTime.Parse(filter.ReturnStartDate);
+                var endDate = DateTime.Parse(filter.ReturnEndDate);
                 var returnsModel =
                     await ReturnsListHelpers.ReturnsDataCreator(startDate.ToMillisecondEpoch(), endDate.ToMillisecondEpoch(), 0);
 

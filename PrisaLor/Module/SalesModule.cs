@@ -88,13 +88,13 @@ namespace PrisaLor.Module
                     orders = SessionDispatcher.SharedSession.Orders;
 
                 var toPrint = await TemplateParser.CreateOrderSnippets(orders);
-                var receipt = await PrinterDriversModule.GetPrinterDriverById(
+                var printerDriver = await PrinterDriversModule.GetPrinterDriverById(
                     SessionDispatcher.SharedSession.CurrentConfig.DefaultPrinterId);
 
                 HttpPrint.PrintToHttp(new PrintRequest
                 {
                     Payload = toPrint.ToArray(),
-                    PrinterName = receipt.WinHandle
+                    PrinterName = printerDriver.WinHandle
                 }, Request.UserHostAddress);
 
 
@@ -129,7 +129,7 @@ namespace PrisaLor.Module
                                  (session.ActiveLevelDetail.Id != -5000 || x.TableName.Equals(session.ActiveLevelDetail.Name))))
                         order.IsSaldo = true;
 
-                    var CatList = (await LorsaLio.Module.CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
+                    var categories = (await LorsaLio.Module.CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
 
                     if (SessionDispatcher.SharedSession.CurrentConfig.PrintSaldoSingleProducts)
                     {
@@ -161,7 +161,7 @@ namespace PrisaLor.Module
                         }
 
                         List<CompositeOrderItem> toPrint = new List<CompositeOrderItem>();
-                        foreach (var cat in CatList)
+                        foreach (var cat in categories)
                             toPrint.AddRange(singleBalanceList.Where(x => x.CategoryId == cat.Id));
 
                         toPrint.AddRange(singleBalanceList.Where(x => x.CategoryId < 0));
@@ -184,7 +184,7 @@ namespace PrisaLor.Module
 
                         var flattenedOrders = toBalanceList.OrderBy(x => x.CourseNumber).ToList();
                         var toPrint = new List<OrderItem>();
-                        foreach (var cat in CatList)
+                        foreach (var cat in categories)
                             toPrint.AddRange(flattenedOrders.Where(x => x.CategoryId == cat.Id));
 
                         toPrint.AddRange(flattenedOrders.Where(x => x.CategoryId < 0));
@@ -268,7 +268,7 @@ namespace PrisaLor.Module
                                  order.OrderIdName == sessionId))
                         order.IsSaldo = true;
 
-                    var CatList = (await LorsaLio.Module.CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
+                    var categories = (await LorsaLio.Module.CategoriesModule.GetAllCategories()).Where(x => !x.NoOrderPrint).ToList();
 
                     if (SessionDispatcher.SharedSession.CurrentConfig.PrintSaldoSingleProducts)
                     {
@@ -300,7 +300,7 @@ namespace PrisaLor.Module
                         }
 
                         List<CompositeOrderItem> toPrint = new List<CompositeOrderItem>();
-                        foreach (var cat in CatList)
+                        foreach (var cat in categories)
                             toPrint.AddRange(singleBalanceList.Where(x => x.CategoryId == cat.Id));
 
                         toPrint.AddRange(singleBalanceList.Where(x => x.CategoryId < 0));
@@ -324,7 +324,7 @@ namespace PrisaLor.Module
 
                         var flattenedOrders = toBalanceList.OrderBy(x => x.CourseNumber).ToList();
                         var toPrint = new List<OrderItem>();
-                        foreach (var cat in CatList)
+                        foreach (var cat in categories)
                             toPrint.AddRange(flattenedOrders.Where(x => x.CategoryId == cat.Id));
 
                         toPrint.AddRange(flattenedOrders.Where(x => x.CategoryId < 0));
@@ -540,21 +540,21 @@ namespace PrisaLor.Module
             {
                 var fromJson = this.Bind<CompositeOrderItem>();
                 await CompositeOrderItemModule.SaveCompositeOrderItem(fromJson);
-                var compost = await CompositeOrderItemModule.GetCompositeOrderItemsByOrderItemIdName(fromJson.OrderIdName);
+                var savedOrder = await CompositeOrderItemModule.GetCompositeOrderItemsByOrderItemIdName(fromJson.OrderIdName);
 
                 if (fromJson.Id == 0)
                 {
-                    SessionDispatcher.SharedSession.Orders.Add(compost);
+                    SessionDispatcher.SharedSession.Orders.Add(savedOrder);
                 }
                 else
                 {
                     SessionDispatcher.SharedSession.Orders[
                             SessionDispatcher.SharedSession.Orders.IndexOf(SessionDispatcher.SharedSession.Orders
                                 .First(x => x.Id == fromJson.Id))]
-                        = compost;
+                        = savedOrder;
                 }
 
-                string resultJson = JsonConvert.SerializeObject(compost);
+                string resultJson = JsonConvert.SerializeObject(savedOrder);
                 LogModule.SaveLog(new LogEntry()
                 {
                     Comment = nameof(LogEntryType.SALES_ORDER),
@@ -610,17 +610,17 @@ namespace PrisaLor.Module
                 var fromJson = this.Bind<ReturnedOrderItem>();
                 await ReturnedOrderItemsModule.InsertReturnedOrderItem(fromJson);
 
-                var compost = SessionDispatcher.SharedSession.Orders.First(x => x.ItemIdName.Equals(fromJson.ItemIdName));
+                var cancelledOrder = SessionDispatcher.SharedSession.Orders.First(x => x.ItemIdName.Equals(fromJson.ItemIdName));
                 SessionDispatcher.SharedSession.Orders.RemoveAll(x => x.ItemIdName.Equals(fromJson.ItemIdName));
-                await CompositeOrderItemModule.DeleteCompositeOrderItem(compost);
+                await CompositeOrderItemModule.DeleteCompositeOrderItem(cancelledOrder);
 
                 AsyncHelpers.RunBgLong(async () =>
                 {
                     if (!fromJson.IsInstantReversal)
                     {
-                        var payload = await TemplateParser.SendCountermand(new List<CompositeOrderItem>() { compost });
+                        var payload = await TemplateParser.SendCountermand(new List<CompositeOrderItem>() { cancelledOrder });
 
-                        foreach (var printersInCategory in await PrintersInCategoryModule.GetAllPrintersInCategoriesByCategoryId(compost.CategoryId))
+                        foreach (var printersInCategory in await PrintersInCategoryModule.GetAllPrintersInCategoriesByCategoryId(cancelledOrder.CategoryId))
                         {
                             HttpPrint.PrintToHttp(new PrintRequest
                             {

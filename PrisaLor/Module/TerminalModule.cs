@@ -57,7 +57,7 @@ namespace PrisaLor.Module
                     await OrderItemsModule.SaveOrderItems(toBalanceList);
 
 
-                    var redunderList2 = new List<CompositeOrderItem>();
+                    var singleItems = new List<CompositeOrderItem>();
 
                     foreach (var item in toBalanceList)
                     {
@@ -71,12 +71,12 @@ namespace PrisaLor.Module
                             {
                                 var single = JsonConvert.DeserializeObject<CompositeOrderItem>(JsonConvert.SerializeObject(item));
                                 single.ProductCount = 1;
-                                redunderList2.Add(single);
+                                singleItems.Add(single);
                             }
                         }
                         else
                         {
-                            redunderList2.Add(item);
+                            singleItems.Add(item);
                         }
                     }
 
@@ -86,11 +86,11 @@ namespace PrisaLor.Module
                     // sort by category for all available products
                     foreach (Category cat in catList)
                     {
-                        toPrint.AddRange(redunderList2.Where(x => x.CategoryId == cat.Id));
+                        toPrint.AddRange(singleItems.Where(x => x.CategoryId == cat.Id));
                     }
 
                     // finally get the orphaned products
-                    toPrint.AddRange(redunderList2.Where(x => x.CategoryId < 0));
+                    toPrint.AddRange(singleItems.Where(x => x.CategoryId < 0));
 
                     // get necessary data
                     var levelName = session.ActiveLevelDetail.Name;
@@ -163,14 +163,14 @@ namespace PrisaLor.Module
                     
                     if (SessionDispatcher.SharedSession.CurrentConfig.RingBuzzerOnSentBalance)
                     {
-                        var dr = new PrinterDriver();
+                        var printerDriver = new PrinterDriver();
 
-                        List<byte> byBuzzer = new List<byte>();
+                        List<byte> buzzerCommand = new List<byte>();
 
-                        byBuzzer.AddRange(dr.InitPrinterCommand);
-                        byBuzzer.AddRange(dr.OpenCashDrawerCommand);
+                        buzzerCommand.AddRange(printerDriver.InitPrinterCommand);
+                        buzzerCommand.AddRange(printerDriver.OpenCashDrawerCommand);
 
-                        HttpPrint.PrintToHttp(new PrintRequest { Payload = byBuzzer.ToArray(), PrinterName = printJob.Key }, printerHost);
+                        HttpPrint.PrintToHttp(new PrintRequest { Payload = buzzerCommand.ToArray(), PrinterName = printJob.Key }, printerHost);
                     }
                 }
             });
@@ -206,11 +206,11 @@ namespace PrisaLor.Module
 
                 session.ActiveCategory = await LorsaLio.Module.CategoriesModule.GetCategoryById(productToSend.CategoryId);
 
-                CompositeOrderItem tmp2 = await CompositeOrderItemModule.GetCompositeOrderItemsById(
+                CompositeOrderItem orderItem = await CompositeOrderItemModule.GetCompositeOrderItemsById(
                     await CompositeOrderItemModule.SaveCompositeOrderItem(ProductOrderItemConverter.ToCompositeOrderItem(productToSend, session)));
-                session.ShoppingCart.Add(tmp2);
+                session.ShoppingCart.Add(orderItem);
 
-                return Response.AsJson(new[] { tmp2 }, HttpStatusCode.OK);
+                return Response.AsJson(new[] { orderItem }, HttpStatusCode.OK);
             });
 
             Post("/selectProductWebOrder", async _ =>
@@ -255,8 +255,8 @@ namespace PrisaLor.Module
 
                 session.ActiveCategory = await LorsaLio.Module.CategoriesModule.GetCategoryById(fromJson.CategoryId);
 
-                CompositeOrderItem tmp = ProductOrderItemConverter.ToCompositeOrderItem(fromJson, session);
-                tmp.ProductCount = int.Parse(quantity);
+                CompositeOrderItem newItem = ProductOrderItemConverter.ToCompositeOrderItem(fromJson, session);
+                newItem.ProductCount = int.Parse(quantity);
 
                 try
                 {
@@ -268,7 +268,7 @@ namespace PrisaLor.Module
 
                         if (found != null)
                         {
-                            var reborn = new ProductAddition
+                            var addition = new ProductAddition
                             {
                                 Id = found.Id,
                                 Color = found.Color,
@@ -283,7 +283,7 @@ namespace PrisaLor.Module
                                 Without = false,
                             };
 
-                            tmp.ProductAdditionsList.Add(reborn);
+                            newItem.ProductAdditionsList.Add(addition);
                         }
                     }
                 }
@@ -291,9 +291,9 @@ namespace PrisaLor.Module
                 {
                 }
 
-                tmp.ProductSupplementName = supplement;
+                newItem.ProductSupplementName = supplement;
 
-                CompositeOrderItem item = await CompositeOrderItemModule.GetCompositeOrderItemsById(await CompositeOrderItemModule.SaveCompositeOrderItem(tmp));
+                CompositeOrderItem item = await CompositeOrderItemModule.GetCompositeOrderItemsById(await CompositeOrderItemModule.SaveCompositeOrderItem(newItem));
                 session.ShoppingCart.Add(item);
 
                 return Response.AsJson(new[] { item }, HttpStatusCode.OK);
@@ -405,11 +405,11 @@ namespace PrisaLor.Module
 
             this.Get("/runEcReconciliation", async _ =>
             {
-                HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create("http://" + Request.UserHostAddress.Replace("::1", "localhost") + ":8005/PrepareFeigEcPayment");
-                httpWebRequest2.ContentType = "application/json";
-                httpWebRequest2.Method = "POST";
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create("http://" + Request.UserHostAddress.Replace("::1", "localhost") + ":8005/PrepareFeigEcPayment");
+                httpWebRequest.ContentType = "application/json";
+                httpWebRequest.Method = "POST";
 
-                using (StreamWriter streamWriter = new StreamWriter(httpWebRequest2.GetRequestStream()))
+                using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
                 {
                     streamWriter.Write(JsonConvert.SerializeObject(new EcContainer
                     {
@@ -424,7 +424,7 @@ namespace PrisaLor.Module
                 }
 
                 EcrZvtResponseWrapper response;
-                using (StreamReader streamReader = new StreamReader(((HttpWebResponse)httpWebRequest2.GetResponse()).GetResponseStream()))
+                using (StreamReader streamReader = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()))
                 {
                     response = JsonConvert.DeserializeObject<EcrZvtResponseWrapper>(streamReader.ReadToEnd());
 
@@ -447,12 +447,12 @@ namespace PrisaLor.Module
                     return new Response().StatusCode = HttpStatusCode.BadRequest;
                 }
 
-                HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create("http://" + Request.UserHostAddress.Replace("::1", "localhost") +
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create("http://" + Request.UserHostAddress.Replace("::1", "localhost") +
                     (SessionDispatcher.SharedSession.CurrentConfig.ZvtEmbeddedTerminal ? ":8005/PrepareFeigEcPayment" : ":8005/PrepareEcPayment"));
-                httpWebRequest2.ContentType = "application/json";
-                httpWebRequest2.Method = "POST";
+                httpWebRequest.ContentType = "application/json";
+                httpWebRequest.Method = "POST";
 
-                using (StreamWriter streamWriter = new StreamWriter(httpWebRequest2.GetRequestStream()))
+                using (StreamWriter streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
                 {
                     streamWriter.Write(JsonConvert.SerializeObject(new EcContainer { 
                         PaymentSum = int.Parse(session.ShoppingCart.Sum(x => x.FullPrice).ToString("N2", System.Globalization.CultureInfo.InvariantCulture).Replace(".", "").Replace(",", "")),
@@ -467,7 +467,7 @@ namespace PrisaLor.Module
                 
                 EcrZvtResponseWrapper response;
                 string receiveResponseText;
-                using (StreamReader streamReader = new StreamReader(((HttpWebResponse)httpWebRequest2.GetResponse()).GetResponseStream()))
+                using (StreamReader streamReader = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()))
                 {
                     receiveResponseText = streamReader.ReadToEnd();
                     response = JsonConvert.DeserializeObject<EcrZvtResponseWrapper>(receiveResponseText);

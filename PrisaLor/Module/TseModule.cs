@@ -224,7 +224,7 @@ namespace PrisaLor.Module
                 return Response.AsJson(status);
             });
 
-            Post<Response>("/SaveTseSettingsWeb", async paramter =>
+            Post<Response>("/SaveTseSettingsWeb", async _ =>
             {
                 var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any()
@@ -262,10 +262,10 @@ namespace PrisaLor.Module
 
                 if (wrapper.SwissbitTse)
                 {
-                    var statusIfr = TseHttpCommunication.InitializeSwissbit(initTse, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
+                    var swissbitStatus = TseHttpCommunication.InitializeSwissbit(initTse, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                         ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                         : Request.UserHostAddress);
-                    if (!statusIfr.IsInitialized)
+                    if (!swissbitStatus.IsInitialized)
                     {
                         return Response.AsJson(false);
                     }
@@ -293,7 +293,7 @@ namespace PrisaLor.Module
                 return Response.AsJson(true);
             });
 
-            Post<Response>("/SaveTseSettings", async paramter =>
+            Post<Response>("/SaveTseSettings", async _ =>
             {
                 var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any()
@@ -323,10 +323,10 @@ namespace PrisaLor.Module
                 wrapper.Date = DateUtility.ToMillisecondEpoch(DateTime.Now);
                 if (wrapper.SwissbitTse)
                 {
-                    var statusIfr = TseHttpCommunication.InitializeSwissbit(wrapper, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
+                    var swissbitStatus = TseHttpCommunication.InitializeSwissbit(wrapper, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                         ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                         : Request.UserHostAddress);
-                    if (!statusIfr.IsInitialized)
+                    if (!swissbitStatus.IsInitialized)
                     {
                         return Response.AsJson(false);
                     }

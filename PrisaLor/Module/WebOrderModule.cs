@@ -75,27 +75,27 @@ namespace PrisaLor.Module
 
                 WebOrderModel model = new WebOrderModel();
 
-                WrappedProduct fromJsonProto = this.Bind<WrappedProduct>();
-                var storedProduct = (await LorsaLio.Module.ProductsModule.GetAllProducts()).First(prod => prod.Id == fromJsonProto.ProductId);
+                WrappedProduct wrappedProduct = this.Bind<WrappedProduct>();
+                var storedProduct = (await LorsaLio.Module.ProductsModule.GetAllProducts()).First(prod => prod.Id == wrappedProduct.ProductId);
                 Product fromJson = new Product()
                 {
-                    Name = fromJsonProto.ProductName,
-                    CategoryId = fromJsonProto.ProductCategoryId,
-                    ProductColor = fromJsonProto.ProductColor,
-                    HappyHourPrice = fromJsonProto.ProductHappyHourPrice,
-                    Id = fromJsonProto.ProductId,
+                    Name = wrappedProduct.ProductName,
+                    CategoryId = wrappedProduct.ProductCategoryId,
+                    ProductColor = wrappedProduct.ProductColor,
+                    HappyHourPrice = wrappedProduct.ProductHappyHourPrice,
+                    Id = wrappedProduct.ProductId,
                     KitchenName = "",
-                    MaxDiscount = fromJsonProto.ProductHappyHourPrice,
-                    Price = storedProduct.HasVariablePrice ? fromJsonProto.ProductPrice : storedProduct.Price,
-                    Plu = fromJsonProto.ProductPlu,
-                    ProductConsisted = fromJsonProto.ProductInventoryCount,
-                    SortId = fromJsonProto.ProductSortId,
-                    StaticTax = fromJsonProto.StaticTax,
-                    WithSupplement = fromJsonProto.WithSupplement,
+                    MaxDiscount = wrappedProduct.ProductHappyHourPrice,
+                    Price = storedProduct.HasVariablePrice ? wrappedProduct.ProductPrice : storedProduct.Price,
+                    Plu = wrappedProduct.ProductPlu,
+                    ProductConsisted = wrappedProduct.ProductInventoryCount,
+                    SortId = wrappedProduct.ProductSortId,
+                    StaticTax = wrappedProduct.StaticTax,
+                    WithSupplement = wrappedProduct.WithSupplement,
                     TaxId = storedProduct.TaxId,
                     Tax = (await LorsaLio.Module.TaxesModule.GetTaxById(storedProduct.TaxId)).TaxValue,
-                    IsHoldingSet = fromJsonProto.IsHoldingSet,
-                    HasVariablePrice = fromJsonProto.HasVariablePrice
+                    IsHoldingSet = wrappedProduct.IsHoldingSet,
+                    HasVariablePrice = wrappedProduct.HasVariablePrice
                 };
 
                 var chainedList = await LorsaLio.Module.ChainProductModule.GetAllChainedProducts();

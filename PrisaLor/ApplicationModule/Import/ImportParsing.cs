@@ -133,14 +133,14 @@ namespace PrisaLor.ApplicationModule.Import
             
             foreach (var source in fileContents)
             {
-                var itRow = new ImportRow();
+                var row = new ImportRow();
                 var rowData = source.Split(delimiter);
                 foreach (var column in rowData)
                 {
-                    itRow.Data.Add(new ImportColumn() { Data = column.Replace("\"",""), Name = string.Empty});
+                    row.Data.Add(new ImportColumn() { Data = column.Replace("\"",""), Name = string.Empty});
                 }
 
-                fileRows.Add(itRow);
+                fileRows.Add(row);
             }
 
             return fileRows;
