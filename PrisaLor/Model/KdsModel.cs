@@ -138,30 +138,27 @@ namespace PrisaLor.Model
                 {
                     source = await PaymentModule.TakeProcessedSoldProducts(kdsLimit);
                 }
-                foreach (SoldProduct item2 in source)
+                foreach (SoldProduct item in source)
                 {
-                    SoldProduct item = item2;
                     try
                     {
                         PaidOrders order = await PaymentModule.GetPaidOrdersByBonNumber(item.ReceiptNumber);
-                        KdsOrder kdsOrder2 = new KdsOrder
+                        KdsOrder kdsOrder = new KdsOrder
                         {
                             LevelDetailId = order.LevelDetailId
                         };
-                        DateTime dateTime = default(DateTime);
-                        kdsOrder2.OrderDate = DateUtility.FromMillisecondEpoch(dateTime, item.Date).ToShortTimeString();
-                        kdsOrder2.ProductCount = item.Count;
-                        kdsOrder2.ProductName = item.Name;
-                        kdsOrder2.ProductPrice = item.Price;
-                        kdsOrder2.WaiterName = item.UserName;
-                        kdsOrder2.OrderId = item.Id;
-                        kdsOrder2.Supplement = item.SupplementName;
-                        kdsOrder2.Additions = item.Additions.Split(';').Where((string x) => !string.IsNullOrWhiteSpace(x)).ToArray();
-                        kdsOrder2.Paid = true;
-                        kdsOrder2.Comment = order.Comment;
-                        kdsOrder2.ReceiptId = order.ReceiptNumber;
-                        kdsOrder2.Date = item.Date;
-                        KdsOrder kdsOrder = kdsOrder2;
+                        kdsOrder.OrderDate = DateUtility.FromMillisecondEpoch(default(DateTime), item.Date).ToShortTimeString();
+                        kdsOrder.ProductCount = item.Count;
+                        kdsOrder.ProductName = item.Name;
+                        kdsOrder.ProductPrice = item.Price;
+                        kdsOrder.WaiterName = item.UserName;
+                        kdsOrder.OrderId = item.Id;
+                        kdsOrder.Supplement = item.SupplementName;
+                        kdsOrder.Additions = item.Additions.Split(';').Where((string x) => !string.IsNullOrWhiteSpace(x)).ToArray();
+                        kdsOrder.Paid = true;
+                        kdsOrder.Comment = order.Comment;
+                        kdsOrder.ReceiptId = order.ReceiptNumber;
+                        kdsOrder.Date = item.Date;
                         try
                         {
                             if (order.LevelDetailId == -125)
@@ -206,44 +203,41 @@ namespace PrisaLor.Model
                 {
                     soldProducts.AddRange(soldProductsByCategory.Where(x => x.CategoryId == category.Id));
                 }
-                foreach (SoldProduct item3 in soldProducts)
+                foreach (SoldProduct item in soldProducts)
                 {
-                    SoldProduct item = item3;
                     try
                     {
-                        PaidOrders order2 = await PaymentModule.GetPaidOrdersByBonNumber(item.ReceiptNumber);
-                        KdsOrder kdsOrder2 = new KdsOrder
+                        PaidOrders order = await PaymentModule.GetPaidOrdersByBonNumber(item.ReceiptNumber);
+                        KdsOrder kdsOrder = new KdsOrder
                         {
-                            LevelDetailId = order2.LevelDetailId,
-                            LevelDetailName = levelDetails.FirstOrDefault(x => x.Id == order2.LevelDetailId)?.Name
+                            LevelDetailId = order.LevelDetailId,
+                            LevelDetailName = levelDetails.FirstOrDefault(x => x.Id == order.LevelDetailId)?.Name
                         };
-                        DateTime dateTime = default(DateTime);
-                        kdsOrder2.OrderDate = DateUtility.FromMillisecondEpoch(dateTime, item.Date).ToShortTimeString();
-                        kdsOrder2.ProductCount = item.Count;
-                        kdsOrder2.ProductName = item.Name;
-                        kdsOrder2.ProductPrice = item.Price;
-                        kdsOrder2.WaiterName = item.UserName;
-                        kdsOrder2.OrderId = item.Id;
-                        kdsOrder2.Supplement = item.SupplementName;
-                        kdsOrder2.Additions = item.Additions.Split(';').Where((string x) => !string.IsNullOrWhiteSpace(x)).ToArray();
-                        kdsOrder2.Comment = order2.Comment;
-                        kdsOrder2.Paid = true;
-                        kdsOrder2.ReceiptId = order2.ReceiptNumber;
-                        kdsOrder2.Date = item.Date;
-                        KdsOrder kdsOrder = kdsOrder2;
+                        kdsOrder.OrderDate = DateUtility.FromMillisecondEpoch(default(DateTime), item.Date).ToShortTimeString();
+                        kdsOrder.ProductCount = item.Count;
+                        kdsOrder.ProductName = item.Name;
+                        kdsOrder.ProductPrice = item.Price;
+                        kdsOrder.WaiterName = item.UserName;
+                        kdsOrder.OrderId = item.Id;
+                        kdsOrder.Supplement = item.SupplementName;
+                        kdsOrder.Additions = item.Additions.Split(';').Where((string x) => !string.IsNullOrWhiteSpace(x)).ToArray();
+                        kdsOrder.Comment = order.Comment;
+                        kdsOrder.Paid = true;
+                        kdsOrder.ReceiptId = order.ReceiptNumber;
+                        kdsOrder.Date = item.Date;
                         try
                         {
-                            if (order2.LevelDetailId == -125)
+                            if (order.LevelDetailId == -125)
                             {
                                 kdsOrder.LevelDetailName = "Theke";
                             }
-                            else if (order2.LevelDetailId == -5000)
+                            else if (order.LevelDetailId == -5000)
                             {
                                 kdsOrder.LevelDetailName = "Terminal";
                             }
                             else
                             {
-                                kdsOrder.LevelDetailName = levelDetails.FirstOrDefault(x => x.Id == order2.LevelDetailId)?.Name ?? "Tischname nicht vorhanden";
+                                kdsOrder.LevelDetailName = levelDetails.FirstOrDefault(x => x.Id == order.LevelDetailId)?.Name ?? "Tischname nicht vorhanden";
                             }
                         }
                         catch (Exception)
@@ -367,7 +361,7 @@ namespace PrisaLor.Model
                 }
             });
             List<KdsOrder> orders = (await GetPersistentOrders(areaMode, SessionDispatcher.SharedSession.CurrentConfig.KdsLimit)).ToList();
-            foreach (var group2 in (from item in orders
+            foreach (var group in (from item in orders
                                     group item by new
                                     {
                                         LevelDetailId = item.LevelDetailId,
@@ -384,13 +378,13 @@ namespace PrisaLor.Model
                 {
                     kdsLevelDetails.Add(new KdsLevelDetail
                     {
-                        LevelDetailName = group2.LevelDetailName,
-                        LevelName = levels.FirstOrDefault((Level x) => x.Id == levelDetails.FirstOrDefault((LevelDetail y) => y.Id == group2.LevelDetailId).LevelId).Name ?? string.Empty,
-                        LevelDetailText = levels.FirstOrDefault((Level x) => x.Id == levelDetails.FirstOrDefault((LevelDetail y) => y.Id == group2.LevelDetailId).LevelId).Description ?? string.Empty,
-                        Orders = orders.Where((KdsOrder x) => x.LevelDetailId == group2.LevelDetailId && x.ReceiptId == group2.ReceiptNumber).ToArray(),
-                        LastOrderDate = DateUtility.FromMillisecondEpoch(default(DateTime), orders.Where((KdsOrder x) => x.LevelDetailId == group2.LevelDetailId && x.ReceiptId == group2.ReceiptNumber).OrderByDescending((KdsOrder x) => x.Date).First().Date).ToShortTimeString(),
-                        LevelDetailId = group2.LevelDetailId,
-                        ReceiptId = group2.ReceiptNumber
+                        LevelDetailName = group.LevelDetailName,
+                        LevelName = levels.FirstOrDefault((Level x) => x.Id == levelDetails.FirstOrDefault((LevelDetail y) => y.Id == group.LevelDetailId).LevelId).Name ?? string.Empty,
+                        LevelDetailText = levels.FirstOrDefault((Level x) => x.Id == levelDetails.FirstOrDefault((LevelDetail y) => y.Id == group.LevelDetailId).LevelId).Description ?? string.Empty,
+                        Orders = orders.Where((KdsOrder x) => x.LevelDetailId == group.LevelDetailId && x.ReceiptId == group.ReceiptNumber).ToArray(),
+                        LastOrderDate = DateUtility.FromMillisecondEpoch(default(DateTime), orders.Where((KdsOrder x) => x.LevelDetailId == group.LevelDetailId && x.ReceiptId == group.ReceiptNumber).OrderByDescending((KdsOrder x) => x.Date).First().Date).ToShortTimeString(),
+                        LevelDetailId = group.LevelDetailId,
+                        ReceiptId = group.ReceiptNumber
                     });
                 }
                 catch (Exception) { }

@@ -139,14 +139,13 @@ namespace PrisaLor.Module
                 var data = this.Bind<KdsOrder>();
                 
                 var soldItem = await PaymentModule.GetSoldProductById(data.OrderId);
-                var item = soldItem;
-                item.IsProcessed = 1;
-                item.ProcessedTime = DateUtility.ToMillisecondEpoch(DateTime.Now);
-                await PaymentModule.UpdateSoldProductItem(item);
+                soldItem.IsProcessed = 1;
+                soldItem.ProcessedTime = DateUtility.ToMillisecondEpoch(DateTime.Now);
+                await PaymentModule.UpdateSoldProductItem(soldItem);
 
-                var paidOrders = await PaymentModule.GetPaidOrdersByBonNumber(item.ReceiptNumber);
+                var paidOrders = await PaymentModule.GetPaidOrdersByBonNumber(soldItem.ReceiptNumber);
 
-                var printPayload = await TemplateParser.SendKitchenDisplayDone(new List<SoldProduct> { item },
+                var printPayload = await TemplateParser.SendKitchenDisplayDone(new List<SoldProduct> { soldItem },
                     SessionDispatcher.SharedSession.CurrentConfig.KdsPrinterHandle);
 
                 try
@@ -159,17 +158,16 @@ namespace PrisaLor.Module
                         
                 }
                 soldItem = await PaymentModule.GetSoldProductById(data.OrderId);
-                var sold = soldItem;
-                var soldItems = await PaymentModule.GetSoldProductsByBonNumber(sold.ReceiptNumber);
+                var soldItems = await PaymentModule.GetSoldProductsByBonNumber(soldItem.ReceiptNumber);
                 var count = soldItems.Where(x => x.IsProcessed == 0).Count();
                 if (count == 0)
                 {
 
                     await new TaskFactory().StartNew(() =>
                     {
-                        var parsedReceiptNumber = int.Parse(sold.ReceiptNumber) >= 3
-                            ? sold.ReceiptNumber.Substring(Math.Max(0, sold.ReceiptNumber.Length - 4))
-                            : sold.ReceiptNumber.PadLeft(3);
+                        var parsedReceiptNumber = int.Parse(soldItem.ReceiptNumber) >= 3
+                            ? soldItem.ReceiptNumber.Substring(Math.Max(0, soldItem.ReceiptNumber.Length - 4))
+                            : soldItem.ReceiptNumber.PadLeft(3);
                         try
                         {
                             TcpOrdersMonitor.SendOrderReadyToPreparationList(parsedReceiptNumber);
@@ -228,8 +226,7 @@ namespace PrisaLor.Module
 
                 var level = this.Bind<KdsLevelDetail>();
                 var soldItem = await PaymentModule.GetSoldProductById(level.Orders.First().OrderId);
-                var sold = soldItem;
-                var items = (await PaymentModule.GetSoldProductsByBonNumber(sold.ReceiptNumber))
+                var items = (await PaymentModule.GetSoldProductsByBonNumber(soldItem.ReceiptNumber))
                             .Where(x => x.IsProcessed == 0).ToList();
                 foreach (var item in items)
                 {
@@ -258,9 +255,9 @@ namespace PrisaLor.Module
                     catch (Exception)
                     {
                     }
-                    var parsedReceiptNumber = int.Parse(sold.ReceiptNumber) >= 3
-                            ? sold.ReceiptNumber.Substring(Math.Max(0, sold.ReceiptNumber.Length - 4))
-                            : sold.ReceiptNumber.PadLeft(3);
+                    var parsedReceiptNumber = int.Parse(soldItem.ReceiptNumber) >= 3
+                            ? soldItem.ReceiptNumber.Substring(Math.Max(0, soldItem.ReceiptNumber.Length - 4))
+                            : soldItem.ReceiptNumber.PadLeft(3);
                     try
                     {
                         TcpOrdersMonitor.SendOrderReadyToPreparationList(parsedReceiptNumber);
@@ -313,10 +310,9 @@ namespace PrisaLor.Module
                 }
 
                 var soldItem = await PaymentModule.GetSoldProductById(data.Orders.First().OrderId);
-                var sold = soldItem;
                 var allItems = await PaymentModule.GetAllSoldProducts();
 
-                var itemize = allItems.Where(x => x.IsProcessed == 0 && x.ReceiptNumber == sold.ReceiptNumber).ToList();
+                var itemize = allItems.Where(x => x.IsProcessed == 0 && x.ReceiptNumber == soldItem.ReceiptNumber).ToList();
                 foreach (var item in itemize)
                 {
                     item.IsProcessed = 1;
