@@ -19,7 +19,7 @@ namespace PrisaLor.Model
             var dbAdapter = new DataTableDbAdapter
                 (Constants.MySqlConnection);
             var table = await dbAdapter.GetDataTableFromQuery(query);
-            var list =
+            return
                 table.Rows.Cast<DataRow>()
                 .Select(row => new DrawerPullDisplay
                 {
@@ -29,8 +29,6 @@ namespace PrisaLor.Model
                     PullDate = DateUtility.FromMillisecondEpoch(new DateTime(),long.Parse(row[3].ToString())).ToString()
                 })
                 .ToArray();
-
-            return list;
         }
         public static async Task<List<ExpressPullDisplay>> GetExpressMarkers()
         {

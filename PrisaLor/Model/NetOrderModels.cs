@@ -165,8 +165,7 @@ namespace PrisaLor.Model
 
             if (startDate != 0 && endDate != 0)
             {
-                var temp = await ReturnedOrderItemsModule.GetAllReturnedOrderItems();
-                returns = temp
+                returns = (await ReturnedOrderItemsModule.GetAllReturnedOrderItems())
                     .Where(a => a.ReversalDate >= startDate && a.ReversalDate <= endDate).ToList();
             }
             else
@@ -210,8 +209,7 @@ namespace PrisaLor.Model
 
             if (startDate != 0 && endDate != 0)
             {
-                var temp = await ReturnedOrderItemsModule.GetAllReturnedOrderItems();
-                returns = temp
+                returns = (await ReturnedOrderItemsModule.GetAllReturnedOrderItems())
                     .Where(a => a.ReversalDate >= startDate && a.ReversalDate <= endDate).ToList();
             }
             else

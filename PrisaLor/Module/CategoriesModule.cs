@@ -97,8 +97,7 @@ namespace PrisaLor.Module
 
                 if (category.Id != 0)
                 {
-                    var category2 = category;
-                    if (await LorsaLio.Module.CategoriesModule.SaveCategory(category2).ConfigureAwait(false))
+                    if (await LorsaLio.Module.CategoriesModule.SaveCategory(category).ConfigureAwait(false))
                     {
                         SessionDispatcher.SharedSession.Categories[SessionDispatcher.SharedSession.Categories.IndexOf(SessionDispatcher.SharedSession.Categories.First((Category x) => x.Id == category.Id))] = category;
                     }

@@ -428,11 +428,9 @@ namespace PrisaLor.Module
                 {
                     PaidOrders receipt = await PaymentModule.GetLastPaidOrders();
 
-                    PaidOrders toLoad = receipt;
-
                     var soldProducts = await PaymentModule.GetSoldProductsByBonNumber(receipt.ReceiptNumber);
 
-                    Receipt returnReceipt = await ReceiptModule.MakeNewReceipt(toLoad, soldProducts);
+                    Receipt returnReceipt = await ReceiptModule.MakeNewReceipt(receipt, soldProducts);
 
                     return Response.AsJson(returnReceipt);
                 });

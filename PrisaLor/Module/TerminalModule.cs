@@ -490,10 +490,9 @@ namespace PrisaLor.Module
 
                 foreach (CompositeOrderItem item in session.ShoppingCart)
                 {
-                    var item1 = item;
                     Category cat = await LorsaLio.Module.CategoriesModule.GetCategoryById(item.CategoryId);
 
-                    SoldProduct newItem = PaymentModule.ToSoldProduct(item1,
+                    SoldProduct newItem = PaymentModule.ToSoldProduct(item,
                         cat.Name, session);
                     newItem.PaymentOrderNumber = paymentOrdersNumber;
                     newItem.ReceiptNumber = receiptNumber;

@@ -156,9 +156,7 @@ namespace PrisaLor.Module
                 if (attempts.Count > 0)
                 {
                     var lastAttempt = JsonConvert.DeserializeObject<InitTse>(attempts.Last().ChangedValue);
-                    var dt = new DateTime();
-                    dt = DateUtility.FromMillisecondEpoch(dt, lastAttempt.Date);
-                    activationDate = dt.ToString();
+                    activationDate = DateUtility.FromMillisecondEpoch(new DateTime(), lastAttempt.Date).ToString();
                 }
                 var wrapper = new InitTseWrapper
                 {
@@ -571,10 +569,9 @@ namespace PrisaLor.Module
                     TimeAdminAuth = pin,
                     SerialNumber = new byte[] {}
                 };
-                var status = TseHttpCommunication.MapErsToKey(ersToKey, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
+                return TseHttpCommunication.MapErsToKey(ersToKey, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                     ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                     : Request.UserHostAddress);
-                return status;
             });
 
             Get<Response>("/UnblockAdmin", o =>

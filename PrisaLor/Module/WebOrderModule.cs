@@ -159,11 +159,9 @@ namespace PrisaLor.Module
 
         private OrderItem ExecuteSelectProduct(Product product, int levelDetailId, int cartCount, int priceDevation = 0)
         {
-            Product localProduct = product;
-
             try
             {
-                return LorsaLio.Module.OrderItemsModule.AddWebOrderItemToList(localProduct, "WebOrder", levelDetailId, cartCount, "", 1, 0, false);
+                return LorsaLio.Module.OrderItemsModule.AddWebOrderItemToList(product, "WebOrder", levelDetailId, cartCount, "", 1, 0, false);
             }
             catch (System.Exception)
             {
