@@ -308,16 +308,16 @@ namespace PrisaLor.Model
                 pullModel.InputCount = listProducts.Count(x => x.CategoryId == -20 && x.Price > 0);
                 pullModel.OutputCount = listProducts.Count(x => x.CategoryId == -20 && x.Price < 0);
               
-                pullModel.InputSum = (float)listProducts
+                pullModel.InputSum = listProducts
                     .Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
 
-                pullModel.OutputSum = (float)listProducts
+                pullModel.OutputSum = listProducts
                     .Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
 
                 var paidOrders = (await PaymentModule.GetPaidOrdersByNumbersAsync(startReceiptNumber, endReceiptNumber)).ToList();
 
                 pullModel.CustomerSalesCount = paidOrders.Count(x => !string.IsNullOrWhiteSpace(x.CustomerNumber));
-                pullModel.CustomerSalesSum = (float) paidOrders.Where(x => !string.IsNullOrWhiteSpace(x.CustomerNumber)).Sum(x => x.Summ);
+                pullModel.CustomerSalesSum = paidOrders.Where(x => !string.IsNullOrWhiteSpace(x.CustomerNumber)).Sum(x => x.Summ);
                 try
                 {
                     pullModel.ReportNumber = endReceiptNumber == 0
@@ -335,15 +335,15 @@ namespace PrisaLor.Model
                     pullModel.EcTax += listProducts.Where(y => y.PaymentOrderNumber.Equals(ecOrder.PaymentOrdersNumber))
                         .Sum(b => b.Count * b.Price - (b.Count * b.Price) / (b.Tax + 100 ) * 100);
 
-                pullModel.CashSum = (float)(paidOrders.Where(x => x.PaymentMode.Contains("Cash") && x.Summ > 0).Sum(x => x.Summ));
+                pullModel.CashSum = paidOrders.Where(x => x.PaymentMode.Contains("Cash") && x.Summ > 0).Sum(x => x.Summ);
 
-                pullModel.ElectronicCashSum = (float)paidOrders
+                pullModel.ElectronicCashSum = paidOrders
                     .Where(x => !x.PaymentMode.Contains("Cash") && x.Summ > 0).Sum(x => x.Summ);
 
-                pullModel.CanceledSum = (float)paidOrders.Where(x => x.IsReversal).Sum(x => x.Summ);
+                pullModel.CanceledSum = paidOrders.Where(x => x.IsReversal).Sum(x => x.Summ);
                 pullModel.ReceiptsCount = paidOrders.Count;
                 pullModel.Pulls = dbResult.OrderByDescending(x => x.DrawerPullNumber).ToArray();
-                pullModel.CashInDrawer = (float)(paidOrders.Where(x => x.PaymentMode.Contains("Cash")).Sum(x=>x.Summ));
+                pullModel.CashInDrawer = paidOrders.Where(x => x.PaymentMode.Contains("Cash")).Sum(x=>x.Summ);
 
 
             return new[]
@@ -436,10 +436,10 @@ namespace PrisaLor.Model
                 result.CanceledSum = paidOrders.Where(x => x.IsReversal).Sum(x => x.Summ);
                 result.ReceiptsCount = paidOrders.Count;
                 result.CashInDrawer = paidOrders.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
-                result.InputSum = (float) listProducts
+                result.InputSum = listProducts
                     .Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
 
-                result.OutputSum = (float) listProducts
+                result.OutputSum = listProducts
                     .Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
             
 
@@ -530,23 +530,23 @@ namespace PrisaLor.Model
             pullModel.InputCount = listProducts.Count(x => x.CategoryId == -20 && x.Price > 0);
             pullModel.OutputCount = listProducts.Count(x => x.CategoryId == -20 && x.Price < 0);
             
-            pullModel.InputSum = (float) listProducts
+            pullModel.InputSum = listProducts
                 .Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
 
-            pullModel.OutputSum = (float) listProducts
+            pullModel.OutputSum = listProducts
                 .Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
 
             var paidOrders = (await PaymentModule.GetAllPaidOrdersFromDates(startDate, endDate)).ToList();
 
-            pullModel.CashSum = (float) paidOrders
+            pullModel.CashSum = paidOrders
                 .Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
-            pullModel.ElectronicCashSum = (float) paidOrders
+            pullModel.ElectronicCashSum = paidOrders
                 .Where(x => !x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
-            pullModel.CanceledSum = (float) paidOrders.Where(x => x.IsReversal).Sum(x => x.Summ);
+            pullModel.CanceledSum = paidOrders.Where(x => x.IsReversal).Sum(x => x.Summ);
             pullModel.ReceiptsCount = paidOrders.Count;
             
 
-            pullModel.CashInDrawer = (float) paidOrders.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
+            pullModel.CashInDrawer = paidOrders.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
 
             return new[]
             {

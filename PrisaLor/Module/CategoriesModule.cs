@@ -76,7 +76,7 @@ namespace PrisaLor.Module
                         Comment = "OFFICE_CATEGORIES",
                         EntryType = "110",
                         OriginalValue = category.Id.ToString(),
-                        ChangedValue = ((object)category).ToString()
+                        ChangedValue = category.ToString()
                     });
                 }
                 else
@@ -86,7 +86,7 @@ namespace PrisaLor.Module
                         Comment = "OFFICE_CATEGORIES",
                         EntryType = "120",
                         OriginalValue = category.Id.ToString(),
-                        ChangedValue = ((object)category).ToString()
+                        ChangedValue = category.ToString()
                     });
                 }
                 return Response.AsJson(SessionDispatcher.SharedSession.Categories);
@@ -133,7 +133,7 @@ namespace PrisaLor.Module
                         Comment = "OFFICE_CATEGORIES",
                         EntryType = "110",
                         OriginalValue = category.Id.ToString(),
-                        ChangedValue = ((object)category).ToString()
+                        ChangedValue = category.ToString()
                     });
                 }
                 else
@@ -143,7 +143,7 @@ namespace PrisaLor.Module
                         Comment = "OFFICE_CATEGORIES",
                         EntryType = "120",
                         OriginalValue = category.Id.ToString(),
-                        ChangedValue = ((object)category).ToString()
+                        ChangedValue = category.ToString()
                     });
                 }
                 return new InventoryModel[]
@@ -168,7 +168,7 @@ namespace PrisaLor.Module
                     Comment = "OFFICE_CATEGORIES",
                     EntryType = "130",
                     OriginalValue = category.Id.ToString(),
-                    ChangedValue = ((object)category).ToString()
+                    ChangedValue = category.ToString()
                 });
                 return new InventoryModel[]
                 {
@@ -192,7 +192,7 @@ namespace PrisaLor.Module
                     Comment = "OFFICE_CATEGORIES",
                     EntryType = "130",
                     OriginalValue = category.Id.ToString(),
-                    ChangedValue = ((object)category).ToString()
+                    ChangedValue = category.ToString()
                 });
                 return Response.AsJson(SessionDispatcher.SharedSession.Categories);
             });

@@ -18,7 +18,7 @@ namespace PrisaLor.Module
             Get("/CompanyInfo", _ =>
             {
                 string sessionId = (string) Request.Query.me.Value;
-                sessionId = ((string) sessionId).Replace("\"", "").Replace("/", "");
+                sessionId = sessionId.Replace("\"", "").Replace("/", "");
                 CompositeSession currentSession = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
 
                 if (currentSession == null || !currentSession.SessionUser.Settings[7])

@@ -34,7 +34,7 @@ namespace PrisaLor.Module
                     ProductsModule.CalculateHappyHourPrice(fromJson.Payload,
                         SessionDispatcher.SharedSession.HappyHours);
 
-                compositeOrder.ProductPrice = (float)calculatedHappyHourPrice;
+                compositeOrder.ProductPrice = calculatedHappyHourPrice;
                 compositeOrder.IsHappyHour = true;
                 compositeOrder.MaxProductDiscount = 0;
             }
