@@ -6,7 +6,7 @@ namespace PrisaLor.Extension
     public enum UserSetting
     {
         /// <summary>
-        /// Zugang zum Büro (Backoffice-Seiten), wie Settings[7] in den übrigen Modulen
+        /// Zugang zum Büro (Backoffice-Seiten), Settings[7]
         /// </summary>
         AccessToDeskIDs = 7
     }

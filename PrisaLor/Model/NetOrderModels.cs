@@ -8,6 +8,7 @@ using LorsaLio.Utility;
 using IxnoNo;
 using IxnoNo.Wrappers;
 using Nancy;
+using PrisaLor.Extension;
 
 namespace PrisaLor.Model
 {
@@ -258,7 +259,7 @@ namespace PrisaLor.Model
         public static bool HasDeskAccess(this NancyModule module)
         {
             var session = GetSession(module);
-            return session != null && session.SessionUser.Settings[7];
+            return session != null && session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs];
         }
     }
 

@@ -1,3 +1,4 @@
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using Nancy;
 using Nancy.ModelBinding;
@@ -23,7 +24,7 @@ namespace PrisaLor.Module
                 var sessionId = ((string)Request.Query["me"].Value).Replace("\"", "")
                     .Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
-                if (session == null || !session.SessionUser.Settings[7]) return new Response { StatusCode = HttpStatusCode.BadRequest };
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs]) return new Response { StatusCode = HttpStatusCode.BadRequest };
                 var item = this.Bind<IxnoNo.CompositeOrderItem>();
 
                 Startup.Detail.Clients.All.AddOrder(item);

@@ -1,3 +1,4 @@
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using LorsaLio.Module;
 using IxnoNo;
@@ -16,7 +17,7 @@ namespace PrisaLor.Module
             {
                 var sessionId = ((string)(Request.Query.me.Value)).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Nancy.Response()
                     {

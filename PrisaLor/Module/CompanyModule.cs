@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using LorsaLio.Module;
 using IxnoNo;
@@ -21,7 +22,7 @@ namespace PrisaLor.Module
                 sessionId = sessionId.Replace("\"", "").Replace("/", "");
                 CompositeSession currentSession = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
 
-                if (currentSession == null || !currentSession.SessionUser.Settings[7])
+                if (currentSession == null || !currentSession.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response {StatusCode = Nancy.HttpStatusCode.BadRequest};
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using PrisaLor.Containers;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using LorsaLio.Module;
 using LorsaLio.Print;
@@ -22,7 +23,7 @@ namespace PrisaLor.Module
                 
                 string sessionId = ((string)Request.Query["me"].Value).Replace("\"","").Replace("/","");
                 var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 return View["DeviceManager"];
             });

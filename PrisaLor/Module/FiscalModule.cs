@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using PrisaLor.Utility;
 using LorsaLio.Module;
@@ -62,7 +63,7 @@ namespace PrisaLor.Module
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;
 
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                     return HttpStatusCode.BadRequest;
 
                 return View["FiscalSettings"];

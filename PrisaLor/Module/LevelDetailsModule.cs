@@ -1,4 +1,5 @@
 using System.Linq;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using LorsaLio.Module;
 using IxnoNo;
@@ -22,7 +23,7 @@ namespace PrisaLor.Module
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;
 
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }

@@ -1,3 +1,4 @@
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using IxnoNo;
 using Nancy;
@@ -17,7 +18,7 @@ namespace PrisaLor.Module
 
                 CompositeSession compositeSession = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
 
-                if (!(compositeSession != null && compositeSession.SessionUser.Settings[7]))
+                if (!(compositeSession != null && compositeSession.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs]))
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -49,7 +50,7 @@ namespace PrisaLor.Module
 
                 CompositeSession compositeSession = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
 
-                if (!(compositeSession != null && compositeSession.SessionUser.Settings[7]))
+                if (!(compositeSession != null && compositeSession.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs]))
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }

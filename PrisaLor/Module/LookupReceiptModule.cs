@@ -2,6 +2,7 @@ using PrisaLor.ApplicationModule.Fiscalisation;
 using PrisaLor.ApplicationModule.Fiscalisation.Tse;
 using PrisaLor.Containers;
 using PrisaLor.Containers.Interfaces;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using PrisaLor.Utility;
 using PrisaLor.Utility.Tse;
@@ -58,7 +59,7 @@ namespace PrisaLor.Module
 
                     CompositeSession currentSession = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId)) : null;
 
-                    if (currentSession == null || !currentSession.SessionUser.Settings[7])
+                    if (currentSession == null || !currentSession.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                     {
                         return new Response { StatusCode = HttpStatusCode.BadRequest };
                     }

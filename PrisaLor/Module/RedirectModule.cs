@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using IxnoNo;
 using Nancy;
@@ -18,7 +19,7 @@ namespace PrisaLor.Module
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;
 
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response
                     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PrisaLor.Containers;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using LorsaLio.Module;
 using LorsaLio.Utility;
@@ -26,7 +27,7 @@ namespace PrisaLor.Module
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;
 
-                if (currentSession == null || !currentSession.SessionUser.Settings[7]) {
+                if (currentSession == null || !currentSession.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs]) {
                     return new Response { StatusCode = HttpStatusCode.BadRequest }; // 400
                 }
 
@@ -181,7 +182,7 @@ namespace PrisaLor.Module
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;
 
-                if (currentSession == null || !currentSession.SessionUser.Settings[7]) {
+                if (currentSession == null || !currentSession.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs]) {
                     return new Response { StatusCode = HttpStatusCode.BadRequest }; // 400
                 }
 

@@ -1,3 +1,4 @@
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using LorsaLio.Module;
 using IxnoNo;
@@ -16,7 +17,7 @@ namespace PrisaLor.Module
                 var sessionId = ((string)(Request.Query.me.Value)).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
 
-                return (session == null) || session.SessionUser.Settings[7] == false ? (object)new Response { StatusCode = HttpStatusCode.BadRequest } : View["Supplements"];
+                return (session == null) || session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs] == false ? (object)new Response { StatusCode = HttpStatusCode.BadRequest } : View["Supplements"];
             });
 
             Get("/GetSupplements", _ => Response.AsJson(SessionDispatcher.SharedSession.Supplements));

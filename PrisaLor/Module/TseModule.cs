@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using PrisaLor.Containers;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using PrisaLor.Utility.Tse;
 using LorsaLio.Module;
@@ -97,7 +98,7 @@ namespace PrisaLor.Module
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
                     : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -110,7 +111,7 @@ namespace PrisaLor.Module
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
                     : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -123,7 +124,7 @@ namespace PrisaLor.Module
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
                     : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -147,7 +148,7 @@ namespace PrisaLor.Module
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
                     : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
