@@ -88,7 +88,7 @@ namespace PrisaLor.Module
                             BarcodeFormatId = lastId,
                             BarcodeFormatFieldStart = 9,
                             BarcodeFormatFieldStop = 12,
-                            BarcodeFormatFieldTyp = 1
+                            BarcodeFormatFieldTyp = BarcodeFormat.FieldTypePrice
                         });
                 }
                 else
