@@ -90,7 +90,7 @@ namespace PrisaLor.Tests
                     ReceiptNumber = number, PaymentOrdersNumber = number + "01", Date = At(hour), Summ = sum, MoneyGiven = sum,
                     PaymentMode = cash ? PaidOrders.PaymentModeCasch : PaidOrders.PaymentModeEcCard, Paid = true,
                     IsReversal = sum < 0, PersonnelId = 1, PersonnelName = "Anna", LevelDetailId = 3, LevelDetailText = "Tisch 3",
-                    OrderMode = 2, ProductCount = items.Length
+                    OrderMode = IxnoNo.Receipt.OrderModeTakeAway, ProductCount = items.Length
                 }, items.ToList()).Result);
             }
         }
