@@ -218,7 +218,7 @@ namespace PrisaLor.Module
                 File.WriteAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) +Path.DirectorySeparatorChar+ 
                                    "BlitzKasseDownloads"+Path.DirectorySeparatorChar + 
                                    "DatevBuchungstapelExport" + Path.DirectorySeparatorChar + csvFilename,report);
-                //Compress k'n'k
+                //Compress
                 CompressionUtility.CreateSample(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar +
                                                 "BlitzKasseDownloads" + Path.DirectorySeparatorChar + "DatevBuchungstapelExport.zip",null,Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar +
                                                                                                                                                                                    "BlitzKasseDownloads" + Path.DirectorySeparatorChar + "DatevBuchungstapelExport");
@@ -261,7 +261,7 @@ namespace PrisaLor.Module
                 File.WriteAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) +Path.DirectorySeparatorChar+ 
                                    "BlitzKasseDownloads"+Path.DirectorySeparatorChar + 
                                    "DatevBuchungstapelExport" + Path.DirectorySeparatorChar + csvFilename,report);
-                //Compress k'n'k
+                //Compress
                 CompressionUtility.CreateSample(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar +
                                                 "BlitzKasseDownloads" + Path.DirectorySeparatorChar + "DatevBuchungstapelExport.zip",null,Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar +
                                                                                                                                                               "BlitzKasseDownloads" + Path.DirectorySeparatorChar + "DatevBuchungstapelExport");
@@ -306,7 +306,7 @@ namespace PrisaLor.Module
                 File.WriteAllLines(Environment.GetFolderPath(Environment.SpecialFolder.Personal) +Path.DirectorySeparatorChar+ 
                                    "BlitzKasseDownloads"+Path.DirectorySeparatorChar + 
                                    "DatevBuchungstapelExport" + Path.DirectorySeparatorChar + csvFilename,report);
-                //Compress k'n'k
+                //Compress
                 CompressionUtility.CreateSample(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar +
                                                 "BlitzKasseDownloads" + Path.DirectorySeparatorChar + "DatevBuchungstapelExport.zip",null,Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar +
                                                                                                                                                               "BlitzKasseDownloads" + Path.DirectorySeparatorChar + "DatevBuchungstapelExport");
