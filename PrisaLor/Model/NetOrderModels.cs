@@ -8,6 +8,7 @@ using LorsaLio.Utility;
 using IxnoNo;
 using IxnoNo.Wrappers;
 using Nancy;
+using PrisaLor.Extension;
 
 namespace PrisaLor.Model
 {
@@ -165,8 +166,7 @@ namespace PrisaLor.Model
 
             if (startDate != 0 && endDate != 0)
             {
-                var temp = await ReturnedOrderItemsModule.GetAllReturnedOrderItems();
-                returns = temp
+                returns = (await ReturnedOrderItemsModule.GetAllReturnedOrderItems())
                     .Where(a => a.ReversalDate >= startDate && a.ReversalDate <= endDate).ToList();
             }
             else
@@ -210,8 +210,7 @@ namespace PrisaLor.Model
 
             if (startDate != 0 && endDate != 0)
             {
-                var temp = await ReturnedOrderItemsModule.GetAllReturnedOrderItems();
-                returns = temp
+                returns = (await ReturnedOrderItemsModule.GetAllReturnedOrderItems())
                     .Where(a => a.ReversalDate >= startDate && a.ReversalDate <= endDate).ToList();
             }
             else
@@ -260,7 +259,7 @@ namespace PrisaLor.Model
         public static bool HasDeskAccess(this NancyModule module)
         {
             var session = GetSession(module);
-            return session != null && session.SessionUser.Settings[7];
+            return session != null && session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs];
         }
     }
 

@@ -51,10 +51,10 @@ namespace PrisaLor.Module
                 {
                     if (await LorsaLio.Module.CategoriesModule.SaveCategory(category).ConfigureAwait(false))
                     {
-                        var test = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
-                        SessionDispatcher.SharedSession.Categories.Add(test);
-                        test.PrinterId = category.PrinterId;
-                        category = test;
+                        var createdCategory = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
+                        SessionDispatcher.SharedSession.Categories.Add(createdCategory);
+                        createdCategory.PrinterId = category.PrinterId;
+                        category = createdCategory;
                     }
                 }
 
@@ -76,7 +76,7 @@ namespace PrisaLor.Module
                         Comment = "OFFICE_CATEGORIES",
                         EntryType = "110",
                         OriginalValue = category.Id.ToString(),
-                        ChangedValue = ((object)category).ToString()
+                        ChangedValue = category.ToString()
                     });
                 }
                 else
@@ -86,7 +86,7 @@ namespace PrisaLor.Module
                         Comment = "OFFICE_CATEGORIES",
                         EntryType = "120",
                         OriginalValue = category.Id.ToString(),
-                        ChangedValue = ((object)category).ToString()
+                        ChangedValue = category.ToString()
                     });
                 }
                 return Response.AsJson(SessionDispatcher.SharedSession.Categories);
@@ -97,8 +97,7 @@ namespace PrisaLor.Module
 
                 if (category.Id != 0)
                 {
-                    var category2 = category;
-                    if (await LorsaLio.Module.CategoriesModule.SaveCategory(category2).ConfigureAwait(false))
+                    if (await LorsaLio.Module.CategoriesModule.SaveCategory(category).ConfigureAwait(false))
                     {
                         SessionDispatcher.SharedSession.Categories[SessionDispatcher.SharedSession.Categories.IndexOf(SessionDispatcher.SharedSession.Categories.First((Category x) => x.Id == category.Id))] = category;
                     }
@@ -111,10 +110,10 @@ namespace PrisaLor.Module
                 {
                     if (await LorsaLio.Module.CategoriesModule.SaveCategory(category).ConfigureAwait(false))
                     {
-                        var test = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
-                        SessionDispatcher.SharedSession.Categories.Add(test);
-                        test.PrinterId = category.PrinterId;
-                        category = test;
+                        var createdCategory = await LorsaLio.Module.CategoriesModule.GetLastCreatedCategory().ConfigureAwait(false);
+                        SessionDispatcher.SharedSession.Categories.Add(createdCategory);
+                        createdCategory.PrinterId = category.PrinterId;
+                        category = createdCategory;
                     }
                 }
                 if (category.PrinterId == 0)
@@ -134,7 +133,7 @@ namespace PrisaLor.Module
                         Comment = "OFFICE_CATEGORIES",
                         EntryType = "110",
                         OriginalValue = category.Id.ToString(),
-                        ChangedValue = ((object)category).ToString()
+                        ChangedValue = category.ToString()
                     });
                 }
                 else
@@ -144,7 +143,7 @@ namespace PrisaLor.Module
                         Comment = "OFFICE_CATEGORIES",
                         EntryType = "120",
                         OriginalValue = category.Id.ToString(),
-                        ChangedValue = ((object)category).ToString()
+                        ChangedValue = category.ToString()
                     });
                 }
                 return new InventoryModel[]
@@ -169,7 +168,7 @@ namespace PrisaLor.Module
                     Comment = "OFFICE_CATEGORIES",
                     EntryType = "130",
                     OriginalValue = category.Id.ToString(),
-                    ChangedValue = ((object)category).ToString()
+                    ChangedValue = category.ToString()
                 });
                 return new InventoryModel[]
                 {
@@ -193,7 +192,7 @@ namespace PrisaLor.Module
                     Comment = "OFFICE_CATEGORIES",
                     EntryType = "130",
                     OriginalValue = category.Id.ToString(),
-                    ChangedValue = ((object)category).ToString()
+                    ChangedValue = category.ToString()
                 });
                 return Response.AsJson(SessionDispatcher.SharedSession.Categories);
             });

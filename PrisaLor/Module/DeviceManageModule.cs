@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using PrisaLor.Containers;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using LorsaLio.Module;
 using LorsaLio.Print;
@@ -22,7 +23,7 @@ namespace PrisaLor.Module
                 
                 string sessionId = ((string)Request.Query["me"].Value).Replace("\"","").Replace("/","");
                 var session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId)) : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 return View["DeviceManager"];
             });
@@ -48,10 +49,10 @@ namespace PrisaLor.Module
                 if (!new[] { "png", "jpg", "jpeg", "gif", "bmp" }.Contains(file.Name.Split('.').Last().ToLowerInvariant()))
                     return null;
                 var fileName = $"{DateUtility.ToMillisecondEpoch(DateTime.Now)}.{file.Name.Split('.').Last()}";
-                using (var fileSteam = System.IO.File.OpenWrite(
+                using (var fileStream = System.IO.File.OpenWrite(
                     $"{Environment.GetFolderPath(Environment.SpecialFolder.Personal)}{System.IO.Path.DirectorySeparatorChar}FenviZaImages{System.IO.Path.DirectorySeparatorChar}{fileName}"))
                 {
-                    file.Value.CopyTo(fileSteam);
+                    file.Value.CopyTo(fileStream);
                 }
 
                 await SettingsParameterModule.SaveSettingsParameter(
@@ -111,26 +112,26 @@ namespace PrisaLor.Module
                 initCommands.AddRange(printer.InitPrinterCommand);
                 initCommands.AddRange(printer.OpenCashDrawerCommand);
 
-                var request0 = new PrintRequest
+                var drawerRequest = new PrintRequest
                 {
                     PrinterName = fromJson[0].CashDrawerPort,
                     Payload = initCommands.ToArray(),
                 };
 
-                var httpWebRequest1 = (HttpWebRequest)WebRequest.Create(
+                var printWebRequest = (HttpWebRequest)WebRequest.Create(
                     $"http://{Request.UserHostAddress.Replace("::1", "localhost")}:8005/print");
-                httpWebRequest1.ContentType = "application/json";
-                httpWebRequest1.Method = "POST";
+                printWebRequest.ContentType = "application/json";
+                printWebRequest.Method = "POST";
 
-                using (var streamWriter = new System.IO.StreamWriter(httpWebRequest1.GetRequestStream()))
+                using (var streamWriter = new System.IO.StreamWriter(printWebRequest.GetRequestStream()))
                 {
-                    streamWriter.Write(JsonConvert.SerializeObject(request0));
+                    streamWriter.Write(JsonConvert.SerializeObject(drawerRequest));
                     streamWriter.Flush();
                     streamWriter.Close();
                 }
 
-                using var streamReader1 = new System.IO.StreamReader((httpWebRequest1.GetResponse() as HttpWebResponse)?.GetResponseStream() ?? throw new InvalidOperationException());
-                streamReader1.ReadToEnd();
+                using var printReader = new System.IO.StreamReader((printWebRequest.GetResponse() as HttpWebResponse)?.GetResponseStream() ?? throw new InvalidOperationException());
+                printReader.ReadToEnd();
                 
                 return Response.AsJson(true);
             });

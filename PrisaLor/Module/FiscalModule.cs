@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using PrisaLor.Utility;
 using LorsaLio.Module;
@@ -62,7 +63,7 @@ namespace PrisaLor.Module
                     ? SessionDispatcher.Sessions.FirstOrDefault(x => x.SessionId.Equals(sessionId))
                     : null;
 
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                     return HttpStatusCode.BadRequest;
 
                 return View["FiscalSettings"];
@@ -136,17 +137,17 @@ namespace PrisaLor.Module
 
             Post("/ActivateRksv", async _ =>
             {
-                var acceptableRksvWrapper = this.Bind<ActivateModel>();
+                var activation = this.Bind<ActivateModel>();
 
                 var response = RksvSignature.RksvInfoFromHttp(new ActivateRksvWrapper
                 {
-                    RegisterId = acceptableRksvWrapper.RegisterName,
+                    RegisterId = activation.RegisterName,
                     // ReSharper disable once StringLiteralTypo
-                    AesKey = acceptableRksvWrapper.AesKey,
+                    AesKey = activation.AesKey,
                     // ReSharper disable once StringLiteralTypo
-                    AesChecksum = acceptableRksvWrapper.AesChecksum,
-                    Pin = acceptableRksvWrapper.Pin,
-                    ReceiptId = acceptableRksvWrapper.ReceiptPrefix
+                    AesChecksum = activation.AesChecksum,
+                    Pin = activation.Pin,
+                    ReceiptId = activation.ReceiptPrefix
                 }, "localhost");
                 SessionDispatcher.SharedSession.CurrentConfig.Cin = response.Cin;
                 await SettingsParameterModule.SaveSettingsParameter(

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using PrisaLor.Containers;
+using PrisaLor.Extension;
 using PrisaLor.Model;
 using PrisaLor.Utility.Tse;
 using LorsaLio.Module;
@@ -97,7 +98,7 @@ namespace PrisaLor.Module
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
                     : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -110,7 +111,7 @@ namespace PrisaLor.Module
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
                     : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -123,7 +124,7 @@ namespace PrisaLor.Module
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
                     : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -147,7 +148,7 @@ namespace PrisaLor.Module
                 var session = SessionDispatcher.Sessions.Any()
                     ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId))
                     : null;
-                if (session == null || !session.SessionUser.Settings[7])
+                if (session == null || !session.SessionUser.Settings[(int)UserSetting.AccessToDeskIDs])
                 {
                     return new Response { StatusCode = HttpStatusCode.BadRequest };
                 }
@@ -156,9 +157,7 @@ namespace PrisaLor.Module
                 if (attempts.Count > 0)
                 {
                     var lastAttempt = JsonConvert.DeserializeObject<InitTse>(attempts.Last().ChangedValue);
-                    var dt = new DateTime();
-                    dt = DateUtility.FromMillisecondEpoch(dt, lastAttempt.Date);
-                    activationDate = dt.ToString();
+                    activationDate = DateUtility.FromMillisecondEpoch(new DateTime(), lastAttempt.Date).ToString();
                 }
                 var wrapper = new InitTseWrapper
                 {
@@ -224,7 +223,7 @@ namespace PrisaLor.Module
                 return Response.AsJson(status);
             });
 
-            Post<Response>("/SaveTseSettingsWeb", async paramter =>
+            Post<Response>("/SaveTseSettingsWeb", async _ =>
             {
                 var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any()
@@ -262,10 +261,10 @@ namespace PrisaLor.Module
 
                 if (wrapper.SwissbitTse)
                 {
-                    var statusIfr = TseHttpCommunication.InitializeSwissbit(initTse, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
+                    var swissbitStatus = TseHttpCommunication.InitializeSwissbit(initTse, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                         ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                         : Request.UserHostAddress);
-                    if (!statusIfr.IsInitialized)
+                    if (!swissbitStatus.IsInitialized)
                     {
                         return Response.AsJson(false);
                     }
@@ -293,7 +292,7 @@ namespace PrisaLor.Module
                 return Response.AsJson(true);
             });
 
-            Post<Response>("/SaveTseSettings", async paramter =>
+            Post<Response>("/SaveTseSettings", async _ =>
             {
                 var sessionId = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
                 var session = SessionDispatcher.Sessions.Any()
@@ -323,10 +322,10 @@ namespace PrisaLor.Module
                 wrapper.Date = DateUtility.ToMillisecondEpoch(DateTime.Now);
                 if (wrapper.SwissbitTse)
                 {
-                    var statusIfr = TseHttpCommunication.InitializeSwissbit(wrapper, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
+                    var swissbitStatus = TseHttpCommunication.InitializeSwissbit(wrapper, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                         ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                         : Request.UserHostAddress);
-                    if (!statusIfr.IsInitialized)
+                    if (!swissbitStatus.IsInitialized)
                     {
                         return Response.AsJson(false);
                     }
@@ -571,10 +570,9 @@ namespace PrisaLor.Module
                     TimeAdminAuth = pin,
                     SerialNumber = new byte[] {}
                 };
-                var status = TseHttpCommunication.MapErsToKey(ersToKey, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
+                return TseHttpCommunication.MapErsToKey(ersToKey, !string.IsNullOrWhiteSpace(SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress)
                     ? SessionDispatcher.SharedSession.CurrentConfig.TseIpAddress
                     : Request.UserHostAddress);
-                return status;
             });
 
             Get<Response>("/UnblockAdmin", o =>
