@@ -1,8 +1,8 @@
 namespace LorsaLio.Messages
 {
-    public class PelnoToNotFoundMessage : BaseMessage
+    public class RksvSecureChipNotFoundMessage : BaseMessage
     {
-        public PelnoToNotFoundMessage(string messageText)
+        public RksvSecureChipNotFoundMessage(string messageText)
         {
             MessageName = "RksvSecureChipNotFound";
             Payload = messageText;
