@@ -44,7 +44,7 @@ namespace GarnoFen.Data.DbAdapter
             return soldProductsList;
         }
 
-        public async Task<List<SoldProduct>> GetddddddSoldProducts()
+        public async Task<List<SoldProduct>> GetAllSoldProductsUnguarded()
         {
             var soldProductsList = new List<SoldProduct>();
 

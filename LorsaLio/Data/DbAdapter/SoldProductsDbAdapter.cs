@@ -56,7 +56,7 @@ namespace LorsaLio.Data.DbAdapter
             return soldProductsList;
         }
 
-        public async Task<List<SoldProduct>> GetddddddSoldProducts()
+        public async Task<List<SoldProduct>> GetAllSoldProductsUnguarded()
         {
             var soldProductsList = new List<SoldProduct>();
 
