@@ -27,7 +27,7 @@ namespace LorsaLio.Module
             }
         }
 
-        public static string CreateGroebderExport()
+        public static string CreateGobdExport()
         {
             var adapter = new DataTableDbAdapter(Constants.MySqlConnection);
 
