@@ -1,17 +1,17 @@
 namespace LorsaLio.Export.Dsfinvk
 {
-    public class DSVinkConfig
+    public class DsfinvkConfig
     {
         public string lang { get; set; }
-        public DSVinkSettingJson  setting  {get; set; }
-        public DSVinkSettingJson GetHandlerSetting()
+        public DsfinvkSettingJson  setting  {get; set; }
+        public DsfinvkSettingJson GetHandlerSetting()
         {
-            var settings = new DSVinkSettingJson();
+            var settings = new DsfinvkSettingJson();
             this.setting = settings;
             return settings;
         }
     }
-    public class DSVinkSettingJson
+    public class DsfinvkSettingJson
     {
         public string TSESerialNummer { get; set; }
         public string TSESignatur { get; set; }
