@@ -92,7 +92,7 @@ namespace IxnoNo
         public int CustomerDisplayLeftCharsCount { get; set; } // CUSTOMER_DISPLAY_LEFT_CHARS_COUNT
         public int CustomerDisplayServerPort { get; set; } // CUSTOMER_DISPLAY_SERVER_PORT
         public int DefaultPrinterId { get; set; } // DEFAULT_PRINTER_ID
-        public int DefaultPrintServerPort { get; set; } // DEFAULT_PRINTER_ID
+        public int DefaultPrintServerPort { get; set; } // DEFAULT_PRINT_SERVER_PORT
         public int SecondaryPrinterId { get; set; } // SECONDARY_PRINTER_ID
         public int FtpServerPort { get; set; } // FTP_SERVER_PORT
         public int KdsLimit { get; set; } // KDS_LIMIT
