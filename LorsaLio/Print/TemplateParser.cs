@@ -371,7 +371,7 @@ namespace LorsaLio.Print
         public static string[] SplitBrackets(string input, string splitter)
         {
             var pattern = @"\[(" + splitter + @")\]";
-            return Regex.Split(input, pattern).OfType<string>().ToArray();
+            return Regex.Split(input, pattern);
         }
 
         public static string[] SquareBracketContents(string input)
@@ -382,13 +382,13 @@ namespace LorsaLio.Print
         public static string[] SplitSpecial(string input)
         {
             var pattern = @"\[\({([^]]*)\}\)\]";
-            return Regex.Split(input, pattern).OfType<string>().ToArray();
+            return Regex.Split(input, pattern);
         }
 
         public static string[] SplitChevrons(string input, string keyword)
         {
             var pattern = @"\<(" + keyword + @")\>";
-            return Regex.Split(input, pattern).OfType<string>().ToArray();
+            return Regex.Split(input, pattern);
         }
 
         public static string ParseBrackets(string input, string keyword, string replace)
@@ -1148,7 +1148,7 @@ namespace LorsaLio.Print
                 byteWise.AddRange(driver.LineFeedCommand);
             }
             byteWise.AddRange(driver.CutPaperCommand);
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
 
@@ -1404,7 +1404,7 @@ namespace LorsaLio.Print
             var toast = toDisplay[0].Substring(0, lineSize) + toDisplay[1].Substring(0, lineSize);
             var byteList=new List<byte>() {0x0C};
            byteList.AddRange(Encoding.GetEncoding(850).GetBytes(toast));
-           return byteList.OfType<byte>().ToArray();
+           return byteList.ToArray();
         }
 
         public static byte[] PrintToCustomerDisplay(List<string> toDisplay, byte[] prefix = null)
@@ -1674,7 +1674,7 @@ namespace LorsaLio.Print
                 byteWise.AddRange(driver.LineFeedCommand);
             }
             byteWise.AddRange(driver.CutPaperCommand);
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
         public static async Task<byte[]> SendReceipt(Receipt receiptId, string table, string user, bool returnProduct = false, byte[] bitmap = null,
@@ -1782,7 +1782,7 @@ namespace LorsaLio.Print
             }
             byteWise.AddRange(driver.CutPaperCommand);
             byteWise.AddRange(driver.OpenCashDrawerCommand);
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
         public static async Task<byte[]> SendWebOrderReceipt(Receipt receiptId, string table, string user = null, bool returnProduct = false, byte[] bitmap = null,
@@ -1889,7 +1889,7 @@ namespace LorsaLio.Print
 
             byteWise.AddRange(new byte[]{0x1b,0x70,0,0x78,0x78});
             byteWise.AddRange(new byte[] { 0x1b, 0x70, 0, 0x78, 0x78 });
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
         public static async Task<byte[]> SendCollectionReceipt(byte[] bitmap, Config configuration)
@@ -1979,7 +1979,7 @@ namespace LorsaLio.Print
             }
             byteWise.AddRange(driver.CutPaperCommand);
             byteWise.AddRange(driver.OpenCashDrawerCommand);
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
         public static async Task<byte[]> SendMonthlyReceipt(byte[] bitmap, Config configuration)
@@ -2069,7 +2069,7 @@ namespace LorsaLio.Print
             }
             byteWise.AddRange(driver.CutPaperCommand);
             byteWise.AddRange(driver.OpenCashDrawerCommand);
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
         public static async Task<byte[]> SendStartReceipt(byte[] bitmap, Config configuration)
@@ -2159,7 +2159,7 @@ namespace LorsaLio.Print
             }
             byteWise.AddRange(driver.CutPaperCommand);
             byteWise.AddRange(driver.OpenCashDrawerCommand);
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
         public static async Task<byte[]> SendAnnualReceipt(byte[] bitmap, Config configuration)
@@ -2249,7 +2249,7 @@ namespace LorsaLio.Print
             }
             byteWise.AddRange(driver.CutPaperCommand);
             byteWise.AddRange(driver.OpenCashDrawerCommand);
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
         public static async Task<byte[]> SendReceipt(Receipt receiptId, byte[] bitmap = null,
@@ -2353,7 +2353,7 @@ namespace LorsaLio.Print
 
             byteWise.AddRange(new byte[] { 0x1b, 0x70, 0, 0x78, 0x78 });
             byteWise.AddRange(new byte[] { 0x1b, 0x70, 0, 0x78, 0x78 });
-            return byteWise.OfType<byte>().ToArray();
+            return byteWise.ToArray();
         }
 
         public static byte SetPrintFont(String command)

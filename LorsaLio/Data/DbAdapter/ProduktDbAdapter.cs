@@ -85,7 +85,7 @@ namespace LorsaLio.Data.DbAdapter
                     Connection.Open();
 
                 string[] selectionArgs = { productId.ToString() };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_products where ID=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_products where ID=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null || !await dataReader.ReadAsync())
@@ -110,7 +110,7 @@ namespace LorsaLio.Data.DbAdapter
                     Connection.Open();
 
                 string[] selectionArgs = { categorieId.ToString() };
-                using (var myCommand = RawQueryCommand("SELECT COUNT(*) AS PRODUCTCOUNT FROM settings.tbl_products where CatID=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT COUNT(*) AS PRODUCTCOUNT FROM settings.tbl_products where CatID=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null || !await dataReader.ReadAsync())
@@ -167,7 +167,7 @@ namespace LorsaLio.Data.DbAdapter
                     Connection.Open();
 
                 string[] selectionArgs = { productPlu ?? "" };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_products where PLU=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_products where PLU=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null || !await dataReader.ReadAsync())
@@ -189,7 +189,7 @@ namespace LorsaLio.Data.DbAdapter
                     Connection.Open();
 
                 string[] selectionArgs = { productPlu ?? "" };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_products where PLU=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_products where PLU=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null)
@@ -254,7 +254,7 @@ namespace LorsaLio.Data.DbAdapter
                 if (Connection.State == ConnectionState.Closed)
                     Connection.Open();
                 string[] selectionArgs = { categoryId.ToString() };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_products where CatID=? order by SortID asc, ID asc", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_products where CatID=? order by SortID asc, ID asc", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null)
@@ -287,7 +287,7 @@ namespace LorsaLio.Data.DbAdapter
                 if (Connection.State == ConnectionState.Closed)
                     Connection.Open();
                 string[] selectionArgs = { barCode ?? "" };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_barcode_to_product WHERE Barcode=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_barcode_to_product WHERE Barcode=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null)
@@ -345,7 +345,7 @@ namespace LorsaLio.Data.DbAdapter
                 if (Connection.State == ConnectionState.Closed)
                     Connection.Open();
                 string[] selectionArgs = { lookup.Id.ToString() };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_barcode_to_product WHERE productId=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_barcode_to_product WHERE productId=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null || !dataReader.HasRows)

@@ -30,7 +30,7 @@ namespace LorsaLio.Data.DbAdapter
                 if (Connection.State == ConnectionState.Closed)
                     Connection.Open();
 
-                using (var myCommand = RawQueryCommand(strSql, null) as MySqlCommand)
+                using (var myCommand = RawQueryCommand(strSql, null))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null || !await dataReader.ReadAsync())
@@ -52,7 +52,7 @@ namespace LorsaLio.Data.DbAdapter
                     Connection.Open();
 
                 string[] selectionArgs = { productSupplementId.ToString() };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_supplements where ID=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_supplements where ID=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null || !await dataReader.ReadAsync())
@@ -78,7 +78,7 @@ namespace LorsaLio.Data.DbAdapter
                 if (Connection.State == ConnectionState.Closed)
                     Connection.Open();
                 string[] selectionArgs = { productSupplementModeId.ToString() };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_supplements where Consisted=1  and  Mode=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_supplements where Consisted=1  and  Mode=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null)
@@ -111,7 +111,7 @@ namespace LorsaLio.Data.DbAdapter
                     Connection.Open();
 
                 string[] selectionArgs = { productSupplementName ?? "" };
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_supplements where SupplementName=?", selectionArgs) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_supplements where SupplementName=?", selectionArgs))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null || !await dataReader.ReadAsync())
@@ -135,7 +135,7 @@ namespace LorsaLio.Data.DbAdapter
                 if (Connection.State == ConnectionState.Closed)
                     Connection.Open();
 
-                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_supplements order by SortID asc", null) as MySqlCommand)
+                using (var myCommand = RawQueryCommand("SELECT * FROM settings.tbl_supplements order by SortID asc", null))
                 {
                     var dataReader = await myCommand.ExecuteReaderAsync();
                     if (dataReader == null)
