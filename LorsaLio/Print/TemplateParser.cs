@@ -38,8 +38,8 @@ namespace LorsaLio.Print
 
             foreach (var csv in blankTemplate)
             {
-                var tammm = csv;
-                if (tammm.Contains("[TOTALTAX]"))
+                var text = csv;
+                if (text.Contains("[TOTALTAX]"))
                 {
                     var totalTax = 0f;
                     var productGroup = drawerPull.SoldProducts.Where(x => x.CategoryId != -20)
@@ -63,57 +63,57 @@ namespace LorsaLio.Print
                     {
                         totalTax = totalPrice - totalPrice / (100 + productGroup.First().TaxName) * 100;
                     }
-                    readyTemplate.Add(tammm.Replace("[TOTALTAX]",
+                    readyTemplate.Add(text.Replace("[TOTALTAX]",
                         $"{model.Entries.Sum(x => x.TaxTotal), 12:########0.00}"));
                     continue;
 
                 }
-                if (tammm.Contains("[TOTALTAXPRICESTORNO]"))
+                if (text.Contains("[TOTALTAXPRICESTORNO]"))
                 {
                     continue;
                 }
-                if (tammm.Contains("[TOTALSTORNOPRODUCTSCOUNT]"))
+                if (text.Contains("[TOTALSTORNOPRODUCTSCOUNT]"))
                 {
                     continue;
                 }
 
-                tammm = tammm.Replace("[REPORTSNUMBER]", drawerPull.ReportNumber.ToString());
-                tammm = tammm.Replace("[USERNAME]", drawerPull.UserName);
-                tammm = tammm.Replace("[DEVICEID]", "PC");
-                tammm = tammm.Replace("[STARTDATE]", DateUtility.FromMillisecondEpoch(default(DateTime), drawerPull.StartDate).ToString());
-                tammm = tammm.Replace("[ENDDATE]", DateUtility.FromMillisecondEpoch(default(DateTime), drawerPull.EndDate).ToString());
+                text = text.Replace("[REPORTSNUMBER]", drawerPull.ReportNumber.ToString());
+                text = text.Replace("[USERNAME]", drawerPull.UserName);
+                text = text.Replace("[DEVICEID]", "PC");
+                text = text.Replace("[STARTDATE]", DateUtility.FromMillisecondEpoch(default(DateTime), drawerPull.StartDate).ToString());
+                text = text.Replace("[ENDDATE]", DateUtility.FromMillisecondEpoch(default(DateTime), drawerPull.EndDate).ToString());
 
                 var currencyName = await SettingsParameterModule.GetSettingsParameterByName("CURRENCY_NAME");
 
-                tammm = tammm.Replace("[CURRENCYSNAME]", currencyName.Value);
-                tammm = tammm.Replace("[TOTALPRICECASHPAYMENT]", $"{model.CashSum, 12:########0.00}");
-                tammm = tammm.Replace("[TOTALTAXCASHPAYMENT]", $"{model.TaxSum, 12:########0.00}");
-                tammm = tammm.Replace("[TOTALPRICEECPAYMENT]", $"{model.ElectronicCashSum, 12:########0.00}");
-                tammm = tammm.Replace("[TOTALTAXECPAYMENT]", $"{model.EcTax, 12:########0.00}");
-                tammm = tammm.Replace("[TOTALPRICESTORNO]", $"{model.CanceledSum, 12:########0.00}");
-                tammm = tammm.Replace("[TOTALINVOICESCOUNT]", $"{model.ReceiptsCount, 12:###########0}");
-                tammm = tammm.Replace("[TOTALSOLDPRODUCTSCOUNT]", $"{model.ProductsCount, 12:###########0}");
-                tammm = tammm.Replace("[TOTALINPUTMONEYCOUNT]", $"{model.InputCount, 12:###########0}");
-                tammm = tammm.Replace("[TOTALINPUTMONEY]", $"{model.InputSum, 12:########0.00}");
-                tammm = tammm.Replace("[TOTALOUTPUTMONEYCOUNT]", $"{model.OutputCount, 12:###########0}");
-                tammm = tammm.Replace("[TOTALOUTPUTMONEY]", $"{model.OutputSum, 12:########0.00}");
-                tammm = tammm.Replace("[STARTCASHINCASHBOX]", $"{fakeStartCash, 12:########0.00}");
-                tammm = tammm.Replace("[CASHINCASHBOX]", $"{model.CashInDrawer, 12:########0.00}");
-                tammm = tammm.Replace("[STARTBONNUMBER]", drawerPull.Receipts.First().ReceiptNumber);
-                tammm = tammm.Replace("[ENDBONNUMBER]", drawerPull.Receipts.Last().ReceiptNumber);
+                text = text.Replace("[CURRENCYSNAME]", currencyName.Value);
+                text = text.Replace("[TOTALPRICECASHPAYMENT]", $"{model.CashSum, 12:########0.00}");
+                text = text.Replace("[TOTALTAXCASHPAYMENT]", $"{model.TaxSum, 12:########0.00}");
+                text = text.Replace("[TOTALPRICEECPAYMENT]", $"{model.ElectronicCashSum, 12:########0.00}");
+                text = text.Replace("[TOTALTAXECPAYMENT]", $"{model.EcTax, 12:########0.00}");
+                text = text.Replace("[TOTALPRICESTORNO]", $"{model.CanceledSum, 12:########0.00}");
+                text = text.Replace("[TOTALINVOICESCOUNT]", $"{model.ReceiptsCount, 12:###########0}");
+                text = text.Replace("[TOTALSOLDPRODUCTSCOUNT]", $"{model.ProductsCount, 12:###########0}");
+                text = text.Replace("[TOTALINPUTMONEYCOUNT]", $"{model.InputCount, 12:###########0}");
+                text = text.Replace("[TOTALINPUTMONEY]", $"{model.InputSum, 12:########0.00}");
+                text = text.Replace("[TOTALOUTPUTMONEYCOUNT]", $"{model.OutputCount, 12:###########0}");
+                text = text.Replace("[TOTALOUTPUTMONEY]", $"{model.OutputSum, 12:########0.00}");
+                text = text.Replace("[STARTCASHINCASHBOX]", $"{fakeStartCash, 12:########0.00}");
+                text = text.Replace("[CASHINCASHBOX]", $"{model.CashInDrawer, 12:########0.00}");
+                text = text.Replace("[STARTBONNUMBER]", drawerPull.Receipts.First().ReceiptNumber);
+                text = text.Replace("[ENDBONNUMBER]", drawerPull.Receipts.Last().ReceiptNumber);
 
-                tammm = tammm.Replace("[LINE]", "_________________________________________");
-                tammm = tammm.Replace("[TAB]", "    ");
-                tammm = tammm.Replace("[DOUBLELINE]", "=======================================");
+                text = text.Replace("[LINE]", "_________________________________________");
+                text = text.Replace("[TAB]", "    ");
+                text = text.Replace("[DOUBLELINE]", "=======================================");
 
-                if (tammm.Contains("[TOTALPRICE]"))
+                if (text.Contains("[TOTALPRICE]"))
                 {
-                    readyTemplate.Add(tammm.Replace("[TOTALPRICE]",
+                    readyTemplate.Add(text.Replace("[TOTALPRICE]",
                         $"{model.SumTaxed, 12:########0.00}"));
                 }
-                else if (tammm.Contains("[CUSTOMBARCODE]"))
+                else if (text.Contains("[CUSTOMBARCODE]"))
                 {
-                    readyTemplate.Add(tammm.Replace("[CUSTOMBARCODE]", ""));
+                    readyTemplate.Add(text.Replace("[CUSTOMBARCODE]", ""));
                     if (pressWurst != null)
                     {
                         try
@@ -140,12 +140,12 @@ namespace LorsaLio.Print
 
                     }
                 }
-                else if (tammm.Contains("[HEADER]"))
+                else if (text.Contains("[HEADER]"))
                 {
 
                     try
                     {
-                        readyTemplate.Add(tammm.Replace("[HEADER]", ""));
+                        readyTemplate.Add(text.Replace("[HEADER]", ""));
                         using (var sr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "BlitzKasseSettings" + Path.DirectorySeparatorChar + "Templates" + Path.DirectorySeparatorChar + "Bon_header.tpl"))
                         {
                             try
@@ -166,26 +166,26 @@ namespace LorsaLio.Print
                     }
 
                 }
-                else if (tammm.Contains("[TOTALPRICEWITHOUTTAX]"))
+                else if (text.Contains("[TOTALPRICEWITHOUTTAX]"))
                 {
-                    readyTemplate.Add(tammm.Replace("[TOTALPRICEWITHOUTTAX]",
+                    readyTemplate.Add(text.Replace("[TOTALPRICEWITHOUTTAX]",
                         $"{model.SumWithoutTax, 12:########0.00}"));
                 }
-                else if (tammm.Contains("[TOTALSUMMSPROTAX]"))
+                else if (text.Contains("[TOTALSUMMSPROTAX]"))
                 {
                     readyTemplate.AddRange(model.Entries.Select(row => row.TaxValue + "%    " + $"{row.WithTaxSum, 12:########0.00}" + "<br>"));
                 }
-                else if (tammm.Contains("[ABSOLUTEVALUESPROTAX]"))
+                else if (text.Contains("[ABSOLUTEVALUESPROTAX]"))
                 {
                     readyTemplate.AddRange(model.Entries.Select(row => row.TaxValue + "%    " + $"{row.TaxTotal, 12:########0.00}" + "<br>"));
                 }
-                else if (tammm.Contains("[TOTALCATEGORIESSTATISTIC]"))
+                else if (text.Contains("[TOTALCATEGORIESSTATISTIC]"))
                 {
                     readyTemplate.AddRange(model.CategoryEntries.Select(row => row.CategoryName + $"{row.CategorySum, 12:########0.00}" + "<br>"));
                 }
                 else
                 {
-                    readyTemplate.Add(tammm);
+                    readyTemplate.Add(text);
                 }
             }
 
@@ -222,9 +222,9 @@ namespace LorsaLio.Print
             var model = (await DrawerPullModule.GetDrawerPull(StaticHelpers.StaticConfig, firstReceipt, lastReceipt)).First();
             var totalPrice = float.Parse(DirectSqlToDataTable.ReturnTable("SELECT sum(summ) as summe FROM storage.tbl_paymentreceipts where bonnumber>=" + firstReceipt + " and bonnumber<=" + lastReceipt).Rows[0]["summe"].ToString());
 
-            foreach (var xVar in blankTemplate)
+            foreach (var templateLine in blankTemplate)
             {
-                var csv = xVar;
+                var csv = templateLine;
                 if (csv.Contains("[TOTALTAX]"))
                 {
                     var totalTax = 0f;
@@ -415,9 +415,9 @@ namespace LorsaLio.Print
             var blankTemplate = new ReceiptTemplateParser().XPullTemplate();
             var readyTemplate = new List<string>();
 
-            foreach (var xVar in blankTemplate)
+            foreach (var templateLine in blankTemplate)
             {
-                var csv = xVar;
+                var csv = templateLine;
                 if (csv.Contains("[TOTALTAX]"))
                 {
                     readyTemplate.Add(csv.Replace("[TOTALTAX]",
@@ -542,14 +542,14 @@ namespace LorsaLio.Print
             var parser = new ReceiptTemplateParser();
             var driver = new PrinterDriver();
 
-            var bite=new List<byte>();
+            var bytes=new List<byte>();
             foreach (var order in orders)
             {
                 var template = await parser.ParseKitchenReceipt(order);
-                bite.AddRange(GetRawPrint(template,driver));
+                bytes.AddRange(GetRawPrint(template,driver));
             }
 
-            return bite.ToArray();
+            return bytes.ToArray();
         }
 
         public static async Task<byte[]> SendKitchenDisplayDone(List<SoldProduct> orders, string printHandle)
@@ -558,14 +558,14 @@ namespace LorsaLio.Print
             var parser = new ReceiptTemplateParser();
             var driver = new PrinterDriver();
 
-            var bite = new List<byte>();
+            var bytes = new List<byte>();
             foreach (var order in orders)
             {
                 var template = await parser.ParseKitchenReceipt(order);
-                bite.AddRange(GetRawPrint(template, driver));
+                bytes.AddRange(GetRawPrint(template, driver));
             }
 
-            return bite.ToArray();
+            return bytes.ToArray();
         }
 
         public static void PrintNetworkBalanceReceipt(string ipAddress,int port, List<CompositeOrderItem> orders)
@@ -666,21 +666,21 @@ namespace LorsaLio.Print
             }
             if (StaticHelpers.StaticConfig.PrintSaldoSingleProducts | runReceipt)
             {
-                foreach (var foo in printersAndOrders)
+                foreach (var printerOrders in printersAndOrders)
                 {
                     PrinterDriver printerDriver;
                     try
                     {
-                        printerDriver = await PrinterDriversModule.GetPrinterDriverByName(foo.Key);
+                        printerDriver = await PrinterDriversModule.GetPrinterDriverByName(printerOrders.Key);
                     }
                     catch (Exception e)
                     {
                         return null;
                     }
 
-                    if (foo.Value.Count != 0)
+                    if (printerOrders.Value.Count != 0)
                     {
-                        var packedList = PackOrderItems(foo.Value);
+                        var packedList = PackOrderItems(printerOrders.Value);
 
                         foreach (var pack in packedList)
                         {
@@ -712,31 +712,31 @@ namespace LorsaLio.Print
             }
             else
             {
-                foreach (var foo in printersAndOrders)
+                foreach (var printerOrders in printersAndOrders)
                 {
                     PrinterDriver printerDriver;
                     try
                     {
-                        printerDriver = await PrinterDriversModule.GetPrinterDriverByName(foo.Key);
+                        printerDriver = await PrinterDriversModule.GetPrinterDriverByName(printerOrders.Key);
                     }
                     catch (Exception e)
                     {
                         return null;
                     }
 
-                    if (foo.Value.Count != 0)
+                    if (printerOrders.Value.Count != 0)
                     {
                         try
                         {
                             if (StaticHelpers.StaticConfig.UseCondenceSaldoProductsFunction)
                             {
-                                var packedList = PackOrderItems(foo.Value);
-                                var template = parser.BalanceReceiptTemplate(foo.Key, table, level, user, packedList, false);
+                                var packedList = PackOrderItems(printerOrders.Value);
+                                var template = parser.BalanceReceiptTemplate(printerOrders.Key, table, level, user, packedList, false);
                                 var byteTransfer=new List<byte>(GetRawPrint(template, printerDriver));
                                 accumulator.Add(new KeyValuePair<string, byte[]>(printerDriver.WinHandle, byteTransfer.ToArray()));
                                 continue;
                             }
-                            var template2 = parser.BalanceReceiptTemplate(foo.Key, table, level, user, foo.Value, false);
+                            var template2 = parser.BalanceReceiptTemplate(printerOrders.Key, table, level, user, printerOrders.Value, false);
                             accumulator.Add(new KeyValuePair<string, byte[]>(printerDriver.WinHandle, GetRawPrint(template2, printerDriver)));
                         }
                         catch (Exception e)
@@ -795,22 +795,22 @@ namespace LorsaLio.Print
             }
             if (StaticHelpers.StaticConfig.PrintSaldoSingleProducts | runReceipt)
             {
-                foreach (var foo in printersAndOrders)
+                foreach (var printerOrders in printersAndOrders)
                 {
                     PrinterDriver printerDriver;
                     try
                     {
-                        printerDriver = await PrinterDriversModule.GetPrinterDriverByName(foo.Key);
+                        printerDriver = await PrinterDriversModule.GetPrinterDriverByName(printerOrders.Key);
                     }
                     catch (Exception e)
                     {
                         return null;
                     }
 
-                    if (foo.Value.Count == 0)
+                    if (printerOrders.Value.Count == 0)
                         continue;
 
-                    foreach (var orderItem in foo.Value)
+                    foreach (var orderItem in printerOrders.Value)
                     {
                         if (accumulator.Any(x => x.Key.Contains(printerDriver.WinHandle)))
                         {
@@ -831,30 +831,30 @@ namespace LorsaLio.Print
             }
             else
             {
-                foreach (var foo in printersAndOrders)
+                foreach (var printerOrders in printersAndOrders)
                 {
                     PrinterDriver printerDriver;
                     try
                     {
-                        printerDriver = await PrinterDriversModule.GetPrinterDriverByName(foo.Key);
+                        printerDriver = await PrinterDriversModule.GetPrinterDriverByName(printerOrders.Key);
                     }
                     catch (Exception e)
                     {
                         return null;
                     }
 
-                    if (foo.Value.Count != 0)
+                    if (printerOrders.Value.Count != 0)
                     {
                         try
                         {
                             if (StaticHelpers.StaticConfig.UseCondenceSaldoProductsFunction)
                             {
-                                var packedList = PackOrderItems(foo.Value);
-                                var template = parser.BalanceReceiptTemplate(foo.Key, table, level, user, packedList, false);
+                                var packedList = PackOrderItems(printerOrders.Value);
+                                var template = parser.BalanceReceiptTemplate(printerOrders.Key, table, level, user, packedList, false);
                                 accumulator.Add(new KeyValuePair<string, byte[]>(printerDriver.WinHandle, GetRawPrint(template, printerDriver)));
                                 continue;
                             }
-                            var template2 = parser.BalanceReceiptTemplate(foo.Key, table, level, user, foo.Value, false);
+                            var template2 = parser.BalanceReceiptTemplate(printerOrders.Key, table, level, user, printerOrders.Value, false);
                             accumulator.Add(new KeyValuePair<string, byte[]>(printerDriver.WinHandle, GetRawPrint(template2, printerDriver)));
                         }
                         catch (Exception e)
@@ -1401,9 +1401,9 @@ namespace LorsaLio.Print
                 toDisplay[0] += " ";
             while (toDisplay[1].Length < lineSize)
                 toDisplay[1] += " ";
-            var toast = toDisplay[0].Substring(0, lineSize) + toDisplay[1].Substring(0, lineSize);
+            var displayText = toDisplay[0].Substring(0, lineSize) + toDisplay[1].Substring(0, lineSize);
             var byteList=new List<byte>() {0x0C};
-           byteList.AddRange(Encoding.GetEncoding(850).GetBytes(toast));
+           byteList.AddRange(Encoding.GetEncoding(850).GetBytes(displayText));
            return byteList.ToArray();
         }
 
@@ -1417,11 +1417,11 @@ namespace LorsaLio.Print
                 toDisplay[0] += " ";
             while (toDisplay[1].Length < lineSize)
                 toDisplay[1] += " ";
-            var toast="";
+            var displayText="";
             if (prefix != null)
-                toast = " "+Encoding.Default.GetString(prefix) + toDisplay[0].Substring(0, lineSize) + "\n\r" + toDisplay[1].Substring(0, lineSize);
+                displayText = " "+Encoding.Default.GetString(prefix) + toDisplay[0].Substring(0, lineSize) + "\n\r" + toDisplay[1].Substring(0, lineSize);
             else
-                toast = toDisplay[0].Substring(0, lineSize) + "\n\r" + toDisplay[1].Substring(0, lineSize);
+                displayText = toDisplay[0].Substring(0, lineSize) + "\n\r" + toDisplay[1].Substring(0, lineSize);
             if (StaticHelpers.StaticConfig.UseSeconderyDisplay)
             {
 
@@ -1432,7 +1432,7 @@ namespace LorsaLio.Print
                 {
                     using (var outputFile = new StreamWriter(filePath))
                     {
-                        outputFile.WriteLine(toast);
+                        outputFile.WriteLine(displayText);
                     }
                 }
                 catch (Exception e)
@@ -1442,7 +1442,7 @@ namespace LorsaLio.Print
                 return null;
             }
             var toWrite = new List<byte>() {0x0C};
-            toWrite.AddRange(Encoding.GetEncoding(850).GetBytes(toast));
+            toWrite.AddRange(Encoding.GetEncoding(850).GetBytes(displayText));
             return toWrite.ToArray();
         }
 
