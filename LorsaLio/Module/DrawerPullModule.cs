@@ -210,18 +210,18 @@ namespace LorsaLio.Module
             List<SoldProduct> soldProducts;
             if (endReceiptNumber == 0)
             {
-                var tmppi = await PaymentModule.GetSoldProductsBetweenBonNumbers(pulls[pulls.Count() - 1].StartReceiptNumber.ToString(),
+                var soldProductsInRange = await PaymentModule.GetSoldProductsBetweenBonNumbers(pulls[pulls.Count() - 1].StartReceiptNumber.ToString(),
                     pulls[pulls.Count() - 1].EndReceiptNumber.ToString());
-                soldProducts = tmppi.OrderBy(x => x.Date).ToList();
+                soldProducts = soldProductsInRange.OrderBy(x => x.Date).ToList();
                 startReceiptNumber = pulls[pulls.Count() - 1].StartReceiptNumber;
                 endReceiptNumber = pulls[pulls.Count() - 1].EndReceiptNumber;
             }
             else
             {
-                var tmppi =
+                var soldProductsInRange =
                     await
                         PaymentModule.GetSoldProductsBetweenBonNumbers(startReceiptNumber.ToString(), endReceiptNumber.ToString());
-                soldProducts = tmppi.OrderBy(x => x.Date).ToList();
+                soldProducts = soldProductsInRange.OrderBy(x => x.Date).ToList();
             }
             model.StartReceiptNumber = int.Parse(soldProducts.First().ReceiptNumber);
             model.EndReceiptNumber = int.Parse(soldProducts.Last().ReceiptNumber);
@@ -294,7 +294,7 @@ namespace LorsaLio.Module
             model.InputSum = soldProducts.Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
             model.OutputSum = soldProducts.Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
 
-            var buf =
+            var paidOrderList =
                 await PaymentModule.GetPaidOrdersByNumbersAsync(startReceiptNumber, endReceiptNumber);
             try
             {
@@ -307,7 +307,7 @@ namespace LorsaLio.Module
                 model.ReportNumber = 1;
             }
 
-            foreach (var paidOrders in buf.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeEcCard) && !y.LevelDetailText.Equals("Input//Output")))
+            foreach (var paidOrders in paidOrderList.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeEcCard) && !y.LevelDetailText.Equals("Input//Output")))
             {
                 model.EcTax +=
                     soldProducts.Where(
@@ -317,13 +317,13 @@ namespace LorsaLio.Module
             }
 
             model.CashSum =
-                buf.Where(x => x.PaymentMode.Contains("Cash") && x.LevelDetailId != -20 && x.Summ > 0).Sum(x => x.Summ);
+                paidOrderList.Where(x => x.PaymentMode.Contains("Cash") && x.LevelDetailId != -20 && x.Summ > 0).Sum(x => x.Summ);
             model.ElectronicCashSum =
-                buf.Where(x => !x.PaymentMode.Contains("Cash") && x.Summ > 0).Sum(x => x.Summ);
-            model.CanceledSum = buf.Where(x => x.IsReversal).Sum(x => x.Summ);
-            model.ReceiptsCount = buf.Count();
+                paidOrderList.Where(x => !x.PaymentMode.Contains("Cash") && x.Summ > 0).Sum(x => x.Summ);
+            model.CanceledSum = paidOrderList.Where(x => x.IsReversal).Sum(x => x.Summ);
+            model.ReceiptsCount = paidOrderList.Count();
             model.Pulls = pulls;
-            model.CashInDrawer = buf.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
+            model.CashInDrawer = paidOrderList.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
             return new[] { model };
         }
 
@@ -398,14 +398,14 @@ namespace LorsaLio.Module
             model.Entries = drawerTaxReportRows.OrderBy(x => x.TaxValue).ToArray();
 
 
-            var groupping = sales.GroupBy(item => item.UserName).Select(relation => new
+            var salesByUser = sales.GroupBy(item => item.UserName).Select(relation => new
             {
                 UserName = relation.Key,
                 ProductSum = relation.Sum(a => a.Count * a.Price)
             });
 
             var userGrowthStatistic = new List<UserReportRow>();
-            foreach (var product in groupping)
+            foreach (var product in salesByUser)
             {
                 userGrowthStatistic.Add(new UserReportRow
                 {
@@ -453,7 +453,7 @@ namespace LorsaLio.Module
             model.InputSum = sales.Where(x => x.CategoryId == -20 && x.Price > 0).Sum(x => x.Price);
             model.OutputSum = sales.Where(x => x.CategoryId == -20 && x.Price < 0).Sum(x => x.Price);
 
-            var buf =
+            var paidOrderList =
                 (await PaymentModule.GetAllPaidOrders()).Where(
                     a =>
                         Int32.Parse(a.ReceiptNumber) >= startReceiptNumber &&
@@ -469,7 +469,7 @@ namespace LorsaLio.Module
                 model.ReportNumber = 1;
             }
 
-            foreach (var paidOrders in buf.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeEcCard) && !y.LevelDetailText.Equals("Input//Output")))
+            foreach (var paidOrders in paidOrderList.Where(y => y.PaymentMode.Equals(PaidOrders.PaymentModeEcCard) && !y.LevelDetailText.Equals("Input//Output")))
             {
                 model.EcTax +=
                     sales.Where(
@@ -479,13 +479,13 @@ namespace LorsaLio.Module
             }
 
             model.CashSum =
-                buf.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
+                paidOrderList.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
             model.ElectronicCashSum =
-                buf.Where(x => !x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
-            model.CanceledSum = buf.Where(x => x.IsReversal).Sum(x => x.Summ);
-            model.ReceiptsCount = buf.Count;
+                paidOrderList.Where(x => !x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
+            model.CanceledSum = paidOrderList.Where(x => x.IsReversal).Sum(x => x.Summ);
+            model.ReceiptsCount = paidOrderList.Count;
             model.Pulls = pulls;
-            model.CashInDrawer = buf.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
+            model.CashInDrawer = paidOrderList.Where(x => x.PaymentMode.Contains("Cash")).Sum(x => x.Summ);
             return new[] { model };
         }
     }
