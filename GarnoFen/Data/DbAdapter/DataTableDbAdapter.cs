@@ -18,47 +18,47 @@ namespace GarnoFen.Data.DbAdapter
 
         public async Task<System.Data.DataTable> GetDataTableFromQuery(string query)
         {
-            var gdt = new System.Data.DataTable();
+            var table = new System.Data.DataTable();
 
             try
             {
                 var mda = new MySqlDataAdapter(query, new MySqlConnection(ConnectionString));
-                await mda.FillAsync(gdt);
+                await mda.FillAsync(table);
             }
             catch (Exception e)
             {
 
             }
 
-            return gdt;
+            return table;
         }
 
         public System.Data.DataTable GetDataTableFromQueryStandard(string query)
         {
-            var gdt = new System.Data.DataTable();
+            var table = new System.Data.DataTable();
 
             try
             {
                 var mda = new MySqlDataAdapter(query, new MySqlConnection(ConnectionString));
-                mda.Fill(gdt);
+                mda.Fill(table);
             }
             catch (Exception e)
             {
 
             }
 
-            return gdt;
+            return table;
         }
 
         public static async Task<int> WriteCom(string writeCom, List<string> entries)
         {
-            var con01 = new MySqlConnection(Constants.MySqlConnection);
+            var connection = new MySqlConnection(Constants.MySqlConnection);
             var cmd = new MySqlCommand()
             {
-                Connection = con01,
+                Connection = connection,
                 CommandType = CommandType.Text
             };
-            con01.Open();
+            connection.Open();
             cmd.CommandText = writeCom;
             foreach (var s in entries)
             {
@@ -75,7 +75,7 @@ namespace GarnoFen.Data.DbAdapter
                 Console.WriteLine(e);
             }
 
-            con01.Close();
+            connection.Close();
 
             return toReturn;
         }

@@ -41,14 +41,14 @@ namespace GarnoFen.Data.DbAdapter
         //Parameter 1 ist das SQL-Statement velches geprüft werden soll. Die Parameterliste kann NULL sein wenn es keine Parameter gibt.
         public static bool InsertQuery(string query, List<string> parameters = null)
         {
-            var con01 = new MySqlConnection(ConnectionString);
+            var connection = new MySqlConnection(ConnectionString);
             var cmd = new MySqlCommand()
             {
-                Connection = con01,
+                Connection = connection,
                 CommandType = CommandType.Text
             };
 
-            con01.Open();
+            connection.Open();
 
             cmd.CommandText = query;
 
@@ -66,11 +66,11 @@ namespace GarnoFen.Data.DbAdapter
             }
             catch (Exception)
             {
-                con01.Close();
+                connection.Close();
                 return false;
             }
 
-            con01.Close();
+            connection.Close();
             return true;
         }
     }

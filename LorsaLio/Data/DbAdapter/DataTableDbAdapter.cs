@@ -18,46 +18,46 @@ namespace LorsaLio.Data.DbAdapter
 
         public async Task<DataTable> GetDataTableFromQuery(string query)
         {
-            var gdt = new DataTable();
+            var table = new DataTable();
 
             try
             {
                 var mySqlDataAdapter = new MySqlDataAdapter(query, new MySqlConnection(ConnectionString));
-                await mySqlDataAdapter.FillAsync(gdt);
+                await mySqlDataAdapter.FillAsync(table);
             }
             catch (Exception e)
             {
                 throw;
             }
-            return gdt;
+            return table;
         }
 
         public DataTable GetDataTableFromQueryStandard(string query)
         {
-            var gdt = new DataTable();
+            var table = new DataTable();
 
             try
             {
                 var mySqlDataAdapter = new MySqlDataAdapter(query, new MySqlConnection(ConnectionString));
 
-                mySqlDataAdapter.Fill(gdt);
+                mySqlDataAdapter.Fill(table);
             }
             catch (Exception e)
             {
                 throw;
             }
 
-            return gdt;
+            return table;
         }
 
         public static async Task<int> WriteCom(string writeCom, List<string> entries)
         {
-            var con01 = new MySqlConnection(Constants.MySqlConnection);
-            var command = new MySqlCommand {Connection = con01, CommandType = CommandType.Text};
-            con01.Open();
+            var connection = new MySqlConnection(Constants.MySqlConnection);
+            var command = new MySqlCommand {Connection = connection, CommandType = CommandType.Text};
+            connection.Open();
             command.CommandText = writeCom;
-            foreach (var i in entries)
-                command.Parameters.AddWithValue("", i);
+            foreach (var entry in entries)
+                command.Parameters.AddWithValue("", entry);
             var toReturn = 0;
             try
             {
@@ -68,7 +68,7 @@ namespace LorsaLio.Data.DbAdapter
                 Console.WriteLine(x);
             }
 
-            con01.Close();
+            connection.Close();
 
             return toReturn;
         }

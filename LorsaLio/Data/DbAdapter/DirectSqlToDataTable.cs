@@ -12,19 +12,19 @@ namespace LorsaLio.Data.DbAdapter
 
         public static DataTable ReturnTable(string query, List<string> parameters = null)
         {
-            var gdt = new DataTable();
+            var table = new DataTable();
             try
             {
-                var gDataAdapter = new MySqlDataAdapter(query, ConnectionString);
+                var dataAdapter = new MySqlDataAdapter(query, ConnectionString);
                 if (parameters != null)
-                    foreach (var i in parameters)
+                    foreach (var parameter in parameters)
                     {
-                        gDataAdapter.SelectCommand.Parameters.AddWithValue("", i);
+                        dataAdapter.SelectCommand.Parameters.AddWithValue("", parameter);
                     }
 
-                using (new MySqlCommandBuilder(gDataAdapter))
+                using (new MySqlCommandBuilder(dataAdapter))
                 {
-                    gDataAdapter.Fill(gdt);
+                    dataAdapter.Fill(table);
                 }
             }
             catch (Exception)
@@ -32,20 +32,20 @@ namespace LorsaLio.Data.DbAdapter
                 // ignored
             }
 
-            return gdt;
+            return table;
         }
 
         public static bool InsertQuery(string query, List<string> parameters = null)
         {
-            var con01 = new MySqlConnection(ConnectionString);
+            var connection = new MySqlConnection(ConnectionString);
 
-            var command = new MySqlCommand {Connection = con01, CommandType = CommandType.Text};
-            con01.Open();
+            var command = new MySqlCommand {Connection = connection, CommandType = CommandType.Text};
+            connection.Open();
             command.CommandText = query;
             if (parameters != null)
-                foreach (var i in parameters)
+                foreach (var parameter in parameters)
                 {
-                    command.Parameters.AddWithValue("", i);
+                    command.Parameters.AddWithValue("", parameter);
                 }
 
             try
@@ -54,11 +54,11 @@ namespace LorsaLio.Data.DbAdapter
             }
             catch (Exception)
             {
-                con01.Close();
+                connection.Close();
                 return false;
             }
 
-            con01.Close();
+            connection.Close();
             return true;
         }
     }
