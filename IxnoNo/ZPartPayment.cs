@@ -98,19 +98,19 @@ namespace IxnoNo
 
 					//r.tax calculate
 
-					float taxedPrice1 = (priceTotal) / (100f + r.Tax) * r.Tax;//tax
-					float taxedPrice2 = priceTotal - taxedPrice1; //prriceWithoutTax
-					float taxedPrice3 = priceTotal; //prriceWithTax
+					float taxAmount = (priceTotal) / (100f + r.Tax) * r.Tax;
+					float priceWithoutTax = priceTotal - taxAmount;
+					float priceWithTax = priceTotal;
 
-					taxedPrice1 = RoundFloat(taxedPrice1, 3);
-					taxedPrice2 = RoundFloat(taxedPrice2, 3);
-					taxedPrice3 = RoundFloat(taxedPrice3, 3);
+					taxAmount = RoundFloat(taxAmount, 3);
+					priceWithoutTax = RoundFloat(priceWithoutTax, 3);
+					priceWithTax = RoundFloat(priceWithTax, 3);
 
 					try
 					{
-						taxrelation.TotalBrutto = taxrelation.TotalBrutto + taxedPrice3;
-						taxrelation.TotalAbsoluteTax = taxrelation.TotalAbsoluteTax + taxedPrice1;
-						taxrelation.TotalNetto = taxrelation.TotalNetto + taxedPrice2;
+						taxrelation.TotalBrutto = taxrelation.TotalBrutto + priceWithTax;
+						taxrelation.TotalAbsoluteTax = taxrelation.TotalAbsoluteTax + taxAmount;
+						taxrelation.TotalNetto = taxrelation.TotalNetto + priceWithoutTax;
 					}
 					catch (Exception)
 					{
@@ -118,26 +118,26 @@ namespace IxnoNo
 					}
 
 					TotalPrice += priceTotal;
-					TotalPriceWithoutTax += taxedPrice2;
-					TotalTax += taxedPrice1;
+					TotalPriceWithoutTax += priceWithoutTax;
+					TotalTax += taxAmount;
 
 					if (Equals(order.PaymentMode, PaidOrders.PaymentModeCasch))
 					{
 						TotalPriceCashPayment += priceTotal;
-						TotalTaxCashPayment += taxedPrice1;
+						TotalTaxCashPayment += taxAmount;
 					}
 
 					if (Equals(order.PaymentMode, PaidOrders.PaymentModeEcCard))
 					{
 						TotalPriceEcPayment += priceTotal;
-						TotalTaxEcPayment += taxedPrice1;
+						TotalTaxEcPayment += taxAmount;
 					}
 
 					if (!r.Reversal)
 						continue;
 
 					TotalPriceStorno += priceTotal;
-					TotalTaxPriceStorno += taxedPrice1;
+					TotalTaxPriceStorno += taxAmount;
 					TotalStornoProductsCount += r.Count;
 				}
 				catch (Exception)

@@ -163,11 +163,11 @@ namespace GarnoFen.Module
             }
         }
 
-        public static string GetXmlAsString(string myxml)
+        public static string GetXmlAsString(string xmlPath)
         {
             var doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(myxml);
+            doc.Load(xmlPath);
             var sb = new StringWriter();
             var tw = new XmlTextWriter(sb);
             doc.WriteTo(tw);

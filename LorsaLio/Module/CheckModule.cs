@@ -98,8 +98,8 @@ namespace LorsaLio.Module
                     return false;
                 }
 
-                int comopitionCount = await CompositeOrderItemModule.GetCompositeOrderItemsCount();
-                if (comopitionCount == Constants.NoFindIndex)
+                int compositeOrderItemsCount = await CompositeOrderItemModule.GetCompositeOrderItemsCount();
+                if (compositeOrderItemsCount == Constants.NoFindIndex)
                 {
                     return false;
                 }

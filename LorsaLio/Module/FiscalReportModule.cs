@@ -141,11 +141,11 @@ namespace LorsaLio.Module
             }
         }
 
-        public static string GetXmlAsString(string myxml)
+        public static string GetXmlAsString(string xmlPath)
         {
             var doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(myxml);
+            doc.Load(xmlPath);
 
             var stringWriter = new StringWriter();
             var xmlTextWriter = new XmlTextWriter(stringWriter);

@@ -130,9 +130,9 @@ namespace LorsaLio.Module
 				return price;
 			}
 
-			var rabato = product.Price / 100f * (100 - happyHour.Discount);
-			var manuel = (product.HappyHourPrice >= 0) ? product.HappyHourPrice : rabato;
-			price = (manuel > rabato) ? manuel : rabato;
+			var discountedPrice = product.Price / 100f * (100 - happyHour.Discount);
+			var happyHourPrice = (product.HappyHourPrice >= 0) ? product.HappyHourPrice : discountedPrice;
+			price = (happyHourPrice > discountedPrice) ? happyHourPrice : discountedPrice;
 
 			return price;
 		}

@@ -164,7 +164,7 @@ namespace LorsaLio.Module
                 return false;
             }
 
-            var poN = DateUtility.ToMillisecondEpoch(DateTime.Now).ToString();
+            var paymentOrdersNumber = DateUtility.ToMillisecondEpoch(DateTime.Now).ToString();
 
             var paidOrder = new PaidOrders
             {
@@ -172,7 +172,7 @@ namespace LorsaLio.Module
                 Paid = false,
                 IsReversal = false,
                 ProductCount = 1,
-                PaymentOrdersNumber = poN,
+                PaymentOrdersNumber = paymentOrdersNumber,
                 Date = DateUtility.ToMillisecondEpoch(DateTime.Now),
                 Summ = sum,
                 PersonnelId = activeUser.Id,
@@ -195,7 +195,7 @@ namespace LorsaLio.Module
             {
                 new SoldProduct
                 {
-                    PaymentOrderNumber = poN,
+                    PaymentOrderNumber = paymentOrdersNumber,
                     Count = 1,
                     Date = DateUtility.ToMillisecondEpoch(DateTime.Now),
                     Plu = "Input//Output",

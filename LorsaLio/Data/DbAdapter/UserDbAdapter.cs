@@ -73,7 +73,7 @@ namespace LorsaLio.Data.DbAdapter
                 const string loginColumn = "Login";
                 const string passwordColumn = "Password";
                 const string discountColumn = "Discount";
-                const string auserSettingsColumn = "UserSetting";
+                const string userSettingsColumn = "UserSetting";
                 const string statusColumn = "Status";
                 const string aktivColumn = "aktiv";
                 const string magneticKeyColumn = "MagneticKey";
@@ -87,7 +87,7 @@ namespace LorsaLio.Data.DbAdapter
 
                 for (var i = 1; i <= Constants.UserSettingsArrayLength; i++)
                 {
-                    values.Put(auserSettingsColumn + i.ToString(), toInsert.Settings[i - 1]);
+                    values.Put(userSettingsColumn + i.ToString(), toInsert.Settings[i - 1]);
                 }
 
                 values.Put(statusColumn, toInsert.Status);
@@ -281,7 +281,7 @@ namespace LorsaLio.Data.DbAdapter
             const string login = "Login";
             const string password = "Password";
             const string discount = "Discount";
-            const string auserSettings = "UserSetting";
+            const string userSettingsColumn = "UserSetting";
             const string status = "Status";
             const string keyAktiv = "aktiv";
             const string magneticKey = "MagneticKey";
@@ -300,7 +300,7 @@ namespace LorsaLio.Data.DbAdapter
 
             for (var i = 1; i <= Constants.UserSettingsArrayLength; i++)
             {
-                toReturn.Settings.Add(reader.GetInt32(reader.GetOrdinal(auserSettings + i.ToString())) != 0);
+                toReturn.Settings.Add(reader.GetInt32(reader.GetOrdinal(userSettingsColumn + i.ToString())) != 0);
             }
             return toReturn;
         }
