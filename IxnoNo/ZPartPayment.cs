@@ -209,7 +209,7 @@ namespace IxnoNo
 			var separator = Constants.CsvSeparater;
 			var end = Constants.LineEnd;
 
-			var json = "ID" + separator + "ReportNumber" + separator + "StartDate" + separator + "EndDate" + separator +
+			return "ID" + separator + "ReportNumber" + separator + "StartDate" + separator + "EndDate" + separator +
 					   "PersonalID" + separator + "PersonalName" + separator + "TotalPrice" + separator +
 					   "TotalPriceWithoutTax" + separator + "TotalTax" + separator + "TotalPriceCashPayment" + separator +
 					   "TotalTaxCashPayment" + separator + "TotalPriceECPayment" + separator + "TotalTaxECPayment" + separator +
@@ -218,8 +218,6 @@ namespace IxnoNo
 					   "TotalInputMoney" + separator + "TotalInputMoneyCount" + separator + "TotalOutputMoney" + separator +
 					   "TotalOutputMoneyCount" + separator + "StartCashInCashBox" + separator + "CashInCashBox" + separator +
 					   "TotalCategoriesStatictic" + separator + end;
-
-			return json;
 		}
 
 		private static float RoundFloat(float value, int scale)

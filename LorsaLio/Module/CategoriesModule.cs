@@ -84,8 +84,7 @@ namespace LorsaLio.Module
         public static async Task<List<Category>> GetAllCategoriesByMode(int mode)
         {
             CategoryDbAdapter dba = new CategoryDbAdapter(Constants.MySqlConnection);
-            List<Category> allCategories = await dba.GetAllCategoriesByMode(mode);
-            return allCategories;
+            return await dba.GetAllCategoriesByMode(mode);
         }
 
         public static async Task<string[]> GetAllCategoriesNamesArray()

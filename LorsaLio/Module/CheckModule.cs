@@ -18,8 +18,7 @@ namespace LorsaLio.Module
         /// </summary>
         public static bool CheckSystemEnvironment()
         {
-            bool databaseCheckResult = CheckDatabase().Result;
-            return databaseCheckResult;
+            return CheckDatabase().Result;
         }
 
         public static async Task<bool> CheckDatabase()

@@ -161,8 +161,7 @@ namespace LorsaLio.Module
 
         public static async Task<List<CompositeOrderItem>> GetAllCompositeOrderItemsByTableId(int tableId)
         {
-            var list = await new CompositeOrderItemsDbAdapter(Constants.MySqlConnection).GetAllCompositeOrderItemsByTableId(tableId);
-            return list;
+            return await new CompositeOrderItemsDbAdapter(Constants.MySqlConnection).GetAllCompositeOrderItemsByTableId(tableId);
         }
 
         public static async Task<List<CompositeOrderItem>> GetAllCompositeOrderItemsByTableName(string name)

@@ -43,8 +43,7 @@ namespace LorsaLio.Module
         {
             int productCount = count + activeOrders.Where(x => x.ProductId == product.Id)
                     .Sum(x => x.ProductCount);
-            bool result = product.ProductConsisted >= productCount;
-            return result;
+            return product.ProductConsisted >= productCount;
         }
 
         public static async Task<CompositeOrderItem> AddOrderToListAsync(Product product, ActiveSessionModel activeSession, int productCount, string supplement = "", int count = 1, bool saldo = false)
@@ -244,15 +243,13 @@ namespace LorsaLio.Module
 
         public static string GenerateOrderItemIdName(int listSize, string userName, int levelDetailId)
         {
-            int levelId = levelDetailId;
             int indx = 1;
             if (listSize != -1)
             {
                 indx = listSize;
             }
 
-            string ret = $"{userName}_{levelId}_{DateUtility.ToMillisecondEpoch(DateTime.Now)}_{indx}_{Randomizer.Next(100)}";
-            return ret;
+            return $"{userName}_{levelDetailId}_{DateUtility.ToMillisecondEpoch(DateTime.Now)}_{indx}_{Randomizer.Next(100)}";
         }
 
         public static async Task<bool> RemoveAllOrderItems(ActiveSessionModel activeSession)

@@ -102,8 +102,7 @@ namespace LorsaLio.Module
         //##########################################################################################################################################
         public static async Task<int> GetPrintersInCategoryCount()
         {
-            var result = await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetRowCount();
-            return result;
+            return await new PrinterInCategoriesDbAdapter(Constants.MySqlConnection).GetRowCount();
         }
     }
 }

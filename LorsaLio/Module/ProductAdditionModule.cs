@@ -45,8 +45,7 @@ namespace LorsaLio.Module
         //##########################################################################################################################################
         public static async Task<ProductAddition> GetProductAdditionById(int productAdditionId)
         {
-            var result = await new ProductAdditionDbAdapter(Constants.MySqlConnection).GetProductAdditionById(productAdditionId);
-            return result;
+            return await new ProductAdditionDbAdapter(Constants.MySqlConnection).GetProductAdditionById(productAdditionId);
         }
 
         //##########################################################################################################################################
@@ -55,22 +54,19 @@ namespace LorsaLio.Module
         /// </summary>
         public static async Task<ProductAddition> GetLastCreatedProductAddition()
         {
-            var result = await new ProductAdditionDbAdapter(Constants.MySqlConnection).GetLastCreated();
-            return result;
+            return await new ProductAdditionDbAdapter(Constants.MySqlConnection).GetLastCreated();
         }
 
         //##########################################################################################################################################
         public static async Task<ProductAddition> GetProductAdditionByName(string productAdditionName)
         {
-            var result = await new ProductAdditionDbAdapter(Constants.MySqlConnection).GetProductAdditionByName(productAdditionName);
-            return result;
+            return await new ProductAdditionDbAdapter(Constants.MySqlConnection).GetProductAdditionByName(productAdditionName);
         }
 
         //##########################################################################################################################################
         public static async Task<ProductAddition> GetProductAdditionById(string productAdditionId)
         {
-            var result = await GetProductAdditionById(ParserUtility.GetIntFromString(productAdditionId));
-            return result;
+            return await GetProductAdditionById(ParserUtility.GetIntFromString(productAdditionId));
         }
 
         //##########################################################################################################################################
@@ -99,8 +95,7 @@ namespace LorsaLio.Module
         //##########################################################################################################################################
         public static async Task<int> GetProductAdditionsCount()
         {
-            var result = await new ProductAdditionDbAdapter(Constants.MySqlConnection).GetRowCount();
-            return result;
+            return await new ProductAdditionDbAdapter(Constants.MySqlConnection).GetRowCount();
         }
     }
 }

@@ -367,9 +367,7 @@ namespace LorsaLio.Module
 		public static string GetCsvFromProductsList(List<Product> productsList)
 		{
 			if (productsList == null) return "";
-			var productsCsv = productsList.Where(product => product != null).Aggregate("", (current, product) => current + product.ToCsv() + Constants.LineEnd);
-
-			return productsCsv;
+			return productsList.Where(product => product != null).Aggregate("", (current, product) => current + product.ToCsv() + Constants.LineEnd);
 		}
 
 		public static async Task<int> GetProductsCount() => await new ProductDbAdapter(Constants.MySqlConnection).GetRowCount();

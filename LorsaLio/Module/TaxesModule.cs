@@ -17,8 +17,7 @@ namespace LorsaLio.Module
         public static async Task<List<Tax>> GetAllTaxes()
         {
             TaxesDbAdapter taxesDbAdapter = new TaxesDbAdapter(Constants.MySqlConnection);
-            List<Tax> taxList = await taxesDbAdapter.GetAllTaxes();
-            return taxList;
+            return await taxesDbAdapter.GetAllTaxes();
         }
 
         public static async Task<int> DeleteTax(int id)
@@ -32,15 +31,13 @@ namespace LorsaLio.Module
         public static async Task<Tax> GetTaxById(int taxId)
         {
             TaxesDbAdapter taxesDbAdapter = new TaxesDbAdapter(Constants.MySqlConnection);
-            Tax result = await taxesDbAdapter.GetTaxById(taxId);
-            return result;
+            return await taxesDbAdapter.GetTaxById(taxId);
         }
 
         public static async Task<Tax> GetTaxByName(string taxName)
         {
             TaxesDbAdapter taxesDbAdapter = new TaxesDbAdapter(Constants.MySqlConnection);
-            Tax result = await taxesDbAdapter.GetTaxByName(taxName);
-            return result;
+            return await taxesDbAdapter.GetTaxByName(taxName);
         }
 
         public static async Task<bool> IsDefaultTaxInConfigSet()
@@ -112,8 +109,7 @@ namespace LorsaLio.Module
         public static async Task<Tax> GetLastCreatedTax()
         {
             TaxesDbAdapter taxesDbAdapter = new TaxesDbAdapter(Constants.MySqlConnection);
-            Tax value = await taxesDbAdapter.GetLastCreated();
-            return value;
+            return await taxesDbAdapter.GetLastCreated();
         }
 
         public static async Task<string[]> GetAllTaxesNamesArray()
@@ -181,15 +177,13 @@ namespace LorsaLio.Module
         public static async Task<int> GetTaxesCount()
         {
             TaxesDbAdapter dbAdapter = new TaxesDbAdapter(Constants.MySqlConnection);
-            int count = await dbAdapter.GetRowCount();
-            return count;
+            return await dbAdapter.GetRowCount();
         }
 
         public static async Task<bool> CheckTaxesTableStructure()
         {
             TaxesDbAdapter dbAdapter = new TaxesDbAdapter(Constants.MySqlConnection);
-            bool value = await dbAdapter.CheckTableStructureFromTaxes();
-            return value;
+            return await dbAdapter.CheckTableStructureFromTaxes();
         }
     }
 }

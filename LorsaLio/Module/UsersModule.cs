@@ -11,8 +11,7 @@ namespace LorsaLio.Module
         public static async Task<List<User>> GetAllUsers()
         {
             UserDbAdapter userDbAdapter = new UserDbAdapter(Constants.MySqlConnection);
-            List<User> sqlitePcl = await userDbAdapter.GetAllUsers();
-            return sqlitePcl;
+            return await userDbAdapter.GetAllUsers();
         }
 
         public static async Task<string[]> GetAllUsersLoginStringArray()
@@ -112,36 +111,31 @@ namespace LorsaLio.Module
         public static async Task<User> GetUserByPassword(string password)
         {
             UserDbAdapter userDbAdapter = new UserDbAdapter(Constants.MySqlConnection);
-            var user = await userDbAdapter.GetUserByPassword(password);
-            return user;
+            return await userDbAdapter.GetUserByPassword(password);
         }
 
         public static async Task<User> GetUserByMagneticKey(string key)
         {
             UserDbAdapter userDbAdapter = new UserDbAdapter(Constants.MySqlConnection);
-            var user = await userDbAdapter.GetUserByMagneticKey(key);
-            return user;
+            return await userDbAdapter.GetUserByMagneticKey(key);
         }
 
         public static async Task<User> GetUserById(int userId)
         {
             UserDbAdapter userDbAdapter = new UserDbAdapter(Constants.MySqlConnection);
-            var user = await userDbAdapter.GetUserById(userId);
-            return user;
+            return await userDbAdapter.GetUserById(userId);
         }
 
         public static async Task<User> GetUserByLogin(string userLogin)
         {
             UserDbAdapter userDbAdapter = new UserDbAdapter(Constants.MySqlConnection);
-            var user = await userDbAdapter.GetUserByLogin(userLogin);
-            return user;
+            return await userDbAdapter.GetUserByLogin(userLogin);
         }
 
         public static async Task<User> GetUserByName(string userName)
         {
             UserDbAdapter userDbAdapter = new UserDbAdapter(Constants.MySqlConnection);
-            var user = await userDbAdapter.GetUserByName(userName);
-            return user;
+            return await userDbAdapter.GetUserByName(userName);
         }
 
         public static async Task<bool> SaveUser(User user)
@@ -199,8 +193,7 @@ namespace LorsaLio.Module
         public static async Task<int> GetUsersCount()
         {
             UserDbAdapter userDbAdapter = new UserDbAdapter(Constants.MySqlConnection);
-            var count = await userDbAdapter.GetRowCount();
-            return count;
+            return await userDbAdapter.GetRowCount();
         }
     }
 }

@@ -183,8 +183,7 @@ namespace LorsaLio.Data.DbAdapter
             var values = new ContentValues();
             try
             {
-                var areaName = area.AreaName;
-                values.Put("AreaName", areaName);
+                values.Put("AreaName", area.AreaName);
                 values.Put("AreaMode", area.AreaMode);
                 values.Put("DeviceID", area.DeviceId);
                 values.Put("Kod_Sinchro", "useless");

@@ -231,8 +231,7 @@ namespace LorsaLio.Data.DbAdapter
         private static ContentValues GetContentValuesFromCategory(Category category)
         {
             ContentValues values = new ContentValues();
-            string catName = category.Name;
-            values.Put("Catname", catName);
+            values.Put("Catname", category.Name);
             values.Put("Catcolor", category.Color);
             values.Put("SortID", category.SortId);
             values.Put("Mode", category.Mode);

@@ -36,8 +36,7 @@ namespace LorsaLio.Data.DbAdapter
                         return null;
                     }
 
-                    CompositeOrderItem compositeOrderItem = GetCompositeOrderItemsFromResult(dataReader);
-                    return compositeOrderItem;
+                    return GetCompositeOrderItemsFromResult(dataReader);
                 }
             }
         }
@@ -59,8 +58,7 @@ namespace LorsaLio.Data.DbAdapter
                         return null;
                     }
 
-                    CompositeOrderItem compositeOrderItem = GetCompositeOrderItemsFromResult(dataReader);
-                    return compositeOrderItem;
+                    return GetCompositeOrderItemsFromResult(dataReader);
                 }
             }
         }
@@ -381,14 +379,12 @@ namespace LorsaLio.Data.DbAdapter
             cv.Put("tpPLU", compositeOrderItem.Plu);
             cv.Put("tpKellnerID", compositeOrderItem.UserId);
             cv.Put("tpKellnerName", compositeOrderItem.UserName);
-            string productName = compositeOrderItem.ProductName;
-            cv.Put("tpProdName", productName);
+            cv.Put("tpProdName", compositeOrderItem.ProductName);
             cv.Put("tpProdVol", compositeOrderItem.ProductCount);
             cv.Put("tpProdDiscount", compositeOrderItem.ProductDiscount);
             cv.Put("tpProdPrice", compositeOrderItem.ProductPrice);
             cv.Put("tpProdTax", compositeOrderItem.ProductTax);
-            long date = compositeOrderItem.Date;
-            cv.Put("tpDate", date);
+            cv.Put("tpDate", compositeOrderItem.Date);
             cv.Put("tpCatID", compositeOrderItem.CategoryId);
             cv.Put("tpRabatt", compositeOrderItem.IsDiscounted);
             cv.Put("tpHappyHour", compositeOrderItem.IsHappyHour);
@@ -400,8 +396,7 @@ namespace LorsaLio.Data.DbAdapter
             cv.Put("tpBestellTalonPrint", compositeOrderItem.OrderTalonPrint);
             cv.Put("tpKundenRabatt", compositeOrderItem.CustomerDiscount);
             cv.Put("tpZutaten", ProductOrderItemConverter.ConvertProductAdditionsVectorToCsv(compositeOrderItem.ProductAdditionsList?.ToList()));
-            string supplementName = compositeOrderItem.ProductSupplementName;
-            cv.Put("tpBeilage", supplementName);
+            cv.Put("tpBeilage", compositeOrderItem.ProductSupplementName);
             cv.Put("tpComment", compositeOrderItem.Comment);
             cv.Put("tpSitzplatz", compositeOrderItem.PlaceNumber);
             cv.Put("tpGang", compositeOrderItem.CourseNumber);

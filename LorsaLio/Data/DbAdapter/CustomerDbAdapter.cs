@@ -307,11 +307,9 @@ namespace LorsaLio.Data.DbAdapter
                 customerValues.Put("CustomerCard", customer.CustomerCard);
                 customerValues.Put("CustomerDiscount", customer.CustomerDiscount);
                 customerValues.Put("CustomerComment", customer.CustomerComment);                   
-                var creationDate = customer.CustomerCreationDate;
-                customerValues.Put("CustomerDate", creationDate);
+                customerValues.Put("CustomerDate", customer.CustomerCreationDate);
 
-                var birthday = customer.CustomerBirthday;
-                customerValues.Put("CustomerBirthday", birthday);
+                customerValues.Put("CustomerBirthday", customer.CustomerBirthday);
             }
             catch (Exception e)
             {

@@ -199,14 +199,10 @@ namespace LorsaLio.Data.DbAdapter
         {
             var cv = new ContentValues();
             cv.Put("ReportNumber", zReport.ReportNumber);
-            var startDate = zReport.StartDate;
-            cv.Put("StartDate", startDate);
-            var endDate = zReport.EndDate;
-            cv.Put("EndDate", endDate);
-            var personalId = zReport.UserId;
-            cv.Put("userid", personalId);
-            var personalName = zReport.UserName;
-            cv.Put("username", personalName);
+            cv.Put("StartDate", zReport.StartDate);
+            cv.Put("EndDate", zReport.EndDate);
+            cv.Put("userid", zReport.UserId);
+            cv.Put("username", zReport.UserName);
             cv.Put("StartBonNumber", zReport.StartBonNumber);
             cv.Put("EndBonNumber", zReport.EndBonNumber);
 

@@ -183,8 +183,7 @@ namespace LorsaLio.Data.DbAdapter
             toAdd.ImageMode = reader.GetInt32(reader.GetOrdinal("LevelImageMode"));
             toAdd.PriceDeviation = reader.GetInt32(reader.GetOrdinal("LevelPriceDeviation"));
             toAdd.TakeoutOrder = reader.GetInt32(reader.GetOrdinal("SetOutOfHouseAsDefault")) != 0;
-            var runCust = reader.GetInt32(reader.GetOrdinal("ShowCustomerDialogByNewTable")) == 0 ? false : true;
-            toAdd.RunCustomerSelect = runCust;
+            toAdd.RunCustomerSelect = reader.GetInt32(reader.GetOrdinal("ShowCustomerDialogByNewTable")) != 0;
 
             // Fixing potential imageMode issue
             if (toAdd.ImageMode != 1 || string.IsNullOrEmpty(toAdd.ImageName))
@@ -200,14 +199,12 @@ namespace LorsaLio.Data.DbAdapter
             var cv = new ContentValues();
             try
             {
-                var tempstr = level.Name;
-                cv.Put("LevelName", tempstr);
+                cv.Put("LevelName", level.Name);
                 cv.Put("LevelColor", level.Color);
                 cv.Put("SortID", level.SortId);
                 cv.Put("LevelMode", level.ModeId);
                 cv.Put("LevelTaxMode", level.TaxMode);
-                var description = level.Description;
-                cv.Put("LevelText", description);
+                cv.Put("LevelText", level.Description);
 
                 var levelUsersListString = "";
                 if (level.Users != null)

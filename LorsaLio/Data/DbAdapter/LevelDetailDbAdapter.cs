@@ -286,10 +286,8 @@ namespace LorsaLio.Data.DbAdapter
         {
             var cv = new ContentValues();
             cv.Put("LevelID", levelDetail.LevelId);
-            var tempstr = levelDetail.Name;
-            cv.Put("LevelDetailName", tempstr);
-            var tempstr2 = levelDetail.Description;
-            cv.Put("LevelDetailText", tempstr2);
+            cv.Put("LevelDetailName", levelDetail.Name);
+            cv.Put("LevelDetailText", levelDetail.Description);
             cv.Put("LevelDetailColor", levelDetail.ColorString);
             cv.Put("SortId", levelDetail.SortId);
 

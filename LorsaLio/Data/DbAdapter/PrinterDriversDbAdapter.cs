@@ -176,8 +176,7 @@ namespace LorsaLio.Data.DbAdapter
         private static ContentValues GetContentValuesFromPrinterDriver(PrinterDriver printerDriver)
         {
             var values = new ContentValues();
-            string name=printerDriver.Name;
-            values.Put("tpPrinterName", name);
+            values.Put("tpPrinterName", printerDriver.Name);
             values.Put("tpPrinterServerIP", printerDriver.IpAdress);
             values.Put("tpPrinterPort", printerDriver.Port);
             values.Put("tpPrinterCharCountProLine", printerDriver.LineCharCount);

@@ -191,8 +191,7 @@ namespace LorsaLio.Data.DbAdapter
         private static ContentValues GetContentValuesFromProductAddition(ProductAddition productAddition)
         {
             var values = new ContentValues();
-            string name= productAddition.Name;
-            values.Put("AdditionsName", name);
+            values.Put("AdditionsName", productAddition.Name);
             values.Put("Price1", productAddition.Price1);
             values.Put("Price2", productAddition.Price2);
             values.Put("Price3", productAddition.Price3);

@@ -536,8 +536,7 @@ namespace LorsaLio.Data.DbAdapter
         {
             var contentValues = new ContentValues();
             contentValues.Put("PLU", product.Plu);
-            string utf8 = product.Name;
-            contentValues.Put("ProdName", utf8);
+            contentValues.Put("ProdName", product.Name);
             contentValues.Put("CatID", product.CategoryId);
             contentValues.Put("Price", product.Price);
             contentValues.Put("PriceHH", product.HappyHourPrice);

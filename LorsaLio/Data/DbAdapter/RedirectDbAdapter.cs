@@ -76,9 +76,7 @@ namespace LorsaLio.Data.DbAdapter
             {
                 var contentValue = GetContentValuesFromRedirect(toInsert);
 
-                var result = await InsertAsync(DbTableName, contentValue);
-
-                return result;
+                return await InsertAsync(DbTableName, contentValue);
             }
             catch (Exception)
             {

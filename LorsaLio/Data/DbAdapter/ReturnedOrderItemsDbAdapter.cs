@@ -77,9 +77,7 @@ namespace LorsaLio.Data.DbAdapter
             {
                 var contentValue = GetContentValuesFromReturnedOrderItems(returnedOrderItem);
 
-                var result = await InsertAsync(DbTableName, contentValue);
-
-                return result;
+                return await InsertAsync(DbTableName, contentValue);
             }
             catch (Exception)
             {
@@ -100,9 +98,7 @@ namespace LorsaLio.Data.DbAdapter
                     contentValue.Add(GetContentValuesFromReturnedOrderItems(c));
                 }
 
-                var result = await InsertManyAsync(DbTableName, contentValue);
-
-                return result;
+                return await InsertManyAsync(DbTableName, contentValue);
             }
             catch (Exception)
             {
@@ -133,9 +129,7 @@ namespace LorsaLio.Data.DbAdapter
         {
             try
             {
-                var result = await DeleteAsync(DbTableName, null, null);
-
-                return result;
+                return await DeleteAsync(DbTableName, null, null);
             }
             catch (Exception)
             {
@@ -215,22 +209,18 @@ namespace LorsaLio.Data.DbAdapter
             contentValues.Put("tpUserName", returnedOrderItem.UserName);
             contentValues.Put("tpReversalUserId", returnedOrderItem.ReversalUserId);
             contentValues.Put("tpReversalUserName", returnedOrderItem.ReversalUserName);
-            var ton = returnedOrderItem.ProductName;
-            contentValues.Put("tpProdName", ton);
+            contentValues.Put("tpProdName", returnedOrderItem.ProductName);
             contentValues.Put("tpProdCount", returnedOrderItem.ProductCount);
             contentValues.Put("tpProdDiscount", returnedOrderItem.ProductDiscount);
             contentValues.Put("tpProdPrice", returnedOrderItem.ProductPrice);
             contentValues.Put("tpProdTax", returnedOrderItem.ProductTax);
-            var ton2 = returnedOrderItem.Date;
-            contentValues.Put("tpDate", ton2);
-            ton2 = DateTime.Now.ToMillisecondEpoch();
-            contentValues.Put("tpReversalDate", ton2);
+            contentValues.Put("tpDate", returnedOrderItem.Date);
+            contentValues.Put("tpReversalDate", DateTime.Now.ToMillisecondEpoch());
             contentValues.Put("tpCatId", returnedOrderItem.ProductCategorieId);
             contentValues.Put("tpIsDiscounted", returnedOrderItem.IsDiscounted);
             contentValues.Put("tpIsHappyHour", returnedOrderItem.IsHappyHour);
             contentValues.Put("tpAdditions", returnedOrderItem.ProductAdditions);
-            var tton2 = returnedOrderItem.ProductSupplementName;
-            contentValues.Put("tpSupplement", tton2);
+            contentValues.Put("tpSupplement", returnedOrderItem.ProductSupplementName);
             contentValues.Put("tpComment", returnedOrderItem.Comment);
             contentValues.Put("tpReversalComment", returnedOrderItem.ReversalComment);
             contentValues.Put("tpSeating", returnedOrderItem.Seat);

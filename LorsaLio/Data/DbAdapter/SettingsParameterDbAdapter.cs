@@ -38,9 +38,7 @@ namespace LorsaLio.Data.DbAdapter
                         return new SettingsParameter();
                     }
 
-                    var settingsParameterFromResult = GetSettingsParameterFromResult(reader);
-
-                    return settingsParameterFromResult;
+                    return GetSettingsParameterFromResult(reader);
                 }
                 
             }

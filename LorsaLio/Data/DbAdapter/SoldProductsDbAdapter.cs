@@ -585,28 +585,22 @@ namespace LorsaLio.Data.DbAdapter
             contentValues.Put("BonNumber", soldProduct.ReceiptNumber);
             contentValues.Put("productPLU", soldProduct.Plu); // This is product number
             contentValues.Put("userId", soldProduct.UserId);
-            var productUserName = soldProduct.UserName;
-            contentValues.Put("userName", productUserName); //Name of user
-            var productName = soldProduct.Name;
-            contentValues.Put("productName", productName);
+            contentValues.Put("userName", soldProduct.UserName); //Name of user
+            contentValues.Put("productName", soldProduct.Name);
             contentValues.Put("productPrice", soldProduct.Price + soldProduct.AdditionsPrice);
             contentValues.Put("productTaxID", soldProduct.TaxId);
             contentValues.Put("productTax", soldProduct.Tax);
             contentValues.Put("productcount", soldProduct.Count);
             contentValues.Put("productID", soldProduct.ProductId);
-            var productDate = soldProduct.Date;
-            contentValues.Put("dateb", productDate);
+            contentValues.Put("dateb", soldProduct.Date);
             contentValues.Put("Storno", soldProduct.Reversal ? 1 : 0);
             contentValues.Put("productCategorieId", soldProduct.CategoryId);
             contentValues.Put("productCategorieName", soldProduct.CategoryName);
             contentValues.Put("Mode", soldProduct.Mode);
             contentValues.Put("CustomerDiscount", soldProduct.CustomerDiscount);
-            var productAdditions = soldProduct.Additions;
-            contentValues.Put("productAdditions", productAdditions);
-            var productSupplementName = soldProduct.SupplementName;
-            contentValues.Put("productSupplementName", productSupplementName);
-            var productDeviceId = soldProduct.DeviceId;
-            contentValues.Put("DeviceID", productDeviceId);
+            contentValues.Put("productAdditions", soldProduct.Additions);
+            contentValues.Put("productSupplementName", soldProduct.SupplementName);
+            contentValues.Put("DeviceID", soldProduct.DeviceId);
             contentValues.Put("ServerReadSuccesfull", soldProduct.ServerReadSuccessful);
             contentValues.Put("staticTax",
                 soldProduct.StaticTax);

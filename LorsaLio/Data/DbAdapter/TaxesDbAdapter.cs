@@ -203,11 +203,9 @@ namespace LorsaLio.Data.DbAdapter
             var contentValues = new ContentValues();
             contentValues.Put("Tax", tax.TaxValue);
 
-            var taxName = tax.Name;
-            contentValues.Put("Name", taxName);
+            contentValues.Put("Name", tax.Name);
 
-            var taxDescription = tax.Description;
-            contentValues.Put("Description", taxDescription);
+            contentValues.Put("Description", tax.Description);
 
             contentValues.Put("Country", tax.Country);
             contentValues.Put("Status", tax.Status);
