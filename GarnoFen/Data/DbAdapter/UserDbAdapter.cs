@@ -107,7 +107,7 @@ namespace GarnoFen.Data.DbAdapter
 
     public async Task<List<User>> GetAllUsers()
     {
-      var categoryList = new List<User>();
+      var userList = new List<User>();
 
       using (Connection = new MySqlConnection(Constants.MySqlConnection))
       {
@@ -121,7 +121,7 @@ namespace GarnoFen.Data.DbAdapter
 
           if (reader == null)
           {
-            return categoryList;
+            return userList;
           }
 
           while (await reader.ReadAsync())
@@ -130,13 +130,13 @@ namespace GarnoFen.Data.DbAdapter
 
             if (user != null)
             {
-              categoryList.Add(user);
+              userList.Add(user);
             }
           }
         }
       }
 
-      return categoryList;
+      return userList;
     }
 
     public async Task<User> GetUserByPassword(string userPassword)

@@ -110,7 +110,7 @@ namespace LorsaLio.Data.DbAdapter
 
         public async Task<List<User>> GetAllUsers()
         {
-            var categoryList = new List<User>();
+            var userList = new List<User>();
 
             using (Connection = new MySql.Data.MySqlClient.MySqlConnection(Constants.MySqlConnection))
             {
@@ -124,13 +124,13 @@ namespace LorsaLio.Data.DbAdapter
                     var reader = await command.ExecuteReaderAsync();
                     if (reader != null) while (await reader.ReadAsync())
                     {
-                       var u = GetUserFromResult(reader);
-                       if (u != null) categoryList.Add(u);
+                       var user = GetUserFromResult(reader);
+                       if (user != null) userList.Add(user);
                     }
                 } 
 
             }
-            return categoryList;
+            return userList;
         }
 
         public async Task<User> GetUserByPassword(string userPassword)
