@@ -18,8 +18,7 @@ namespace LorsaLio.Module
         /// </summary>
         public static bool CheckSystemEnvironment()
         {
-            bool databaseCheckResult = CheckDatabase().Result;
-            return databaseCheckResult;
+            return CheckDatabase().Result;
         }
 
         public static async Task<bool> CheckDatabase()
@@ -98,8 +97,8 @@ namespace LorsaLio.Module
                     return false;
                 }
 
-                int comopitionCount = await CompositeOrderItemModule.GetCompositeOrderItemsCount();
-                if (comopitionCount == Constants.NoFindIndex)
+                int compositeOrderItemsCount = await CompositeOrderItemModule.GetCompositeOrderItemsCount();
+                if (compositeOrderItemsCount == Constants.NoFindIndex)
                 {
                     return false;
                 }

@@ -130,9 +130,9 @@ namespace LorsaLio.Module
 				return price;
 			}
 
-			var rabato = product.Price / 100f * (100 - happyHour.Discount);
-			var manuel = (product.HappyHourPrice >= 0) ? product.HappyHourPrice : rabato;
-			price = (manuel > rabato) ? manuel : rabato;
+			var discountedPrice = product.Price / 100f * (100 - happyHour.Discount);
+			var happyHourPrice = (product.HappyHourPrice >= 0) ? product.HappyHourPrice : discountedPrice;
+			price = (happyHourPrice > discountedPrice) ? happyHourPrice : discountedPrice;
 
 			return price;
 		}
@@ -367,9 +367,7 @@ namespace LorsaLio.Module
 		public static string GetCsvFromProductsList(List<Product> productsList)
 		{
 			if (productsList == null) return "";
-			var productsCsv = productsList.Where(product => product != null).Aggregate("", (current, product) => current + product.ToCsv() + Constants.LineEnd);
-
-			return productsCsv;
+			return productsList.Where(product => product != null).Aggregate("", (current, product) => current + product.ToCsv() + Constants.LineEnd);
 		}
 
 		public static async Task<int> GetProductsCount() => await new ProductDbAdapter(Constants.MySqlConnection).GetRowCount();

@@ -73,7 +73,7 @@ namespace LorsaLio.Data.DbAdapter
                 const string loginColumn = "Login";
                 const string passwordColumn = "Password";
                 const string discountColumn = "Discount";
-                const string auserSettingsColumn = "UserSetting";
+                const string userSettingsColumn = "UserSetting";
                 const string statusColumn = "Status";
                 const string aktivColumn = "aktiv";
                 const string magneticKeyColumn = "MagneticKey";
@@ -87,7 +87,7 @@ namespace LorsaLio.Data.DbAdapter
 
                 for (var i = 1; i <= Constants.UserSettingsArrayLength; i++)
                 {
-                    values.Put(auserSettingsColumn + i.ToString(), toInsert.Settings[i - 1]);
+                    values.Put(userSettingsColumn + i.ToString(), toInsert.Settings[i - 1]);
                 }
 
                 values.Put(statusColumn, toInsert.Status);
@@ -110,7 +110,7 @@ namespace LorsaLio.Data.DbAdapter
 
         public async Task<List<User>> GetAllUsers()
         {
-            var categoryList = new List<User>();
+            var userList = new List<User>();
 
             using (Connection = new MySql.Data.MySqlClient.MySqlConnection(Constants.MySqlConnection))
             {
@@ -124,13 +124,13 @@ namespace LorsaLio.Data.DbAdapter
                     var reader = await command.ExecuteReaderAsync();
                     if (reader != null) while (await reader.ReadAsync())
                     {
-                       var u = GetUserFromResult(reader);
-                       if (u != null) categoryList.Add(u);
+                       var user = GetUserFromResult(reader);
+                       if (user != null) userList.Add(user);
                     }
                 } 
 
             }
-            return categoryList;
+            return userList;
         }
 
         public async Task<User> GetUserByPassword(string userPassword)
@@ -281,7 +281,7 @@ namespace LorsaLio.Data.DbAdapter
             const string login = "Login";
             const string password = "Password";
             const string discount = "Discount";
-            const string auserSettings = "UserSetting";
+            const string userSettingsColumn = "UserSetting";
             const string status = "Status";
             const string keyAktiv = "aktiv";
             const string magneticKey = "MagneticKey";
@@ -300,7 +300,7 @@ namespace LorsaLio.Data.DbAdapter
 
             for (var i = 1; i <= Constants.UserSettingsArrayLength; i++)
             {
-                toReturn.Settings.Add(reader.GetInt32(reader.GetOrdinal(auserSettings + i.ToString())) != 0);
+                toReturn.Settings.Add(reader.GetInt32(reader.GetOrdinal(userSettingsColumn + i.ToString())) != 0);
             }
             return toReturn;
         }
