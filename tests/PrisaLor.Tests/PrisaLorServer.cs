@@ -208,13 +208,28 @@ namespace PrisaLor.Tests
             }
         }
 
+        private static int _lastPort = 20000 + Process.GetCurrentProcess().Id % 10000;
+
+        /// <summary>
+        /// A port that is free now and was not handed out before in this run, below the ephemeral ports (32768 on):
+        /// there neither MariaDB's port nor an outgoing connection takes it before its server binds it.
+        /// </summary>
         protected static int FreePort()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
+            while (true)
+            {
+                var port = Interlocked.Increment(ref _lastPort);
+                try
+                {
+                    var listener = new TcpListener(IPAddress.Loopback, port);
+                    listener.Start();
+                    listener.Stop();
+                    return port;
+                }
+                catch (SocketException)
+                {
+                }
+            }
         }
     }
 }
