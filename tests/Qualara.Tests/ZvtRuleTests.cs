@@ -5,6 +5,7 @@ using QUALARA.Configuration;
 using QUALARA.Configuration.App;
 using QUALARA.Error;
 using QUALARA.IO.Connections;
+using QUALARA.IO.Protocols.OPI;
 using QUALARA.IO.Protocols.ZVT;
 using QUALARA.IO.Protocols.ZVT.Commands;
 using Xunit;
@@ -12,7 +13,7 @@ using Xunit;
 namespace Qualara.Tests
 {
     /// <summary>
-    /// Regeln, auf denen die Zahlung ruht: ZVT-Rahmen und BCD-Beträge, TLV, Fehlerzuordnung.
+    /// Regeln, auf denen die Zahlung ruht: ZVT- und OPI-Rahmen, BCD-Beträge, TLV, Fehlerzuordnung.
     /// </summary>
     public class ZvtRuleTests
     {
@@ -120,6 +121,17 @@ namespace Qualara.Tests
             var big = new TLVTag(new byte[] { 0x1C }, new byte[300]).ToBERTLV();
             Assert.Equal(new byte[] { 0x1C, 0x82, 0x01, 0x2C }, big.Take(4));
             Assert.Equal(300, new TLVList(big).GetTag(0x1C).Value.Length);
+        }
+
+        [Fact]
+        public void OpiReadCommand_ALengthHeaderWithTheTopBitSet_IsAWrongCommand()
+        {
+            AppConfig.getInstance().SetDefault();
+
+            var protocol = new OPIProtocol(new BytesStream(new byte[] { 0xFF, 0xFF, 0xFF, 0xFE }));
+
+            Assert.Same(AppError.OPI_WRONG_COMMAND, protocol.ReadCommand(out var command));
+            Assert.Null(command);
         }
 
         [Fact]

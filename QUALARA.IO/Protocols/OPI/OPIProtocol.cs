@@ -17,6 +17,9 @@ namespace QUALARA.IO.Protocols.OPI
     {
         public event Action<string> TraceEvent;
 
+        // largest message length accepted from the 4-byte header; OPI messages are a few KB
+        private const int MaxMessageLength = 1024 * 1024;
+
         private readonly IDataStream _dataStream;
         private readonly OPIConfiguration _opiConfig;
 
@@ -48,6 +51,11 @@ namespace QUALARA.IO.Protocols.OPI
                                           | (opiReceiveHeaderBuffer[1] << 16)
                                           | (opiReceiveHeaderBuffer[2] << 8)
                                           | (opiReceiveHeaderBuffer[3] << 0);
+
+                if (opiReceiveHeaderBufferLen < 0 || opiReceiveHeaderBufferLen > MaxMessageLength)
+                {
+                    return AppError.OPI_WRONG_COMMAND;
+                }
 
                 byte[] opiReceiveDataBuffer = new byte[opiReceiveHeaderBufferLen];
 
