@@ -6,6 +6,11 @@ namespace PrisaLor.Extension
     public enum UserSetting
     {
         /// <summary>
+        /// Stornieren von Bestellungen und Belegen, Settings[0]
+        /// </summary>
+        CancelOrders = 0,
+
+        /// <summary>
         /// Zugang zum Büro (Backoffice-Seiten), Settings[7]
         /// </summary>
         AccessToDeskIDs = 7

@@ -40,6 +40,13 @@ namespace PrisaLor.Module
             });
             Post<Nancy.Response>("/SaveAddition", async delegate
             {
+                if (!SessionDispatcher.HasDeskAccess(this))
+                {
+                    return new Nancy.Response()
+                    {
+                        StatusCode = HttpStatusCode.BadRequest,
+                    };
+                }
                 var addition = this.Bind<ProductAddition>();
                 if (addition.Id == 0)
                 {
@@ -65,6 +72,13 @@ namespace PrisaLor.Module
             });
             Post<Nancy.Response>("/DeleteAddition", async delegate
             {
+                if (!SessionDispatcher.HasDeskAccess(this))
+                {
+                    return new Nancy.Response()
+                    {
+                        StatusCode = HttpStatusCode.BadRequest,
+                    };
+                }
                 var addition = this.Bind<ProductAddition>();
                 if (await ProductAdditionModule.DeleteProductAddition(addition))
                 {

@@ -206,6 +206,8 @@ namespace PrisaLor.Module
 
             Post<DeviceManagerModel[]>("/SaveDeviceSettings", async _ => { 
 
+                if (!SessionDispatcher.HasDeskAccess(this))
+                    return null;
                 var requestStream = Request.Body;
                 var streamLength = (int)requestStream.Length;
                 var bytesIn = new byte[streamLength];

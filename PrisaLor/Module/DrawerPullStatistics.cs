@@ -38,7 +38,7 @@ namespace PrisaLor.Module
                 return View["DrawerPullStatistics"];
             });
             
-            Get<DrawerPullModel[]>("/drawerPullStatisticVm", _ => DrawerPullHelpers.GetDrawerPull(0, 0, ""));
+            Get<DrawerPullModel[]>("/drawerPullStatisticVm", _ => HasSession() ? DrawerPullHelpers.GetDrawerPull(0, 0, "") : Task.FromResult<DrawerPullModel[]>(null));
             
             Post<DrawerPullModel[]>("/staticLookup", _ =>
             {
@@ -102,6 +102,10 @@ namespace PrisaLor.Module
 
             Post<Response>("/dynamicLookupPreview", async (_) =>
             {
+                if (!HasSession())
+                {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest };
+                }
                 var dates = this.Bind<string[]>();
                 DrawerPullModel[] drawerPullModel = await DrawerPullHelpers.GetDrawerPullByDates(DateTime.Parse(dates[0], CultureInfo.InvariantCulture).ToMillisecondEpoch(),
                     DateTime.Parse(dates[1], CultureInfo.InvariantCulture).ToMillisecondEpoch());

@@ -673,7 +673,7 @@ namespace PrisaLor.Module
 
                     CompositeSession session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId)) : null;
 
-                    if (session == null)
+                    if (session == null || !session.SessionUser.Settings[(int)UserSetting.CancelOrders])
                     {
                         return new Response { StatusCode = HttpStatusCode.BadRequest };
                     }
@@ -814,7 +814,7 @@ namespace PrisaLor.Module
 
                     CompositeSession session = SessionDispatcher.Sessions.Any() ? SessionDispatcher.Sessions.First(x => x.SessionId.Equals(sessionId)) : null;
 
-                    if (session == null)
+                    if (session == null || !session.SessionUser.Settings[(int)UserSetting.CancelOrders])
                     {
                         return new Response { StatusCode = HttpStatusCode.BadRequest };
                     }

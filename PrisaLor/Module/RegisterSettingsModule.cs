@@ -53,6 +53,10 @@ namespace PrisaLor.Module
 
             Put("/BlitzKasseBackupPath", _ =>
             {
+                if (!SessionDispatcher.HasDeskAccess(this)) {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest }; // 400
+                }
+
                 var backupPath = this.Bind<string>();
                 var backupPathPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) +
                                      Path.DirectorySeparatorChar + "BlitzKasseSettings" +
@@ -372,6 +376,10 @@ namespace PrisaLor.Module
 
             Post("SaveRegisterSettings", async _ =>
             {
+                if (!SessionDispatcher.HasDeskAccess(this)) {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest }; // 400
+                }
+
                 var model = this.Bind<RegisterModel>();
 
                 await SettingsParameterModule.SaveSettingsParameter(new SettingsParameter(

@@ -26,10 +26,13 @@ namespace PrisaLor.Module
                 return View["ReturnsList"];
             });
 
-            Get<ReturnsListModel[]>("/returnsListVm", async _ => await ReturnsListHelpers.ReturnsDataCreator(0, 0, 0));
+            Get<ReturnsListModel[]>("/returnsListVm", async _ => SessionDispatcher.GetSession(this) == null ? null : await ReturnsListHelpers.ReturnsDataCreator(0, 0, 0));
 
             Post<Response>("/returnsDateLookup", async _ =>
             {
+                if (SessionDispatcher.GetSession(this) == null)
+                    return new Response {StatusCode = HttpStatusCode.BadRequest};
+
                 var filter = this.Bind<ReturnsListModel>();
 
                 var startDate = DateTime.Parse(filter.ReturnStartDate);
@@ -42,6 +45,9 @@ namespace PrisaLor.Module
 
             Get<Response>("ReturnsByUser/{userId}/{dates}", async param =>
             {
+                if (SessionDispatcher.GetSession(this) == null)
+                    return new Response {StatusCode = HttpStatusCode.BadRequest};
+
                 string[] dates = ((string)param.dates).Split('-');
                 long start = long.Parse(dates[0]);
                 long end = long.Parse(dates[1]);

@@ -577,6 +577,10 @@ namespace PrisaLor.Module
 
             Get<Response>("/UnblockAdmin", o =>
             {
+                if (!SessionDispatcher.HasDeskAccess(this))
+                {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest };
+                }
                 var puk = ((string)Request.Query.puk.Value).Replace("\"", "").Replace("/", "");
                 var newPin = ((string)Request.Query.newPin.Value).Replace("\"", "").Replace("/", "");
                 var unblock = new UnblockUser
@@ -595,6 +599,10 @@ namespace PrisaLor.Module
 
             Get<Response>("/UnblockTimeAdmin", async o =>
             {
+                if (!SessionDispatcher.HasDeskAccess(this))
+                {
+                    return new Response { StatusCode = HttpStatusCode.BadRequest };
+                }
                 var puk = ((string)Request.Query.puk.Value).Replace("\"", "").Replace("/", "");
                 var newPin = ((string)Request.Query.newPin.Value).Replace("\"", "").Replace("/", "");
                 var unblock = new UnblockUser

@@ -65,21 +65,26 @@ namespace PrisaLor.Module
 
             Post("/SavePassword", async _ =>
             {
-                var id = ((string)Request.Query.me.Value).Replace("\"", "").Replace("/", "");
-                if (int.Parse(id) == 0)
+                var session = SessionDispatcher.GetSession(this);
+                if (session == null)
                 {
                     return false;
                 }
                 var stream = new StreamReader(Request.Body);
                 var body = stream.ReadToEnd();
-                var user = (await LorsaLio.Module.UsersModule.GetAllUsers()).First(x => x.Id == int.Parse(id));
+                var user = (await LorsaLio.Module.UsersModule.GetAllUsers()).First(x => x.Id == session.SessionUser.Id);
                 user.Password = body.Replace("\"", "");
-                LorsaLio.Module.UsersModule.SaveUser(user);
+                await LorsaLio.Module.UsersModule.SaveUser(user);
                 return true;
             });
 
             Post("/SaveUser", async _ =>
             {
+                var session = SessionDispatcher.GetSession(this);
+                if (session == null ? (await LorsaLio.Module.UsersModule.GetAllUsers()).Any() : session.SessionUser.Id != 1)
+                {
+                    return (Nancy.Response)(new Nancy.Response().StatusCode = Nancy.HttpStatusCode.BadRequest);
+                }
                 var result = this.Bind<User>();
                 if (result.Id == 1)
                 {
@@ -131,6 +136,11 @@ namespace PrisaLor.Module
 
             Post("/DeleteUser", async _ =>
             {
+                var session = SessionDispatcher.GetSession(this);
+                if (session == null || session.SessionUser.Id != 1)
+                {
+                    return (Nancy.Response)(new Nancy.Response().StatusCode = Nancy.HttpStatusCode.BadRequest);
+                }
                 var user = this.Bind<User>();
                 if (!user.Login.Equals("admin") || user.Id!=1)
                 {

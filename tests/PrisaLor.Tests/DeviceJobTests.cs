@@ -90,7 +90,7 @@ namespace PrisaLor.Tests
                     model["CustomerDisplayLineSize"] = "20";
                     model["CustomerDisplayGreeting"] = "Herzlich willkommen";
                     model["KdsPrinterHandle"] = PrinterQueue;
-                    return (JObject)JArray.Parse(Post("/SaveDeviceSettings", model.ToString()).Body)[0];
+                    return (JObject)JArray.Parse(Post("/SaveDeviceSettings?me=" + Session, model.ToString()).Body)[0];
                 });
             }
 
@@ -159,9 +159,10 @@ namespace PrisaLor.Tests
         {
             Assert.Equal(HttpStatusCode.OK, _server.FirstRunTse.Status);
 
-            Assert.NotEqual("0", _server.Get("/UnblockAdmin?puk=999999&newPin=12345").Body);
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Get("/UnblockAdmin?puk=123456&newPin=12345").Status);
+            Assert.NotEqual("0", _server.Get("/UnblockAdmin?me=" + _server.Session + "&puk=999999&newPin=12345").Body);
             // the PIN stays the one in the settings, so that the TSE can be initialised from them again
-            Assert.Equal("0", _server.Get("/UnblockAdmin?puk=123456&newPin=12345").Body);
+            Assert.Equal("0", _server.Get("/UnblockAdmin?me=" + _server.Session + "&puk=123456&newPin=12345").Body);
         }
 
         [Fact]
@@ -170,6 +171,10 @@ namespace PrisaLor.Tests
             var saved = _server.DeviceSettings;
             Assert.Equal(Server.DisplayQueue, (string)saved["CustomerDisplayName"]);
             Assert.Equal(Server.PrinterQueue, (string)saved["InstalledPrinters"][0]["PrinterHandle"]);
+            Assert.Equal("Herzlich willkommen", _server.Sql("SELECT Value FROM settings.tbl_config WHERE Setting = 'CUSTOMER_DISPLAY_START_MESSAGE'"));
+            var refused = (JObject)saved.DeepClone();
+            refused["CustomerDisplayGreeting"] = "Hallo";
+            Assert.Equal("", _server.Post("/SaveDeviceSettings", refused.ToString()).Body);
             Assert.Equal("Herzlich willkommen", _server.Sql("SELECT Value FROM settings.tbl_config WHERE Setting = 'CUSTOMER_DISPLAY_START_MESSAGE'"));
 
             Assert.Equal("\"\\\"" + Server.PrinterQueue + "\\\"\"",

@@ -111,10 +111,12 @@ namespace PrisaLor.Tests
         [Fact]
         public void AdditionSupplementAndRedirect_CreateChangeDelete()
         {
-            var addition = _server.Post<ProductAddition[]>("/SaveAddition", new { Name = "Sahne", Price1 = 0.5 }).Single(x => x.Name == "Sahne");
+            var addition = _server.Post<ProductAddition[]>("/SaveAddition?me=" + _server.Session, new { Name = "Sahne", Price1 = 0.5 }).Single(x => x.Name == "Sahne");
             addition.Price1 = 0.7f;
-            Assert.Equal(0.7f, _server.Post<ProductAddition[]>("/SaveAddition", addition).Single(x => x.Id == addition.Id).Price1);
-            Assert.DoesNotContain(_server.Post<ProductAddition[]>("/DeleteAddition", addition), x => x.Id == addition.Id);
+            Assert.Equal(0.7f, _server.Post<ProductAddition[]>("/SaveAddition?me=" + _server.Session, addition).Single(x => x.Id == addition.Id).Price1);
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/SaveAddition", JsonConvert.SerializeObject(addition)).Status);
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/DeleteAddition", JsonConvert.SerializeObject(addition)).Status);
+            Assert.DoesNotContain(_server.Post<ProductAddition[]>("/DeleteAddition?me=" + _server.Session, addition), x => x.Id == addition.Id);
 
             var supplement = _server.Post<ProductSupplement[]>("/SaveSupplement", new { Name = "groß", CategoryId = _server.Category }).Single(x => x.Name == "groß");
             supplement.SortId = 3;
@@ -150,6 +152,7 @@ namespace PrisaLor.Tests
             model["ReceiptFooter"] = "Danke und bis bald";
             model["SingleUserMode"] = true;
 
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/SaveRegisterSettings", model.ToString()).Status);
             Assert.Equal("true", _server.Post("/SaveRegisterSettings?me=" + _server.Session, model.ToString()).Body);
 
             var config = _server.Get<Config>("/ConfigComplete");
@@ -245,15 +248,23 @@ namespace PrisaLor.Tests
 
             waiter.Name = "Oberkellner";
             waiter.Password = "";
-            _server.Post("/SaveUser", JsonConvert.SerializeObject(waiter));
+            _server.Post("/SaveUser?me=" + _server.Session, JsonConvert.SerializeObject(waiter));
             Assert.Contains(_server.Get<User[]>("/GetUsers"), x => x.Id == waiter.Id && x.Name == "Oberkellner");
             Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" }));
             waiter.Password = "4343";
-            _server.Post("/SaveUser", JsonConvert.SerializeObject(waiter));
+            // once a user exists, only the first user's session may save or delete users
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/SaveUser", JsonConvert.SerializeObject(waiter)).Status);
+            Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" }));
+            _server.Post("/SaveUser?me=" + _server.Session, JsonConvert.SerializeObject(waiter));
             Assert.Equal("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4242" }));
             Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4343" }));
+            // /SavePassword sets the password of the session's own user, and none without a session
+            Assert.Equal("false", _server.Post("/SavePassword?me=" + waiter.Id, "\"4444\"").Body);
+            Assert.Equal("true", _server.Post("/SavePassword?me=" + _server.Post<string>("/LoginPlebUser", new { PotzWord = "4343" }), "\"4444\"").Body);
+            Assert.NotEqual("0", _server.Post<string>("/LoginPlebUser", new { PotzWord = "4444" }));
 
-            _server.Post("/DeleteUser", JsonConvert.SerializeObject(waiter));
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/DeleteUser", JsonConvert.SerializeObject(waiter)).Status);
+            _server.Post("/DeleteUser?me=" + _server.Session, JsonConvert.SerializeObject(waiter));
             Assert.DoesNotContain(_server.Get<User[]>("/GetUsers"), x => x.Id == waiter.Id);
             Assert.Equal("0", _server.Post<string>("/LoginUserMagnetic", new { PotzWord = "MK-4242" }));
         }
@@ -262,9 +273,9 @@ namespace PrisaLor.Tests
         public void UsersPage_OnlyForTheFirstUser()
         {
             Assert.Equal(HttpStatusCode.OK, _server.Get("/Users?me=" + _server.Session).Status);
-            var other = _server.Post<User[]>("/SaveUser", new { Name = "Gast", Login = "gast", Password = "5151", MagneticKey = "MK-5151" });
+            var other = _server.Post<User[]>("/SaveUser?me=" + _server.Session, new { Name = "Gast", Login = "gast", Password = "5151", MagneticKey = "MK-5151" });
             Assert.Equal(HttpStatusCode.BadRequest, _server.Get("/Users?me=" + _server.Post<string>("/LoginPlebUser", new { PotzWord = "5151" })).Status);
-            _server.Post("/DeleteUser", JsonConvert.SerializeObject(other.Single(x => x.Login == "gast")));
+            _server.Post("/DeleteUser?me=" + _server.Session, JsonConvert.SerializeObject(other.Single(x => x.Login == "gast")));
         }
 
         [Fact]
@@ -491,13 +502,14 @@ namespace PrisaLor.Tests
         [Fact]
         public void ResetInventory_EmptiesAdditionsSupplementsAndCustomers()
         {
-            _server.Post("/SaveAddition", "{\"Name\":\"Sahne\"}");
+            _server.Post("/SaveUser", "{\"Name\":\"Chef\",\"Password\":\"8888\",\"Settings\":" +
+                                      JsonConvert.SerializeObject(Enumerable.Repeat(true, Constants.UserSettingsArrayLength)) + "}");
+            var session = JsonConvert.DeserializeObject<string>(_server.Post("/LoginUser", "{\"PotzWord\":\"8888\"}").Body);
+            _server.Post("/SaveAddition?me=" + session, "{\"Name\":\"Sahne\"}");
             _server.Post("/SaveSupplement", "{\"Name\":\"groß\",\"CategoryId\":1}");
             _server.Post("/SaveCustomerSingle", "{\"CustomerName\":\"Meier\"}");
 
-            _server.Post("/SaveUser", "{\"Name\":\"Chef\",\"Password\":\"8888\",\"Settings\":" +
-                                      JsonConvert.SerializeObject(Enumerable.Repeat(true, Constants.UserSettingsArrayLength)) + "}");
-            _server.Post("/ResetInventory?me=" + JsonConvert.DeserializeObject<string>(_server.Post("/LoginUser", "{\"PotzWord\":\"8888\"}").Body), "{}");
+            _server.Post("/ResetInventory?me=" + session, "{}");
 
             foreach (var table in new[] { "tbl_additions", "tbl_supplements", "tbl_customers" })
                 Assert.Equal(0L, Convert.ToInt64(_server.Sql("SELECT COUNT(*) FROM settings." + table)));

@@ -203,7 +203,7 @@ namespace PrisaLor.Tests
         public void Terminal_EcPaymentThroughListener_StoresReceiptOrRefusesAboveTerminalLimit()
         {
             var schnitzel = ProductsModule.GetAllProducts().Result[0];
-            var sahne = _server.Json("/SaveAddition", new { Name = "Sahne", Price1 = 0.5 }).Single(x => (string)x["Name"] == "Sahne");
+            var sahne = _server.Json("/SaveAddition?me=" + _server.Post("/LoginPlebUser", "{\"PotzWord\":\"2222\"}").Body.Trim('"'), new { Name = "Sahne", Price1 = 0.5 }).Single(x => (string)x["Name"] == "Sahne");
             var paid = (string)_server.Json("/LoginTerminal", "");
             _server.Json($"/selectProductWebOrder?me={paid}&qnt=1&add={sahne["Id"]};", schnitzel);
             var refused = (string)_server.Json("/LoginTerminal", "");

@@ -244,6 +244,10 @@ namespace PrisaLor.Tests
             Assert.True(PaymentModule.GetSoldProductById((int)cola["Id"]).Result.Reversal);
 
             var whole = Pay(PaidOrders.PaymentModeCasch);
+            // a user without the right to cancel (Settings[0]) may not reverse it
+            UsersModule.SaveUser(new User { Name = "Azubi", Login = "azubi", Password = "4712",
+                Settings = Enumerable.Range(0, Constants.UserSettingsArrayLength).Select(i => i != 0).ToList() }).Wait();
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/acceptReturn?me=" + _server.Post("/LoginPlebUser", "{\"PotzWord\":\"4712\"}").Body.Trim('"'), (string)whole["ReceiptNumber"]).Status);
             list = JArray.Parse(_server.Post("/acceptReturn?me=" + _server.Session, (string)whole["ReceiptNumber"]).Body);
             reversal = list.First(r => (bool)r["IsReversal"]);
             Assert.Equal(-12.2f, (float)reversal["Summ"], 2);

@@ -177,11 +177,12 @@ namespace PrisaLor.Tests
             // the data module stamps a return with the time it is booked
             string Range(DateTime day) => "{\"ReturnStartDate\":\"" + day.ToString("s") + "\",\"ReturnEndDate\":\"" + day.AddDays(1).AddSeconds(-1).ToString("s") + "\"}";
 
-            var answer = _server.Post("/returnsDateLookup", Range(DateTime.Today));
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/returnsDateLookup", Range(DateTime.Today)).Status);
+            var answer = _server.Post("/returnsDateLookup?me=" + _server.Session, Range(DateTime.Today));
 
             Assert.Equal(HttpStatusCode.OK, answer.Status);
             Assert.Contains("\"ReversalComment\":\"zu trocken\"", answer.Body);
-            Assert.DoesNotContain("zu trocken", _server.Post("/returnsDateLookup", Range(DateTime.Today.AddDays(1))).Body);
+            Assert.DoesNotContain("zu trocken", _server.Post("/returnsDateLookup?me=" + _server.Session, Range(DateTime.Today.AddDays(1))).Body);
         }
 
         [Fact]
@@ -215,7 +216,8 @@ namespace PrisaLor.Tests
             Assert.Equal(1, _server.FirstPull.ReportNumber);
 
             var pull = JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(_server.Post("/GetPullPrintPreview", "{\"ReportNumber\":1}").Body);
-            var statistic = JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(_server.Post("/dynamicLookupPreview", DayRange).Body);
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/dynamicLookupPreview", DayRange).Status);
+            var statistic = JsonConvert.DeserializeObject<PrisaLor.Containers.PrintRequest>(_server.Post("/dynamicLookupPreview?me=" + _server.Session, DayRange).Body);
 
             Assert.Equal("Bondrucker", pull.PrinterName);
             Assert.Contains("Z-BERICHT Nr. 1", Text(pull.Payload));

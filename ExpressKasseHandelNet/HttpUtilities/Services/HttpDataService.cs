@@ -969,7 +969,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
 
         public void SaveUser(User toSave)
         {
-            string content = RestCommunication.PostToServer(toSave, "SaveUser");
+            string content = RestCommunication.PostToServer(toSave, "SaveUser?me=" + SessionId);
 
             List<User> ack;
             try
@@ -987,7 +987,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
 
         public void DeleteUser(User toDelete)
         {
-            string content = RestCommunication.PostToServer(toDelete, "DeleteUser");
+            string content = RestCommunication.PostToServer(toDelete, "DeleteUser?me=" + SessionId);
 
 
             List<User> ack;
@@ -1020,7 +1020,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
         {
             try
             {
-                return JsonConvert.DeserializeObject<DeviceManagerModel[]>(RestCommunication.PostToServer(toSave, "SaveDeviceSettings"))[0];
+                return JsonConvert.DeserializeObject<DeviceManagerModel[]>(RestCommunication.PostToServer(toSave, "SaveDeviceSettings?me=" + SessionId))[0];
             }
             catch (Exception e)
             {
@@ -1220,7 +1220,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
 
         public PrintRequest GetStatisticsPrintPreview(string startDate, string endDate)
         {
-            var ack = RestCommunication.PostToServer(new[] { startDate, endDate }, "dynamicLookupPreview");
+            var ack = RestCommunication.PostToServer(new[] { startDate, endDate }, "dynamicLookupPreview?me=" + SessionId);
             return JsonConvert.DeserializeObject<PrintRequest>(ack);
         }
 
@@ -1269,7 +1269,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
 
         public List<ReturnedOrderItem> GetReturns(int userId = 0, long startDate = 0, long endDate = 0)
         {
-            var ack = RestCommunication.DownloadObject("ReturnsByUser/" + userId + "/" + startDate + "-" + endDate);
+            var ack = RestCommunication.DownloadObject("ReturnsByUser/" + userId + "/" + startDate + "-" + endDate + "?me=" + SessionId);
             return JsonConvert.DeserializeObject<List<ReturnedOrderItem>>(ack);
         }
 
