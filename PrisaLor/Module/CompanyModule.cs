@@ -53,6 +53,11 @@ namespace PrisaLor.Module
 
             Post("/CompanyInfo", async (_) =>
             {
+                if (!SessionDispatcher.HasDeskAccess(this))
+                {
+                    return new Response {StatusCode = Nancy.HttpStatusCode.BadRequest};
+                }
+
                 CompanyInfo info = this.Bind<CompanyInfo>();
 
                 await SettingsParameterModule.UpdateSettingsParameter(new SettingsParameter("FIRMS_NAME", info.CompanyName));

@@ -538,6 +538,9 @@ namespace PrisaLor.Module
 
             this.Post<string>("/SaveCompositeOrder", async (a) =>
             {
+                if (SessionDispatcher.GetSession(this) == null)
+                    return null;
+
                 var fromJson = this.Bind<CompositeOrderItem>();
                 await CompositeOrderItemModule.SaveCompositeOrderItem(fromJson);
                 var savedOrder = await CompositeOrderItemModule.GetCompositeOrderItemsByOrderItemIdName(fromJson.OrderIdName);
@@ -607,6 +610,9 @@ namespace PrisaLor.Module
 
             this.Post<Response>("/InsertCancellation", async (_) =>
             {
+                if (SessionDispatcher.GetSession(this) == null)
+                    return new Response().StatusCode = HttpStatusCode.BadRequest;
+
                 var fromJson = this.Bind<ReturnedOrderItem>();
                 await ReturnedOrderItemsModule.InsertReturnedOrderItem(fromJson);
 

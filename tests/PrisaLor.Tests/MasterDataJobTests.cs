@@ -436,11 +436,14 @@ namespace PrisaLor.Tests
         [Fact]
         public void CompanyInfo_Saved_WritesReceiptHeaderTemplateAndConfig()
         {
-            _server.Post("/CompanyInfo", JsonConvert.SerializeObject(new
+            var company = JsonConvert.SerializeObject(new
             {
                 CompanyName = "Imbiss am Eck", CompanyAdress = "Hauptstr. 1", CompanyCity = "Berlin", CompanyPhone = "030 123",
                 PrintName = true, PrintAdress = true, PrintPhone = false
-            }));
+            });
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/CompanyInfo", company).Status);
+            Assert.NotEqual("Imbiss am Eck", (string)_server.Get<dynamic[]>("/CompanyInfoVm")[0].CompanyName);
+            _server.Post("/CompanyInfo?me=" + _server.Session, company);
 
             var header = File.ReadAllLines(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal),
                 "BlitzKasseSettings", "Templates", "Bon_header.tpl"));

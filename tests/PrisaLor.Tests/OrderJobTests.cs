@@ -142,7 +142,8 @@ namespace PrisaLor.Tests
             var schnitzel = _server.Select(session, "Schnitzel");
             _server.Select(session, "Salat");
             schnitzel["ProductCount"] = 3;
-            Assert.Equal(3, (int)_server.Json("/SaveCompositeOrder", schnitzel.ToString())["ProductCount"]);
+            Assert.Equal("", _server.Post("/SaveCompositeOrder", schnitzel.ToString()).Body);
+            Assert.Equal(3, (int)_server.Json("/SaveCompositeOrder?me=" + session, schnitzel.ToString())["ProductCount"]);
             Assert.Equal(2, _server.Json("/GetCompositeOrderItems?me=" + session).Count());
 
             Assert.Equal("true", _server.Post("/BalanceReceipts?me=" + session, "").Body);
@@ -160,8 +161,10 @@ namespace PrisaLor.Tests
                 Assert.DoesNotContain("Salat", printed);
 
                 var salat = _server.Json("/GetCompositeOrderItems?me=" + session).Single(item => (string)item["ProductName"] == "Salat");
-                Assert.True((bool)_server.Json("/InsertCancellation", new ReturnedOrderItem
-                    { ItemIdName = (string)salat["ItemIdName"], ProductName = "Salat", ProductCount = 1, ReversalComment = "falsch bestellt" }));
+                var cancellation = new ReturnedOrderItem
+                    { ItemIdName = (string)salat["ItemIdName"], ProductName = "Salat", ProductCount = 1, ReversalComment = "falsch bestellt" };
+                Assert.Equal(HttpStatusCode.BadRequest, _server.Post("/InsertCancellation", JsonConvert.SerializeObject(cancellation)).Status);
+                Assert.True((bool)_server.Json("/InsertCancellation?me=" + session, cancellation));
 
                 Assert.Contains("*** STORNO ***", devices.Printed("STORNO"));
                 Assert.DoesNotContain(_server.Json("/GetCompositeOrderItems?me=" + session), item => (string)item["ProductName"] == "Salat");

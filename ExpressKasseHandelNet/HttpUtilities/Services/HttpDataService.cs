@@ -676,13 +676,13 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
 
         public async Task<bool> InsertCancellationAsync(ReturnedOrderItem toInsert)
         {
-            var ack = await RestCommunication.PostToServerAsync(toInsert, "InsertCancellation");
+            var ack = await RestCommunication.PostToServerAsync(toInsert, "InsertCancellation?me=" + SessionId);
             return JsonConvert.DeserializeObject<bool>(ack);
         }
 
         public bool InsertCancellation(ReturnedOrderItem toInsert)
         {
-            var ack = RestCommunication.PostToServer(toInsert, "InsertCancellation");
+            var ack = RestCommunication.PostToServer(toInsert, "InsertCancellation?me=" + SessionId);
             return JsonConvert.DeserializeObject<bool>(ack);
         }
 
@@ -708,7 +708,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
 
         public async Task<CompositeOrderItem> SaveChangesToCompositeOrder(CompositeOrderItem toSave)
         {
-            var ack = await RestCommunication.PostToServerAsync(toSave, "SaveCompositeOrder");
+            var ack = await RestCommunication.PostToServerAsync(toSave, "SaveCompositeOrder?me=" + SessionId);
             return JsonConvert.DeserializeObject<CompositeOrderItem>(ack);
         }
 
@@ -878,7 +878,7 @@ namespace ExpressKasseHandelNet.HttpUtilities.Services
 
         public CompanyInfo SaveCompanyInfo(CompanyInfo toSave)
         {
-            var ack = RestCommunication.PostToServer(toSave, "CompanyInfo");
+            var ack = RestCommunication.PostToServer(toSave, "CompanyInfo?me=" + SessionId);
             return JsonConvert.DeserializeObject<CompanyInfo[]>(ack)[0];
         }
 
