@@ -567,8 +567,8 @@ namespace LorsaLio.Module
         {
             return
                 await
-                    new SoldProductsDbAdapter(Constants.MySqlConnection).DeleteAsync("temp.tbl_temp",
-                        "tpOrderItemIdName = ?", new[] { toDelete.PaymentOrderNumber }) > 0;
+                    new SoldProductsDbAdapter(Constants.MySqlConnection).DeleteAsync("storage.tbl_paymentproducts",
+                        "id = ?", new[] { toDelete.Id.ToString() }) > 0;
         }
 
         public static SoldProduct ToSoldProduct(CompositeOrderItem item, string catName, ActiveSessionModel activeSession)

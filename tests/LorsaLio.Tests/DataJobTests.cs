@@ -111,6 +111,15 @@ namespace LorsaLio.Tests
 
             var receipt = await ReceiptModule.GetReceiptFromPaidOrders(stored);
             Assert.Equal(2, receipt.ReceiptItems.Count);
+
+            Assert.True(await PaymentModule.DeleteSoldProduct(sold.Single(s => s.Name == "Wasser")));
+            Assert.Equal("Pizza", Assert.Single(await PaymentModule.GetSoldProductsByBonNumber("2001")).Name);
+
+            // eine Position, die die Datenbank ablehnt (Extras länger als ihre Spalte): kein Bon ohne Positionen
+            var pizza = TestData.Sold("2002", "Pizza", 1, 8f, 7f);
+            pizza.Additions = string.Concat(Enumerable.Repeat("extra Käse;", 30));
+            Assert.False(await ReceiptModule.InsertReceipt(TestData.Order("2002", 8f), new List<SoldProduct> { pizza }));
+            Assert.Null(await PaymentModule.GetPaidOrdersByBonNumber("2002"));
         }
 
         [Fact]

@@ -16,9 +16,10 @@ namespace GarnoFen.Data.DbAdapter {
         return false;
       }
 
+      long paidOrderId = 0;
       try {
         var contentValues = PaidOrderDbAdapter.GetContentValuesFromPaidOrder(paidOrders);
-        await InsertAsync(PaidOrdersTableName, contentValues);
+        paidOrderId = await InsertAsync(PaidOrdersTableName, contentValues);
 
         if (soldProductsList == null) {
           return false;
@@ -32,6 +33,10 @@ namespace GarnoFen.Data.DbAdapter {
           await InsertAsync(SoldProductsTableName, positionContentValues);
         }
       }
+      catch (MySql.Data.MySqlClient.MySqlException) {
+        await DeleteAsync(PaidOrdersTableName, "id = ?", paidOrderId.ToString());
+        return false;
+      }
       catch (Exception exception) {
         return false;
       }
@@ -44,9 +49,10 @@ namespace GarnoFen.Data.DbAdapter {
         return false;
       }
 
+      long paidOrderId = 0;
       try {
         var contentValues = PaidOrderDbAdapter.GetContentValuesFromPaidOrder(order);
-        await InsertAsync(PaidOrdersTableName, contentValues);
+        paidOrderId = await InsertAsync(PaidOrdersTableName, contentValues);
 
         if (positions == null) {
           return false;
@@ -54,6 +60,10 @@ namespace GarnoFen.Data.DbAdapter {
 
         var contentValuesList = positions.Select(position => SoldProductsDbAdapter.GetContentValuesFromSoldProduct(position)).ToList();
         await InsertManyNoOverrideAsync(SoldProductsTableName, contentValuesList);
+      }
+      catch (MySql.Data.MySqlClient.MySqlException) {
+        await DeleteAsync(PaidOrdersTableName, "id = ?", paidOrderId.ToString());
+        return false;
       }
       catch (Exception exception) {
         return false;

@@ -30,12 +30,13 @@ namespace LorsaLio.Data.DbAdapter
             {
                 return false;
             }
+            long paidOrderId = 0;
             try
             {
                 //eintragung von gezahlten Bons
                 var orderContentValue = PaidOrderDbAdapter.GetContentValuesFromPaidOrder(paidOrders);
 
-                await InsertAsync(PaidOrdersTableName, orderContentValue);
+                paidOrderId = await InsertAsync(PaidOrdersTableName, orderContentValue);
 
                 if (null == soldProductsList)
                 {
@@ -51,6 +52,12 @@ namespace LorsaLio.Data.DbAdapter
                         await InsertAsync(SoldProductsTableName, soldProductContentValue);
                     }
                 }
+            }
+            catch (MySqlException)
+            {
+                //Position abgelehnt: den Bon wieder entfernen, damit er nicht ohne Positionen stehen bleibt
+                await DeleteAsync(PaidOrdersTableName, "id = ?", paidOrderId.ToString());
+                return false;
             }
             catch (Exception)
             {
@@ -73,12 +80,13 @@ namespace LorsaLio.Data.DbAdapter
             {
                 return false;
             }
+            long paidOrderId = 0;
             try
             {
                 //eintragung von gezahlten Bons
                 var orderContentValue = PaidOrderDbAdapter.GetContentValuesFromPaidOrder(order);
 
-                await InsertAsync(PaidOrdersTableName, orderContentValue);
+                paidOrderId = await InsertAsync(PaidOrdersTableName, orderContentValue);
 
                 if (null == positions)
                 {
@@ -88,6 +96,12 @@ namespace LorsaLio.Data.DbAdapter
 
                 await InsertManyNoOverrideAsync(SoldProductsTableName, contentValues);
 
+            }
+            catch (MySqlException)
+            {
+                //Positionen abgelehnt: den Bon wieder entfernen (ein Bon ohne Positionen, etwa ein RKSV-Nullbeleg, bleibt)
+                await DeleteAsync(PaidOrdersTableName, "id = ?", paidOrderId.ToString());
+                return false;
             }
             catch (Exception)
             {
