@@ -12,7 +12,7 @@ namespace GarnoFen.Utility.Ftp
             client.Credentials = new System.Net.NetworkCredential(user, pass);
 
             await client.ConnectAsync();
-            return await client.UploadFileAsync(filePath, "/", FtpExists.Overwrite, false, FtpVerify.None);
+            return await client.UploadFileAsync(filePath, "/" + System.IO.Path.GetFileName(filePath), FtpExists.Overwrite, false, FtpVerify.None);
         }
     }
 }

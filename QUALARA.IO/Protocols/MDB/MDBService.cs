@@ -28,6 +28,7 @@ namespace QUALARA.IO.Protocols.MDB
     private uint _negotiatedOptFeatures;
     private ushort _selectedProduct;
     private uint _selectedAmount;
+    private bool _selectedRefund;
     private IMDBCommand _sendCommand;
     private Task<AppError> _comandTask;
 
@@ -110,6 +111,7 @@ namespace QUALARA.IO.Protocols.MDB
       {
         this._selectedProduct = productNumber;
         this._selectedAmount = amount;
+        this._selectedRefund = false;
       }
       else if (this.MdbState == MdbState.Idle || this.MdbState == MdbState.AlwaysIdle)
       {
@@ -127,6 +129,7 @@ namespace QUALARA.IO.Protocols.MDB
       {
         this._selectedProduct = productNumber;
         this._selectedAmount = amount;
+        this._selectedRefund = true;
       }
       else if (this.MdbState == MdbState.Idle || this.MdbState == MdbState.AlwaysIdle)
       {
@@ -301,7 +304,9 @@ namespace QUALARA.IO.Protocols.MDB
                 }
                 if (this._mdbConfig.VendMode == VendModeType.Extended)
                 {
-                  Task.Run<AppError>(() => this._ExecuteCommand(new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._selectedAmount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct)));
+                  Task.Run<AppError>(() => this._ExecuteCommand(this._selectedRefund
+                    ? (IMDBCommand) new MDBNegVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._selectedAmount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct)
+                    : new MDBVendingRequestCommand(this._mdbConfig.CashlessAddress, this.NegotiatedReaderLevel, this._selectedAmount, this._termDecPlacesCorrection, this._termScaleFactor, this._selectedProduct)));
                   this.MdbState = MdbState.Vend;
                 }
                 else if (sessionRequest.FundsAvailable == -1)
