@@ -552,6 +552,10 @@ namespace InsikaLinuxServer
                             bonContainers[i].dNetto = ((float)(tC.turnover - tC.valueAddedTax)) / 100d;
                         }
                     }
+                    else
+                    {
+                        bonContainers[i] = new BonContainer();
+                    }
                 }
             }
             catch (Exception e)

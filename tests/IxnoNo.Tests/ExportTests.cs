@@ -1,5 +1,8 @@
 using System.Globalization;
+using System.IO;
 using System.Threading;
+using System.Xml.Serialization;
+using IxnoNo.Wrappers.Export.Datev;
 using IxnoNo.Wrappers.Export.DsfinVk;
 using IxnoNo.Wrappers.Export.DsfinVk.Extensions;
 using Xunit;
@@ -35,6 +38,15 @@ namespace IxnoNo.Tests
             };
 
             Assert.Equal("K1;2024-01-31T23:59:59;7;12;3;1;11.9;10;1.9", tax.ToCsv());
+        }
+
+        [Fact]
+        public void DatevTotalAmountOfAnInvoiceCarriesTheCurrencyCode()
+        {
+            var xml = new StringWriter();
+            new XmlSerializer(typeof(Export)).Serialize(xml, new Export { Total = new TotalAmount { TotalGross = 11.9f, NetAmount = 10f } });
+
+            Assert.Contains("currency=\"EUR\"", xml.ToString());
         }
     }
 }

@@ -71,6 +71,7 @@ namespace LorsaLio.Data.DbAdapter
             }
             catch (Exception)
             {
+                return 0;
             }
             if (count != 0)
             {

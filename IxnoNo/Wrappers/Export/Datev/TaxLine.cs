@@ -13,6 +13,6 @@ namespace IxnoNo.Wrappers.Export.Datev
         [XmlAttribute("tax_amount")]
         public float TaxValue { get; set; }
         [XmlAttribute("currency")]
-        public float Currency { get; set; }
+        public string Currency { get; set; } = "EUR";
     }
 }

@@ -9,6 +9,6 @@ namespace IxnoNo.Wrappers.Export.Datev
         [XmlAttribute("net_total_amount")]
         public float NetAmount { get; set; }
         [XmlAttribute("currency")]
-        public float Currency { get; set; }
+        public string Currency { get; set; } = "EUR";
     }
 }
